@@ -1,0 +1,31 @@
+using UnityEngine;
+
+public class DailyRewardsState : State
+{
+    public DailyRewardsState()
+    {
+    }
+
+    public override void Enter()
+    {
+        house.PresentDailyRewards();
+
+        // The panel is skipped while another action is processing, and the state never exits in
+        // that case.
+        if (house.ShowDailyRewardsPanel && !house.IsProcessingAction)
+        {
+            PanelManager.Instance.ShowPanel(typeof(DailyRewardsPanel), false);
+        }
+        
+        if(!house.ShowDailyRewardsPanel && house.StateMachine.IsState(typeof(DailyRewardsState)))
+        {
+            Exit();
+        }
+    }
+
+    public override void Exit()
+    {
+        // Next: special offers.
+        house.StateMachine.ChangeState(new SpecialOfferState());
+    }
+}

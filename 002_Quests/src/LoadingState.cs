@@ -1,0 +1,11 @@
+using UnityEngine;
+
+/// <summary>
+/// Placeholder state with no behaviour of its own.
+/// </summary>
+public class LoadingState : State
+{
+    public LoadingState()
+    {
+    }
+}

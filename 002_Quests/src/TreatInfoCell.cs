@@ -1,0 +1,11 @@
+using UnityEngine;
+using UnityEngine.UI;
+using TMPro;
+
+/// <summary>
+/// Has no behaviour.
+/// </summary>
+public class TreatInfoCell : MonoBehaviour
+{
+
+}
