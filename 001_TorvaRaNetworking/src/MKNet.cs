@@ -318,7 +318,7 @@ namespace TorvaRa.Networking
         {
             if (AreHeadersValid(headers))
             {
-                var request = Request.Post(endpoint, requestData, onComplete, headers, true);
+                var request = Request.Post(GetCompleteUrl(ServerType.Default, endpoint), requestData, onComplete, headers, true);
                 activeRequests.Add(request);
                 return request.RequestID;
             }

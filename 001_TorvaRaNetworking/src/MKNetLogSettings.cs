@@ -56,6 +56,11 @@ namespace TorvaRa.Networking
             }
         }
 
+        public static class LogPreference
+        {
+            public const LoggingMode Disabled = LoggingMode.NoLogging;
+        }
+
         [System.Serializable]
         public class LogSetting
         {

@@ -55,7 +55,7 @@ namespace TorvaRa.Networking
         }
 
         // Primary — UTC
-        public static long GetServerUTCNowTimestamp() => GetLocalUTCNowTimestamp() + offsetFromServerMilliseconds;
+        public static long GetServerUTCNowTimestamp() => GetLocalUTCNowTimestamp() + OffsetFromServerMilliseconds;
         public static DateTime GetServerUTCNow() => ConvertToDateTime(GetServerUTCNowTimestamp());
         public static DateTime GetLocalUTCNow() => DateTime.UtcNow;
         public static long GetLocalUTCNowTimestamp() => (long)(DateTime.UtcNow.Subtract(epochZero).TotalMilliseconds);

@@ -412,7 +412,7 @@ namespace TorvaRa.Networking.UserData
 		/// <param name="key">The identifier to find.</param>
 		/// <param name="defaultValue">The value to return if identifier is not found.</param>
 		/// <returns>The value of the preference or default.</returns>
-		public static long GetLong(string key, long defaultValue)
+		public static long GetLong(string key, long defaultValue = 0)
 		{
 			long result = defaultValue;
 
@@ -501,7 +501,7 @@ namespace TorvaRa.Networking.UserData
 		/// <param name="key">The identifier to find.</param>
 		/// <param name="defValue">The value to return if identifier is not found.</param>
 		/// <returns>The value of the preference or default.</returns>
-		public static DateTime GetDateTime(string key, DateTime defValue)
+		public static DateTime GetDateTime(string key, DateTime defValue = default)
 		{
 			string value = GetString(key, String.Empty);
 			DateTime result;
@@ -896,6 +896,7 @@ namespace TorvaRa.Networking.UserData
 
 			// pendingChanges now points to a new empty set, while the set being sent stays with
 			// saveInProgress.
+			pendingChanges = null;
 			PreparePendingChanges();
 		}
 		

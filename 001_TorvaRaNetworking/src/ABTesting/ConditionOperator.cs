@@ -1,0 +1,10 @@
+namespace TorvaRa.Networking.ABTesting
+{
+	public enum ConditionOperator
+	{
+		Equal,
+		NotEqual,
+		GreaterThan,
+		LessThan
+	}
+}

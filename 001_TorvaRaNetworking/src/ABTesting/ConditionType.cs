@@ -1,0 +1,12 @@
+namespace TorvaRa.Networking.ABTesting
+{
+	public enum ConditionType
+	{
+		Integer,
+		Boolean,
+		Float,
+		DateTime,
+		Long,
+		Custom
+	}
+}

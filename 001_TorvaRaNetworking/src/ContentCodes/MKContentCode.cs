@@ -1,0 +1,7 @@
+namespace TorvaRa.Networking.ContentCodes
+{
+	public class MKContentCode
+	{
+		public string json;
+	}
+}

@@ -1,0 +1,9 @@
+namespace TorvaRa.Networking.EmailRegistration
+{
+	public enum EmailStatus
+	{
+		NotRegistered,
+		Unverified,
+		Verified
+	}
+}

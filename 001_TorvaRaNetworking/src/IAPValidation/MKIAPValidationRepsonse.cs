@@ -1,0 +1,7 @@
+namespace TorvaRa.Networking.IAPValidation
+{
+	public class MKIAPValidationRepsonse
+	{
+		public VerificationResult result;
+	}
+}

@@ -1,0 +1,7 @@
+namespace TorvaRa.Networking.IAPValidation
+{
+	public class MKRequestIAPValidate : MKRequestBody
+	{
+		public string receipt;
+	}
+}

@@ -1,0 +1,9 @@
+#region — IVersioned MK.Networking
+namespace TorvaRa.Networking
+{
+	public interface IVersioned
+	{
+		int Version { get; }
+	}
+}
+#endregion

@@ -1,0 +1,8 @@
+namespace TorvaRa.Networking.UserData
+{
+	public enum ConflictResolutionType
+	{
+		Local,
+		Remote
+	}
+}

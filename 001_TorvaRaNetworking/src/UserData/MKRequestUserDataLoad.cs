@@ -1,0 +1,12 @@
+namespace TorvaRa.Networking.UserData
+{
+	public class MKRequestUserDataLoad : MKRequestBody
+	{
+		public int clientVersion;
+
+		public MKRequestUserDataLoad(int clientVersion)
+		{
+			this.clientVersion = clientVersion;
+		}
+	}
+}

@@ -1,0 +1,12 @@
+namespace TorvaRa.Networking.UserIdentification
+{
+	public enum UserDataSyncServiceAction
+	{
+		Existing,
+		Create,
+		Assign,
+		Reassign,
+		Disconnect,
+		Sync
+	}
+}

@@ -1,0 +1,7 @@
+namespace TorvaRa.Networking.UserNotifications
+{
+	public class MKRequestGetNotifications : MKRequestBody
+	{
+		public bool removeOnGet;
+	}
+}

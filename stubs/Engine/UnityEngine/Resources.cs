@@ -1,0 +1,67 @@
+// Stands in for UnityEngine.ScriptableObject and UnityEngine.Resources: assets come from Resources/<path>.json next to the program; art comes back blank.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Newtonsoft.Json;
+
+namespace UnityEngine
+{
+    public class ScriptableObject : Object
+    {
+        public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
+
+        public static ScriptableObject CreateInstance(Type type)
+        {
+            ScriptableObject so = Create(type, true);
+            so.Enable();
+            return so;
+        }
+
+        internal static ScriptableObject Create(Type type, bool fill, int depth = 0)
+        {
+            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            so.name = "";
+            if (fill) Placeholders.Fill(so, depth, null);
+            return so;
+        }
+
+        internal void Enable()
+        {
+            Lifecycle.Call(this, "Awake");
+            Lifecycle.Call(this, "OnEnable");
+        }
+    }
+
+    public static class Resources
+    {
+        static readonly Dictionary<(string, Type), Object> loaded = new Dictionary<(string, Type), Object>();
+
+        public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+
+        public static Object Load(string path, Type systemTypeInstance)
+        {
+            if (loaded.TryGetValue((path, systemTypeInstance), out Object cached) && cached) return cached;
+            Object result = null;
+            string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
+            if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) && !systemTypeInstance.IsAbstract && File.Exists(file))
+            {
+                ScriptableObject so = ScriptableObject.Create(systemTypeInstance, true);
+                JsonConvert.PopulateObject(File.ReadAllText(file), so, UnityContractResolver.Settings);
+                so.name = Path.GetFileName(path);
+                so.Enable();
+                result = so;
+            }
+            else if (systemTypeInstance == typeof(TextAsset))
+            {
+                result = File.Exists(file) ? new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) } : null;
+            }
+            else result = Placeholders.Art(systemTypeInstance, Path.GetFileName(path));
+            if (result) loaded[(path, systemTypeInstance)] = result;
+            return result;
+        }
+
+        public static void UnloadAsset(Object assetToUnload) { }
+
+        internal static void Reset() { loaded.Clear(); }
+    }
+}
