@@ -49,11 +49,11 @@ public class CandyConversion : MonoBehaviour
             // standard one; without an event no storm plays.
             if (specialEvent.EventCategory == SpecialEventManager.EventCategory.Christmas)
             {
-                Singleton<ParticleStorms>.Instance.SpawnChristmasCandyStorm(CandyBarScreenSpace, transform);
+                Singleton<ParticleStorms>.Instance.SpawnChristmasCandyStorm(CandyBarScreenSpace, transform, ParticleStorms.SMALL_COUNT);
             }
             else
             {
-                Singleton<ParticleStorms>.Instance.SpawnCandyStorm(CandyBarScreenSpace, transform);
+                Singleton<ParticleStorms>.Instance.SpawnCandyStorm(CandyBarScreenSpace, transform, ParticleStorms.SMALL_COUNT);
             }
         }
     }
@@ -65,7 +65,7 @@ public class CandyConversion : MonoBehaviour
         int coinsEarned = Singleton<CandyManager>.Instance.ConvertCandyToCoins((int)Singleton<CandyManager>.Instance.CandyAmount);
         coinValue.text = coinsEarned.ToString("n0");
 
-        ParticleStorms.Instance.SpawnCoinStorm(CentreScreenSpace);
+        ParticleStorms.Instance.SpawnCoinStorm(CentreScreenSpace, ParticleStorms.SMALL_COUNT);
 
         PlayerCurrency.Instance.AddCoins(coinsEarned, PlayerCurrency.CurrencyTypes.Soft, "CandyConversion");
     }

@@ -146,7 +146,7 @@ public class CardRevealPanel : Panel
         // moment open only once every chest has been found.
         foreach (KittyChestsManager.KittyChestItem chestItem in KittyChestsManager.Instance.FoundChests)
         {
-            if (chestItem.foundState == ShopItem.FoundState.notFound)
+            if (chestItem.foundState == KittyChestsManager.ChestFoundStates.Locate)
             {
                 return;
             }

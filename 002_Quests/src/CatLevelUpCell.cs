@@ -48,7 +48,7 @@ public class CatLevelUpCell : MonoBehaviour
 		}
 		if(unlockItem is KeepsakeItem)
 		{
-			PanelManager.Instance.GetPanel<InventoryPanel>().ShowWithCategory(InventoryPanel.Categories.Keepsake);
+			PanelManager.Instance.GetPanel<InventoryPanel>().ShowWithCategory(Constants.InventoryCategory.Keepsakes);
 		}
 		
         // The level-up panel is hidden whatever the item type, including unknown ones.

@@ -79,7 +79,7 @@ public class CatReward : BaseReward
         
         
         // This prevents duplicating special types.
-        if (kittyItem.Attributes.rarity == ShopItem.RarityTypes.Common)
+        if (kittyItem.Attributes.rarity == KittyController.Rarity.Common)
             return;
         
         // A cat whose catId is already in the collection is not granted again.

@@ -2,6 +2,7 @@ using System.Collections;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
+using TorvaRa;
 
 /// <summary>
 /// Selectable cat row. Its thumbnail is loaded only while the row is visible and released once it

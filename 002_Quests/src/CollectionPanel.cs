@@ -10,7 +10,7 @@ using UnityEngine.Serialization;
 using UnityEngine.EventSystems;
 using TMPro;
 using TorvaRa;
-using TorvaRa.MKAnalytics;
+using static TorvaRa.MKAnalytics;
 
 public class CollectionPanel : Panel
 {

@@ -23,10 +23,10 @@ public class ConflictResolverPanel : Panel
             resolveCallback = callback;
 
             dataDisplay.Display(true, localData, () => {
-                HandleResolution(ConflictResolutionType.ConflictResolution_UseLocal);
+                HandleResolution(ConflictResolutionType.Local);
             });
             remoteDisplay.Display(false, remoteData, () => {
-                HandleResolution(ConflictResolutionType.ConflictResolution_UseRemote);
+                HandleResolution(ConflictResolutionType.Remote);
             });
 
             Show();
@@ -38,14 +38,14 @@ public class ConflictResolverPanel : Panel
 
     private void HandleResolution(ConflictResolutionType type)
     {
-        MessagePanel panel = MessagePanel.ShowMessage(MessagePanel.MessageType.AreYouSure, type == ConflictResolutionType.ConflictResolution_UseLocal ? "MKNet/UserData/ResolveLocal" : "MKNet/UserData/ResolveRemote");
+        MessagePanel panel = MessagePanel.ShowMessage(MessagePanel.MessageType.AreYouSure, type == ConflictResolutionType.Local ? "MKNet/UserData/ResolveLocal" : "MKNet/UserData/ResolveRemote");
 
         // The choice only takes effect after the player confirms it; local data resolves at once,
         // remote data goes through the replace flow.
         panel.SetMessageDelegate(() => {
-            if (type == ConflictResolutionType.ConflictResolution_UseLocal)
+            if (type == ConflictResolutionType.Local)
             {
-                resolveCallback(ConflictResolutionType.ConflictResolution_UseLocal);
+                resolveCallback(ConflictResolutionType.Local);
                 Hide();
             }
             else

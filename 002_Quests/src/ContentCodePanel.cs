@@ -1,10 +1,7 @@
 using UnityEngine;
-using TorvaRa.UI.Views;
 using TMPro;
 using UnityEngine.UI;
 using Newtonsoft.Json;
-using TorvaRa.Analytics;
-using TorvaRa.ServerCommands.Items;
 using TorvaRa.Networking.ContentCodes;
 
 /// <summary>

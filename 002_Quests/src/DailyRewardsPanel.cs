@@ -5,10 +5,7 @@ using TMPro;
 using System.Collections.Generic;
 using System.Collections;
 using System.Linq;
-using TorvaRa.Databases;
-using TorvaRa.Databases.Models;
 using TorvaRa;
-using TorvaRa.UI.Views;
 
 /// <summary>
 /// Seven-day login calendar. Days 1 to 6 are instantiated cells, and the last reward fills the
@@ -170,7 +167,7 @@ public class DailyRewardsPanel : Panel
 
 	private void GenerateRewards()
     {
-        DailyRewardPlayerDatabase database = PlayerDataManager.Instance.DailyRewards;
+        PlayerDataDailyRewards database = PlayerDataManager.Instance.DailyRewards;
         // When no rewards come back, the panel stays empty and the cells list is left unset.
         dailyRewards = database.GetRewardsForDay(currentDay);
 

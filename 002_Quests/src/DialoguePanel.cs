@@ -1,9 +1,7 @@
-using CuteUI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using TorvaRa.Quests;
-using TorvaRa.UI.Views;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;
@@ -371,7 +369,7 @@ public class DialoguePanel : Panel
             sprite = SpriteLookup.GetResourceSprite("DialogueCharacters/SantaPaws");
 
             SetCharacterSprite(sprite);;
-            characterName.text = Translation.Get("Cats/UnknownName");
+            this.characterName.text = Translation.Get("Cats/UnknownName");
 
             return;
         }

@@ -19,7 +19,7 @@ public class ExplorationFurniturePanel : Panel
 
         // In the house view the player first picks a room. Otherwise placement starts directly in
         // the current view.
-        if (MasterCamera.Instance.CurrentCamType == MasterCamera.CamType.House)
+        if (MasterCamera.Instance.CurrentCamType == CameraNode.CameraNodeTypes.House)
         {
             RoomSelectorPanel roomSelectorPanel = PanelManager.Instance.GetPanel<RoomSelectorPanel>();
             if (roomSelectorPanel != null)

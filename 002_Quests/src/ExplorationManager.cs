@@ -200,7 +200,7 @@ public class ExplorationManager : MonoBehaviour {
 		return !HouseController.Instance.IsCollectingPassiveRewards && 
 			Singleton<PanelManager>.Instance.GetActivePanel () == null && 
 			Time.timeScale > 0 && 
-			ItemPlacement.Instance.CurrentEditMode == ItemPlacement.EditMode.Confirmed && 
+			ItemPlacement.Instance.CurrentEditMode == ItemPlacement.EditModes.None && 
 			!RoomSelectionManager.Instance.IsSelectingRoom && 
 			MasterCamera.Instance.CurrentCamType != CameraNode.CameraNodeTypes.Kitty &&
 			(!MKPlayerPrefs.HasKey ("Story_Moment_Current_AnyTime_Group") || string.IsNullOrEmpty (MKPlayerPrefs.GetString ("Story_Moment_Current_AnyTime_Group", string.Empty)));

@@ -1,7 +1,6 @@
 using UnityEngine;
 using TorvaRa;
 using UnityEngine.Events;
-using I2.Loc;
 
 /// <summary>
 /// Pauses the furniture sound bank while Time.timeScale is 0 and handles focus pausing itself.

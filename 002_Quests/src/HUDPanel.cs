@@ -418,7 +418,7 @@ public class HUDPanel : Panel
     public void ShowTreatsPanel()
     {
         var inventoryPanel = Singleton<PanelManager>.Instance.GetPanel<InventoryPanel>();
-        inventoryPanel.ShowWithCategory(InventoryPanel.Category.Treats);
+        inventoryPanel.ShowWithCategory(Constants.InventoryCategory.Treats);
     }
 
     public void ShowStoragePanel()
@@ -441,7 +441,7 @@ public class HUDPanel : Panel
         {
             if (Singleton<KittyCardManager>.Instance.PlayerHasCards)
             {
-                inventoryPanel.ShowWithCategory(InventoryPanel.Category.Cards);
+                inventoryPanel.ShowWithCategory(Constants.InventoryCategory.Cards);
             }
             else
             {
@@ -455,7 +455,7 @@ public class HUDPanel : Panel
         InventoryPanel inventoryPanel = Singleton<PanelManager>.Instance.GetPanel<InventoryPanel>();
         if (inventoryPanel != null)
         {
-            inventoryPanel.ShowWithCategory(InventoryPanel.Category.Cards);
+            inventoryPanel.ShowWithCategory(Constants.InventoryCategory.Cards);
         }
     }
 
@@ -517,7 +517,7 @@ public class HUDPanel : Panel
     public void ShowCandyStorePanel()
     {
         // The candy store stays closed while furniture is being edited.
-        if (ItemPlacement.Instance.CurrentEditMode != ItemPlacement.EditMode.None)
+        if (ItemPlacement.Instance.CurrentEditMode != ItemPlacement.EditModes.None)
         {
             return;
         }

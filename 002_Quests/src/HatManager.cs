@@ -411,7 +411,7 @@ public class HatManager : MonoBehaviour {
         bool canWearHats = true;
         // Common cats can always wear hats; other rarities use their catalogue entry, and a
         // missing entry means no hat.
-        if (attributes.rarity != KittyItem.Rarities.Common) {
+        if (attributes.rarity != KittyController.Rarity.Common) {
             KittyItem kitty = KittyManager.Instance.GetKittyItem(attributes.catId);
             if (kitty == null) {
                 return false;

@@ -5,7 +5,7 @@ using System.Collections.ObjectModel;
 using System;
 using System.Linq;
 using TorvaRa;
-using TorvaRa.MKAnalytics;
+using static TorvaRa.MKAnalytics;
 using UnityEngine.AI;
 
 /// <summary>

@@ -421,7 +421,7 @@ public partial class InventoryCatCollectionPanel : InventoryShopBasePanel
         if (kittyCard != null)
         {
             kittyCardCell.Configure((KittyCard)kittyCard, 0, true, delegate(int index, KittyCard card) {
-                kittyCardCell.UpdateCardUI(card);
+                kittyCardCell.UpdateCardUI(card, true);
                 Refresh();
             }, true, -1, FtuMode);
         }
@@ -505,7 +505,7 @@ public partial class InventoryCatCollectionPanel : InventoryShopBasePanel
         RoomSelectorPanel panel = Singleton<PanelManager>.Instance.GetPanel<RoomSelectorPanel>();
         if (panel != null)
         {
-            panel.Configure(closeOnColorSelection: false, editing: false);
+            panel.Configure();
             panel.ConfigureWithCollection(kitty);
             panel.SetConfirmDelegate(confirmDelegate);
         }

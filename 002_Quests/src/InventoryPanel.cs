@@ -2,11 +2,9 @@ using System;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
-using Dreamteck;
 using DG.Tweening;
 
 using TorvaRa;
-using Utils = TorvaRa.Utils;
 
 public class InventoryPanel : InventoryShopBasePanel
 {

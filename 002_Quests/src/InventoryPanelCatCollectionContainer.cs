@@ -309,7 +309,7 @@ public class InventoryPanelCatCollectionContainer : InventoryShopPanelCategoryCo
 			list.Add(component);
 			if (component != null)
 			{
-				component.Configure("AllCats", "RarityBadges/Icon_", useContainer: false);
+				component.Configure("AllCats", "RarityBadges/Icon_");
 			}
 		}
 		// One button per Rarity value in enum order, so the enum order must match the indexing in
@@ -321,7 +321,7 @@ public class InventoryPanelCatCollectionContainer : InventoryShopPanelCategoryCo
 			list.Add(component2);
 			if (component2 != null)
 			{
-				component2.Configure(item.ToString(), "RarityBadges/Badge_", useContainer: true);
+				component2.Configure(item.ToString(), "RarityBadges/Badge_");
 			}
 		}
 		// During first-time mode tabs are locked because the list is forced to a single cat.

@@ -60,7 +60,7 @@ public class InventoryPanelFurnitureContainer : InventoryShopPanelCategoryContai
 		List<ShopItem> list = new List<ShopItem>();
 		// Sub-category value 0 lists all findable items, leaving out special and coming-soon
 		// items.
-		list = ((selectedSubCategory != 0) ? ItemManager.Instance.AllItemsForSubCategory(selectedSubCategory) : ItemManager.Instance.AllFindableItems(includeSpecial: false, includeComingSoon: false));
+		list = ((selectedSubCategory != 0) ? ItemManager.Instance.AllItemsForSubCategory(selectedSubCategory) : ItemManager.Instance.AllFindableItems(ignoreSpecialEventItems: true));
 		foreach (ShopItem item in list)
 		{
 			GameObject gameObject = Object.Instantiate(cellPrefab, cellParent);
@@ -119,7 +119,7 @@ public class InventoryPanelFurnitureContainer : InventoryShopPanelCategoryContai
 		}
 		// From the exterior camera a room has to be picked first; the item is then placed in the
 		// room that was chosen.
-		if (MasterCamera.Instance.CurrentCamType == MasterCamera.CameraType.Exterior)
+		if (MasterCamera.Instance.CurrentCamType == CameraNode.CameraNodeTypes.Exterior)
 		{
 			RoomSelectorPanel panel = Singleton<PanelManager>.Instance.GetPanel<RoomSelectorPanel>();
 			if (panel != null)

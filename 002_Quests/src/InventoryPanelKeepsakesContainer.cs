@@ -6,7 +6,6 @@ using Newtonsoft.Json.Linq;
 
 using UnityEngine;
 using UnityEngine.UI;
-using MyBox;
 
 /// <summary>
 /// ScriptableObject asset feeding the inventory's collectables tab; the sub-tab in use picks

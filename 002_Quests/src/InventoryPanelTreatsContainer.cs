@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using TorvaRa;
-using MyBox;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -7,7 +7,6 @@ using DG.Tweening;
 using TMPro;
 
 using TorvaRa;
-using FenriDor.Data;
 
 /// <summary>
 /// Shared base for the inventory and shop screens: one container per category drives the title,

@@ -447,7 +447,7 @@ public class ItemManager : MonoBehaviour
     /// Placing increments placed and pulls owned up to match; removing decrements placed but never
     /// below 0. Removing an item that has no record adds nothing.
     /// </summary>
-    public void SetItemPlaced(ShopItem shopItem, bool placed)
+    public void SetItemPlaced(ShopItem shopItem, bool placed = true)
     {
         Item itemObj = GetFurnitureItem(shopItem.ItemId);
 
@@ -765,7 +765,7 @@ public class ItemManager : MonoBehaviour
 
     public enum ItemCategories
     {
-        Currency = 0,
+        None = -1, Currency = 0,
         Furniture = 1,
         Clothes = 2,
         House = 3,
@@ -819,7 +819,7 @@ public class ItemManager : MonoBehaviour
         if (currentEvent != null && currentEvent.EventCategory == SpecialEventManager.EventCategory.Halloween) {
                 
 			DialoguePanel dialoguePanel = Singleton<PanelManager>.Instance.GetPanel<DialoguePanel>();
-			DialoguePanel.DialogueCharacters dialogueType = DialoguePanel.DialogueCharacters.Pink;
+			DialoguePanel.DialogueCharacters dialogueType = DialoguePanel.DialogueCharacters.Nosfurratu;
 			DialogueComponent dialogue = new DialogueComponent
 			{
 				expression = DialoguePanel.Expressions.Neutral,
@@ -833,7 +833,7 @@ public class ItemManager : MonoBehaviour
         {
                 
             DialoguePanel dialoguePanel = Singleton<PanelManager>.Instance.GetPanel<DialoguePanel>();
-            DialoguePanel.DialogueCharacters dialogueType = DialoguePanel.DialogueCharacters.White;
+            DialoguePanel.DialogueCharacters dialogueType = DialoguePanel.DialogueCharacters.SantaPaws;
             DialogueComponent dialogue = new DialogueComponent
             {
                 expression = DialoguePanel.Expressions.Neutral,

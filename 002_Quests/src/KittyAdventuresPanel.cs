@@ -4,7 +4,6 @@ using DG.Tweening;
 using TMPro;
 
 using TorvaRa;
-using FenriDor.Data;
 
 public class KittyAdventuresPanel : Panel
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;
 
-using FenriDor.Data;
 using TorvaRa;
 
 public class KittyCardsPanel : Panel

@@ -3,12 +3,11 @@ using TorvaRa;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using TorvaRa.UI;
 using DG.Tweening;
 using UnityEngine;
 
 [Serializable]
-public abstract class KittyQuest : Quests.IQuest
+public abstract class KittyQuest : TorvaRa.Quests.IQuest
 {
     public enum QuestClasses
     {
@@ -503,7 +502,7 @@ public abstract class KittyQuest : Quests.IQuest
                 // to that cat's id before the empty check below.
                 if(condition.Value == BLACKBOARD_LAST_CAT_KEY)
                 {
-                    condition.Value = Singleton<KittyQuestManager>.Instance.QuestBlackboard.TryReadFromBlackboard(BLACKBOARD_LAST_CAT_KEY);
+                    condition.Value = Singleton<KittyQuestManager>.Instance.QuestBlackboard.TryReadFromBlackboard(BLACKBOARD_LAST_CAT_KEY, false);
                 }
                 // An empty value picks the cat quest giver if there is one, otherwise a random
                 // common cat from the player's collection.

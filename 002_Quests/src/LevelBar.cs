@@ -67,7 +67,7 @@ public class LevelBar : MonoBehaviour
          yield return new WaitForSeconds(0.2f);
 
          // Holds the coroutine until edit mode is exited before it ends.
-         while(HouseController.Instance.ItemPlacement.CurrentEditMode != IbDevTools.Interiors.HOME_EDIT_MODE.EXIT_EDIT_MODE)
+         while(HouseController.Instance.ItemPlacement.CurrentEditMode != ItemPlacement.EditModes.None)
          {
             yield return new WaitForEndOfFrame();
          }

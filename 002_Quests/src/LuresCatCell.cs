@@ -19,7 +19,7 @@ public class LuresCatCell : MonoBehaviour
         Sprite catSprite = null;
         // Common cats build their own sprite from attributes; other rarities look up the
         // KittyItem, and leave null if none exists.
-        if( kitty.rarity == CustomKittyAttributes.Rarity.Common )
+        if( kitty.rarity == KittyController.Rarity.Common )
         {
             catSprite = useThumbnail ? kitty.GetCatThumbSprite() : kitty.GetCatSprite();
         }

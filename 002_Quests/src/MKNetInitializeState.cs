@@ -51,7 +51,7 @@ public class MKNetInitializeState : State
                     // state.
                     MKUserData.onServerLoadComplete += OnServerLoadComplete;
                     Debug.Log(string.Format("[MKNetInitializeState] Initializing MKNet, can create new user? {0}", CanCreateNewUser));
-                    MKUserID.Initialize(CanCreateNewUser ? MKUserID.InitMode.RecoverOrCreateNew : MKUserID.InitMode.Recover, (bool success) => {
+                    MKUserID.Initialize(CanCreateNewUser ? MKUserID.InitMode.RecoverOrCreateNew : MKUserID.InitMode.RecoverOnly, (bool success) => {
                         Debug.Log(string.Format("[MKNetInitializeState] Initialize callback success? {0}", success));
                         // A failed initialize goes through the same handler, which unsubscribes
                         // and still advances.
@@ -93,7 +93,7 @@ public class MKNetInitializeState : State
             Debug.Log("[MKNetInitializeState] User is null, initializing MKNet with RecoverOrCreateNew");
             MKUserData.onServerLoadComplete += OnUserCreateLoadComplete;
             CanCreateNewUser = true;
-            MKUserID.Initialize(MKUserID.InitMode.RecoverOrCreateNew);
+            MKUserID.Initialize(MKUserID.InitMode.RecoverOrCreateNew, null);
         }
     }
 

@@ -1,6 +1,5 @@
 using System;
 using DG.Tweening;
-using Analytics;
 using UnityEngine;
 using UnityEngine.UI;
 using TMPro;
@@ -420,7 +419,7 @@ public class MapPanel : Panel
 
 		if (location != null)
 		{
-			MapManager.Instance.ZoomToLocation(MapManager.Instance.GetMapLocationFromLocationItem(location));
+			MapManager.Instance.ZoomToLocation(MapManager.Instance.GetMapLocationFromLocationItem(location), false);
 		}
 
         // This flag is set only by ShowWithUnlockedCharacter and is cleared below. A plain Show

@@ -1,6 +1,5 @@
 using DG.Tweening;
 using TorvaRa;
-using TorvaRa.FindableItems;
 using TorvaRa.Quests;
 using TorvaRa.Utils;
 using System;

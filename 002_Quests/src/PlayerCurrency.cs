@@ -65,10 +65,10 @@ public class PlayerCurrency : MonoBehaviour
 		return true;
 	}
 
-	public void AddCoins( int coinsToAdd, CurrencyTypes currencyType, string source, string purchaseId )
+	public void AddCoins( int coinsToAdd, CurrencyTypes currencyType, string store, string itemId = "" )
 	{
 		Coins.Value += coinsToAdd;
-		PlayerSession.Instance.CurrencyGained(source + "_coins", coinsToAdd);
+		PlayerSession.Instance.CurrencyGained(store + "_coins", coinsToAdd);
 	}
 
 	public bool SpendCoins( int coinsToSpend, SpendTypes spendType, string itemName = "", string itemCategory = "" )
@@ -98,10 +98,10 @@ public class PlayerCurrency : MonoBehaviour
 		return coinsToSpend <= Coins.Value;
 	}
 
-	public void AddGems( int gemsToAdd, CurrencyTypes currencyType, string source, string purchaseId )
+	public void AddGems( int gemsToAdd, CurrencyTypes currencyType, string store, string itemId = "" )
 	{
 		Gems.Value += gemsToAdd;
-		PlayerSession.Instance.CurrencyGained(source + "_gems", gemsToAdd);
+		PlayerSession.Instance.CurrencyGained(store + "_gems", gemsToAdd);
 	}
 
 	public bool SpendGems( int gemsToSpend, string itemName = "", string itemCategory = "" )

@@ -1,9 +1,7 @@
 using TorvaRa;
-using Kitty;
 using System.Collections;
 using System.Collections.Generic;
 using System.Linq;
-using UI;
 using UnityEngine;
 
 public class PlayerKitties : MonoBehaviour

@@ -121,7 +121,7 @@ public class PlayerLevel : MonoBehaviour
 			return !HouseController.Instance.IsCollectingPassiveRewards
 					&& Singleton<PanelManager>.Instance.GetActivePanel() == null
 					&& Time.timeScale > 0
-					&& ItemPlacement.Instance.CurrentEditMode == ItemPlacement.EditMode.None
+					&& ItemPlacement.Instance.CurrentEditMode == ItemPlacement.EditModes.None
 					&& !RoomSelectionManager.Instance.IsSelectingRoom;
 		}
 	}

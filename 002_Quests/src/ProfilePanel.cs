@@ -2,7 +2,6 @@ using TMPro;
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using UI;
 using UnityEngine.UI;
 using UnityEngine.Events;
 using TorvaRa;

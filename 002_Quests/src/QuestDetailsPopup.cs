@@ -4,7 +4,7 @@ using UnityEngine.UI;
 using TorvaRa;
 using System.Collections.Generic;
 using System.Linq;
-using Reward;
+using static Reward;
 using DG.Tweening;
 using System;
 
@@ -237,7 +237,7 @@ public class QuestDetailsPopup : MonoBehaviour
         var types = GetComponentsInChildren<QuestTypeSensitive>(true);
 
         foreach (var obj in types)
-            obj.SetType(storyMode ? QuestTypeSensitive.Type.StoryChain : QuestTypeSensitive.Type.Normal);
+            obj.SetType(storyMode ? QuestTypeSensitive.Type.Story : QuestTypeSensitive.Type.Normal);
     }
 
     // If an FTU hand was requested before we show the Details, then show it now.

@@ -2,7 +2,7 @@ using UnityEngine;
 using TMPro;
 using UnityEngine.UI;
 using System.Linq;
-using Reward;
+using static Reward;
 
 /// <summary>
 /// Shows the icon for one quest reward. Setting QuestReward also copies its type, so the icon

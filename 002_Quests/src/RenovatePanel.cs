@@ -1,5 +1,4 @@
 using TorvaRa;
-using TorvaRa.MKTween;
 using System.Collections.Generic;
 using TMPro;
 using UnityEngine;

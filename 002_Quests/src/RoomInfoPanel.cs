@@ -95,7 +95,7 @@ public class RoomInfoPanel : Panel {
             MasterCamera.Instance.EnterRoomCam(room);
             yield return new WaitForSecondsRealtime(0.5f);
             TreatsManager.Instance.GivingAllTreats = true;
-            PanelManager.Instance.GetPanel<InventoryPanel>().ShowWithCategory((int)ShopItem.EquipableTypes.Treat);
+            PanelManager.Instance.GetPanel<InventoryPanel>().ShowWithCategory(Constants.InventoryCategory.Treats);
         }   
 
     }

@@ -158,7 +158,7 @@ public class RoomManager : MonoBehaviour
         if( MasterCamera.Instance == null || RoomInfoPanel == null ) { return; }
 
         // What is current state of rooom?
-        if( MasterCamera.Instance.CurrentCamType == MasterCamera.CamType.Passive && 
+        if( MasterCamera.Instance.CurrentCamType == CameraNode.CameraNodeTypes.Pan && 
             IsRenovated && 
             PassiveRewardsManager.Instance.PassiveRewardsCollection.Count == 0 && 
             RoomSelectionManager.Instance.IsSelectingRoom == false &&
@@ -248,7 +248,7 @@ public class RoomManager : MonoBehaviour
 
             // in case they are not in a room we have to go into their passive reveal pos
             var unlockedRoomManager = PlayerLevel.Instance.GetUnlockedRoomManager();
-            if( MasterCamera.Instance.CurrentCamType != MasterCamera.CamType.Passive && unlockedRoomManager != null ) {
+            if( MasterCamera.Instance.CurrentCamType != CameraNode.CameraNodeTypes.Pan && unlockedRoomManager != null ) {
                 MasterCamera.Instance.ReturnToPan( false );
                 MasterCamera.Instance.SetPassiveCamPosition( unlockedRoomManager.RoomCameraNode.cameraPosition.position );
             }

@@ -1,8 +1,5 @@
 using DG.Tweening;
 using TorvaRa;
-using TorvaRa.Networking.Analytics;
-using Security;
-using Stores;
 using UnityEngine;
 using UnityEngine.UI;
 using Utils;
@@ -112,7 +109,7 @@ public class RoomSelectorPanel : Panel {
         selectedRoom = null;
 
         collectionButton.gameObject.SetActive(true);
-        collectionButton.Interactable = (Story.StoryMomentManager.Instance.AllTutorialGroupsCompleted());
+        collectionButton.Interactable = (StoryMomentManager.Instance.AllTutorialGroupsCompleted());
         selectingForFurniturePlacement = false;
         SetupCameraPosition();
 
@@ -124,7 +121,7 @@ public class RoomSelectorPanel : Panel {
         selectedRoom = null;
 
         shopButton.gameObject.SetActive(true);
-        shopButton.Interactable = (Story.StoryMomentManager.Instance.AllTutorialGroupsCompleted());
+        shopButton.Interactable = (StoryMomentManager.Instance.AllTutorialGroupsCompleted());
         selectingForFurniturePlacement = true;
         SetupCameraPosition();
 
@@ -164,7 +161,7 @@ public class RoomSelectorPanel : Panel {
         PanelManager.Instance.GetPanel<HUDPanel>().SlidingDrawer.gameObject.SetActive(false);
         // Close is only ever unlocked here, never locked, so a lock set by Configure stays in
         // place until the tutorial is done.
-        if (Story.StoryMomentManager.Instance.AllTutorialGroupsCompleted())
+        if (StoryMomentManager.Instance.AllTutorialGroupsCompleted())
         {
             closeButton.Interactable = true;
         }

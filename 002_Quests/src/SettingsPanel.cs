@@ -221,7 +221,7 @@ public class SettingsPanel : Panel {
 
         if (forceGenerateIDTapCount == 10)
         {
-            TorvaRa.Networking.Core.MKNetInitializeState.InitOnDemand();
+            MKNetInitializeState.InitOnDemand();
         }
     }
 }

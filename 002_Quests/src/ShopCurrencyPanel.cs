@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using TMPro;
-using Stores;
 using TorvaRa;
 using UnityEngine;
 using Utils;

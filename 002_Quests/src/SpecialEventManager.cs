@@ -580,7 +580,7 @@ public class SpecialEventManager : BetterSingleton<SpecialEventManager>
 			case PlayerReward.Reward.XP:
 				{
 					// XP is added as a flat amount, not as a modifier.
-					PlayerLevel.Instance.AddXP(playerReward.amount, PlayerLevel.XPSources.XPReward, addAsModifier: false);
+					PlayerLevel.Instance.AddXP(playerReward.amount, PlayerLevel.XPSources.XPReward);
 					break;
 				}
 			case PlayerReward.Reward.Cat:
@@ -623,21 +623,21 @@ public class SpecialEventManager : BetterSingleton<SpecialEventManager>
 			case PlayerReward.Reward.Coins:
 				{
 					Singleton<ParticleStorms>.Instance.SpawnCoinStorm(
-						originScreenPos: originScreenPos,
+						screenPos: originScreenPos,
 						particleCount: ParticleStorms.GetParticleCoutForRewardSize(playerReward.amount));
 					break;
 				}
 			case PlayerReward.Reward.Gems:
 				{
 					Singleton<ParticleStorms>.Instance.SpawnGemStorm(
-						originScreenPos: originScreenPos,
+						screenPos: originScreenPos,
 						particleCount: ParticleStorms.GetParticleCoutForRewardSize(playerReward.amount));
 					break;
 				}
 			case PlayerReward.Reward.XP:
 				{
 					Singleton<ParticleStorms>.Instance.SpawnXPStorm(
-						originScreenPos: originScreenPos,
+						screenPos: originScreenPos,
 						particleCount: ParticleStorms.GetParticleCoutForRewardSize(playerReward.amount));
 					break;
 				}
@@ -769,7 +769,7 @@ public class SpecialEventManager : BetterSingleton<SpecialEventManager>
 			);
 			if (panel != null)
 			{
-				panel.ConfigureShopItem(furnaitureShopItem, owned: true, fullPage: false);
+				panel.ConfigureShopItem(furnaitureShopItem, canPlace: true);
 				panel.Show();
 			}
 		}
@@ -915,9 +915,9 @@ public class SpecialEventManager : BetterSingleton<SpecialEventManager>
 		}
 
 		return new FurnitureReward(
-			playerReward: CopyPlayerReward(specialEventReward),
+			reward: CopyPlayerReward(specialEventReward),
 			shopItem: specialEventReward.RewardItem as ShopItem,
-			fromExploration: specialEventRewardGiver.Type == RewardGiverType.Exploration
+			foundExploring: specialEventRewardGiver.Type == RewardGiverType.Exploration
 		)
 		{
 			Parent = ScalarParent,
@@ -947,9 +947,9 @@ public class SpecialEventManager : BetterSingleton<SpecialEventManager>
 		}
 
 		return new HatReward(
-			playerReward: CopyPlayerReward(specialEventReward),
+			reward: CopyPlayerReward(specialEventReward),
 			hatItem: specialEventReward.RewardItem as ShopHatItem,
-			fromExploration: specialEventRewardGiver.Type == RewardGiverType.Exploration
+			foundExploring: specialEventRewardGiver.Type == RewardGiverType.Exploration
 		)
 		{
 			Parent = ScalarParent,
@@ -979,9 +979,9 @@ public class SpecialEventManager : BetterSingleton<SpecialEventManager>
 		}
 
 		return new CatReward(
-			playerReward: CopyPlayerReward(specialEventReward),
+			reward: CopyPlayerReward(specialEventReward),
 			kittyItem: specialEventReward.RewardItem as KittyItem,
-			cashParent: ScalarParent
+			specialUnlockPanelParent: ScalarParent
 		)
 		{
 

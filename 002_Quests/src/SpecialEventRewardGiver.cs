@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using TorvaRa;
-using TorvaRa.Quests.Collecting;
 using TorvaRa.SpecialEvents;
 
 /// <summary>

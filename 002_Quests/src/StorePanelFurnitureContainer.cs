@@ -3,8 +3,6 @@ using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
 using TorvaRa;
-using Parse;
-using SimpleJSON;
 using UnityEngine;
 using UnityEngine.UI;
 

@@ -69,15 +69,15 @@ public class SupportPanel : Panel
         {
             switch (error)
             {
-                case MKSupport.Error.INVALID_EMAIL:
+                case MKSupport.Error.BadEmail:
                     message = Translation.Get("MKNet/Support/InvalidEmail");
                     break;
 
-                case MKSupport.Error.INVALID_MESSAGE:
+                case MKSupport.Error.BadMessage:
                     message = Translation.Get("MKNet/Support/InvalidMessage");
                     break;
 
-                case MKSupport.Error.TOO_MANY_TICKETS:
+                case MKSupport.Error.MaxTicketLimit:
                     message = Translation.Get("MKNet/Support/TooManyTickets");
                     fail = false;
                     break;

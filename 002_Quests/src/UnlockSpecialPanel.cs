@@ -1,4 +1,3 @@
-using beldevik.Runtime.Visual;
 using TorvaRa;
 using System.Collections;
 using System.Collections.Generic;
@@ -255,7 +254,7 @@ public class UnlockSpecialPanel : Panel
             {
                 if (kittyItem != null)
                 {
-                    if (kittyItem.Attributes.rarity != CustomKittyAttributes.CatRarity.Common)
+                    if (kittyItem.Attributes.rarity != KittyController.Rarity.Common)
                     {
                         itemImage.sprite = SpriteLookup.GetResourceSprite(string.Format("Kitties/{0}", kittyItem.Attributes.catId));
                         spriteFromResources = true;
@@ -268,7 +267,7 @@ public class UnlockSpecialPanel : Panel
                 }
                 else if (kitty != null)
                 {
-                    if (kitty.rarity != CustomKittyAttributes.CatRarity.Common)
+                    if (kitty.rarity != KittyController.Rarity.Common)
                     {
                         itemImage.sprite = SpriteLookup.GetResourceSprite(string.Format("Kitties/{0}", kitty.catId));
                         spriteFromResources = true;
@@ -301,7 +300,7 @@ public class UnlockSpecialPanel : Panel
         if (hatFtuMode)
         {
             DialoguePanel panel = PanelManager.Instance.GetPanel<DialoguePanel>();
-            DialoguePanel.DialogueCharacters mom = DialoguePanel.DialogueCharacters.Mom;
+            DialoguePanel.DialogueCharacters mom = DialoguePanel.DialogueCharacters.Jude;
             DialogueComponent texts = new DialogueComponent
             {
                 expression = DialoguePanel.Expressions.Neutral,
@@ -657,7 +656,7 @@ public class UnlockSpecialPanel : Panel
                                 MasterCamera.Instance.StartCoroutine(SetCamNode(kitty2));
                             }
                             MeetCatQuestFactory.MeetCatQuest.NewCatMet(kitty);
-                            if (kitty.rarity == CustomKittyAttributes.CatRarity.Common)
+                            if (kitty.rarity == KittyController.Rarity.Common)
                             {
                                 NamePanel panel = PanelManager.Instance.GetPanel<NamePanel>();
                                 if (panel != null)

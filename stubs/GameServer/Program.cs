@@ -1,7 +1,6 @@
 // Stands in for the backend's start: serves on the address MKNet_Settings names (or the ports given) until stopped.
 using System;
 using System.IO;
-using System.Threading;
 using Newtonsoft.Json.Linq;
 
 namespace GameServer
@@ -14,10 +13,7 @@ namespace GameServer
             int tcp = args.Length > 1 ? int.Parse(args[1]) : 5181;
             using var server = Server.Start(http, tcp);
             Console.WriteLine($"GameServer: HTTP {server.Url}, realtime 127.0.0.1:{server.Realtime.Port}");
-            var stop = new ManualResetEventSlim();
-            Console.CancelKeyPress += (_, e) => { e.Cancel = true; stop.Set(); };
-            AppDomain.CurrentDomain.ProcessExit += (_, _) => stop.Set();
-            stop.Wait();
+            server.WaitForShutdown();
         }
 
         // The port of the server address in 001_TorvaRaNetworking/Resources/MKNet_Settings.json, found above the working or program folder.

@@ -9,6 +9,7 @@ using System.Text;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.Extensions.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.Extensions.Logging;
 using Newtonsoft.Json;
@@ -86,6 +87,9 @@ namespace GameServer
         }
 
         public void Dispose() => Stop();
+
+        // Until Ctrl+C or SIGTERM.
+        public void WaitForShutdown() => app.WaitForShutdown();
 
         async Task Handle(HttpContext ctx)
         {

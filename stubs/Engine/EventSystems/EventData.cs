@@ -3,6 +3,10 @@ namespace UnityEngine.EventSystems
 {
     public class EventSystem : MonoBehaviour
     {
+        public static EventSystem current { get; set; }
+
+        // Nothing is drawn, so no pointer is ever over a UI object.
+        public bool IsPointerOverGameObject() { return false; }
     }
 
     public class BaseEventData

@@ -22,6 +22,7 @@ namespace UnityEngine
     public class AndroidJavaObject : IDisposable
     {
         public AndroidJavaObject(string className, params object[] args) { throw new Exception("AndroidJavaObject: Java classes are only available on Android."); }
+        public void Call(string methodName, params object[] args) { }
         public T Call<T>(string methodName, params object[] args) { return default(T); }
         public T GetStatic<T>(string fieldName) { return default(T); }
         public T CallStatic<T>(string methodName, params object[] args) { return default(T); }

@@ -115,5 +115,6 @@ namespace UnityEngine
     {
         public static T FromJson<T>(string json) { return Newtonsoft.Json.JsonConvert.DeserializeObject<T>(json, UnityContractResolver.Settings); }
         public static string ToJson(object obj) { return Newtonsoft.Json.JsonConvert.SerializeObject(obj, UnityContractResolver.Settings); }
+        public static void FromJsonOverwrite(string json, object objectToOverwrite) { Newtonsoft.Json.JsonConvert.PopulateObject(json, objectToOverwrite, UnityContractResolver.Settings); }
     }
 }

@@ -111,6 +111,7 @@ namespace UnityEngine.Networking
             }
             HttpRequestMessage message = BuildMessage();
             if (timeout > 0) cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
+            Interlocked.Increment(ref inFlight);
             Task.Run(async () =>
             {
                 try
@@ -132,9 +133,14 @@ namespace UnityEngine.Networking
                     if (!(e is OperationCanceledException || e is HttpRequestException)) err = e.Message;
                     EngineLoop.Post(() => { isNetworkError = true; Finish(op, 0, null, err, null); });
                 }
+                finally { Interlocked.Decrement(ref inFlight); }
             });
             return op;
         }
+
+        // This stand-in's own: how many requests wait for their answer, so a host can let the network catch up with game time.
+        public static int InFlight { get { return Volatile.Read(ref inFlight); } }
+        static int inFlight;
 
         HttpRequestMessage BuildMessage()
         {

@@ -1,0 +1,6 @@
+public interface IState
+{
+    void Enter();
+    void Execute();
+    void Exit();
+}

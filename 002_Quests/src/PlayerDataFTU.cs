@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public struct PlayerDataFTU {
+
+    public int LevelToShowMysteryIslandStoryMoment;
+}

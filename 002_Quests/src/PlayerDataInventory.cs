@@ -1,0 +1,7 @@
+using System;
+
+[Serializable]
+public struct PlayerDataInventory {
+
+    public int BasePhotoCount;
+}

@@ -1,0 +1,6 @@
+using System;
+
+// No caller reads a field of this group, so it holds none.
+[Serializable]
+public struct PlayerDataMysteryIsland {
+}

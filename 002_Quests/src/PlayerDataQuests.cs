@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public struct PlayerDataQuests {
+
+    [Tooltip("Giveaway quest duration in hours")]
+    public int GiveawayQuestDuration;
+}

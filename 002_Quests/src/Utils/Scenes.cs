@@ -1,0 +1,8 @@
+namespace Utils
+{
+    public static class Scenes
+    {
+        public const string Home = "Home";
+        public const string ToyHome = "ToyHome";
+    }
+}
