@@ -133,8 +133,16 @@ namespace Host
                 return;
             }
             object[] args = method.GetParameters().Select((p, i) => Convert(words[i + 1], p.ParameterType)).ToArray();
-            method.Invoke(target, args);
-            EngineLoop.Tick(FrameTime);
+            try
+            {
+                method.Invoke(target, args);
+            }
+            catch (TargetInvocationException e)
+            {
+                // As Unity does with a button's handler: the exception is logged and the game goes on.
+                Debug.LogException(e.InnerException);
+            }
+            Wait(FrameTime);
         }
 
         static object Convert(string word, Type type)

@@ -1,0 +1,51 @@
+// The program as a player runs it: the host's own start on a fresh (or given) data folder, taps, frames and the log.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Game.Tests.Networking;
+using Host;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests.Game;
+
+public sealed class Play : IDisposable
+{
+    public readonly string Folder;
+    public readonly GameHost Host;
+    public readonly List<string> Log = new List<string>();
+
+    public Play(string folder = null)
+    {
+        Folder = Net.Start(folder);
+        Application.logMessageReceived += Record;
+        Host = new GameHost(Folder);
+        Host.Start();
+    }
+
+    /// <summary>A first run through the splash into Home: consent given or declined, then Play.</summary>
+    public static Play Home(bool consent = true)
+    {
+        var play = new Play();
+        play.Wait(2);
+        play.Tap(consent ? "GDPRPanel.Accept" : "GDPRPanel.Decline");
+        play.Wait(2);
+        play.Tap("SplashScreenLoader.PlayButtonPressed");
+        play.Wait(3);
+        Assert.Equal("Home", SceneManager.GetActiveScene().name);
+        return play;
+    }
+
+    public void Tap(string line) => Host.Tap(line);
+
+    public void Wait(float seconds) => Host.Wait(seconds);
+
+    public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
+
+    public bool Logged(string text) => Log.Any(line => line.Contains(text));
+
+    void Record(string condition, string stackTrace, LogType type) => Log.Add(type + ": " + condition);
+
+    public void Dispose() => Application.logMessageReceived -= Record;
+}

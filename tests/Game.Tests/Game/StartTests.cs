@@ -1,0 +1,51 @@
+// The start: splash, MKNet, consent once, preload, Play into Home.
+using TorvaRa;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests.Game;
+
+[Collection("net")]
+public class StartTests
+{
+    [Fact]
+    public void AFirstRunAsksConsentThenPlayLoadsHomeAndASecondRunSkipsTheConsent()
+    {
+        string folder;
+        using (var play = new Play())
+        {
+            folder = play.Folder;
+            play.Wait(2);
+            Assert.True(Play.Find<GDPRPanel>().isActiveAndEnabled);
+            Assert.Null(Play.Find<HouseController>());
+
+            play.Tap("GDPRPanel.Accept");
+            play.Wait(2);
+            Assert.True(MKPlayerPrefs.GetBool("PlayerManager_GDPR"));
+            play.Tap("SplashScreenLoader.PlayButtonPressed");
+            play.Wait(3);
+            Assert.Equal("Home", SceneManager.GetActiveScene().name);
+            Assert.NotNull(Play.Find<HouseController>());
+            Assert.NotNull(Play.Find<PanelManager>());
+        }
+
+        using (var again = new Play(folder))
+        {
+            again.Wait(2);
+            Assert.Null(Play.Find<GDPRPanel>());
+            again.Tap("SplashScreenLoader.PlayButtonPressed");
+            again.Wait(3);
+            Assert.Equal("Home", SceneManager.GetActiveScene().name);
+        }
+    }
+
+    [Fact]
+    public void DeclinedConsentIsStoredAndTheGameStillStarts()
+    {
+        using (var play = Play.Home(consent: false))
+        {
+            Assert.False(MKPlayerPrefs.GetBool("PlayerManager_GDPR", true));
+            Assert.False(Play.Find<GDPR>().AcceptedGdpr);
+        }
+    }
+}
