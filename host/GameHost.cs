@@ -12,7 +12,7 @@ using Object = UnityEngine.Object;
 
 namespace Host
 {
-    public class GameHost
+    public partial class GameHost
     {
         public const float FrameTime = 1f / 30f;
 
@@ -112,6 +112,11 @@ namespace Host
                 panel.SetActive(false);
                 panel.transform.SetParent(panels.transform);
                 panel.AddComponent(type);
+            }
+            // The rest of the scene, a part a file: host/Home/*.cs, each a static BuildHome<Part>().
+            foreach (MethodInfo part in typeof(GameHost).GetMethods(BindingFlags.Static | BindingFlags.NonPublic).Where(m => m.Name.StartsWith("BuildHome") && m.Name != "BuildHome").OrderBy(m => m.Name))
+            {
+                part.Invoke(null, null);
             }
             Wake();
         }
