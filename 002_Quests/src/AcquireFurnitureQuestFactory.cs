@@ -6,7 +6,6 @@ using UnityEngine;
 /// <summary>
 /// Acquire furniture quest factory. Generates quests that ask the player to buy or find a piece of furniture.
 /// </summary>
-[CreateAssetMenu(menuName = "KittyKeeper/Quests/AcquireFurniture", fileName = "AcquireFurnitureQuestFactory.asset")]
 public class AcquireFurnitureQuestFactory : KittyQuestFactory
 {
 	public override KittyQuest GenerateQuest()

@@ -5,7 +5,6 @@ using UnityEngine;
 /// <summary>
 /// Currency request quest factory. Generates quests that ask the player to donate coins or gems to a character.
 /// </summary>
-[CreateAssetMenu(menuName = "KittyKeeper/Quests/CurrencyRequest", fileName = "CurrencyRequestQuestFactory.asset")]
 public class CurrencyRequestQuestFactory : KittyQuestFactory
 {
 	[SerializeField, Tooltip("Coin or Gem")]

@@ -6,7 +6,6 @@ using UnityEngine;
 /// <summary>
 /// Exploration quest factory. Generates quests that ask the player to send cats exploring, to one location or with one personality or interest if the quest names them.
 /// </summary>
-[CreateAssetMenu(menuName = "KittyKeeper/Quests/Exploration", fileName = "ExplorationQuestFactory.asset")]
 public class ExplorationQuestFactory : KittyQuestFactory
 {
 	public override KittyQuest GenerateQuest()

@@ -3,7 +3,6 @@ using UnityEngine.Purchasing;
 
 // One product of the in-app store. Its friendly ID is also its ID in the store; every item that
 // is loaded joins MKIAPManager's catalogue, which the store is started with.
-[CreateAssetMenu(fileName = "New IAP Item.asset", menuName = "KittyKeeper/IAPItem")]
 public class IAPItem : ScriptableObject
 {
     public string friendlyID;

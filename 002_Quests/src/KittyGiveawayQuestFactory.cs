@@ -5,7 +5,6 @@ using UnityEngine;
 /// <summary>
 /// Kitty giveaway quest factory. Generates quests that ask the player to send a cat to visit a character for a while.
 /// </summary>
-[CreateAssetMenu(menuName = "KittyKeeper/Quests/KittyGiveaway", fileName = "KittyGiveawayQuestFactory.asset")]
 public class KittyGiveawayQuestFactory : KittyQuestFactory
 {
 	public override KittyQuest GenerateQuest()

@@ -6,7 +6,6 @@ using UnityEngine;
 /// <summary>
 /// Meet cat quest factory. Generates quests that complete when the player meets new cats, or one named cat.
 /// </summary>
-[CreateAssetMenu(menuName = "KittyKeeper/Quests/MeetCat", fileName = "MeetCatQuestFactory.asset")]
 public class MeetCatQuestFactory : KittyQuestFactory
 {
 	public override KittyQuest GenerateQuest()

@@ -8,7 +8,6 @@ using UnityEngine;
 /// One dated event (a Halloween, a Christmas...): its dates, theme, special offer and the rewards
 /// it gives. The server's config can move the dates; EditorDate keeps the asset's own.
 /// </summary>
-[CreateAssetMenu(fileName = "New Special Event.asset", menuName = "KittyKeeper/SpecialEvents/SpecialEvent")]
 public class SpecialEvent : ScriptableObject
 {
     [SerializeField]
