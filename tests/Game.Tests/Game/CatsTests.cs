@@ -1,0 +1,76 @@
+// The cats from the start: the collection loaded, repaired, spawned and saved; adoption; treats and hats.
+using System.Linq;
+using TorvaRa;
+using Xunit;
+
+namespace Game.Tests.Game;
+
+[Collection("net")]
+public class CatsTests
+{
+    const string Collection = "PlayerKitties_Collection", Count = "PlayerKitties_CollectionCount";
+
+    static KittyController InRoom(string room, string catId) => HouseController.Instance.GetRoom(room).RoomKitties.KittiesInRoom.SingleOrDefault(k => k.Attributes.catId == catId);
+
+    static CustomKittyAttributes[] Saved() => JsonHelper.FromJson<CustomKittyAttributes>(MKPlayerPrefs.GetString(Collection));
+
+    [Fact]
+    public void AFirstRunGetsJudeSpawnedInHisRoomAndSavesTheCollectionThatTheNextRunLoads()
+    {
+        string folder;
+        using (var play = Play.Home())
+        {
+            folder = play.Folder;
+            Assert.NotNull(InRoom("R01", "S0000"));
+            Assert.Contains(Saved(), k => k.catId == "S0000");
+            Assert.Equal(Saved().Length, MKPlayerPrefs.GetInt(Count));
+        }
+        using (var again = new Play(folder))
+        {
+            again.Wait(2);
+            again.Tap("SplashScreenLoader.PlayButtonPressed");
+            again.Wait(3);
+            Assert.NotNull(InRoom("R01", "S0000"));
+            Assert.Equal(1, PlayerKitties.Instance.CatCollection.Count(k => k.catId == "S0000"));
+        }
+    }
+
+    [Fact]
+    public void ALoadedCollectionIsRepairedBeforeItsCatsSpawn()
+    {
+        string folder;
+        using (var play = Play.Home())
+        {
+            folder = play.Folder;
+            var boots = new CustomKittyAttributes(KittyManager.Instance.GetKittyItem("S1000").Attributes) { rarity = KittyController.Rarity.Rare, level = 0, exploring = true };
+            var cats = Saved().Append(boots).Append(new CustomKittyAttributes(boots)).ToArray();
+            MKPlayerPrefs.SetString(Collection, JsonHelper.ToJson(cats));
+            MKPlayerPrefs.SetInt(Count, cats.Length);
+            MKPlayerPrefs.Save(true);
+        }
+        using (var again = new Play(folder))
+        {
+            again.Wait(2);
+            again.Tap("SplashScreenLoader.PlayButtonPressed");
+            again.Wait(3);
+            var boots = PlayerKitties.Instance.CatCollection.Single(k => k.catId == "S1000");
+            Assert.Equal(KittyController.Rarity.Hero, boots.rarity);
+            Assert.Equal(1, boots.level);
+            Assert.False(boots.exploring);
+            Assert.NotNull(InRoom("R02", "S1000"));
+        }
+    }
+
+    [Fact]
+    public void SaveCatsRefusesFewerCatsThanStoredUnlessToldToIgnoreIt()
+    {
+        using var play = Play.Home();
+        int stored = Saved().Length;
+        PlayerKitties.Instance.CatCollection.RemoveAt(0);
+        PlayerKitties.Instance.SaveCats();
+        Assert.Equal(stored, Saved().Length);
+        PlayerKitties.Instance.SaveCats(true);
+        Assert.Equal(stored - 1, Saved().Length);
+        Assert.Equal(stored - 1, MKPlayerPrefs.GetInt(Count));
+    }
+}
