@@ -73,4 +73,20 @@ public class CatsTests
         Assert.Equal(stored - 1, Saved().Length);
         Assert.Equal(stored - 1, MKPlayerPrefs.GetInt(Count));
     }
+
+    [Fact]
+    public void AdoptingTheStarterCatPlacesItInTheLivingRoomAndClosingTheWelcomeKeepsItInTheCollection()
+    {
+        using var play = Play.Home();
+        var panels = Singleton<PanelManager>.Instance;
+        KittyItem boots = PlayerDataManager.Instance.ChooseCats.FirstAdoptedKitty;
+        panels.GetPanel<ChooseCatPanel>().ConfigureWithCat(boots, () => panels.GetPanel<AdoptedKittyPanel>().ShowWithKitty(boots));
+        play.Tap("ChooseCatCell.OnAdopt");
+        Assert.False(panels.GetPanel<ChooseCatPanel>().gameObject.activeSelf);
+        Assert.Contains(JsonHelper.FromJson<CustomKittyAttributes>(MKPlayerPrefs.GetString("PlayerKitties_Adopted")), k => k.catId == "S1000" && k.owned && k.placed);
+        Assert.NotNull(InRoom("R01", "S1000"));
+        play.Tap("AdoptedKittyPanel.OnClose");
+        Assert.Contains(Saved(), k => k.catId == "S1000");
+        Assert.False(panels.GetPanel<AdoptedKittyPanel>().gameObject.activeSelf);
+    }
 }

@@ -1,0 +1,23 @@
+// The cats' panels as their prefabs hold them: each cell a panel instantiates is an asset, not a scene object.
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+
+namespace Host
+{
+    public partial class GameHost
+    {
+        static void BuildHomeCats()
+        {
+            var assets = new GameObject("CatPrefabs").transform;
+            assets.gameObject.SetActive(false);
+            Transform panels = sleeping.Select(g => g.GetComponent<PanelManager>()).First(p => p != null).transform;
+            foreach (var (type, field) in new[] { ("ChooseCatPanel", "chooseCatPrefab"), ("ShopTreatsPanel", "shopTreatCellPrefab") })
+            {
+                Component panel = panels.Find(type).GetComponent(Game.GetType(type));
+                var cell = (Component)panel.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
+                cell.transform.SetParent(assets, false);
+            }
+        }
+    }
+}
