@@ -21,7 +21,16 @@ namespace Host
         // The scene singletons of Home, in the order that their objects stand in the scene.
         static readonly string[] HomeManagers =
         {
-            "PlayerDataManager", "PlayerManager", "HouseController", "DebugMenu",
+            "PlayerDataManager", "PlayerManager", "PlayerInventory", "PlayerSession", "DebugMenu", "MasterCamera",
+            "AppsFlyerController", "FacebookManager", "SocialManager", "PurchaseManager", "Notifications", "LockdownManager",
+            "KittyManager", "KittyGenerator", "KittySpawner", "CatLevelManager", "ItemManager", "HatManager", "HardwareManager",
+            "TreatsManager", "LuresManager", "CandyManager", "ExplorationManager",
+            "LocationManager", "SpecialEventManager", "KittyQuestManager", "StoryChainController",
+            "StoryMomentManager", "CharacterManager", "KittyChestsManager", "KittyCardManager", "DailyRewardsManager",
+            "LuckySpinManager", "PassiveRewardsManager", "TreeRewardsManager", "KeepsakesManager",
+            "ScrapbookController", "KittyAdventuresManager", "ToysManager",
+            "ToyInteractionManager", "RoomFurnitureLoader", "RoomSelectionManager", "PawManager", "ParticleStorms",
+            "SpriteLookup", "HouseController",
         };
 
         public GameHost(string dataPath)

@@ -15,6 +15,9 @@ namespace UnityEngine
         static readonly List<(int generation, Action action)> posted = new List<(int, Action)>();
         static int generation;
 
+        // The prefabs that a scene's builder puts in the Resources folder, by path.
+        public static readonly Dictionary<string, GameObject> Prefabs = new Dictionary<string, GameObject>();
+
         public static event Action<float> Ticked;
         public static event Action Resetting;
 

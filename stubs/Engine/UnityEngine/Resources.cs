@@ -1,4 +1,4 @@
-// Stands in for UnityEngine.ScriptableObject and UnityEngine.Resources: assets come from Resources/<path>.json next to the program; art comes back blank.
+// Stands in for UnityEngine.ScriptableObject and UnityEngine.Resources: assets come from Resources/<path>.json next to the program, prefabs from what the scene builder registers in EngineLoop.Prefabs; art comes back blank.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -54,6 +54,10 @@ namespace UnityEngine
             else if (systemTypeInstance == typeof(TextAsset))
             {
                 result = File.Exists(file) ? new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) } : null;
+            }
+            else if (EngineLoop.Prefabs.TryGetValue(path, out GameObject prefab) && prefab)
+            {
+                result = systemTypeInstance == typeof(GameObject) ? prefab : prefab.GetComponent(systemTypeInstance);
             }
             else result = Placeholders.Art(systemTypeInstance, Path.GetFileName(path));
             if (result) loaded[(path, systemTypeInstance)] = result;
