@@ -62,6 +62,7 @@ public class SpecialEventManager : BetterSingleton<SpecialEventManager>
 		}
 
 		Instance = this;
+		Register();
 
 		// The local-time toggle is registered only if an event is current when Awake runs. The
 		// callback checks again because the current event may have changed by the time it fires.
