@@ -12,12 +12,10 @@ public class ExplorationTests
     [Fact]
     public void TheCurrentEventComesFromTheServersDatesWithItsTheme()
     {
-        var config = (JObject)Net.Server.ConfigFile["config"];
-        var saved = (JObject)config.DeepClone();
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
         try
         {
-            config["Halloween_EventStartDate"] = DateTime.UtcNow.AddDays(-1).ToString("o");
-            config["Halloween_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
+            ServerDates(2, -1, 1);
             using var play = Play.Home();
             SpecialEvent current = SpecialEventManager.Instance.GetCurrentEvent();
             Assert.Equal("Halloween", current?.name);
@@ -25,7 +23,60 @@ public class ExplorationTests
         }
         finally
         {
-            Net.Server.ConfigFile["config"] = saved;
+            Net.Server.ConfigFile = saved;
         }
+    }
+
+    [Fact]
+    public void AnEventIsIntroducedThenOnceOverConcludedByGo()
+    {
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        string folder;
+        try
+        {
+            ServerDates(2, -1, 1);
+            using (var play = Play.Home())
+            {
+                folder = play.Folder;
+                EventCheck(play);
+                Assert.True(Halloween.IsStarted());
+                Assert.Null(Play.Find<EventEndedPanel>());
+            }
+
+            ServerDates(3, -3, -2);
+            using var again = new Play(folder);
+            again.Wait(2);
+            again.Tap("SplashScreenLoader.PlayButtonPressed");
+            again.Wait(3);
+            EventCheck(again);
+            Assert.NotNull(Play.Find<EventEndedPanel>());
+            again.Tap("EventEndedPanel.OnGo");
+            again.Wait(1);
+            again.Tap("EventEndedPanel.OnGo");
+            again.Wait(4);
+            Assert.Null(Play.Find<EventEndedPanel>());
+            Assert.True(Halloween.IsComplete());
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
+    }
+
+    // The server's config moves the event's dates (days from now); a newer version replaces the one that the game keeps.
+    static void ServerDates(int version, int startDays, int endDays)
+    {
+        Net.Server.ConfigFile["version"] = version;
+        Net.Server.ConfigFile["config"]["Halloween_EventStartDate"] = DateTime.UtcNow.AddDays(startDays).ToString("o");
+        Net.Server.ConfigFile["config"]["Halloween_EventEndDate"] = DateTime.UtcNow.AddDays(endDays).ToString("o");
+    }
+
+    static SpecialEvent Halloween => SpecialEventManager.Instance.GetSpecialEvent("Halloween");
+
+    // The game loop's turn at the events.
+    static void EventCheck(Play play)
+    {
+        HouseController.Instance.StateMachine.ChangeState(new SpecialEventState());
+        play.Wait(1);
     }
 }
