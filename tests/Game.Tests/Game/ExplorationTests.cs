@@ -63,6 +63,20 @@ public class ExplorationTests
         }
     }
 
+    [Fact]
+    public void ClosingTheEndedPanelEarlyStillCompletesTheEventWhichIsNotConcludedAgain()
+    {
+        using var play = Play.Home();
+        TorvaRa.MKPlayerPrefs.SetBool("Completed_Moments_Candy", true);
+        EventCheck(play);
+        play.Tap("EventEndedPanel.OnClose");
+        Assert.Null(Play.Find<EventEndedPanel>());
+        Assert.True(Halloween.IsComplete());
+
+        EventCheck(play);
+        Assert.Null(Play.Find<EventEndedPanel>());
+    }
+
     // The server's config moves the event's dates (days from now); a newer version replaces the one that the game keeps.
     static void ServerDates(int version, int startDays, int endDays)
     {
