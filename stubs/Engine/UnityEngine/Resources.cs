@@ -2,6 +2,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -43,9 +44,11 @@ namespace UnityEngine
             if (loaded.TryGetValue((path, systemTypeInstance), out Object cached) && cached) return cached;
             Object result = null;
             string file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ".json");
-            if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) && !systemTypeInstance.IsAbstract && File.Exists(file))
+            if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) && File.Exists(file))
             {
-                ScriptableObject so = ScriptableObject.Create(systemTypeInstance, true);
+                // As an asset names its script: a field that holds a base class gets the asset's own class.
+                Type script = systemTypeInstance.IsAbstract ? ScriptOf(File.ReadAllText(file), systemTypeInstance) : systemTypeInstance;
+                ScriptableObject so = ScriptableObject.Create(script, true);
                 JsonConvert.PopulateObject(File.ReadAllText(file), so, UnityContractResolver.Settings);
                 so.name = Path.GetFileName(path);
                 so.Enable();
@@ -58,6 +61,12 @@ namespace UnityEngine
             else result = Placeholders.Art(systemTypeInstance, Path.GetFileName(path));
             if (result) loaded[(path, systemTypeInstance)] = result;
             return result;
+        }
+
+        static Type ScriptOf(string json, Type baseType)
+        {
+            string script = (string)Newtonsoft.Json.Linq.JObject.Parse(json)["m_Script"];
+            return baseType.Assembly.GetType(script) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(script)).First(t => t != null);
         }
 
         public static void UnloadAsset(Object assetToUnload) { }
