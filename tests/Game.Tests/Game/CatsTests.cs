@@ -89,4 +89,42 @@ public class CatsTests
         Assert.Contains(Saved(), k => k.catId == "S1000");
         Assert.False(panels.GetPanel<AdoptedKittyPanel>().gameObject.activeSelf);
     }
+
+    [Fact]
+    public void ATreatPackIsBoughtForItsCoinsAndWithoutThemTheCoinShopOpens()
+    {
+        using var play = Play.Home();
+        int cookies = PlayerTreats.Instance.GetTreat("Cookie").amount;
+        Singleton<PanelManager>.Instance.GetPanel<ShopTreatsPanel>().Show();
+        play.Tap("ShopTreatCell.OnBuy");
+        Assert.Equal(cookies, PlayerTreats.Instance.GetTreat("Cookie").amount);
+        Assert.True(Singleton<PanelManager>.Instance.GetPanel<ShopCurrencyPanel>().gameObject.activeSelf);
+        PlayerCurrency.Instance.AddCoins(100, PlayerCurrency.CurrencyTypes.Soft, "Test");
+        int coins = PlayerCurrency.Instance.Coins.Value;
+        Singleton<PanelManager>.Instance.GetPanel<ShopTreatsPanel>().Show();
+        play.Tap("ShopTreatCell.OnBuy");
+        Assert.Equal(coins - 20, PlayerCurrency.Instance.Coins.Value);
+        Assert.Equal(cookies + 1, PlayerTreats.Instance.GetTreat("Cookie").amount);
+        Assert.Contains("\"amount\":" + (cookies + 1), MKPlayerPrefs.GetString("PlayerTreats_Collection"));
+    }
+
+    [Fact]
+    public void AHatGivenToTheCatInViewIsWornAndUsedUpButASecondHatIsRefused()
+    {
+        using var play = Play.Home();
+        ShopHatItem hat = HatManager.Instance.GetHatWithId("HAT0001");
+        HatManager.Instance.IncreaseHatOwned(hat);
+        HatManager.Instance.IncreaseHatOwned(hat);
+        KittyController jude = InRoom("R01", "S0000");
+        MasterCamera.Instance.EnterKittyCam(jude, false);
+        PlayerKitties.Instance.SelectedKitty = jude.Attributes;
+        HouseController.Instance.SetRenovatedRoom("R01");
+        Assert.Equal(CameraNode.CameraNodeTypes.Kitty, MasterCamera.Instance.CurrentCamType);
+        HatManager.Instance.GiveHat(hat);
+        play.Wait(1);
+        Assert.Equal("HAT0001", PlayerKitties.Instance.GetKitty("S0000").hatId);
+        Assert.Equal(1, HatManager.Instance.GetHatOwnedCount(hat));
+        HatManager.Instance.GiveHat(hat);
+        Assert.Equal(1, HatManager.Instance.GetHatOwnedCount(hat));
+    }
 }
