@@ -1,0 +1,47 @@
+// The Home scene's reward panels as their prefabs hold them: the wheel and its slots, the daily cells, the card cells.
+using System.Linq;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public partial class GameHost
+    {
+        static void BuildHomeRewards()
+        {
+            var spin = RewardsPanel<LuckySpinPanel>();
+            spin.gameObject.AddComponent<Animator>();
+            var wheel = (Image)RewardsField(spin, "wheel");
+            wheel.gameObject.AddComponent<LuckySpin>();
+            Set(spin, "segmentPositions", RewardsSlots(wheel.transform, 8));
+
+            var daily = RewardsPanel<DailyRewardsPanel>();
+            ((Component)RewardsField(daily, "dailyRewardsCell")).gameObject.AddComponent<Image>();
+            Set(daily, "highlightPositions", RewardsSlots(daily.transform, 6));
+            ((Component)RewardsField(daily, "daySevenBackground")).gameObject.AddComponent<Animator>();
+
+            var reveal = RewardsPanel<CardRevealPanel>();
+            Set(reveal, "cells", RewardsSlots(reveal.transform, 3).Select(t => t.gameObject.AddComponent<KittyCardCell>()).ToArray());
+        }
+
+        static T RewardsPanel<T>() where T : Panel
+        {
+            return sleeping.Select(g => g.GetComponent<PanelManager>()).First(p => p != null).GetComponentInChildren<T>(true);
+        }
+
+        static Transform[] RewardsSlots(Transform parent, int count)
+        {
+            return Enumerable.Range(0, count).Select(i =>
+            {
+                var slot = new GameObject("Slot" + i).transform;
+                slot.SetParent(parent, false);
+                return slot;
+            }).ToArray();
+        }
+
+        static object RewardsField(object target, string field)
+        {
+            return target.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Public).GetValue(target);
+        }
+    }
+}
