@@ -55,6 +55,13 @@ namespace UnityEngine
             {
                 result = File.Exists(file) ? new TextAsset(File.ReadAllText(file)) { name = Path.GetFileName(path) } : null;
             }
+            else if (typeof(Component).IsAssignableFrom(systemTypeInstance) && !systemTypeInstance.IsAbstract && File.Exists(file))
+            {
+                // A prefab: an object with that component, its fields from the file.
+                Component c = new GameObject(Path.GetFileName(path)).AddComponent(systemTypeInstance);
+                JsonConvert.PopulateObject(File.ReadAllText(file), c, UnityContractResolver.Settings);
+                result = c;
+            }
             else result = Placeholders.Art(systemTypeInstance, Path.GetFileName(path));
             if (result) loaded[(path, systemTypeInstance)] = result;
             return result;

@@ -71,6 +71,56 @@ public class RewardsTests
         }
     }
 
+    [Fact]
+    public void ADayLaterTheDailyRewardIsShownCollectedOnceAndTheNextDayComesUp()
+    {
+        string folder = DayLater(day: 0);
+        using (var play = Resume(folder))
+        {
+            Assert.NotNull(Play.Find<DailyRewardsPanel>());
+            int coins = PlayerCurrency.Instance.Coins;
+            play.Tap("DailyRewardsPanel.OnCollect");
+            play.Wait(2);
+            Assert.Equal(coins + 100, (int)PlayerCurrency.Instance.Coins);
+            Assert.Equal(1, (int)DataController.Instance.DailyRewardCurrentDay);
+            Assert.Null(Play.Find<DailyRewardsPanel>());
+        }
+        using (var again = Resume(folder))
+        {
+            Assert.Null(Play.Find<DailyRewardsPanel>());
+        }
+    }
+
+    [Fact]
+    public void PastTheSetDaysTheWeekIsRandomisedAndKept()
+    {
+        using var play = Resume(DayLater(day: 42));
+        int coins = PlayerCurrency.Instance.Coins;
+        play.Tap("DailyRewardsPanel.OnCollect");
+        play.Wait(2);
+        Assert.InRange(PlayerCurrency.Instance.Coins - coins, 100, 1000);
+        Assert.Equal(7, DailyRewardsManager.Instance.LoadDailyRewards().Length);
+        Assert.True(MKPlayerPrefs.HasKey("DailyRewards_RandomisedRewards"));
+    }
+
+    // A first run, then the daily reward's clock set back a day.
+    static string DayLater(int day)
+    {
+        using var play = Play.Home();
+        DataController.Instance.DailyRewardCurrentDay.Value = day;
+        DataController.Instance.DailyRewardLastCheckDate.Value = DateTime.Now.AddDays(-1.1);
+        return play.Folder;
+    }
+
+    static Play Resume(string folder)
+    {
+        var play = new Play(folder);
+        play.Wait(2);
+        play.Tap("SplashScreenLoader.PlayButtonPressed");
+        play.Wait(5);
+        return play;
+    }
+
     static T Field<T>(object target, string name)
     {
         return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
