@@ -103,6 +103,30 @@ public class RewardsTests
         Assert.True(MKPlayerPrefs.HasKey("DailyRewards_RandomisedRewards"));
     }
 
+    [Fact]
+    public void ATapOnATreeThatOffersARewardGrantsItOnceAndStartsTheCooldown()
+    {
+        using var play = Play.Home();
+        var tree = Array.Find(UnityEngine.Object.FindObjectsOfType<TreeReward>(), t => t.IsAnimating);
+        int coins = PlayerCurrency.Instance.Coins, gems = PlayerCurrency.Instance.Gems;
+
+        UnityEngine.Random.InitState(1);
+        MouseUp(tree);
+        play.Wait(1);
+        Assert.True(PlayerCurrency.Instance.Coins > coins || PlayerCurrency.Instance.Gems > gems);
+        Assert.False(TreeRewardsManager.Instance.CanPresentTreeRewards());
+
+        coins = PlayerCurrency.Instance.Coins; gems = PlayerCurrency.Instance.Gems;
+        MouseUp(tree);
+        Assert.Equal((coins, gems), ((int)PlayerCurrency.Instance.Coins, (int)PlayerCurrency.Instance.Gems));
+    }
+
+    // The engine's message when a tap ends on the object's collider.
+    static void MouseUp(UnityEngine.Component target)
+    {
+        target.GetType().GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
+    }
+
     // A first run, then the daily reward's clock set back a day.
     static string DayLater(int day)
     {
