@@ -121,6 +121,19 @@ public class RewardsTests
         Assert.Equal((coins, gems), ((int)PlayerCurrency.Instance.Coins, (int)PlayerCurrency.Instance.Gems));
     }
 
+    [Fact]
+    public void AnOpenedChestAddsItsCardsAndTheCardsPanelListsThem()
+    {
+        using var play = Play.Home();
+        PanelManager.Instance.GetPanel<CardRevealPanel>().ShowWithChestType(KittyChestsManager.KittyChestType.Medium);
+        play.Tap("CardRevealPanel.OnReveal");
+        Assert.Null(Play.Find<CardRevealPanel>());
+        Assert.Equal(2, KittyCardManager.Instance.GetCardList(KittyCardManager.KittyCardSort.None, KittyCard.Owned).Count);
+
+        PanelManager.Instance.ShowPanel(typeof(KittyCardsPanel));
+        Assert.Equal(2, Field<System.Collections.Generic.List<KittyCardCell>>(Play.Find<KittyCardsPanel>(), "cells").Count);
+    }
+
     // The engine's message when a tap ends on the object's collider.
     static void MouseUp(UnityEngine.Component target)
     {
