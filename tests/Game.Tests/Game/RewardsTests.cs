@@ -134,6 +134,26 @@ public class RewardsTests
         Assert.Equal(2, Field<System.Collections.Generic.List<KittyCardCell>>(Play.Find<KittyCardsPanel>(), "cells").Count);
     }
 
+    [Fact]
+    public void HoursAwayEarnCoinsForTheCatsInTheHouseOnReturn()
+    {
+        string folder;
+        using (var play = Play.Home())
+        {
+            folder = play.Folder;
+            play.Wait(2);
+            MKPlayerPrefs.SetString("PassiveRewardsManager_CollectionDate", DateTime.Now.AddHours(-3).ToBinary().ToString());
+            MKPlayerPrefs.Save();
+        }
+        using var again = new Play(folder);
+        again.Wait(2);
+        again.Tap("SplashScreenLoader.PlayButtonPressed");
+        again.Wait(1);
+        int coins = PlayerCurrency.Instance.Coins;
+        again.Wait(6);
+        Assert.True(PlayerCurrency.Instance.Coins > coins);
+    }
+
     // The engine's message when a tap ends on the object's collider.
     static void MouseUp(UnityEngine.Component target)
     {
