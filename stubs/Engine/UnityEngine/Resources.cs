@@ -62,6 +62,13 @@ namespace UnityEngine
             {
                 result = systemTypeInstance == typeof(GameObject) ? prefab : prefab.GetComponent(systemTypeInstance);
             }
+            else if (typeof(Component).IsAssignableFrom(systemTypeInstance) && !systemTypeInstance.IsAbstract && File.Exists(file))
+            {
+                // A prefab: an object with that component, its fields from the file.
+                Component c = new GameObject(Path.GetFileName(path)).AddComponent(systemTypeInstance);
+                JsonConvert.PopulateObject(File.ReadAllText(file), c, UnityContractResolver.Settings);
+                result = c;
+            }
             else result = Placeholders.Art(systemTypeInstance, Path.GetFileName(path));
             if (result) loaded[(path, systemTypeInstance)] = result;
             return result;
