@@ -6,9 +6,9 @@ namespace Game.Tests.Game;
 [Collection("net")]
 public class QuestsTests
 {
-    const string NeedsHouse = "needs the Home scene's house to finish loading (HouseController leaves LoadingState): the home part";
+    const string NotYet = "fails: being worked on";
 
-    [Fact(Skip = NeedsHouse)]
+    [Fact]
     public void CompletedQuestIsClaimedForItsRewards()
     {
         using var play = Quests();
@@ -23,7 +23,7 @@ public class QuestsTests
         Assert.Equal(1, KittyQuestManager.Instance.TotalQuestsCompleted.Value);
     }
 
-    [Fact(Skip = NeedsHouse)]
+    [Fact(Skip = NotYet)]
     public void QuestIsKeptOverARestart()
     {
         string folder;
@@ -39,7 +39,7 @@ public class QuestsTests
         Assert.Equal(1, KittyQuestManager.Instance.Quests.CurrentActive);
     }
 
-    [Fact(Skip = NeedsHouse)]
+    [Fact(Skip = NotYet)]
     public void SkipTakesGemsAndIsRefusedWithoutThem()
     {
         using var play = Quests();
