@@ -117,7 +117,7 @@ public class PhotoAlbumPanel : Panel
                         PhotoViewerPanel panel = PanelManager.Instance.GetPanel<PhotoViewerPanel>();
                         if (panel != null)
                         {
-                            panel.Configure(filepath, files, pos);
+                            panel.Configure(filepath, photoFiles, pos);
                         }
                     });
 

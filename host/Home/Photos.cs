@@ -24,7 +24,8 @@ namespace Host
             var undo = edit.gameObject.AddComponent<UndoManager>();
             Set(edit, "undoManager", undo);
             Set(edit, "stickerCellPrefab", Template<StickerCell>(prefabs));
-            Set(edit, "stickerItemPrefab", Template<StickerDraggableItem>(prefabs));
+            var sticker = Template<Image>(prefabs);
+            Set(edit, "stickerItemPrefab", sticker.gameObject.AddComponent<StickerDraggableItem>());
             Set(edit, "tabButtonPrefab", Template<StoreTabButton>(prefabs));
             Set(edit, "stickers", new System.Collections.Generic.List<StickerItem> { Resources.Load<StickerItem>("StickerItems/Paw") });
 
