@@ -39,12 +39,12 @@ public class SocialTests
     public void TheTenthTapOnTheIdMakesTheUserAndTheDebugButtonFollowsThePlayersData()
     {
         using var play = Play.Home();
-        Assert.Null(MKUserID.CurrentUser);
         play.Tap("HUDPanel.ShowSettingsPanel");
         for (int i = 0; i < 9; i++) play.Tap("SettingsPanel.ForceGenerateUserIdPressed");
         Assert.False(play.Logged("InitOnDemand"));
         play.Tap("SettingsPanel.ForceGenerateUserIdPressed");
         play.Wait(1);
+        Assert.True(play.Logged("InitOnDemand"));
         Assert.NotNull(MKUserID.CurrentUser);
 
         Assert.False(DebugButton().activeSelf);
