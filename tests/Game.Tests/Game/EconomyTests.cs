@@ -48,6 +48,7 @@ public class EconomyTests
             Assert.Equal(50, PlayerCurrency.Instance.Coins.Value);
             Assert.Equal(5, PlayerCurrency.Instance.Gems.Value);
             Assert.True(PlayerLevel.Instance.LevelUpPanelShown);
+            Assert.False(HouseController.Instance.IsRoomLocked("R02"));
         }
         using (var again = new Play(folder))
         {
@@ -58,4 +59,70 @@ public class EconomyTests
             Assert.Equal(30, PlayerLevel.Instance.XP.Value);
         }
     }
+
+    [Fact]
+    public void MissingHardwareIsBoughtWithGemsOnlyWhenTheGemsAreThere()
+    {
+        using var play = RenovationOfTheBedroom();
+        var hammer = HardwareManager.Instance.GetHardwareItem("Hammer");
+        Assert.False(Renovate().Interactable);
+
+        play.Tap("HardwareCell.OnIncrementHardware");
+        Assert.Equal(0, HardwareManager.Instance.GetHardwareCount(hammer));
+        Assert.Equal(5, PlayerCurrency.Instance.Gems.Value);
+
+        play.Tap("PlayerCurrency.AddGems 5 Premium Store Pile");
+        play.Tap("HardwareCell.OnIncrementHardware");
+        Assert.Equal(2, HardwareManager.Instance.GetHardwareCount(hammer));
+        Assert.Equal(0, PlayerCurrency.Instance.Gems.Value);
+        Assert.True(Renovate().Interactable);
+    }
+
+    [Fact]
+    public void HardwareIsSpentAllOrNothingAndRemovedNoFurtherThanZero()
+    {
+        using var play = Play.Home();
+        var hammer = HardwareManager.Instance.GetHardwareItem("Hammer");
+        HardwareManager.Instance.AddHardware(hammer, 2);
+        HardwareManager.Instance.SpendHardware(hammer, 3);
+        Assert.Equal(2, HardwareManager.Instance.GetHardwareCount(hammer));
+        HardwareManager.Instance.RemoveHardware(hammer, 5);
+        Assert.Equal(0, HardwareManager.Instance.GetHardwareCount(hammer));
+    }
+
+    [Fact]
+    public void ARenovationSpendsCoinsAndHardwareAndTheRoomIsRenovatedWhenItsTimeIsUpButTooFewCoinsRefuse()
+    {
+        using var play = RenovationOfTheBedroom();
+        var hammer = HardwareManager.Instance.GetHardwareItem("Hammer");
+        HardwareManager.Instance.AddHardware(hammer, 2);
+
+        play.Tap("RenovatePanel.RenovateButtomPressed");
+        Assert.True(Play.Find<RenovatePanel>().isActiveAndEnabled);
+        Assert.Equal(2, HardwareManager.Instance.GetHardwareCount(hammer));
+
+        play.Tap("PlayerCurrency.AddCoins 50 Soft Store Pile");
+        play.Tap("RenovatePanel.RenovateButtomPressed");
+        play.Wait(1);
+        Assert.Null(Play.Find<RenovatePanel>());
+        Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
+        Assert.Equal(0, HardwareManager.Instance.GetHardwareCount(hammer));
+        Assert.True(HouseController.Instance.IsRoomRenovated("R02"));
+    }
+
+    // Level 2 unlocks the bedroom (its rewards: 50 coins, 5 gems); a tap on the room opens its renovation.
+    static Play RenovationOfTheBedroom()
+    {
+        var play = Play.Home();
+        play.Tap("PlayerLevel.AddXP 100 QuestReward false");
+        play.Wait(1);
+        play.Tap("LevelUpPanel.Hide");
+        play.Wait(1);
+        HouseController.Instance.GetRoom("R02").LockedRoomTapped();
+        play.Wait(1);
+        Assert.True(Play.Find<RenovatePanel>().isActiveAndEnabled);
+        return play;
+    }
+
+    static KittyButton Renovate() => (KittyButton)typeof(RenovatePanel).GetField("renovateButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<RenovatePanel>());
 }
