@@ -10,7 +10,7 @@ public class EconomyTests
     public void CoinsAndGemsAreEarnedAndSpentABalanceTooSmallRefusesAndBothSurviveARestart()
     {
         string folder;
-        using (var play = Play.Home())
+        using (var play = Home())
         {
             folder = play.Folder;
             play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
@@ -35,7 +35,7 @@ public class EconomyTests
     public void EnoughXPLevelsUpTheLevelUpPanelShowsAndItsRewardsAreGrantedOnHideAndLevelAndXPSurviveARestart()
     {
         string folder;
-        using (var play = Play.Home())
+        using (var play = Home())
         {
             folder = play.Folder;
             play.Tap("PlayerLevel.AddXP 130 QuestReward false");
@@ -81,7 +81,7 @@ public class EconomyTests
     [Fact]
     public void HardwareIsSpentAllOrNothingAndRemovedNoFurtherThanZero()
     {
-        using var play = Play.Home();
+        using var play = Home();
         var hammer = HardwareManager.Instance.GetHardwareItem("Hammer");
         HardwareManager.Instance.AddHardware(hammer, 2);
         HardwareManager.Instance.SpendHardware(hammer, 3);
@@ -110,10 +110,22 @@ public class EconomyTests
         Assert.True(HouseController.Instance.IsRoomRenovated("R02"));
     }
 
+    // Home with the panels that greet the player closed, as the player closes them.
+    static Play Home()
+    {
+        var play = Play.Home();
+        for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
+        {
+            play.Tap(PanelManager.Instance.GetActivePanel().GetType().Name + ".Hide");
+            play.Wait(1);
+        }
+        return play;
+    }
+
     // Level 2 unlocks the bedroom (its rewards: 50 coins, 5 gems); a tap on the room opens its renovation.
     static Play RenovationOfTheBedroom()
     {
-        var play = Play.Home();
+        var play = Home();
         play.Tap("PlayerLevel.AddXP 100 QuestReward false");
         play.Wait(1);
         play.Tap("LevelUpPanel.Hide");
