@@ -1,0 +1,185 @@
+// Rewards from the start: the lucky spin, the daily reward, passive coins, chests and cards, the yard trees.
+using System;
+using System.Reflection;
+using TorvaRa;
+using Xunit;
+
+namespace Game.Tests.Game;
+
+[Collection("net")]
+public class RewardsTests
+{
+    [Fact]
+    public void TheFirstSpinIsFreeItsPrizeIsGrantedTheNextCostsGemsAndWithoutThemItIsRefused()
+    {
+        using var play = Play.Home();
+        PanelManager.Instance.ShowPanel(typeof(LuckySpinPanel), false);
+        var currency = PlayerCurrency.Instance;
+        int coins = currency.Coins, gems = currency.Gems;
+
+        play.Tap("LuckySpinPanel.OnSpin");
+        play.Wait(5);
+        play.Tap("LuckySpinPanel.OnCollectRewards");
+        play.Wait(2);
+        Assert.Equal(1, (int)LuckySpinManager.Instance.SpinCount);
+        Assert.True(currency.Coins > coins || currency.Gems > gems);
+
+        currency.AddGems(5 - currency.Gems, PlayerCurrency.CurrencyTypes.Soft, "test");
+        play.Tap("LuckySpinPanel.OnSpin");
+        play.Wait(5);
+        Assert.Equal(0, (int)currency.Gems);
+        Assert.Equal(2, (int)LuckySpinManager.Instance.SpinCount);
+        play.Tap("LuckySpinPanel.OnCollectRewards");
+        play.Wait(2);
+
+        currency.AddGems(-currency.Gems, PlayerCurrency.CurrencyTypes.Soft, "test");
+        play.Tap("LuckySpinPanel.OnSpin");
+        play.Wait(5);
+        Assert.Equal(2, (int)LuckySpinManager.Instance.SpinCount);
+    }
+
+    [Fact]
+    public void AnAdWatchedAfterTheFirstSpinMakesTheNextFreeAndADayLaterTheCountResets()
+    {
+        string folder;
+        using (var play = Play.Home())
+        {
+            folder = play.Folder;
+            PanelManager.Instance.ShowPanel(typeof(LuckySpinPanel), false);
+            play.Tap("LuckySpinPanel.OnSpin");
+            play.Wait(5);
+            play.Tap("LuckySpinPanel.OnCollectRewards");
+            play.Wait(2);
+
+            Ads.AdService.TestProvideAd(Utils.AdPlacementIds.Default);
+            Field<WatchVideoCamera>(Play.Find<LuckySpinPanel>(), "watchVideoCamera").OnPlay();
+            play.Wait(1);
+            PlayerCurrency.Instance.AddGems(-PlayerCurrency.Instance.Gems, PlayerCurrency.CurrencyTypes.Soft, "test");
+            play.Tap("LuckySpinPanel.OnSpin");
+            play.Wait(5);
+            Assert.Equal(2, (int)LuckySpinManager.Instance.SpinCount);
+            LuckySpinManager.Instance.LastSpinDate.Value = DateTime.Now.AddHours(-25);
+        }
+
+        using (var again = new Play(folder))
+        {
+            again.Wait(2);
+            again.Tap("SplashScreenLoader.PlayButtonPressed");
+            again.Wait(3);
+            PanelManager.Instance.ShowPanel(typeof(LuckySpinPanel), false);
+            Assert.Equal(0, (int)LuckySpinManager.Instance.SpinCount);
+        }
+    }
+
+    [Fact]
+    public void ADayLaterTheDailyRewardIsShownCollectedOnceAndTheNextDayComesUp()
+    {
+        string folder = DayLater(day: 0);
+        using (var play = Resume(folder))
+        {
+            Assert.NotNull(Play.Find<DailyRewardsPanel>());
+            int coins = PlayerCurrency.Instance.Coins;
+            play.Tap("DailyRewardsPanel.OnCollect");
+            play.Wait(2);
+            Assert.Equal(coins + 100, (int)PlayerCurrency.Instance.Coins);
+            Assert.Equal(1, (int)DataController.Instance.DailyRewardCurrentDay);
+            Assert.Null(Play.Find<DailyRewardsPanel>());
+        }
+        using (var again = Resume(folder))
+        {
+            Assert.Null(Play.Find<DailyRewardsPanel>());
+        }
+    }
+
+    [Fact]
+    public void PastTheSetDaysTheWeekIsRandomisedAndKept()
+    {
+        using var play = Resume(DayLater(day: 42));
+        int coins = PlayerCurrency.Instance.Coins;
+        play.Tap("DailyRewardsPanel.OnCollect");
+        play.Wait(2);
+        Assert.InRange(PlayerCurrency.Instance.Coins - coins, 100, 1000);
+        Assert.Equal(7, DailyRewardsManager.Instance.LoadDailyRewards().Length);
+        Assert.True(MKPlayerPrefs.HasKey("DailyRewards_RandomisedRewards"));
+    }
+
+    [Fact]
+    public void ATapOnATreeThatOffersARewardGrantsItOnceAndStartsTheCooldown()
+    {
+        using var play = Play.Home();
+        var tree = Array.Find(UnityEngine.Object.FindObjectsOfType<TreeReward>(), t => t.IsAnimating);
+        int coins = PlayerCurrency.Instance.Coins, gems = PlayerCurrency.Instance.Gems;
+
+        UnityEngine.Random.InitState(1);
+        MouseUp(tree);
+        play.Wait(1);
+        Assert.True(PlayerCurrency.Instance.Coins > coins || PlayerCurrency.Instance.Gems > gems);
+        Assert.False(TreeRewardsManager.Instance.CanPresentTreeRewards());
+
+        coins = PlayerCurrency.Instance.Coins; gems = PlayerCurrency.Instance.Gems;
+        MouseUp(tree);
+        Assert.Equal((coins, gems), ((int)PlayerCurrency.Instance.Coins, (int)PlayerCurrency.Instance.Gems));
+    }
+
+    [Fact]
+    public void AnOpenedChestAddsItsCardsAndTheCardsPanelListsThem()
+    {
+        using var play = Play.Home();
+        PanelManager.Instance.GetPanel<CardRevealPanel>().ShowWithChestType(KittyChestsManager.KittyChestType.Medium);
+        play.Tap("CardRevealPanel.OnReveal");
+        Assert.Null(Play.Find<CardRevealPanel>());
+        Assert.Equal(2, KittyCardManager.Instance.GetCardList(KittyCardManager.KittyCardSort.None, KittyCard.Owned).Count);
+
+        PanelManager.Instance.ShowPanel(typeof(KittyCardsPanel));
+        Assert.Equal(2, Field<System.Collections.Generic.List<KittyCardCell>>(Play.Find<KittyCardsPanel>(), "cells").Count);
+    }
+
+    [Fact]
+    public void HoursAwayEarnCoinsForTheCatsInTheHouseOnReturn()
+    {
+        string folder;
+        using (var play = Play.Home())
+        {
+            folder = play.Folder;
+            play.Wait(2);
+            MKPlayerPrefs.SetString("PassiveRewardsManager_CollectionDate", DateTime.Now.AddHours(-3).ToBinary().ToString());
+            MKPlayerPrefs.Save();
+        }
+        using var again = new Play(folder);
+        again.Wait(2);
+        again.Tap("SplashScreenLoader.PlayButtonPressed");
+        again.Wait(1);
+        int coins = PlayerCurrency.Instance.Coins;
+        again.Wait(6);
+        Assert.True(PlayerCurrency.Instance.Coins > coins);
+    }
+
+    // The engine's message when a tap ends on the object's collider.
+    static void MouseUp(UnityEngine.Component target)
+    {
+        target.GetType().GetMethod("OnMouseUp", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(target, null);
+    }
+
+    // A first run, then the daily reward's clock set back a day.
+    static string DayLater(int day)
+    {
+        using var play = Play.Home();
+        DataController.Instance.DailyRewardCurrentDay.Value = day;
+        DataController.Instance.DailyRewardLastCheckDate.Value = DateTime.Now.AddDays(-1.1);
+        return play.Folder;
+    }
+
+    static Play Resume(string folder)
+    {
+        var play = new Play(folder);
+        play.Wait(2);
+        play.Tap("SplashScreenLoader.PlayButtonPressed");
+        play.Wait(5);
+        return play;
+    }
+
+    static T Field<T>(object target, string name)
+    {
+        return (T)target.GetType().GetField(name, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
+    }
+}
