@@ -1,4 +1,5 @@
-// The quests, played from the start: the first FTU quest starts in the quick slot, completes on its trigger, is claimed or skipped, and is kept over a restart.
+// The quests, played from the start: the first FTU quest starts in the quick slot, completes on its trigger, is claimed and kept over a restart;
+// then the factories fill the slots, hardware is donated and a quest is skipped with gems.
 using Xunit;
 
 namespace Game.Tests.Game;
@@ -6,8 +7,6 @@ namespace Game.Tests.Game;
 [Collection("net")]
 public class QuestsTests
 {
-    const string NotYet = "fails: being worked on";
-
     [Fact]
     public void CompletedQuestIsClaimedForItsRewards()
     {
@@ -23,7 +22,7 @@ public class QuestsTests
         Assert.Equal(1, KittyQuestManager.Instance.TotalQuestsCompleted.Value);
     }
 
-    [Fact(Skip = NotYet)]
+    [Fact]
     public void QuestIsKeptOverARestart()
     {
         string folder;
@@ -33,27 +32,64 @@ public class QuestsTests
             folder = play.Folder;
         }
         using var again = new Play(folder);
+        again.Wait(2);
+        again.Tap("SplashScreenLoader.PlayButtonPressed");
         again.Wait(5);
         var quest = Assert.IsType<FtuTriggerQuestFactory.FtuTriggerQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
         Assert.True(quest.IsComplete);
         Assert.Equal(1, KittyQuestManager.Instance.Quests.CurrentActive);
     }
 
-    [Fact(Skip = NotYet)]
+    [Fact]
+    public void ClaimedFtuIsFollowedByAFactoryQuestForTheLevel()
+    {
+        using var play = Requested();
+        var quest = Assert.IsType<HardwareRequestQuestFactory.HardwareRequestQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        Assert.Equal("Hammer", quest.HardwareName);
+        Assert.Equal("Rachel Goodall", quest.QuestGiver.identifier);
+        Assert.IsType<CurrencyRequestQuestFactory.CurrencyRequestQuest>(KittyQuestManager.Instance.Quests.GetQuest(1));
+        Assert.Null(KittyQuestManager.Instance.Quests.GetQuest(2));
+    }
+
+    [Fact]
+    public void HardwareIsDonatedAndRefusedWhenShort()
+    {
+        using var play = Requested();
+        MaterialItem hammer = HardwareManager.Instance.GetHardwareItemWithName("Hammer");
+        HardwareManager.Instance.AddHardware(hammer, 1);
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(1);
+        Assert.Null(Play.Find<CharacterMessagePanel>());
+        Assert.False(KittyQuestManager.Instance.Quests.GetQuest(0).IsComplete);
+        play.Tap("MessagePanel.OnConfirm");
+        play.Wait(1);
+
+        HardwareManager.Instance.AddHardware(hammer, 2);
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(1);
+        play.Tap("CharacterMessagePanel.OnConfirm");
+        Assert.True(KittyQuestManager.Instance.Quests.GetQuest(0).IsComplete);
+        Assert.Equal(1, HardwareManager.Instance.GetHardwareCount(hammer));
+    }
+
+    [Fact]
     public void SkipTakesGemsAndIsRefusedWithoutThem()
     {
-        using var play = Quests();
+        using var play = Requested();
+        PlayerCurrency.Instance.SpendGems(PlayerCurrency.Instance.Gems.Value - 4, "Test", "Test");
         OpenDetails(play);
-        play.Tap("QuestDetailsPopup.OnSkip");
-        play.Tap("MessagePanel.OnConfirm");
-        Assert.NotNull(KittyQuestManager.Instance.Quests.GetQuest(0));
+        Skip(play);
+        Assert.IsType<HardwareRequestQuestFactory.HardwareRequestQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        Assert.Equal(4, PlayerCurrency.Instance.Gems.Value);
+        play.Tap("MessagePanel.OnCancel");
+        play.Wait(1);
 
-        PlayerCurrency.Instance.AddGems(5, PlayerCurrency.CurrencyTypes.Soft, "Test");
-        OpenDetails(play);
-        play.Tap("QuestDetailsPopup.OnSkip");
-        play.Tap("MessagePanel.OnConfirm");
+        PlayerCurrency.Instance.AddGems(1, PlayerCurrency.CurrencyTypes.Soft, "Test");
+        Skip(play);
         Assert.Equal(0, PlayerCurrency.Instance.Gems.Value);
-        Assert.True(play.Logged("quest_skipped") || KittyQuestManager.Instance.Quests.GetQuest(0) == null);
+        Assert.True(play.Logged("quest_skipped"));
     }
 
     // Home, with the first quest started and its details auto-shown and hidden again.
@@ -65,9 +101,28 @@ public class QuestsTests
         return play;
     }
 
-    static void OpenDetails(Play play)
+    // The FTU quest claimed, and the quick slot refilled from the factories.
+    static Play Requested()
     {
-        play.Tap("QuestPopupCell.OnSelect");
+        var play = Quests();
+        play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(6);
+        return play;
+    }
+
+    static void Skip(Play play)
+    {
+        play.Tap("QuestDetailsPopup.OnSkip");
+        play.Wait(1);
+        play.Tap("MessagePanel.OnConfirm");
+        play.Wait(1);
+    }
+
+    static void OpenDetails(Play play, long slot = 0)
+    {
+        Play.Find<QuestPopupPanel>().GetQuestCell(slot).OnSelect();
         play.Wait(0.5f);
         Assert.NotNull(Play.Find<QuestDetailsPopup>());
     }
