@@ -52,6 +52,18 @@ public class QuestsTests
     }
 
     [Fact]
+    public void GoFromTheHardwareDetailsOpensTheStorage()
+    {
+        using var play = Requested();
+        Assert.Equal(3, Play.Find<QuestPopupPanel>().QuestPopupCells.Count);
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnFindFurniture");
+        play.Wait(1);
+        Assert.Null(Play.Find<QuestDetailsPopup>());
+        Assert.NotNull(Play.Find<StorageInfoPanel>());
+    }
+
+    [Fact]
     public void HardwareIsDonatedAndRefusedWhenShort()
     {
         using var play = Requested();
