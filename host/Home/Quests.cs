@@ -1,4 +1,4 @@
-// The quest list stands open over Home, as the HUD's quest cells do; its cell and details prefabs are assets, not scene objects.
+// The quest list stands open over Home, as the HUD's quest cells do; its cell and details prefabs (and the story overview's cell) are assets, not scene objects.
 using System;
 using System.Reflection;
 using UnityEngine;
@@ -19,6 +19,8 @@ namespace Host
             QuestDetailsPopup details = Prefab<QuestDetailsPopup>(quests, "popupPrefab", assets);
             Prefab<QuestPopupCell>(quests, "cellPrefab", assets);
             FindButtons(details);
+            StoryOverviewPanel overview = panels.transform.Find("StoryOverviewPanel").GetComponent<StoryOverviewPanel>();
+            Prefab<StoryOverviewCell>(overview, "cellPrefab", assets).gameObject.AddComponent<LayoutElement>();
             MessageButtons(panels.transform.Find("CharacterMessagePanel").GetComponent<CharacterMessagePanel>());
             QuestRewardCell reward = Prefab<QuestRewardCell>(details, "questReward", assets);
             reward.gameObject.AddComponent<Image>();

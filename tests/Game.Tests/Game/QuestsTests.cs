@@ -47,7 +47,6 @@ public class QuestsTests
         var quest = Assert.IsType<HardwareRequestQuestFactory.HardwareRequestQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
         Assert.Equal("Hammer", quest.HardwareName);
         Assert.Equal("Rachel Goodall", quest.QuestGiver.identifier);
-        Assert.IsType<CurrencyRequestQuestFactory.CurrencyRequestQuest>(KittyQuestManager.Instance.Quests.GetQuest(1));
         Assert.Null(KittyQuestManager.Instance.Quests.GetQuest(2));
     }
 
@@ -84,6 +83,31 @@ public class QuestsTests
         play.Tap("CharacterMessagePanel.OnConfirm");
         Assert.True(KittyQuestManager.Instance.Quests.GetQuest(0).IsComplete);
         Assert.Equal(1, HardwareManager.Instance.GetHardwareCount(hammer));
+    }
+
+    [Fact]
+    public void StoryChainStageIsDonatedThenTheChainIsClaimedForItsReward()
+    {
+        using var play = Requested();
+        var quest = Assert.IsType<CurrencyRequestQuestFactory.CurrencyRequestQuest>(KittyQuestManager.Instance.Quests.GetQuest(1));
+        Assert.Equal("StoryCoins", quest.QuestTitle);
+        Assert.True(StoryChainController.Instance.StoryChainActive);
+        int coins = PlayerCurrency.Instance.Coins.Value, gems = PlayerCurrency.Instance.Gems.Value;
+        OpenDetails(play, 1);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(1);
+        play.Tap("CharacterMessagePanel.OnConfirm");
+        play.Wait(1);
+        Assert.Equal(coins - 10, PlayerCurrency.Instance.Coins.Value);
+
+        OpenDetails(play, 1);
+        play.Tap("QuestDetailsPopup.OnTitlePressed");
+        play.Wait(1);
+        play.Tap("StoryOverviewPanel.OnActionButtonPressed");
+        play.Wait(3);
+        Assert.False(StoryChainController.Instance.StoryChainActive);
+        Assert.Equal(gems + 10, PlayerCurrency.Instance.Gems.Value);
+        Assert.True(play.Logged("story_complete"));
     }
 
     [Fact]
