@@ -1,4 +1,4 @@
-// The store's part of Home: the PurchaseManager's references to the in-app products that its fields reference (Resources/IAP/<field>.json).
+// The store's part of Home: the PurchaseManager's references to the in-app products that its fields reference (Resources/IAP/<field>.json), and the rewarded-video buttons.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -13,6 +13,12 @@ namespace Host
             foreach (FieldInfo field in typeof(PurchaseManager).GetFields())
             {
                 if (field.FieldType == typeof(IAPItem)) Set(purchases, field.Name, Resources.Load<IAPItem>("IAP/" + field.Name));
+            }
+            // Each rewarded-video button is a KittyButton that plays the ad.
+            PanelManager panels = sleeping.Select(o => o.GetComponent<PanelManager>()).First(c => c);
+            foreach (WatchVideoCamera button in panels.GetComponentsInChildren<WatchVideoCamera>(true))
+            {
+                Set(button, "playButton", button.GetComponent<KittyButton>() ?? button.gameObject.AddComponent<KittyButton>());
             }
         }
     }
