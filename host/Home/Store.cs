@@ -1,4 +1,4 @@
-// The store's part of Home: the PurchaseManager's references to the in-app products that its fields reference (Resources/IAP/<field>.json), and the rewarded-video buttons.
+// The store's part of Home: the in-app products that PurchaseManager's fields reference (Resources/IAP/<field>.json), and the rewarded-video buttons.
 using System.Linq;
 using System.Reflection;
 using UnityEngine;
@@ -9,7 +9,7 @@ namespace Host
     {
         static void BuildHomeStore()
         {
-            PurchaseManager purchases = sleeping.Select(o => o.GetComponent<PurchaseManager>()).FirstOrDefault(c => c) ?? Add<PurchaseManager>();
+            PurchaseManager purchases = sleeping.Select(o => o.GetComponent<PurchaseManager>()).First(c => c);
             foreach (FieldInfo field in typeof(PurchaseManager).GetFields())
             {
                 if (field.FieldType == typeof(IAPItem)) Set(purchases, field.Name, Resources.Load<IAPItem>("IAP/" + field.Name));

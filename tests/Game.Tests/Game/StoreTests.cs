@@ -1,0 +1,80 @@
+// The store: currency packs, special offers, restore and ads, as the player reaches them from Home.
+using System;
+using System.Reflection;
+using Game.Tests.Networking;
+using TorvaRa;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests.Game;
+
+[Collection("net")]
+public class StoreTests
+{
+    [Fact]
+    public void ACoinPackIsRefusedUnpaidAndWithABadReceiptAndGrantedWhenPaid()
+    {
+        using var play = Home();
+        int coins = PlayerCurrency.Instance.Coins;
+        play.Tap("HUDPanel.ShowShopPanelCurrency 0");
+        play.Tap("ShopCurrencyPanel.GivePileOfCoins");
+        play.Wait(1);
+        Assert.Equal(coins, (int)PlayerCurrency.Instance.Coins);
+
+        Paid(() =>
+        {
+            Net.Server.ReceiptsValid = false;
+            play.Tap("ShopCurrencyPanel.GiveTrunkOfGems");
+            play.Wait(1);
+            Assert.True(play.Logged("receipt not valid: trunkofgems"));
+            Net.Server.ReceiptsValid = true;
+            int gems = PlayerCurrency.Instance.Gems;
+            play.Tap("ShopCurrencyPanel.GivePileOfCoins");
+            play.Wait(1);
+            Assert.Equal(coins + PlayerDataManager.Instance.IAP.PileOfCoins, (int)PlayerCurrency.Instance.Coins);
+            Assert.Equal(gems, (int)PlayerCurrency.Instance.Gems);
+            Assert.False(Play.Find<LoadingPurchasePanel>());
+        });
+    }
+
+    [Fact]
+    public void NoAdIsServedFromTheStartAServedOnePaysFreeCurrencyOrHurriesAVisit()
+    {
+        using var play = Home();
+        int coins = PlayerCurrency.Instance.Coins, gems = PlayerCurrency.Instance.Gems;
+        play.Tap("WatchVideoCamera.OnPlay");
+        play.Wait(1);
+        Assert.True(play.Logged("OnPlay() failed"));
+        Assert.Equal((coins, gems), ((int)PlayerCurrency.Instance.Coins, (int)PlayerCurrency.Instance.Gems));
+
+        Ads.AdService.TestProvideAd(Utils.AdPlacementIds.Default);
+        play.Tap("WatchVideoCamera.OnPlay");
+        play.Wait(1);
+        var ads = PlayerDataManager.Instance.Ads;
+        Assert.Contains(((int)PlayerCurrency.Instance.Coins, (int)PlayerCurrency.Instance.Gems), new[] { (coins + ads.CoinsReward, gems), (coins, gems + ads.GemsReward) });
+
+        Ads.AdService.TestProvideAd(Utils.AdPlacementIds.Default);
+        play.Tap("SlidingDrawer.OnWatch");
+        play.Wait(1);
+        Assert.True(DateTime.Now - DataController.Instance.lastWatchAdHudDate.Value < TimeSpan.FromMinutes(1));
+    }
+
+    // A new install against a new store account: the store stand-in forgets what was bought.
+    static Play Home()
+    {
+        typeof(MKIAPManager).GetField("store", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        return Play.Home();
+    }
+
+    static void Paid(Action action)
+    {
+        StandardPurchasingModule.TestStorePays = true;
+        Net.Server.ReceiptsValid = true;
+        try { action(); }
+        finally
+        {
+            StandardPurchasingModule.TestStorePays = false;
+            Net.Server.ReceiptsValid = false;
+        }
+    }
+}
