@@ -59,6 +59,52 @@ public class StoreTests
         Assert.True(DateTime.Now - DataController.Instance.lastWatchAdHudDate.Value < TimeSpan.FromMinutes(1));
     }
 
+    [Fact]
+    public void TheTippleOfferIsRefusedUnpaidAndWhenPaidGivesItsPackAndTheCatOnce()
+    {
+        using var play = Home();
+        Assert.True(Play.Find<SpecialCatPanel>());
+        int coins = PlayerCurrency.Instance.Coins, gems = PlayerCurrency.Instance.Gems;
+        play.Tap("SpecialCatPanel.OnBuy");
+        play.Wait(1);
+        Assert.False(PlayerKitties.Instance.ContainsKittyId("R0011"));
+
+        Paid(() =>
+        {
+            play.Tap("SpecialCatPanel.OnBuy");
+            play.Wait(1);
+            play.Tap("RoomSelectorPanel.OnCancel");
+            var iap = PlayerDataManager.Instance.IAP;
+            Assert.True(PlayerKitties.Instance.ContainsKittyId("R0011"));
+            Assert.Equal((coins + iap.BagOfCoins, gems + iap.StackOfGems), ((int)PlayerCurrency.Instance.Coins, (int)PlayerCurrency.Instance.Gems));
+
+            play.Tap("HUDPanel.ShowSettingsPanel");
+            play.Tap("SettingsPanel.OnRestorePurchases");
+            play.Wait(1);
+            Assert.Equal(coins + iap.BagOfCoins, (int)PlayerCurrency.Instance.Coins);
+        });
+    }
+
+    [Fact]
+    public void ARestoreOnANewInstallGivesBackWhatTheStoreAccountOwns()
+    {
+        using (var play = Home())
+        {
+            Paid(() => play.Tap("SpecialCatPanel.OnBuy"));
+            play.Wait(1);
+        }
+        using var again = Play.Home();
+        Assert.False(PlayerKitties.Instance.ContainsKittyId("R0011"));
+        Paid(() =>
+        {
+            again.Tap("HUDPanel.ShowSettingsPanel");
+            again.Tap("SettingsPanel.OnRestorePurchases");
+            again.Wait(1);
+        });
+        Assert.True(PlayerKitties.Instance.ContainsKittyId("R0011"));
+        Assert.Equal(PlayerDataManager.Instance.IAP.BagOfCoins, (int)PlayerCurrency.Instance.Coins);
+    }
+
     // A new install against a new store account: the store stand-in forgets what was bought.
     static Play Home()
     {
