@@ -38,6 +38,23 @@ public class StoreTests
     }
 
     [Fact]
+    public void TheStoreOpensOnFurnitureAndItsTabsShowHatsTreatsAndTheChests()
+    {
+        using var play = Home();
+        play.Tap("HUDPanel.ShowStorePanel");
+        var store = Play.Find<StorePanel>();
+        Assert.IsType<StorePanelFurnitureContainer>(store.CurrentInventoryCategoryContainer);
+        play.Tap("StorePanel.CategoryButtonPressed 1");
+        Assert.IsType<StorePanelHatsContainer>(store.CurrentInventoryCategoryContainer);
+        play.Tap("StorePanel.CategoryButtonPressed 2");
+        Assert.IsType<StorePanelTreatsContainer>(store.CurrentInventoryCategoryContainer);
+        Assert.True(store.Treats.gameObject.activeSelf);
+        play.Tap("StorePanel.CategoryButtonPressed 3");
+        Assert.False(store.Treats.gameObject.activeSelf);
+        Assert.IsType<StorePanelChestsContainer>(store.CurrentInventoryCategoryContainer);
+    }
+
+    [Fact]
     public void NoAdIsServedFromTheStartAServedOnePaysFreeCurrencyOrHurriesAVisit()
     {
         using var play = Home();
