@@ -1,5 +1,8 @@
-// The HUD stands active in the Home scene, as the scene file has it.
+// The HUD stands active in the Home scene, as the scene file has it, with the components that its objects carry there.
 using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -8,8 +11,17 @@ namespace Host
         static void BuildHomeHud()
         {
             var panels = sleeping.Select(g => g.GetComponent<PanelManager>()).First(p => p != null);
-            var hud = panels.GetComponentInChildren<HUDPanel>(true).gameObject;
-            if (!sleeping.Contains(hud)) sleeping.Add(hud);
+            var hud = panels.GetComponentInChildren<HUDPanel>(true);
+            if (!sleeping.Contains(hud.gameObject)) sleeping.Add(hud.gameObject);
+            var buttons = (Transform)typeof(HUDPanel).GetField("mainButtonPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hud);
+            buttons.gameObject.AddComponent<HorizontalLayoutGroup>();
+            foreach (var camera in panels.GetComponentsInChildren<WatchVideoCamera>(true).Where(c => !c.GetComponent<KittyButton>()))
+            {
+                camera.gameObject.AddComponent<KittyButton>();
+                var play = new GameObject("PlayButton").AddComponent<KittyButton>();
+                play.transform.SetParent(camera.transform);
+                Set(camera, "playButton", play);
+            }
         }
     }
 }
