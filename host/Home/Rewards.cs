@@ -37,6 +37,20 @@ namespace Host
             }
         }
 
+        // The living room's keepsake in its suitcase, and the keepsakes panel's scrolling list.
+        static void BuildHomeRewardsKeepsakes()
+        {
+            Transform rooms = Get<Transform>(Scene<HouseController>(), "roomTransform");
+            Set(rooms.Find("R01").GetComponent<RoomManager>(), "keepsake", Resources.Load<KeepsakeItem>("Keepsakes/KR01"));
+            Set(Scene<KeepsakesManager>().OpenSuitcasePrefab, "isOpen", true);
+
+            var keepsakes = RewardsPanel<CollectablePanel>();
+            AssetsOf(keepsakes.gameObject);
+            var scroll = new GameObject("Scroll").AddComponent<ScrollRect>();
+            scroll.transform.SetParent(keepsakes.transform, false);
+            Set(keepsakes, "scrollParent", RewardsSlots(RewardsSlots(scroll.transform, 1)[0], 1)[0]);
+        }
+
         static T RewardsPanel<T>() where T : Panel
         {
             return sleeping.Select(g => g.GetComponent<PanelManager>()).First(p => p != null).GetComponentInChildren<T>(true);

@@ -154,6 +154,29 @@ public class RewardsTests
         Assert.True(PlayerCurrency.Instance.Coins > coins);
     }
 
+    [Fact]
+    public void TheLivingRoomsSuitcaseOpensItsKeepsakeIsKeptAndListedWithTheOthers()
+    {
+        using var play = Play.Home();
+        Assert.Null(Play.Find<Suitcase>());
+        play.Tap("HouseController.SetRenovatedRoom R01");
+        play.Tap("Suitcase.SuitcaseTapped");
+        Assert.False(Play.Find<Suitcase>().IsOpen);
+
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
+        play.Tap("Suitcase.SuitcaseTapped");
+        Assert.True(Play.Find<Suitcase>().IsOpen);
+        play.Tap("Suitcase.SuitcaseTapped");
+        Assert.Null(Play.Find<Suitcase>());
+        Assert.Contains("KR01", PlayerInventory.Instance.Keepsakes);
+        Assert.NotNull(Play.Find<CollectableInfoPanel>());
+
+        play.Tap("CollectableInfoPanel.OnBackPressed");
+        play.Tap("HUDPanel.ShowCatCollectionPanel");
+        play.Tap("MyStuffPanel.OnKeepsakesSelected");
+        Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<CollectableCell>().Length);
+    }
+
     // The engine's message when a tap ends on the object's collider.
     static void MouseUp(UnityEngine.Component target)
     {
