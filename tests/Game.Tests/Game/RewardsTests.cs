@@ -177,6 +177,63 @@ public class RewardsTests
         Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<CollectableCell>().Length);
     }
 
+    [Fact]
+    public void EachRewardKindGrantsWhatItSays()
+    {
+        using var play = Play.Home();
+        int coins = PlayerCurrency.Instance.Coins, gems = PlayerCurrency.Instance.Gems, xp = PlayerLevel.Instance.XP;
+        int candy = CandyManager.Instance.CandyAmount, ribbons = KittyAdventuresManager.Instance.RibbonAmount;
+        var hammer = HardwareManager.Instance.Hardware[0];
+        var hat = HatManager.Instance.HatItems[0];
+        var sofa = ItemManager.Instance.ShopItems[0];
+        var panels = PanelManager.Instance.transform;
+
+        new CoinReward(Kind(PlayerReward.Reward.Coins, 30)).ApplyReward();
+        new GemReward(Kind(PlayerReward.Reward.Gems, 4)).ApplyReward();
+        new XPReward(Kind(PlayerReward.Reward.XP, 5)).ApplyReward();
+        new CandyReward(Kind(PlayerReward.Reward.Candy), 6).ApplyReward();
+        new RibbonReward(Kind(PlayerReward.Reward.Ribbon), 2).ApplyReward();
+        new HardwareReward(Kind(PlayerReward.Reward.Hardware, 3), hammer, UnityEngine.ScriptableObject.CreateInstance<LocationItem>()).ApplyReward();
+        new HatReward(Kind(PlayerReward.Reward.Hat), hat, true) { Parent = panels }.ApplyReward();
+        new FurnitureReward(Kind(PlayerReward.Reward.Furniture), sofa, true) { Parent = panels }.ApplyReward();
+        new CatReward(Kind(PlayerReward.Reward.Cat), KittyManager.Instance.GetKittyItem("R0011"), panels).ApplyReward();
+        new ChestReward(Kind(PlayerReward.Reward.Chest), KittyChestsManager.KittyChestType.Large, true).ApplyReward();
+        play.Wait(1);
+
+        Assert.Equal((coins + 30, gems + 4, xp + 5), ((int)PlayerCurrency.Instance.Coins, (int)PlayerCurrency.Instance.Gems, (int)PlayerLevel.Instance.XP));
+        Assert.Equal((candy + 6, ribbons + 2), ((int)CandyManager.Instance.CandyAmount, (int)KittyAdventuresManager.Instance.RibbonAmount));
+        Assert.Equal(3, HardwareManager.Instance.GetHardwareCount(hammer));
+        Assert.Equal(1, HatManager.Instance.GetHatOwnedCount(hat));
+        Assert.True(ItemManager.Instance.GetItemOwned(sofa));
+        Assert.True(PlayerKitties.Instance.ContainsKittyId("R0011"));
+        Assert.NotNull(Play.Find<CardRevealPanel>());
+    }
+
+    [Fact]
+    public void RewardsNotFoundExploringOrWithoutAPlaceOrAlreadyHeldGrantNothing()
+    {
+        using var play = Play.Home();
+        var hammer = HardwareManager.Instance.Hardware[0];
+        var sofa = ItemManager.Instance.ShopItems[0];
+        int cats = PlayerKitties.Instance.CatCollection.Count;
+
+        new HardwareReward(Kind(PlayerReward.Reward.Hardware, 3), hammer, null).ApplyReward();
+        new HatReward(Kind(PlayerReward.Reward.Hat), HatManager.Instance.HatItems[0]).ApplyReward();
+        new FurnitureReward(Kind(PlayerReward.Reward.Furniture), sofa).ApplyReward();
+        new CatReward(Kind(PlayerReward.Reward.Cat), KittyManager.Instance.GetKittyItem("R0004"), PanelManager.Instance.transform).ApplyReward();
+        new ChestReward(Kind(PlayerReward.Reward.Chest), KittyChestsManager.KittyChestType.Large).ApplyReward();
+        play.Wait(1);
+
+        Assert.Equal(0, HardwareManager.Instance.GetHardwareCount(hammer));
+        Assert.Equal(0, HatManager.Instance.GetHatOwnedCount(HatManager.Instance.HatItems[0]));
+        Assert.False(ItemManager.Instance.GetItemOwned(sofa));
+        Assert.Equal(cats, PlayerKitties.Instance.CatCollection.Count);
+        Assert.Null(Play.Find<UnlockSpecialPanel>());
+        Assert.Null(Play.Find<CardRevealPanel>());
+    }
+
+    static PlayerReward Kind(PlayerReward.Reward type, int amount = 0) => new PlayerReward(type, amount, "Test");
+
     // The engine's message when a tap ends on the object's collider.
     static void MouseUp(UnityEngine.Component target)
     {
