@@ -21,6 +21,8 @@ public class Panel : MonoBehaviour
 
     private bool hiding;
     private Action hideAction;
+    // A show asked for from within the panel's own OnShow (the map asks the HUD, which shows the map) is that same show.
+    private bool inShow;
 
     protected virtual void Awake()
     {
@@ -29,6 +31,11 @@ public class Panel : MonoBehaviour
 
     public void Show()
     {
+        if (inShow)
+        {
+            return;
+        }
+
         hiding = false;
         gameObject.SetActive(true);
 
@@ -49,7 +56,15 @@ public class Panel : MonoBehaviour
             manager.PanelShown(this);
         }
 
-        OnShow();
+        inShow = true;
+        try
+        {
+            OnShow();
+        }
+        finally
+        {
+            inShow = false;
+        }
     }
 
     public virtual void Hide()

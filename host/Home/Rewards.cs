@@ -51,6 +51,25 @@ namespace Host
             Set(keepsakes, "scrollParent", RewardsSlots(RewardsSlots(scroll.transform, 1)[0], 1)[0]);
         }
 
+        // Each chest cell of the map's popup knows its slot; the bonus slots are products of the store.
+        static void BuildHomeRewardsChests()
+        {
+            var chests = Get<ChestRewardsPopup>(RewardsPanel<MapPanel>(), "chestRewardsPopup");
+            var cells = Get<System.Collections.Generic.List<ChestCell>>(chests, "cells");
+            for (int i = 0; i < cells.Count; i++) Set(cells[i], "index", i);
+            // The HUD's primary buttons (HUDPanel.Buttons), which the map reads on showing.
+            var hud = RewardsPanel<HUDPanel>();
+            var buttons = Get<System.Collections.Generic.List<KittyButton>>(hud, "buttons");
+            for (int i = buttons.Count; i < 4; i++)
+            {
+                buttons.Add(new GameObject(((HUDPanel.Buttons)i).ToString()).AddComponent<KittyButton>());
+                buttons[i].transform.SetParent(hud.transform, false);
+            }
+            var purchases = Scene<PurchaseManager>();
+            Set(purchases, "chestSlot1", Resources.Load<IAPItem>("IAP/chestSlot1"));
+            Set(purchases, "chestSlot2", Resources.Load<IAPItem>("IAP/chestSlot2"));
+        }
+
         static T RewardsPanel<T>() where T : Panel
         {
             return sleeping.Select(g => g.GetComponent<PanelManager>()).First(p => p != null).GetComponentInChildren<T>(true);

@@ -1,5 +1,6 @@
 // Rewards from the start: the lucky spin, the daily reward, passive coins, chests and cards, the yard trees.
 using System;
+using Game.Tests.Networking;
 using System.Reflection;
 using TorvaRa;
 using Xunit;
@@ -152,6 +153,35 @@ public class RewardsTests
         int coins = PlayerCurrency.Instance.Coins;
         again.Wait(6);
         Assert.True(PlayerCurrency.Instance.Coins > coins);
+    }
+
+    [Fact]
+    public void ABonusChestSlotTappedOnTheMapIsRefusedUnpaidAndOpensOncePaid()
+    {
+        using var play = Play.Home();
+        play.Tap("HUDPanel.ShowMapPanel");
+        var cells = Field<System.Collections.Generic.List<ChestCell>>(Field<ChestRewardsPopup>(Play.Find<MapPanel>(), "chestRewardsPopup"), "cells");
+        var chests = KittyChestsManager.Instance;
+
+        cells[3].OnSelect();
+        play.Wait(2);
+        Assert.Equal(KittyChestsManager.ChestFoundStates.Locked, chests.FoundChests[3].foundState);
+
+        try
+        {
+            UnityEngine.Purchasing.StandardPurchasingModule.TestStorePays = true;
+            Net.Server.ReceiptsValid = true;
+            cells[3].OnSelect();
+            play.Wait(2);
+        }
+        finally
+        {
+            UnityEngine.Purchasing.StandardPurchasingModule.TestStorePays = false;
+            Net.Server.ReceiptsValid = false;
+        }
+        Assert.Equal(KittyChestsManager.ChestFoundStates.Locate, chests.FoundChests[3].foundState);
+        Assert.True(chests.HasPurchasedBonusChestSlot1);
+        Assert.False(chests.HasPurchasedBonusChestSlot2);
     }
 
     [Fact]
