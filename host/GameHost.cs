@@ -44,7 +44,7 @@ namespace Host
         {
             SceneManager.RegisterScene(0, "Splash", BuildSplash);
             SceneManager.RegisterScene(1, "Home", BuildHome);
-            SceneManager.RegisterScene(2, "FriendHouse", BuildHome);
+            SceneManager.RegisterScene(2, "FriendHouse", BuildFriendHouse);
             SceneManager.RegisterScene(3, "ToyHome", BuildHome);
             SceneManager.LoadScene(0);
             Wait(FrameTime);

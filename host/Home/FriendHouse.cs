@@ -1,0 +1,57 @@
+// Scene 2, a friend's house: the cat and furniture catalogues, the rooms under the friend's house
+// controller, and the panel that leads home. The player's own managers stay from Home.
+using UnityEngine;
+
+namespace Host
+{
+    public partial class GameHost
+    {
+        static void BuildFriendHouse()
+        {
+            prefabs = new GameObject("Prefabs").transform;
+            prefabs.gameObject.SetActive(false);
+
+            var kittyData = Add<KittyManager>();
+            JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("KittyManager").text, kittyData);
+            var kitty = Prefab<KittyController>("Kitty");
+            AssetsOf(kitty.gameObject);
+            Set(Add<KittyGenerator>(), "kittyPrefab", kitty.gameObject);
+            foreach (KittyItem item in kittyData.Kitties) Set(item, "rig", kitty.gameObject);
+
+            var furniture = Prefab<FurnitureItem>("Furniture");
+            var items = Add<ItemManager>();
+            foreach (string id in new[] { "00001a", "00002a" })
+            {
+                var item = Resources.Load<ShopFurnitureItem>("Furniture/" + id);
+                Set(item, "furniturePrefab", furniture);
+                items.ShopItems.Add(item);
+            }
+            Add<RoomFurnitureLoader>();
+
+            var house = Add<FriendHouseController>();
+            Set(house, "itemPlacement", null);
+            Transform rooms = Get<Transform>(house, "roomTransform");
+            rooms.SetParent(house.transform, false);
+            foreach (var (number, x) in new[] { ("R01", 0f), ("R02", 12f) })
+            {
+                var go = new GameObject(number);
+                go.SetActive(false);
+                go.transform.SetParent(rooms, false);
+                go.transform.position = new Vector3(x, 0f, 0f);
+                var room = go.AddComponent<RoomManager>();
+                Set(room, "roomNumber", number);
+                Set(room, "roomSize", new Vector2(10f, 10f));
+                Set(room, "keepsake", null);
+                room.RoomInfoPanel.gameObject.SetActive(false);
+                go.SetActive(true);
+            }
+
+            var panels = Add<PanelManager>();
+            var home = new GameObject("FriendsHousePanel");
+            home.transform.SetParent(panels.transform);
+            home.AddComponent<FriendsHousePanel>();
+            sleeping.Add(home);
+            Wake();
+        }
+    }
+}

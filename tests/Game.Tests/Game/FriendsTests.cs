@@ -1,0 +1,73 @@
+// Facebook friends and a friend's house, from the start.
+using System.Linq;
+using Facebook.Unity;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+using Xunit;
+
+namespace Game.Tests.Game;
+
+[Collection("net")]
+public class FriendsTests
+{
+    [Fact]
+    public void LogInLoadsTheFriendsTheirTabsAndTheInvite()
+    {
+        using var play = Play.Home();
+        try
+        {
+            FB.TestLogIn("100", "Ann Lee", new[] { ("201", "Bo Ray"), ("202", "Cy Dow") });
+            OpenFriends(play);
+            play.Tap("FriendsConnectPanel.OnFacebookConnect");
+            play.Tap("FacebookConnectPanel.LoginPressed");
+            play.Wait(1);
+            Assert.True(FacebookManager.Instance.IsLoggedIn);
+            Assert.Equal("Ann", FacebookManager.Instance.FirstName);
+            Assert.Equal(new[] { "Bo Ray", "Cy Dow" }, FacebookManager.Instance.FriendsList.Select(f => f.name));
+
+            OpenFriends(play);
+            play.Tap("FriendsConnectPanel.OnExpand");
+            var panel = Play.Find<FriendsPanel>();
+            Assert.Equal(2, panel.GetComponentsInChildren<FacebookFriendCell>().Length);
+            play.Tap("FriendsPanel.InvitePressed");
+            play.Wait(1);
+            Assert.True(play.Logged("\"to\":[\"201\",\"202\"]"));
+        }
+        finally { FB.LogOut(); }
+    }
+
+    [Fact]
+    public void VisitAFriendsHouseAndComeBack()
+    {
+        using var play = Play.Home();
+        try
+        {
+            FB.TestLogIn("100", "Ann Lee", new[] { ("201", "Bo Ray") });
+            OpenFriends(play);
+            play.Tap("FriendsConnectPanel.OnFacebookConnect");
+            play.Tap("FacebookConnectPanel.LoginPressed");
+            play.Wait(1);
+            OpenFriends(play);
+            play.Tap("FriendsConnectPanel.OnExpand");
+            play.Tap("FacebookFriendCell.VisitButtonPressed");
+            play.Wait(3);
+            Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
+            Assert.Equal(2, FriendHouseController.Instance.RoomsRenovated.Count);
+            Assert.Equal(new[] { "00001a" }, FriendHouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems.Select(i => i.Data.ItemId));
+            Assert.Equal(2, Object.FindObjectsOfType<KittyController>().Length);
+
+            play.Tap("FriendsHousePanel.ReturnHomePressed");
+            play.Wait(3);
+            Assert.Equal("Home", SceneManager.GetActiveScene().name);
+            Assert.Null(FriendHouseController.Instance);
+        }
+        finally { FB.LogOut(); }
+    }
+
+    // The HUD's friends button returns at once, so the friends panel is opened as its button would.
+    static void OpenFriends(Play play)
+    {
+        PanelManager.Instance.ShowPanel(typeof(FriendsConnectPanel));
+        play.Wait(0.1f);
+    }
+}
