@@ -4,6 +4,7 @@ using TorvaRa;
 using TorvaRa.Networking.UserData;
 using TorvaRa.Networking.UserIdentification;
 using UTNotifications;
+using Game.Tests.Networking;
 using Xunit;
 
 namespace Game.Tests.Game;
@@ -64,6 +65,57 @@ public class SocialTests
         play.Tap("HUDPanel.ShowSettingsPanel");
         play.Tap("SettingsPanel.OnResetData");
         Assert.False(MKPlayerPrefs.GetBool("PlayerManager_GDPR"));
+    }
+
+    [Fact]
+    public void ASupportTicketIsSentAndABadEmailIsRefusedWithItsMessage()
+    {
+        using var play = Play.Home();
+        play.Tap("HUDPanel.ShowSettingsPanel");
+        play.Tap("SettingsPanel.OnSupportPressed");
+        Type(play, "emailInput", "not an email");
+        Type(play, "messageInput", "My cat is stuck.");
+        play.Tap("SupportPanel.ButtonEvent_OnSubmit");
+        play.Wait(1);
+        Assert.NotNull(Play.Find<SupportPanel>());
+        Assert.Equal(Brarevel.Translations.Translation.Get("MKNet/Support/InvalidEmail"), Message());
+
+        Type(play, "emailInput", "ann@example.com");
+        play.Tap("SupportPanel.ButtonEvent_OnSubmit");
+        play.Wait(1);
+        Assert.Null(Play.Find<SupportPanel>());
+        Assert.Contains(Net.Server.Tickets, t => t.Email == "ann@example.com" && t.Message == "My cat is stuck.");
+    }
+
+    [Fact]
+    public void AContentCodeIsRedeemedOnceAndTheServersRefusalsShow()
+    {
+        using var play = Play.Home();
+        play.Wait(2);
+        PanelManager.Instance.ShowPanel(typeof(ContentCodePanel));
+        Type(play, "codeInput", "COINS100");
+        play.Tap("ContentCodePanel.ButtonEvent_RedeemCode");
+        play.Wait(1);
+        Assert.Null(Message());
+        play.Tap("ContentCodePanel.ButtonEvent_RedeemCode");
+        play.Wait(1);
+        Assert.Equal("You have already redeemed this code.", Message());
+        Type(play, "codeInput", "USEDUP");
+        play.Tap("ContentCodePanel.ButtonEvent_RedeemCode");
+        play.Wait(1);
+        Assert.Equal("Code is invalid, please check code and try again.", Message());
+    }
+
+    static void Type(Play play, string field, string text)
+    {
+        var panel = UnityEngine.Object.FindObjectsOfType<Panel>().Last(p => p.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null);
+        ((TMPro.TMP_InputField)panel.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel)).text = text;
+    }
+
+    static string Message()
+    {
+        var shown = UnityEngine.Object.FindObjectsOfType<MessagePanel>().LastOrDefault();
+        return shown == null ? null : ((TMPro.TextMeshProUGUI)typeof(MessagePanel).GetField("description", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(shown)).text;
     }
 
     static UnityEngine.GameObject DebugButton()
