@@ -106,6 +106,43 @@ public class SocialTests
         Assert.Equal("Code is invalid, please check code and try again.", Message());
     }
 
+    [Fact]
+    public void AConflictWithTheServersDataKeepsThisDevicesOrTakesTheServers()
+    {
+        foreach (bool keepLocal in new[] { true, false })
+        {
+            string id;
+            string folder;
+            using (var first = Play.Home())
+            {
+                id = MKUserID.CurrentUser.userId;
+                folder = first.Folder;
+            }
+            lock (Net.Server.Gate)   // another device saved its own game
+            {
+                if (!Net.Server.Data.ContainsKey(id)) Net.Server.Data[id] = new GameServer.UserData();
+                Net.Server.Data[id].Version += 5;
+                Net.Server.Data[id].Integers["PlayerCurrency_Coins"] = 999;
+            }
+            using var play = new Play(folder);
+            play.Wait(2);
+            play.Tap("SplashScreenLoader.PlayButtonPressed");
+            play.Wait(3);
+            var panel = Play.Find<ConflictResolverPanel>();
+            Assert.NotNull(panel);
+            var displays = UnityEngine.Object.FindObjectsOfType<DataSummaryDisplay>();
+            Assert.Equal(new[] { "999" }, displays.Select(d => Text(d, "coinsText")).Where(t => t == "999"));
+            displays.First(d => (Text(d, "coinsText") == "999") != keepLocal).ButtonEvent_Selected();
+            play.Tap("MessagePanel.OnConfirm");
+            play.Wait(3);
+            Assert.Equal(keepLocal ? 1 : 0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
+            Assert.Equal(keepLocal, MKUserData.GetInt("PlayerCurrency_Coins") != 999);
+        }
+    }
+
+    static string Text(object owner, string field) =>
+        ((TMPro.TextMeshProUGUI)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner)).text;
+
     static void Type(Play play, string field, string text)
     {
         var panel = UnityEngine.Object.FindObjectsOfType<Panel>().Last(p => p.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null);
