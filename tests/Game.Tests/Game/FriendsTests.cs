@@ -37,6 +37,21 @@ public class FriendsTests
     }
 
     [Fact]
+    public void LoggedOutTheLoginIsCancelledAndTheLoginShowsAgain()
+    {
+        using var play = Play.Home();
+        OpenFriends(play);
+        play.Tap("FriendsConnectPanel.OnFacebookConnect");
+        play.Tap("FacebookConnectPanel.LoginPressed");
+        play.Wait(1);
+        Assert.True(play.Logged("User cancelled login"));
+        Assert.False(FacebookManager.Instance.IsLoggedIn);
+        Assert.Empty(FacebookManager.Instance.FriendsList);
+        var connect = PanelManager.Instance.GetPanel<FriendsConnectPanel>();
+        Assert.True(((Transform)typeof(FriendsConnectPanel).GetField("loginParent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(connect)).gameObject.activeSelf);
+    }
+
+    [Fact]
     public void VisitAFriendsHouseAndComeBack()
     {
         using var play = Play.Home();
