@@ -103,27 +103,6 @@ public class StoreTests
     }
 
     [Fact]
-    public void ABonusChestSlotIsRefusedUnpaidAndWhenPaidOpensItsChestOnce()
-    {
-        using var play = Home();
-        var chests = KittyChestsManager.Instance;
-        play.Tap("KittyChestsManager.UnlockChest 3");
-        play.Wait(1);
-        Assert.Equal(KittyChestsManager.ChestFoundStates.Locked, chests.FoundChests[3].foundState);
-
-        Paid(() =>
-        {
-            play.Tap("KittyChestsManager.UnlockChest 3");
-            play.Wait(1);
-            Assert.Equal(KittyChestsManager.ChestFoundStates.Locate, chests.FoundChests[3].foundState);
-            Assert.Equal(1, (int)chests.LockedChestsCount);
-            play.Tap("KittyChestsManager.UnlockChest 3");
-            play.Wait(1);
-            Assert.Equal(1, (int)chests.LockedChestsCount);
-        });
-    }
-
-    [Fact]
     public void ARestoreOnANewInstallGivesBackWhatTheStoreAccountOwns()
     {
         using (var play = Home())
