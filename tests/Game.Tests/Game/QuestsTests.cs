@@ -1,5 +1,5 @@
 // The quests, played from the start: the first FTU quest starts in the quick slot, completes on its trigger, is claimed and kept over a restart;
-// then the factories fill the slots, hardware is donated and a quest is skipped with gems.
+// then the factories fill the slots, hardware is donated, a story chain is run and claimed, and a quest is skipped with gems.
 using Xunit;
 
 namespace Game.Tests.Game;
