@@ -1,5 +1,6 @@
 // The quests, played from the start: the first FTU quest starts in the quick slot, completes on its trigger, is claimed and kept over a restart;
 // then the factories fill the slots, hardware is donated, a story chain is run and claimed, and a quest is skipped with gems.
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests.Game;
@@ -47,7 +48,7 @@ public class QuestsTests
         var quest = Assert.IsType<HardwareRequestQuestFactory.HardwareRequestQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
         Assert.Equal("Hammer", quest.HardwareName);
         Assert.Equal("Rachel Goodall", quest.QuestGiver.identifier);
-        Assert.Null(KittyQuestManager.Instance.Quests.GetQuest(2));
+        Assert.IsType<FurnitureGiveawayQuestFactory.FurnitureGiveawayQuest>(KittyQuestManager.Instance.Quests.GetQuest(2));
     }
 
     [Fact]
@@ -83,6 +84,30 @@ public class QuestsTests
         play.Tap("CharacterMessagePanel.OnConfirm");
         Assert.True(KittyQuestManager.Instance.Quests.GetQuest(0).IsComplete);
         Assert.Equal(1, HardwareManager.Instance.GetHardwareCount(hammer));
+    }
+
+    [Fact]
+    public void FurnitureIsDonatedToTheDailyGiveawayAndRefusedWhenNoneIsOwned()
+    {
+        using var play = Requested();
+        ShopItem lamp = ItemManager.Instance.ShopItems.First(x => x.ItemId == "00002a");
+        Assert.Equal(0, ItemManager.Instance.GetItemOwnedCount(lamp));
+        OpenDetails(play, 2);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(1);
+        Assert.NotNull(Play.Find<MessagePanel>());
+        play.Tap("MessagePanel.OnConfirm");
+        play.Wait(1);
+        Assert.False(KittyQuestManager.Instance.Quests.GetQuest(2).IsComplete);
+
+        ItemManager.Instance.SetItemOwned(lamp);
+        OpenDetails(play, 2);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(1);
+        play.Tap("MessagePanel.OnConfirm");
+        play.Wait(1);
+        Assert.True(KittyQuestManager.Instance.Quests.GetQuest(2).IsComplete);
+        Assert.Equal(0, ItemManager.Instance.GetItemOwnedCount(lamp));
     }
 
     [Fact]
