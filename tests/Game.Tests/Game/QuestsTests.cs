@@ -111,7 +111,7 @@ public class QuestsTests
     }
 
     [Fact]
-    public void StoryChainStageIsDonatedThenTheChainIsClaimedForItsReward()
+    public void StoryChainStagesAreDoneInTurnAndTheChainIsClaimedForItsReward()
     {
         using var play = Requested();
         var quest = Assert.IsType<CurrencyRequestQuestFactory.CurrencyRequestQuest>(KittyQuestManager.Instance.Quests.GetQuest(1));
@@ -125,6 +125,15 @@ public class QuestsTests
         play.Wait(1);
         Assert.Equal(coins - 10, PlayerCurrency.Instance.Coins.Value);
 
+        OpenDetails(play, 1);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(5);
+        var lamp = Assert.IsType<AcquireFurnitureQuestFactory.AcquireFurnitureQuest>(KittyQuestManager.Instance.Quests.GetQuest(1));
+        Assert.Equal(1, StoryChainController.Instance.CurrentStage);
+        Assert.False(lamp.IsComplete);
+
+        ItemManager.Instance.SetItemOwned(ItemManager.Instance.ShopItems.First(x => x.ItemId == "00002a"));
+        Assert.True(lamp.IsComplete);
         OpenDetails(play, 1);
         play.Tap("QuestDetailsPopup.OnTitlePressed");
         play.Wait(1);
