@@ -1,5 +1,5 @@
 // The quests, played from the start: the first FTU quest starts in the quick slot, completes on its trigger, is claimed and kept over a restart;
-// then the factories fill the slots, hardware is donated, a story chain is run and claimed, and a quest is skipped with gems.
+// then the factories fill the three slots (no more), hardware and furniture are donated, a story chain is run and claimed, and a quest is skipped with gems.
 using System.Linq;
 using Xunit;
 
@@ -49,6 +49,11 @@ public class QuestsTests
         Assert.Equal("Hammer", quest.HardwareName);
         Assert.Equal("Rachel Goodall", quest.QuestGiver.identifier);
         Assert.IsType<FurnitureGiveawayQuestFactory.FurnitureGiveawayQuest>(KittyQuestManager.Instance.Quests.GetQuest(2));
+
+        // Three slots full: a fourth quest is refused at the cap.
+        Assert.Equal(-1, KittyQuestManager.Instance.Quests.StartQuest(quest, 3));
+        Assert.True(play.Logged("maximum concurrent quests reached"));
+        Assert.Equal(3, KittyQuestManager.Instance.Quests.CurrentActive);
     }
 
     [Fact]
