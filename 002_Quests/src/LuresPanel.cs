@@ -100,6 +100,8 @@ public class LuresPanel : Panel
         foreach (CustomKittyAttributes kitty in kitties)
         {
             ExplorationManager.Instance.AddExploringCat(kitty, location);
+            // The cat leaves the house; its return puts it back in its room.
+            HouseController.Instance.RemoveKitty(kitty);
         }
 
         MapManager.Instance.CurrentExplorerKitty = null;

@@ -1,5 +1,6 @@
 // Exploration, the map and the special events, from the start.
 using System;
+using System.Linq;
 using Game.Tests.Networking;
 using Newtonsoft.Json.Linq;
 using Xunit;
@@ -75,6 +76,142 @@ public class ExplorationTests
 
         EventCheck(play);
         Assert.Null(Play.Find<EventEndedPanel>());
+    }
+
+    [Fact]
+    public void ACatSentFromItsMenuToTheParkLeavesTheHouseAndItsTripIsSaved()
+    {
+        string folder;
+        using (var play = House())
+        {
+            folder = play.Folder;
+            play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+            HouseController.Instance.FindCatInRooms("R0004").GetComponent<KittyController>().ShowCatMenu();
+            play.Wait(1);
+            play.Tap("CatMenu.OnMapSelected");
+            play.Wait(1);
+            Zoom(play, "Park");
+            play.Tap("MapZoomedView.VisitButtonPressed");
+            play.Tap("LuresCell.OnPlus");
+            play.Tap("LuresPanel.OnGo");
+            Assert.Equal(90, PlayerCurrency.Instance.Coins.Value);
+            Assert.Equal(1, PlayerLures.Instance.GetLure("Park").salmon);
+            Assert.Null(HouseController.Instance.FindCatInRooms("R0004"));
+            Assert.NotNull(MapManager.Instance.ZoomedLocation.GetFirstIcon());
+        }
+        using var again = new Play(folder);
+        again.Wait(2);
+        again.Tap("SplashScreenLoader.PlayButtonPressed");
+        again.Wait(3);
+        Assert.Equal("Park", Assert.Single(ExplorationManager.Instance.ExploringCats).location);
+        Assert.True(PlayerKitties.Instance.GetKitty("R0004").exploring);
+    }
+
+    [Fact]
+    public void OnTheMapTheCatIsPickedFromThoseAtHomeAndLuresTooDearAreRefused()
+    {
+        using var play = House();
+        play.Tap("HUDPanel.ShowMapPanel");
+        Zoom(play, "Park");
+        play.Tap("MapZoomedView.VisitButtonPressed");
+        var cell = Assert.Single(Play.Find<CatSelectionPanel>().GetComponentsInChildren<CatSelectCell>());
+        Assert.Equal("R0004", cell.Kitty.catId);
+        play.Tap("CatSelectCell.OnSelectPressed");
+        play.Tap("CatSelectionPanel.OnSelectPressed");
+
+        play.Tap("LuresCell.OnPlus");
+        play.Tap("LuresPanel.OnGo");
+        Assert.Empty(ExplorationManager.Instance.ExploringCats);
+        play.Tap("LuresCell.OnMinus");
+        play.Tap("LuresPanel.OnGo");
+        Assert.Equal("R0004", Assert.Single(ExplorationManager.Instance.ExploringCats).catId);
+    }
+
+    [Fact]
+    public void WhenItsTimeIsUpTheCatComesHomeAndDoneGrantsItsRewards()
+    {
+        using var play = Exploring();
+        PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
+        play.Tap("MapPanel.CloseMap");
+        play.Wait(2);
+        Assert.NotNull(Play.Find<ExplorationPanel>());
+        Assert.Empty(ExplorationManager.Instance.ExploringCats);
+        Assert.NotNull(HouseController.Instance.FindCatInRooms("R0004"));
+        var rewards = (System.Collections.Generic.List<IReward<PlayerReward>>)typeof(ExplorationPanel).GetField("rewards", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<ExplorationPanel>());
+        play.Tap("ExplorationPanel.OnDone");
+        play.Wait(1);
+        Assert.Null(Play.Find<ExplorationPanel>());
+        Assert.Equal(rewards.OfType<XPReward>().Sum(r => r.GetReward().amount), PlayerLevel.Instance.XP.Value);
+        Assert.Equal(rewards.OfType<CoinReward>().Sum(r => r.GetReward().amount), PlayerCurrency.Instance.Coins.Value);
+    }
+
+    [Fact]
+    public void ARushWithoutGemsIsRefusedAndWithGemsTheCatComesBackAtOnce()
+    {
+        using var play = Exploring();
+        MapKittyIcon icon = MapManager.Instance.ZoomedLocation.GetFirstIcon();
+        icon.OnRush();
+        play.Wait(1);
+        Assert.Single(ExplorationManager.Instance.ExploringCats);
+        Assert.NotNull(Play.Find<MessagePanel>());
+
+        play.Tap("PlayerCurrency.AddGems 10 Premium Store Pile");
+        icon.OnRush();
+        play.Wait(1);
+        Assert.Empty(ExplorationManager.Instance.ExploringCats);
+        Assert.Equal(10 - icon.RushGemRequirement, PlayerCurrency.Instance.Gems.Value);
+        Assert.NotNull(Play.Find<ExplorationPanel>());
+    }
+
+    [Fact]
+    public void AWatchedAdBringsTheCatBackHalfAnHourSoonerAndNoAdChangesNothing()
+    {
+        using var play = Exploring();
+        MapKittyIcon icon = MapManager.Instance.ZoomedLocation.GetFirstIcon();
+        DateTime back = PlayerKitties.Instance.GetKitty("R0004").explorationReturn;
+        icon.OnWatch();
+        play.Wait(1);
+        Assert.Equal(back, (DateTime)PlayerKitties.Instance.GetKitty("R0004").explorationReturn);
+
+        Ads.AdService.TestProvideAd(Utils.AdPlacementIds.Default);
+        icon.OnWatch();
+        play.Wait(1);
+        Assert.Empty(ExplorationManager.Instance.ExploringCats);
+        Assert.NotNull(Play.Find<ExplorationPanel>());
+    }
+
+    // Home as the tutorial leaves it: the greeting panels closed and the first room renovated, the cats in it.
+    static Play House()
+    {
+        var play = Play.Home();
+        for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
+        {
+            play.Tap(PanelManager.Instance.GetActivePanel().GetType().Name + ".Hide");
+            play.Wait(1);
+        }
+        HouseController.Instance.SetRenovatedRoom("R01");
+        return play;
+    }
+
+    // A tap on a location of the map opens its zoomed view.
+    static void Zoom(Play play, string location)
+    {
+        MapManager.Instance.GetMapLocationFromLocationItem(LocationManager.Instance.GetLocationWithName(location)).IconTapped();
+        play.Wait(1);
+    }
+
+    // Sir Herbert Sherbet sent to the park without lures, the park's zoomed view open.
+    static Play Exploring()
+    {
+        var play = House();
+        play.Tap("HUDPanel.ShowMapPanel");
+        Zoom(play, "Park");
+        play.Tap("MapZoomedView.VisitButtonPressed");
+        play.Tap("CatSelectCell.OnSelectPressed");
+        play.Tap("CatSelectionPanel.OnSelectPressed");
+        play.Tap("LuresPanel.OnGo");
+        Assert.Single(ExplorationManager.Instance.ExploringCats);
+        return play;
     }
 
     // The server's config moves the event's dates (days from now); a newer version replaces the one that the game keeps.
