@@ -70,6 +70,34 @@ namespace Host
             Set(purchases, "chestSlot2", Resources.Load<IAPItem>("IAP/chestSlot2"));
         }
 
+        // The cat collection panel's one category, its cats as cells, its rarity tabs, its card that animates on assigning.
+        static void BuildHomeRewardsCards()
+        {
+            var collection = RewardsPanel<InventoryCatCollectionPanel>();
+            AssetsOf(collection.gameObject);
+            var cats = ScriptableObject.CreateInstance<InventoryPanelCatCollectionContainer>();
+            Set(cats, "cellPrefab", Prefab<InventoryCatCollectionCell>("CatCollectionCell").gameObject);
+            Get<System.Collections.Generic.List<InventoryShopPanelCategoryContainer>>(collection, "containers").Add(cats);
+            Get<System.Collections.Generic.List<InventoryShopPanelCategoryButton>>(collection, "categoryButtons").Add(Prefab<InventoryShopPanelCategoryButton>("Cats"));
+            Set(collection, "subCategoryButtonPrefab", Prefab<InventoryShopPanelSubCategoryButton>("Tab").gameObject);
+            Get<Transform>(collection, "cardPanel").gameObject.AddComponent<Animator>();
+            var preview = new GameObject("Preview").AddComponent<InventoryCatCollectionPreviewCell>();
+            preview.transform.SetParent(collection.transform, false);
+            Set(collection, "panelPreviewCell", preview);
+            AssetsOf(RewardsPanel<KittyCardsPanel>().gameObject);
+
+            // The inventory's cards tab (Constants.InventoryCategory.Cards), one cell a card.
+            var inventory = RewardsPanel<InventoryPanel>();
+            Get<WatchVideoCamera>(inventory, "watchAdButton").gameObject.AddComponent<KittyButton>();
+            var cards = ScriptableObject.CreateInstance<InventoryPanelCardsContainer>();
+            Set(cards, "cellPrefab", Prefab<InventoryCardCell>("CardCell").gameObject);
+            var tabs = Get<System.Collections.Generic.List<InventoryShopPanelCategoryContainer>>(inventory, "containers");
+            var tabButtons = Get<System.Collections.Generic.List<InventoryShopPanelCategoryButton>>(inventory, "categoryButtons");
+            while (tabs.Count <= Constants.InventoryCategory.Cards) tabs.Add(null);
+            while (tabButtons.Count <= Constants.InventoryCategory.Cards) tabButtons.Add(Prefab<InventoryShopPanelCategoryButton>("Tab" + tabButtons.Count));
+            tabs[Constants.InventoryCategory.Cards] = cards;
+        }
+
         static T RewardsPanel<T>() where T : Panel
         {
             return sleeping.Select(g => g.GetComponent<PanelManager>()).First(p => p != null).GetComponentInChildren<T>(true);

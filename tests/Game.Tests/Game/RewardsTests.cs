@@ -185,6 +185,36 @@ public class RewardsTests
     }
 
     [Fact]
+    public void ACardChosenForAssigningListsOnlyTheCatsWithItsTraitAndOnlyThenIsItAssigned()
+    {
+        using var play = Play.Home();
+        play.Tap("HUDPanel.ShowCardRevealPanel");
+        play.Tap("CardRevealPanel.OnReveal");
+        var assign = PanelManager.Instance.GetPanel<InventoryCatCollectionPanel>();
+        var card = Field<UnityEngine.Transform>(assign, "cardPanel").GetComponent<UnityEngine.Animator>();
+
+        ChooseCard(play, "Tuna");
+        Assert.Equal("Tuna", Play.Find<InventoryCatCollectionPanel>().SelectedKittyCard?.name);
+        Assert.Null(assign.SelectedKitty);
+        play.Tap("InventoryCatCollectionPanel.OnAssign");
+        Assert.False(card.GetBool("Animate"));
+
+        play.Tap("InventoryCatCollectionPanel.OnBackPressed");
+        ChooseCard(play, "Playful");
+        Assert.Equal("R0004", assign.SelectedKitty?.catId);
+        play.Tap("InventoryCatCollectionPanel.OnAssign");
+        Assert.True(card.GetBool("Animate"));
+    }
+
+    // The inventory opened from the HUD on its cards, and a tap on the card of that trait.
+    static void ChooseCard(Play play, string trait)
+    {
+        play.Tap("HUDPanel.ShowInventoryPanel");
+        Array.Find(UnityEngine.Object.FindObjectsOfType<InventoryCardCell>(), c => Field<KittyCard>(c, "kittyCard").name == trait).OnCellSelected();
+        play.Wait(0.1f);
+    }
+
+    [Fact]
     public void TheLivingRoomsSuitcaseOpensItsKeepsakeIsKeptAndListedWithTheOthers()
     {
         using var play = Play.Home();
