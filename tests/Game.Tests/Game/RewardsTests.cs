@@ -14,7 +14,7 @@ public class RewardsTests
     public void TheFirstSpinIsFreeItsPrizeIsGrantedTheNextCostsGemsAndWithoutThemItIsRefused()
     {
         using var play = Play.Home();
-        PanelManager.Instance.ShowPanel(typeof(LuckySpinPanel), false);
+        play.Tap("SlidingDrawer.OnLuckySpin");
         var currency = PlayerCurrency.Instance;
         int coins = currency.Coins, gems = currency.Gems;
 
@@ -46,7 +46,7 @@ public class RewardsTests
         using (var play = Play.Home())
         {
             folder = play.Folder;
-            PanelManager.Instance.ShowPanel(typeof(LuckySpinPanel), false);
+            play.Tap("SlidingDrawer.OnLuckySpin");
             play.Tap("LuckySpinPanel.OnSpin");
             play.Wait(5);
             play.Tap("LuckySpinPanel.OnCollectRewards");
@@ -67,7 +67,7 @@ public class RewardsTests
             again.Wait(2);
             again.Tap("SplashScreenLoader.PlayButtonPressed");
             again.Wait(3);
-            PanelManager.Instance.ShowPanel(typeof(LuckySpinPanel), false);
+            again.Tap("SlidingDrawer.OnLuckySpin");
             Assert.Equal(0, (int)LuckySpinManager.Instance.SpinCount);
         }
     }
@@ -126,13 +126,13 @@ public class RewardsTests
     public void AnOpenedChestAddsItsCardsAndTheCardsPanelListsThem()
     {
         using var play = Play.Home();
-        PanelManager.Instance.GetPanel<CardRevealPanel>().ShowWithChestType(KittyChestsManager.KittyChestType.Medium);
+        play.Tap("HUDPanel.ShowCardRevealPanel");
         play.Tap("CardRevealPanel.OnReveal");
         Assert.Null(Play.Find<CardRevealPanel>());
-        Assert.Equal(2, KittyCardManager.Instance.GetCardList(KittyCardManager.KittyCardSort.None, KittyCard.Owned).Count);
+        Assert.Equal(3, KittyCardManager.Instance.GetCardList(KittyCardManager.KittyCardSort.None, KittyCard.Owned).Count);
 
-        PanelManager.Instance.ShowPanel(typeof(KittyCardsPanel));
-        Assert.Equal(2, Field<System.Collections.Generic.List<KittyCardCell>>(Play.Find<KittyCardsPanel>(), "cells").Count);
+        play.Tap("HUDPanel.ShowCardsPanel");
+        Assert.Equal(3, Field<System.Collections.Generic.List<KittyCardCell>>(Play.Find<KittyCardsPanel>(), "cells").Count);
     }
 
     [Fact]
