@@ -24,19 +24,6 @@ namespace Host
             Set(reveal, "cells", RewardsSlots(reveal.transform, 3).Select(t => t.gameObject.AddComponent<KittyCardCell>()).ToArray());
         }
 
-        // The yard's trees, apart enough that each can hold a reward.
-        static void BuildHomeRewardsYard()
-        {
-            var yard = sleeping.Select(g => g.GetComponent<TreeRewardsManager>()).First(m => m != null);
-            var trees = (Transform)RewardsField(yard, "externalTreesParent");
-            for (int i = 0; i < 5; i++)
-            {
-                var tree = new GameObject("Tree_Fancy" + i).AddComponent<TreeReward>();
-                tree.transform.SetParent(trees, false);
-                tree.transform.position = new Vector3(i * 5f, 0f, 20f);
-            }
-        }
-
         // The living room's keepsake in its suitcase, and the keepsakes panel's scrolling list.
         static void BuildHomeRewardsKeepsakes()
         {
