@@ -215,7 +215,7 @@ public class RewardsTests
     }
 
     [Fact]
-    public void TheLivingRoomsSuitcaseOpensItsKeepsakeIsKeptAndListedWithTheOthers()
+    public void TheRenovatedLivingRoomsSuitcaseOpensItsKeepsakeIsKeptListedAndNotOfferedAgain()
     {
         using var play = Play.Home();
         Assert.Null(Play.Find<Suitcase>());
@@ -235,6 +235,10 @@ public class RewardsTests
         play.Tap("HUDPanel.ShowCatCollectionPanel");
         play.Tap("MyStuffPanel.OnKeepsakesSelected");
         Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<CollectableCell>().Length);
+
+        using var again = Resume(play.Folder);
+        Assert.True(HouseController.Instance.IsRoomRenovated("R01"));
+        Assert.Null(Play.Find<Suitcase>());
     }
 
     [Fact]
