@@ -1,0 +1,143 @@
+// The store: currency packs, special offers, restore and ads, as the player reaches them from Home.
+using System;
+using System.Reflection;
+using Game.Tests.Networking;
+using TorvaRa;
+using UnityEngine.Purchasing;
+using Xunit;
+
+namespace Game.Tests.Game;
+
+[Collection("net")]
+public class StoreTests
+{
+    [Fact]
+    public void ACoinPackIsRefusedUnpaidAndWithABadReceiptAndGrantedWhenPaid()
+    {
+        using var play = Home();
+        int coins = PlayerCurrency.Instance.Coins;
+        play.Tap("HUDPanel.ShowShopPanelCurrency 0");
+        play.Tap("ShopCurrencyPanel.GivePileOfCoins");
+        play.Wait(1);
+        Assert.Equal(coins, (int)PlayerCurrency.Instance.Coins);
+
+        Paid(() =>
+        {
+            Net.Server.ReceiptsValid = false;
+            play.Tap("ShopCurrencyPanel.GiveTrunkOfGems");
+            play.Wait(1);
+            Assert.True(play.Logged("receipt not valid: trunkofgems"));
+            Net.Server.ReceiptsValid = true;
+            int gems = PlayerCurrency.Instance.Gems;
+            play.Tap("ShopCurrencyPanel.GivePileOfCoins");
+            play.Wait(1);
+            Assert.Equal(coins + PlayerDataManager.Instance.IAP.PileOfCoins, (int)PlayerCurrency.Instance.Coins);
+            Assert.Equal(gems, (int)PlayerCurrency.Instance.Gems);
+            Assert.False(Play.Find<LoadingPurchasePanel>());
+        });
+    }
+
+    [Fact]
+    public void TheStoreOpensOnFurnitureAndItsTabsShowHatsTreatsAndTheChests()
+    {
+        using var play = Home();
+        play.Tap("HUDPanel.ShowStorePanel");
+        var store = Play.Find<StorePanel>();
+        Assert.IsType<StorePanelFurnitureContainer>(store.CurrentInventoryCategoryContainer);
+        play.Tap("StorePanel.CategoryButtonPressed 1");
+        Assert.IsType<StorePanelHatsContainer>(store.CurrentInventoryCategoryContainer);
+        play.Tap("StorePanel.CategoryButtonPressed 2");
+        Assert.IsType<StorePanelTreatsContainer>(store.CurrentInventoryCategoryContainer);
+        Assert.True(store.Treats.gameObject.activeSelf);
+        play.Tap("StorePanel.CategoryButtonPressed 3");
+        Assert.False(store.Treats.gameObject.activeSelf);
+        Assert.IsType<StorePanelChestsContainer>(store.CurrentInventoryCategoryContainer);
+    }
+
+    [Fact]
+    public void NoAdIsServedFromTheStartAServedOnePaysFreeCurrencyOrHurriesAVisit()
+    {
+        using var play = Home();
+        int coins = PlayerCurrency.Instance.Coins, gems = PlayerCurrency.Instance.Gems;
+        play.Tap("WatchVideoCamera.OnPlay");
+        play.Wait(1);
+        Assert.True(play.Logged("OnPlay() failed"));
+        Assert.Equal((coins, gems), ((int)PlayerCurrency.Instance.Coins, (int)PlayerCurrency.Instance.Gems));
+
+        Ads.AdService.TestProvideAd(Utils.AdPlacementIds.Default);
+        play.Tap("WatchVideoCamera.OnPlay");
+        play.Wait(1);
+        var ads = PlayerDataManager.Instance.Ads;
+        Assert.Contains(((int)PlayerCurrency.Instance.Coins, (int)PlayerCurrency.Instance.Gems), new[] { (coins + ads.CoinsReward, gems), (coins, gems + ads.GemsReward) });
+
+        Ads.AdService.TestProvideAd(Utils.AdPlacementIds.Default);
+        play.Tap("SlidingDrawer.OnWatch");
+        play.Wait(1);
+        Assert.True(DateTime.Now - DataController.Instance.lastWatchAdHudDate.Value < TimeSpan.FromMinutes(1));
+    }
+
+    [Fact]
+    public void TheTippleOfferIsRefusedUnpaidAndWhenPaidGivesItsPackAndTheCatOnce()
+    {
+        using var play = Home();
+        Assert.True(Play.Find<SpecialCatPanel>());
+        int coins = PlayerCurrency.Instance.Coins, gems = PlayerCurrency.Instance.Gems;
+        play.Tap("SpecialCatPanel.OnBuy");
+        play.Wait(1);
+        Assert.False(PlayerKitties.Instance.ContainsKittyId("R0011"));
+
+        Paid(() =>
+        {
+            play.Tap("SpecialCatPanel.OnBuy");
+            play.Wait(1);
+            play.Tap("RoomSelectorPanel.OnCancel");
+            var iap = PlayerDataManager.Instance.IAP;
+            Assert.True(PlayerKitties.Instance.ContainsKittyId("R0011"));
+            Assert.Equal((coins + iap.BagOfCoins, gems + iap.StackOfGems), ((int)PlayerCurrency.Instance.Coins, (int)PlayerCurrency.Instance.Gems));
+
+            play.Tap("HUDPanel.ShowSettingsPanel");
+            play.Tap("SettingsPanel.OnRestorePurchases");
+            play.Wait(1);
+            Assert.Equal(coins + iap.BagOfCoins, (int)PlayerCurrency.Instance.Coins);
+        });
+    }
+
+    [Fact]
+    public void ARestoreOnANewInstallGivesBackWhatTheStoreAccountOwns()
+    {
+        using (var play = Home())
+        {
+            Paid(() => play.Tap("SpecialCatPanel.OnBuy"));
+            play.Wait(1);
+        }
+        using var again = Play.Home();
+        Assert.False(PlayerKitties.Instance.ContainsKittyId("R0011"));
+        Paid(() =>
+        {
+            again.Tap("HUDPanel.ShowSettingsPanel");
+            again.Tap("SettingsPanel.OnRestorePurchases");
+            again.Wait(1);
+        });
+        Assert.True(PlayerKitties.Instance.ContainsKittyId("R0011"));
+        Assert.Equal(PlayerDataManager.Instance.IAP.BagOfCoins, (int)PlayerCurrency.Instance.Coins);
+    }
+
+    // A new install against a new store account: the store stand-in forgets what was bought.
+    static Play Home()
+    {
+        typeof(MKIAPManager).GetField("store", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
+        return Play.Home();
+    }
+
+    static void Paid(Action action)
+    {
+        StandardPurchasingModule.TestStorePays = true;
+        Net.Server.ReceiptsValid = true;
+        try { action(); }
+        finally
+        {
+            StandardPurchasingModule.TestStorePays = false;
+            Net.Server.ReceiptsValid = false;
+        }
+    }
+}
