@@ -38,7 +38,7 @@ namespace Host
             Set(keepsakes, "scrollParent", RewardsSlots(RewardsSlots(scroll.transform, 1)[0], 1)[0]);
         }
 
-        // Each chest cell of the map's popup knows its slot; the bonus slots are products of the store.
+        // Each chest cell of the map's popup knows its slot.
         static void BuildHomeRewardsChests()
         {
             var chests = Get<ChestRewardsPopup>(RewardsPanel<MapPanel>(), "chestRewardsPopup");
@@ -52,9 +52,6 @@ namespace Host
                 buttons.Add(new GameObject(((HUDPanel.Buttons)i).ToString()).AddComponent<KittyButton>());
                 buttons[i].transform.SetParent(hud.transform, false);
             }
-            var purchases = Scene<PurchaseManager>();
-            Set(purchases, "chestSlot1", Resources.Load<IAPItem>("IAP/chestSlot1"));
-            Set(purchases, "chestSlot2", Resources.Load<IAPItem>("IAP/chestSlot2"));
         }
 
         // The cat collection panel's one category, its cats as cells, its rarity tabs, its card that animates on assigning.
