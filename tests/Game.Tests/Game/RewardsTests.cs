@@ -235,6 +235,9 @@ public class RewardsTests
         play.Tap("HUDPanel.ShowCatCollectionPanel");
         play.Tap("MyStuffPanel.OnKeepsakesSelected");
         Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<CollectableCell>().Length);
+        Assert.Null(Play.Find<CollectableInfoPanel>());
+        play.Tap("CollectableCell.OnSelection");
+        Assert.NotNull(Play.Find<CollectableInfoPanel>());
 
         using var again = Resume(play.Folder);
         Assert.True(HouseController.Instance.IsRoomRenovated("R01"));
