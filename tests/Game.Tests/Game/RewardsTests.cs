@@ -1,4 +1,4 @@
-// Rewards from the start: the lucky spin, the daily reward, passive coins, chests and cards, the yard trees.
+// Rewards from the start: the lucky spin, the daily reward, passive coins, chests and cards, the yard trees, keepsakes, each reward kind.
 using System;
 using Game.Tests.Networking;
 using System.Reflection;
