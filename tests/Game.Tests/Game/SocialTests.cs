@@ -140,6 +140,22 @@ public class SocialTests
         }
     }
 
+    [Fact]
+    public void TheBackButtonOnHomeAsksToCloseAndCloseQuitsTheApp()
+    {
+        using var play = Play.Home();
+        Assert.IsType<SpecialCatPanel>(PanelManager.Instance.GetActivePanel());
+        UnityEngine.Input.SimulateKeyDown(UnityEngine.KeyCode.Escape);
+        play.Wait(0.1f);
+        Assert.Null(Play.Find<CloseAppPanel>());
+        Assert.Null(PanelManager.Instance.GetActivePanel());
+        UnityEngine.Input.SimulateKeyDown(UnityEngine.KeyCode.Escape);
+        play.Wait(0.1f);
+        Assert.NotNull(Play.Find<CloseAppPanel>());
+        play.Tap("CloseAppPanel.CloseApp");
+        Assert.True(UnityEngine.Application.IsQuitting);
+    }
+
     static string Text(object owner, string field) =>
         ((TMPro.TextMeshProUGUI)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner)).text;
 
