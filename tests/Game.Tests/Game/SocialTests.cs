@@ -156,6 +156,23 @@ public class SocialTests
         Assert.True(UnityEngine.Application.IsQuitting);
     }
 
+    [Fact]
+    public void TheAdventuresLeaderboardShowsTheEventAndTheGameCentreSignInFails()
+    {
+        using var play = Play.Home();
+        play.Tap("HUDPanel.ShowKittyAdventuresPanel");
+        var panel = Play.Find<KittyAdventuresPanel>();
+        Assert.NotNull(panel);
+        Assert.Equal("Spring Adventure", Text(panel, "eventTitle"));
+        Assert.StartsWith("Event ends in: ", Text(panel, "eventEnds"));
+        var rows = (UnityEngine.Transform)typeof(KittyAdventuresPanel).GetField("contentParent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel);
+        Assert.Equal(4, rows.GetComponentsInChildren<LeaderboardCell>().Length);
+
+        play.Tap("SocialManager.ConfigureGameCenter");
+        Assert.True(play.Logged("Authentication failed"));
+        Assert.False(SocialManager.Instance.HasAuthenticated);
+    }
+
     static string Text(object owner, string field) =>
         ((TMPro.TextMeshProUGUI)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner)).text;
 
