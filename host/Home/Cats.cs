@@ -18,6 +18,13 @@ namespace Host
                 var cell = (Component)panel.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
                 cell.transform.SetParent(assets, false);
             }
+            // A panel's cat preview holds the menus as prefabs, not as children that wake with the panel.
+            foreach (KittyController cat in panels.GetComponentsInChildren<KittyController>(true))
+                foreach (string menu in new[] { "catMenuPrefab", "hatMenuPrefab", "treatsMenuPrefab" })
+                    Get<Component>(cat, menu).transform.SetParent(assets, false);
+            // The generator names and describes each visitor from the name and bio lists.
+            Set(Scene<KittyGenerator>(), "namesManager", Resources.Load<NamesManager>("NamesManager"));
+            Set(Scene<KittyGenerator>(), "catBioManager", Resources.Load<CatBioManager>("CatBioManager"));
         }
     }
 }

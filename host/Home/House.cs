@@ -28,6 +28,9 @@ namespace Host
             kitty.gameObject.AddComponent<DragKitty>();
             Node(kitty.transform, "CatCamera");
             AssetsOf(kitty.gameObject);
+            // Each menu over a cat draws on a world-space canvas of its own.
+            foreach (string menu in new[] { "catMenuPrefab", "hatMenuPrefab", "treatsMenuPrefab" })
+                new GameObject("Canvas").AddComponent<Canvas>().transform.SetParent(Get<Component>(kitty, menu).transform, false);
             Set(Scene<KittyGenerator>(), "kittyPrefab", kitty.gameObject);
             foreach (KittyItem item in Scene<KittyManager>().Kitties) Set(item, "rig", kitty.gameObject);
 
