@@ -245,8 +245,8 @@ public class ProfilePanel : Panel
                 if (PlayerKitties.Instance.IsOwned(attributes))
                     return;
                 
-                // Coins are spent before the room check. If the room is full, the coins are not
-                // returned on this path.
+                // Coins are spent before the room check. If the room has no space, the coins are
+                // returned when the player answers the message.
                 if (PlayerCurrency.Instance.SpendCoins(placeCatCost, PlayerCurrency.SpendTypes.PlaceCat))
                 {
                     if (room.HasAvailableRoom)
@@ -289,11 +289,6 @@ public class ProfilePanel : Panel
                     else
                     {
                         TorvaRa.MKLog.Log("No Room!", "red");
-                    }
-                }
-                else
-                {
-                    TorvaRa.MKLog.Log("cant afford.", "red");
 
                     MessagePanel panel2 = MessagePanel.ShowMessage(MessagePanel.MessageType.CatLimitReached);
                     // The refund is paid only if the player answers the message, adding back the
@@ -301,6 +296,11 @@ public class ProfilePanel : Panel
                     panel2.SetMessageDelegate(() => {
                         PlayerCurrency.Instance.AddCoins(placeCatCost, PlayerCurrency.CurrencyTypes.Soft, "PlaceCatCancelledRefund");
                     });
+                    }
+                }
+                else
+                {
+                    TorvaRa.MKLog.Log("cant afford.", "red");
                 }
             });
 

@@ -127,4 +127,101 @@ public class CatsTests
         HatManager.Instance.GiveHat(hat);
         Assert.Equal(1, HatManager.Instance.GetHatOwnedCount(hat));
     }
+
+    [Fact]
+    public void AVisitorHurriedWithGemsIsTakenHomeForCoinsAndSaved()
+    {
+        using var play = Visitor();
+        CustomKittyAttributes visitor = HouseController.Instance.GetVisitingCats().Single();
+        Assert.Equal(70, PlayerCurrency.Instance.Gems.Value);
+        play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+        Profile(play, visitor);
+        play.Tap("ProfilePanel.OnAddToHome");
+        PickRoom(play, "R01");
+        Assert.Equal(90, PlayerCurrency.Instance.Coins.Value);
+        Assert.Contains(Saved(), k => k.catId == visitor.catId && k.owned && k.placed && !k.isVisiting);
+        Assert.NotNull(InRoom("R01", visitor.catId));
+    }
+
+    [Fact]
+    public void AVisitorTakenHomeIsRefusedWithoutTheCoinsAndRefundedOnlyWhenTheRoomHasNoSpace()
+    {
+        using var play = Visitor();
+        CustomKittyAttributes visitor = HouseController.Instance.GetVisitingCats().Single();
+        Profile(play, visitor);
+        play.Tap("ProfilePanel.OnAddToHome");
+        PickRoom(play, "R01");
+        if (Play.Find<MessagePanel>() != null) play.Tap("MessagePanel.OnConfirm");
+        Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
+        Assert.False(PlayerKitties.Instance.IsOwned(visitor));
+
+        play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+        play.Tap("ProfilePanel.OnAddToHome");
+        PickRoom(play, "R02");
+        Assert.Equal(90, PlayerCurrency.Instance.Coins.Value);
+        play.Tap("MessagePanel.OnConfirm");
+        Assert.Equal(100, PlayerCurrency.Instance.Coins.Value);
+        Assert.False(PlayerKitties.Instance.IsOwned(visitor));
+    }
+
+    [Fact]
+    public void AVisitorRenamedFromItsProfileKeepsTheNameAndAProfaneNameIsReplaced()
+    {
+        using var play = Visitor();
+        CustomKittyAttributes visitor = HouseController.Instance.GetVisitingCats().Single();
+        Profile(play, visitor);
+        play.Tap("ProfilePanel.OnInfoSelected");
+        var input = (TMPro.TMP_InputField)typeof(NamePanel).GetField("input", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<NamePanel>());
+        input.text = "Shit Head";
+        play.Tap("NamePanel.OnConfirm");
+        Assert.True(Play.Find<NamePanel>().isActiveAndEnabled);
+        Assert.NotEqual("Shit Head", input.text);
+        play.Tap("NamePanel.OnRandomise");
+        string name = input.text;
+        play.Tap("NamePanel.OnConfirm");
+        Assert.Null(Play.Find<NamePanel>());
+        Assert.Contains(Saved(), k => k.catId == visitor.catId && k.Name == name);
+    }
+
+    // Home with the greeting closed and the living room renovated (free at level one), then a visit hurried with gems and gone to.
+    static Play Visitor()
+    {
+        var play = Play.Home();
+        for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
+        {
+            play.Tap(PanelManager.Instance.GetActivePanel().GetType().Name + ".Hide");
+            play.Wait(1);
+        }
+        HouseController.Instance.GetRoom("R01").LockedRoomTapped();
+        play.Wait(1);
+        play.Tap("RenovatePanel.RenovateButtomPressed");
+        play.Wait(1);
+        play.Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
+        play.Tap("SlidingDrawer.OnHurry");
+        play.Wait(1);
+        play.Tap("VisitingPanel.OnGo");
+        play.Wait(1);
+        return play;
+    }
+
+    // A tap on the cat opens its menu (as DragKitty does on release); its info button opens the profile.
+    static void Profile(Play play, CustomKittyAttributes cat)
+    {
+        var kitty = HouseController.Instance.FindCatInRooms(cat.catId).GetComponent<KittyController>();
+        MasterCamera.Instance.EnterKittyCam(kitty);
+        kitty.ShowCatMenu();
+        play.Wait(0.1f);
+        play.Tap("CatMenu.OnInfoSelected");
+        play.Wait(0.5f);
+        Assert.True(Play.Find<ProfilePanel>().isActiveAndEnabled);
+    }
+
+    // The room the player taps in the room selector.
+    static void PickRoom(Play play, string room)
+    {
+        play.Wait(0.5f);
+        Play.Find<RoomSelectorPanel>().SelectedRoom = HouseController.Instance.GetRoom(room);
+        play.Tap("RoomSelectorPanel.OnConfirm");
+        play.Wait(1);
+    }
 }
