@@ -12,12 +12,19 @@ namespace Host
             var assets = new GameObject("CatPrefabs").transform;
             assets.gameObject.SetActive(false);
             Transform panels = sleeping.Select(g => g.GetComponent<PanelManager>()).First(p => p != null).transform;
-            foreach (var (type, field) in new[] { ("ChooseCatPanel", "chooseCatPrefab"), ("ShopTreatsPanel", "shopTreatCellPrefab") })
+            foreach (var (type, field) in new[] { ("ChooseCatPanel", "chooseCatPrefab"), ("ShopTreatsPanel", "shopTreatCellPrefab"), ("CollectionPanel", "collectionCellPrefab"), ("CollectionPanel", "collectionTabPrefab") })
             {
                 Component panel = panels.Find(type).GetComponent(Game.GetType(type));
                 var cell = (Component)panel.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(panel);
                 cell.transform.SetParent(assets, false);
             }
+            // The album's cells sit in the content of a scroll view (content, viewport, scroll rect).
+            Transform content = Get<Transform>(panels.GetComponentInChildren<CollectionPanel>(true), "collectionScrollParent");
+            var scroll = new GameObject("Scroll View").AddComponent<UnityEngine.UI.ScrollRect>().transform;
+            scroll.SetParent(content.parent, false);
+            var viewport = new GameObject("Viewport").transform;
+            viewport.SetParent(scroll, false);
+            content.SetParent(viewport, false);
             // A panel's cat preview holds the menus as prefabs, not as children that wake with the panel.
             foreach (KittyController cat in panels.GetComponentsInChildren<KittyController>(true))
                 foreach (string menu in new[] { "catMenuPrefab", "hatMenuPrefab", "treatsMenuPrefab" })

@@ -183,6 +183,27 @@ public class CatsTests
         Assert.Contains(Saved(), k => k.catId == visitor.catId && k.Name == name);
     }
 
+    [Fact]
+    public void AVisitorKeptInTheCollectionIsPlacedFromTheAlbumForCoins()
+    {
+        using var play = Visitor();
+        CustomKittyAttributes visitor = HouseController.Instance.GetVisitingCats().Single();
+        Profile(play, visitor);
+        play.Tap("ProfilePanel.OnAddToCollection");
+        play.Wait(1);
+        Assert.Null(HouseController.Instance.FindCatInRooms(visitor.catId));
+        Assert.Contains(Saved(), k => k.catId == visitor.catId && !k.owned && !k.placed);
+        play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+        play.Tap("HUDPanel.ShowCatCollectionPanel");
+        play.Tap("MyStuffPanel.OnAlbumSelected");
+        play.Wait(0.5f);
+        play.Tap("CollectionPanel.OnAction");
+        PickRoom(play, "R01");
+        Assert.Equal(90, PlayerCurrency.Instance.Coins.Value);
+        Assert.Contains(Saved(), k => k.catId == visitor.catId && k.owned && k.placed);
+        Assert.NotNull(InRoom("R01", visitor.catId));
+    }
+
     // Home with the greeting closed and the living room renovated (free at level one), then a visit hurried with gems and gone to.
     static Play Visitor()
     {
