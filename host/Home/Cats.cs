@@ -29,6 +29,16 @@ namespace Host
             foreach (KittyController cat in panels.GetComponentsInChildren<KittyController>(true))
                 foreach (string menu in new[] { "catMenuPrefab", "hatMenuPrefab", "treatsMenuPrefab" })
                     Get<Component>(cat, menu).transform.SetParent(assets, false);
+            // The treat shop pulses the count of the treat just bought.
+            Component shop = panels.GetComponentInChildren<ShopTreatsPanel>(true);
+            foreach (string count in new[] { "cookie", "cupcake", "jellyMice" }) Get<Transform>(shop, count).gameObject.AddComponent<Animator>();
+            // Each treat that a cat walks to and eats.
+            foreach (string item in new[] { "Cookie", "Cupcake", "JellyMice" })
+            {
+                var treat = new GameObject(item).AddComponent<KittyTreat>();
+                treat.transform.SetParent(assets, false);
+                EngineLoop.Prefabs["Prefabs/Treats/" + item] = treat.gameObject;
+            }
             // The generator names and describes each visitor from the name and bio lists.
             Set(Scene<KittyGenerator>(), "namesManager", Resources.Load<NamesManager>("NamesManager"));
             Set(Scene<KittyGenerator>(), "catBioManager", Resources.Load<CatBioManager>("CatBioManager"));

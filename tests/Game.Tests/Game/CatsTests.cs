@@ -204,8 +204,47 @@ public class CatsTests
         Assert.NotNull(InRoom("R01", visitor.catId));
     }
 
-    // Home with the greeting closed and the living room renovated (free at level one), then a visit hurried with gems and gone to.
-    static Play Visitor()
+    [Fact]
+    public void ATreatGivenInTheRoomGoesToTheCatWhoseMenuIsTappedAndUsesOneUp()
+    {
+        using var play = LivingRoom();
+        TreatItem cookie = TreatsManager.Instance.GetTreatWithName("Cookie");
+        int cookies = PlayerTreats.Instance.GetTreat("Cookie").amount;
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"), false);
+        play.Wait(1);
+        TreatsManager.Instance.GiveTreat(cookie);
+        play.Wait(0.5f);
+        var menu = Play.Find<TreatsMenu>();
+        string catId = menu.GetComponentInParent<KittyController>().Attributes.catId;
+        play.Tap("TreatsMenu.OnTreat");
+        play.Wait(0.5f);
+        Assert.Null(Play.Find<TreatsMenu>());
+        Assert.Equal(cookies - 1, PlayerTreats.Instance.GetTreat("Cookie").amount);
+        Assert.Contains(Saved(), k => k.catId == catId && k.treatId == "Cookie");
+        Assert.NotNull(Play.Find<KittyTreat>());
+        Assert.True(PlayerKitties.Instance.GetKitty(catId).HasTreat);
+    }
+
+    [Fact]
+    public void TreatsForTheWholeRoomGoToEachCatWithoutOneAndTooFewOpenTheTreatShop()
+    {
+        using var play = LivingRoom();
+        TreatItem cookie = TreatsManager.Instance.GetTreatWithName("Cookie");
+        Treat stock = PlayerTreats.Instance.GetTreat("Cookie");
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"), false);
+        play.Wait(1);
+        stock.amount = 2;
+        TreatsManager.Instance.GiveTreatsAll(stock, cookie);
+        Assert.True(Play.Find<ShopTreatsPanel>().isActiveAndEnabled);
+        Assert.Equal(2, stock.amount);
+        stock.amount = 3;
+        TreatsManager.Instance.GiveTreatsAll(stock, cookie);
+        Assert.Equal(1, stock.amount);
+        Assert.All(HouseController.Instance.GetRoom("R01").RoomKitties.KittiesInRoom, k => Assert.True(k.Attributes.HasTreat));
+    }
+
+    // Home with the greeting closed and the living room renovated, as the player renovates it at level one (for free).
+    static Play LivingRoom()
     {
         var play = Play.Home();
         for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
@@ -217,6 +256,14 @@ public class CatsTests
         play.Wait(1);
         play.Tap("RenovatePanel.RenovateButtomPressed");
         play.Wait(1);
+        Assert.True(HouseController.Instance.IsRoomRenovated("R01"));
+        return play;
+    }
+
+    // The living room, then a visit hurried with gems and gone to.
+    static Play Visitor()
+    {
+        var play = LivingRoom();
         play.Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
         play.Tap("SlidingDrawer.OnHurry");
         play.Wait(1);
