@@ -1,7 +1,10 @@
-// Furniture placement's part of Home: the purchase popup's buy button with its label, and the placement guide prefab
-// that ItemPlacement puts on each piece (its button canvas with the buttons' labels). Runs after the house is built.
+// Furniture placement's part of Home: the purchase popup's buy button with its label, the placement guide prefab
+// that ItemPlacement puts on each piece, the inventory's first tab, the furniture owned, and the
+// grids that the store's and the inventory's cells are laid out in. Runs after the house is built.
+using System.Collections.Generic;
 using TMPro;
 using UnityEngine;
+using UnityEngine.UI;
 
 namespace Host
 {
@@ -16,6 +19,26 @@ namespace Host
             var canvas = guide.FurniturePlacementCanvas;
             Set(canvas, "itemPlacementGuide", guide);
             Set(Scene<ItemPlacement>(), "placementGuidePrefab", guide.gameObject);
+
+            var inventory = Scene<PanelManager>().GetComponentInChildren<InventoryPanel>(true);
+            var furniture = ScriptableObject.CreateInstance<InventoryPanelFurnitureContainer>();
+            Set(furniture, "cellPrefab", Prefab<InventoryFurnitureCell>("FurnitureCell").gameObject);
+            var tabs = Get<List<InventoryShopPanelCategoryContainer>>(inventory, "containers");
+            if (tabs.Count == 0) tabs.Add(null);
+            tabs[0] = furniture;
+            var tabButtons = Get<List<InventoryShopPanelCategoryButton>>(inventory, "categoryButtons");
+            if (tabButtons.Count == 0) tabButtons.Add(Prefab<InventoryShopPanelCategoryButton>("Tab0"));
+            Set(inventory, "subCategoryButtonPrefab", Prefab<InventoryShopPanelSubCategoryButton>("Tab").gameObject);
+            var preview = new GameObject("Preview").AddComponent<InventoryPreviewCell>();
+            preview.transform.SetParent(inventory.transform, false);
+            Set(inventory, "panelPreviewCell", preview);
+
+            // The grids that the store's and the inventory's cells are laid out in.
+            foreach (CellResizer resizer in Scene<PanelManager>().GetComponentsInChildren<CellResizer>(true))
+            {
+                Set(resizer, "contentRect", resizer.transform);
+                if (!Get<GridLayoutGroup>(resizer, "gridLayoutGroup")) Set(resizer, "gridLayoutGroup", resizer.gameObject.AddComponent<GridLayoutGroup>());
+            }
         }
 
         // A text button's label, a child of the button.

@@ -1,4 +1,7 @@
 // The economy, the house and its furniture: coins and gems, XP and levels, furniture bought, placed and edited, renovation and hardware.
+using System.Globalization;
+using TorvaRa;
+using UnityEngine;
 using Xunit;
 
 namespace Game.Tests.Game;
@@ -110,6 +113,123 @@ public class EconomyTests
         Assert.True(HouseController.Instance.IsRoomRenovated("R02"));
     }
 
+    [Fact]
+    public void ASofaBoughtInTheStoreIsPaidForPlacedInTheRoomAndStillThereAfterARestart()
+    {
+        string folder;
+        using (var play = Home())
+        {
+            folder = play.Folder;
+            play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+            BuySofa(play);
+            Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
+            Assert.Equal((1, 1), Counts());
+            Assert.Equal(ItemPlacement.EditModes.None, ItemPlacement.Instance.CurrentEditMode);
+        }
+        using (var again = new Play(folder))
+        {
+            again.Wait(2);
+            again.Tap("SplashScreenLoader.PlayButtonPressed");
+            again.Wait(3);
+            Assert.Equal("00001a", Assert.Single(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems).Data.ItemId);
+            Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
+            Assert.Equal((1, 1), Counts());
+        }
+    }
+
+    [Fact]
+    public void TooFewCoinsOfferCoinsAndPlaceNothingAndACancelledPurchaseSpendsNothing()
+    {
+        using var play = Home();
+        Enter("R01");
+        play.Tap("HUDPanel.ShowStorePanel");
+        play.Tap("StorePanel.MainButtonPressed");
+        play.Wait(1);
+        Assert.True(Play.Find<MessagePanel>().isActiveAndEnabled);
+        Assert.Equal(ItemPlacement.EditModes.None, ItemPlacement.Instance.CurrentEditMode);
+
+        play.Tap("MessagePanel.Hide");
+        play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+        play.Tap("StorePanel.MainButtonPressed");
+        play.Wait(1);
+        Assert.Single(ItemPlacement.Instance.PlacementGuides);
+        play.Tap("HUDPanel.CancelFurniturePressed");
+        play.Tap("HUDPanel.ConfirmFurniturePressed");
+        play.Wait(1);
+        Assert.Equal(100, PlayerCurrency.Instance.Coins.Value);
+        Assert.Empty(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems);
+        Assert.Equal((0, 0), Counts());
+    }
+
+    [Fact]
+    public void APlacedSofaIsTurnedMovedAndKeptWhereItWasLeftThenSentToStorage()
+    {
+        using var play = Home();
+        play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+        BuySofa(play);
+        FurnitureItem sofa = HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems[0];
+        Vector3 at = sofa.transform.position + new Vector3(1f, 0f, 1f);
+
+        Hold(play, sofa);
+        play.Tap("FurniturePlacementCanvas.RotatePressed");
+        sofa.transform.position = at;
+        play.Tap("HUDPanel.ConfirmFurniturePressed");
+        play.Wait(1);
+        Assert.Equal(ItemPlacement.EditModes.None, ItemPlacement.Instance.CurrentEditMode);
+        Assert.Contains("\"y\":90.0", MKPlayerPrefs.GetString("RoomFurniture_Items_R01", ""));
+        Assert.Contains("\"x\":" + at.x.ToString("0.0", CultureInfo.InvariantCulture), MKPlayerPrefs.GetString("RoomFurniture_Items_R01", ""));
+
+        Hold(play, sofa);
+        play.Tap("FurniturePlacementCanvas.ReturnToInventoryPressed");
+        play.Wait(1);
+        Assert.Equal(ItemPlacement.EditModes.None, ItemPlacement.Instance.CurrentEditMode);
+        Assert.Empty(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems);
+        Assert.Equal((1, 0), Counts());
+    }
+
+    [Fact]
+    public void ASofaInStorageIsPlacedFromTheInventoryInTheRoomPickedForFree()
+    {
+        using var play = Home();
+        play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+        BuySofa(play);
+        Hold(play, HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems[0]);
+        play.Tap("FurniturePlacementCanvas.ReturnToInventoryPressed");
+        play.Wait(1);
+        MasterCamera.Instance.ReturnToPan();
+
+        play.Tap("HUDPanel.ShowInventoryPanel");
+        play.Tap("InventoryPanel.MainButtonPressed");
+        PickRoom(play, "R01");
+        play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
+        play.Tap("HUDPanel.ConfirmFurniturePressed");
+        play.Wait(1);
+        Assert.Single(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems);
+        Assert.Equal((1, 1), Counts());
+        Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
+    }
+
+    [Fact]
+    public void APlacedSofaSwapsToTheRoomPicked()
+    {
+        using var play = RenovationOfTheBedroom();
+        HardwareManager.Instance.AddHardware(HardwareManager.Instance.GetHardwareItem("Hammer"), 2);
+        play.Tap("PlayerCurrency.AddCoins 150 Soft Store Pile");
+        play.Tap("RenovatePanel.RenovateButtomPressed");
+        play.Wait(1);
+        BuySofa(play);
+        Hold(play, HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems[0]);
+        play.Tap("FurniturePlacementCanvas.SwapRoomPressed");
+        PickRoom(play, "R02");
+        play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
+        play.Tap("HUDPanel.ConfirmFurniturePressed");
+        play.Wait(1);
+        Assert.Empty(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems);
+        Assert.Single(HouseController.Instance.GetRoom("R02").RoomFurniture.LoadedItems);
+        Assert.Equal((1, 1), Counts());
+        Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
+    }
+
     // Home with the panels that greet the player closed, as the player closes them.
     static Play Home()
     {
@@ -135,6 +255,40 @@ public class EconomyTests
         Assert.True(Play.Find<RenovatePanel>().isActiveAndEnabled);
         return play;
     }
+
+    // A tap on a room, which the stand-in's physics cannot hit, enters it.
+    static void Enter(string room) => MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom(room));
+
+    // In the living room, the store's first furniture (the sofa) bought and its placement done.
+    static void BuySofa(Play play)
+    {
+        Enter("R01");
+        play.Tap("HUDPanel.ShowStorePanel");
+        play.Tap("StorePanel.MainButtonPressed");
+        play.Wait(1);
+        play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
+        play.Tap("HUDPanel.ConfirmFurniturePressed");
+        play.Wait(1);
+    }
+
+    // A long press on a piece: its touch starts the hold, and the hold completes.
+    static void Hold(Play play, FurnitureItem item)
+    {
+        ItemPlacement.Instance.EditTouchStarted(item);
+        play.Tap("ItemPlacement.EditTouchComplete");
+        play.Wait(1);
+    }
+
+    // The room that the player taps while the room selector is open.
+    static void PickRoom(Play play, string room)
+    {
+        play.Wait(1);
+        Play.Find<RoomSelectorPanel>().SelectedRoom = HouseController.Instance.GetRoom(room);
+        play.Tap("RoomSelectorPanel.OnConfirm");
+        play.Wait(1);
+    }
+
+    static (int, int) Counts() => (ItemManager.Instance.GetItemOwnedCount(ItemManager.Instance.ShopItems[0]), ItemManager.Instance.GetItemPlacedCount(ItemManager.Instance.ShopItems[0]));
 
     static KittyButton Renovate() => (KittyButton)typeof(RenovatePanel).GetField("renovateButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<RenovatePanel>());
 }
