@@ -1,7 +1,9 @@
 // The economy, the house and its furniture: coins and gems, XP and levels, furniture bought, placed and edited, renovation and hardware.
 using System.Globalization;
+using System.Linq;
 using TorvaRa;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Game.Tests.Game;
@@ -228,6 +230,26 @@ public class EconomyTests
         Assert.Single(HouseController.Instance.GetRoom("R02").RoomFurniture.LoadedItems);
         Assert.Equal((1, 1), Counts());
         Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
+    }
+
+    [Fact]
+    public void APieceStandingOnAnotherLocksBuyAndDoneUntilItIsMovedClear()
+    {
+        using var play = Home();
+        play.Tap("PlayerCurrency.AddCoins 250 Soft Store Pile");
+        BuySofa(play);
+        play.Tap("HUDPanel.ShowStorePanel");
+        Object.FindObjectsOfType<StoreFurnitureCell>().First(cell => cell.Item.ItemId == "00002a").OnCellSelected();
+        play.Tap("StorePanel.MainButtonPressed");
+        play.Wait(1);
+        var hud = PanelManager.Instance.GetPanel<HUDPanel>();
+        Assert.False(hud.FurniturePurchasePopup.BuyButton.Interactable);
+        Assert.False(hud.FurnitureConfirmButtonButton.Interactable);
+
+        ItemPlacement.Instance.CurrentlySelectedFurniture.Item.transform.position += new Vector3(2f, 0f, 0f);
+        play.Wait(1);
+        Assert.True(hud.FurniturePurchasePopup.BuyButton.Interactable);
+        Assert.True(hud.FurnitureConfirmButtonButton.Interactable);
     }
 
     // Home with the panels that greet the player closed, as the player closes them.
