@@ -1,4 +1,5 @@
-// The Home scene's reward panels as their prefabs hold them: the wheel and its slots, the daily cells, the card cells.
+// The Home scene's reward parts as their prefabs hold them: the wheel and its slots, the daily cells, the card cells,
+// the keepsakes, the chest cells, the cat collection and the inventory's cards.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
@@ -24,19 +25,6 @@ namespace Host
             Set(reveal, "cells", RewardsSlots(reveal.transform, 3).Select(t => t.gameObject.AddComponent<KittyCardCell>()).ToArray());
         }
 
-        // The yard's trees, apart enough that each can hold a reward.
-        static void BuildHomeRewardsYard()
-        {
-            var yard = sleeping.Select(g => g.GetComponent<TreeRewardsManager>()).First(m => m != null);
-            var trees = (Transform)RewardsField(yard, "externalTreesParent");
-            for (int i = 0; i < 5; i++)
-            {
-                var tree = new GameObject("Tree_Fancy" + i).AddComponent<TreeReward>();
-                tree.transform.SetParent(trees, false);
-                tree.transform.position = new Vector3(i * 5f, 0f, 20f);
-            }
-        }
-
         // The living room's keepsake in its suitcase, and the keepsakes panel's scrolling list.
         static void BuildHomeRewardsKeepsakes()
         {
@@ -51,7 +39,7 @@ namespace Host
             Set(keepsakes, "scrollParent", RewardsSlots(RewardsSlots(scroll.transform, 1)[0], 1)[0]);
         }
 
-        // Each chest cell of the map's popup knows its slot; the bonus slots are products of the store.
+        // Each chest cell of the map's popup knows its slot.
         static void BuildHomeRewardsChests()
         {
             var chests = Get<ChestRewardsPopup>(RewardsPanel<MapPanel>(), "chestRewardsPopup");
@@ -65,9 +53,34 @@ namespace Host
                 buttons.Add(new GameObject(((HUDPanel.Buttons)i).ToString()).AddComponent<KittyButton>());
                 buttons[i].transform.SetParent(hud.transform, false);
             }
-            var purchases = Scene<PurchaseManager>();
-            Set(purchases, "chestSlot1", Resources.Load<IAPItem>("IAP/chestSlot1"));
-            Set(purchases, "chestSlot2", Resources.Load<IAPItem>("IAP/chestSlot2"));
+        }
+
+        // The cat collection panel's one category, its cats as cells, its rarity tabs, its card that animates on assigning.
+        static void BuildHomeRewardsCards()
+        {
+            var collection = RewardsPanel<InventoryCatCollectionPanel>();
+            AssetsOf(collection.gameObject);
+            var cats = ScriptableObject.CreateInstance<InventoryPanelCatCollectionContainer>();
+            Set(cats, "cellPrefab", Prefab<InventoryCatCollectionCell>("CatCollectionCell").gameObject);
+            Get<System.Collections.Generic.List<InventoryShopPanelCategoryContainer>>(collection, "containers").Add(cats);
+            Get<System.Collections.Generic.List<InventoryShopPanelCategoryButton>>(collection, "categoryButtons").Add(Prefab<InventoryShopPanelCategoryButton>("Cats"));
+            Set(collection, "subCategoryButtonPrefab", Prefab<InventoryShopPanelSubCategoryButton>("Tab").gameObject);
+            Get<Transform>(collection, "cardPanel").gameObject.AddComponent<Animator>();
+            var preview = new GameObject("Preview").AddComponent<InventoryCatCollectionPreviewCell>();
+            preview.transform.SetParent(collection.transform, false);
+            Set(collection, "panelPreviewCell", preview);
+            AssetsOf(RewardsPanel<KittyCardsPanel>().gameObject);
+
+            // The inventory's cards tab (Constants.InventoryCategory.Cards), one cell a card.
+            var inventory = RewardsPanel<InventoryPanel>();
+            Get<WatchVideoCamera>(inventory, "watchAdButton").gameObject.AddComponent<KittyButton>();
+            var cards = ScriptableObject.CreateInstance<InventoryPanelCardsContainer>();
+            Set(cards, "cellPrefab", Prefab<InventoryCardCell>("CardCell").gameObject);
+            var tabs = Get<System.Collections.Generic.List<InventoryShopPanelCategoryContainer>>(inventory, "containers");
+            var tabButtons = Get<System.Collections.Generic.List<InventoryShopPanelCategoryButton>>(inventory, "categoryButtons");
+            while (tabs.Count <= Constants.InventoryCategory.Cards) tabs.Add(null);
+            while (tabButtons.Count <= Constants.InventoryCategory.Cards) tabButtons.Add(Prefab<InventoryShopPanelCategoryButton>("Tab" + tabButtons.Count));
+            tabs[Constants.InventoryCategory.Cards] = cards;
         }
 
         static T RewardsPanel<T>() where T : Panel

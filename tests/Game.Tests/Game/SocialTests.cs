@@ -50,6 +50,7 @@ public class SocialTests
 
         Assert.False(DebugButton().activeSelf);
         MKUserData.SetBool("MKNet_Debug", true);
+        play.Tap("SettingsPanel.Hide");
         play.Tap("HUDPanel.ShowSettingsPanel");
         Assert.True(DebugButton().activeSelf);
         play.Tap("SettingsPanel.OnDebugPressed");
@@ -138,6 +139,39 @@ public class SocialTests
             Assert.Equal(keepLocal ? 1 : 0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
             Assert.Equal(keepLocal, MKUserData.GetInt("PlayerCurrency_Coins") != 999);
         }
+    }
+
+    [Fact]
+    public void TheBackButtonOnHomeAsksToCloseAndCloseQuitsTheApp()
+    {
+        using var play = Play.Home();
+        Assert.IsType<SpecialCatPanel>(PanelManager.Instance.GetActivePanel());
+        UnityEngine.Input.SimulateKeyDown(UnityEngine.KeyCode.Escape);
+        play.Wait(0.1f);
+        Assert.Null(Play.Find<CloseAppPanel>());
+        Assert.Null(PanelManager.Instance.GetActivePanel());
+        UnityEngine.Input.SimulateKeyDown(UnityEngine.KeyCode.Escape);
+        play.Wait(0.1f);
+        Assert.NotNull(Play.Find<CloseAppPanel>());
+        play.Tap("CloseAppPanel.CloseApp");
+        Assert.True(UnityEngine.Application.IsQuitting);
+    }
+
+    [Fact]
+    public void TheAdventuresLeaderboardShowsTheEventAndTheGameCentreSignInFails()
+    {
+        using var play = Play.Home();
+        play.Tap("HUDPanel.ShowKittyAdventuresPanel");
+        var panel = Play.Find<KittyAdventuresPanel>();
+        Assert.NotNull(panel);
+        Assert.Equal("Spring Adventure", Text(panel, "eventTitle"));
+        Assert.StartsWith("Event ends in: ", Text(panel, "eventEnds"));
+        var rows = (UnityEngine.Transform)typeof(KittyAdventuresPanel).GetField("contentParent", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel);
+        Assert.Equal(4, rows.GetComponentsInChildren<LeaderboardCell>().Length);
+
+        play.Tap("SocialManager.ConfigureGameCenter");
+        Assert.True(play.Logged("Authentication failed"));
+        Assert.False(SocialManager.Instance.HasAuthenticated);
     }
 
     static string Text(object owner, string field) =>
