@@ -54,6 +54,30 @@ public class StoreTests
         Assert.IsType<StorePanelChestsContainer>(store.CurrentInventoryCategoryContainer);
     }
 
+    // The lamp giveaway quest asks for a lamp the player lacks: its find button opens the store on the lamp.
+    [Fact]
+    public void AQuestsFindButtonOpensTheStoreWithItsFurnitureSelected()
+    {
+        using var play = Home();
+        play.Wait(6);
+        play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
+        Play.Find<QuestPopupPanel>().GetQuestCell(0).OnSelect();
+        play.Wait(0.5f);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(6);
+        Assert.IsType<FurnitureGiveawayQuestFactory.FurnitureGiveawayQuest>(KittyQuestManager.Instance.Quests.GetQuest(2));
+        Play.Find<QuestPopupPanel>().GetQuestCell(2).OnSelect();
+        play.Wait(0.5f);
+        play.Tap("QuestDetailsPopup.OnFindFurniture");
+        play.Wait(1);
+        Assert.True(Play.Find<StorePanel>().isActiveAndEnabled);
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
+        play.Tap("PlayerCurrency.AddCoins 150 Soft Store Pile");
+        play.Tap("StorePanel.MainButtonPressed");
+        play.Wait(1);
+        Assert.Equal("00002a", ItemPlacement.Instance.CurrentlySelectedFurniture.Item.Data.ItemId);
+    }
+
     [Fact]
     public void NoAdIsServedFromTheStartAServedOnePaysFreeCurrencyOrHurriesAVisit()
     {
