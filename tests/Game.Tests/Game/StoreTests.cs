@@ -126,6 +126,48 @@ public class StoreTests
         });
     }
 
+    // Kola is offered from level 3 once the Tipple offer is over, at the next start: the banner opens its panel.
+    [Fact]
+    public void AfterTippleTheKolaBannerAtLevelThreeOpensItsOfferWhichGivesKolaWhenPaid()
+    {
+        string folder;
+        using (var play = Home())
+        {
+            folder = play.Folder;
+            Paid(() =>
+            {
+                play.Tap("SpecialCatPanel.OnBuy");
+                play.Wait(1);
+            });
+            play.Tap("RoomSelectorPanel.OnCancel");
+            foreach (int xp in new[] { 100, 200 })
+            {
+                play.Tap($"PlayerLevel.AddXP {xp} QuestReward false");
+                play.Wait(1);
+                play.Tap("LevelUpPanel.Hide");
+                play.Wait(1);
+            }
+            Assert.Equal(3, PlayerLevel.Instance.Level.Value);
+        }
+        using var again = new Play(folder);
+        again.Wait(2);
+        again.Tap("SplashScreenLoader.PlayButtonPressed");
+        again.Wait(3);
+        again.Tap("SpecialDealBanner.OnSelect");
+        again.Wait(1);
+        again.Tap("SpecialCatPanel.OnBuy");
+        again.Wait(1);
+        Assert.False(PlayerKitties.Instance.ContainsKittyId("LE005"));
+        Paid(() =>
+        {
+            again.Tap("SpecialCatPanel.OnBuy");
+            again.Wait(1);
+            again.Tap("RoomSelectorPanel.OnCancel");
+        });
+        Assert.True(PlayerKitties.Instance.ContainsKittyId("LE005"));
+        Assert.False(Play.Find<SpecialDealBanner>());
+    }
+
     [Fact]
     public void ARestoreOnANewInstallGivesBackWhatTheStoreAccountOwns()
     {
