@@ -21,6 +21,9 @@ namespace Host
             {
                 Set(button, "playButton", button.GetComponent<KittyButton>() ?? button.gameObject.AddComponent<KittyButton>());
             }
+            // The album cell's badge on a cat that can be bought shows its multiplier.
+            var badge = Get<RewardsBadge>(Get<CollectionCell>(panels.GetComponentInChildren<CollectionPanel>(true), "collectionCellPrefab"), "rewardsBadge");
+            Set(badge, "multiplierText", Child(badge.transform, typeof(TMPro.TextMeshProUGUI)).GetComponent<TMPro.TextMeshProUGUI>());
             // The store's tabs in order (Resources/Store/<tab>.json), each with the prefab of its cells.
             foreach (Type cell in new[] { typeof(StoreFurnitureCell), typeof(StoreHatCell), typeof(StoreTreatsCell), typeof(StoreChestsCell) })
             {

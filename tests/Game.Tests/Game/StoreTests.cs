@@ -1,5 +1,6 @@
 // The store: currency packs, special offers, restore and ads, as the player reaches them from Home.
 using System;
+using System.Linq;
 using System.Reflection;
 using Game.Tests.Networking;
 using TorvaRa;
@@ -166,6 +167,32 @@ public class StoreTests
         });
         Assert.True(PlayerKitties.Instance.ContainsKittyId("LE005"));
         Assert.False(Play.Find<SpecialDealBanner>());
+    }
+
+    // Tipple, not yet in the collection, is bought from the album's rare tab: while its offer runs, the offer's pack.
+    [Fact]
+    public void TippleIsBoughtFromTheAlbumAsItsOfferWhenPaid()
+    {
+        using var play = Home();
+        int coins = PlayerCurrency.Instance.Coins;
+        play.Tap("SpecialCatPanel.Hide");
+        play.Tap("HUDPanel.ShowCatCollectionPanel");
+        play.Tap("MyStuffPanel.OnAlbumSelected");
+        play.Wait(0.5f);
+        var album = Play.Find<CollectionPanel>();
+        album.TabButtonSelected(UnityEngine.Object.FindObjectsOfType<CollectionTabButton>().First(tab => tab.Rarity == KittyController.Rarity.Rare));
+        UnityEngine.Object.FindObjectsOfType<CollectionCell>().First(cell => cell.Attributes.catId == "R0011").OnSelection();
+        play.Tap("CollectionPanel.OnAction");
+        play.Wait(1);
+        Assert.False(PlayerKitties.Instance.ContainsKittyId("R0011"));
+        Paid(() =>
+        {
+            play.Tap("CollectionPanel.OnAction");
+            play.Wait(1);
+            play.Tap("RoomSelectorPanel.OnCancel");
+        });
+        Assert.True(PlayerKitties.Instance.ContainsKittyId("R0011"));
+        Assert.Equal(coins + PlayerDataManager.Instance.IAP.BagOfCoins, (int)PlayerCurrency.Instance.Coins);
     }
 
     [Fact]
