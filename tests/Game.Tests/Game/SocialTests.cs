@@ -50,6 +50,7 @@ public class SocialTests
 
         Assert.False(DebugButton().activeSelf);
         MKUserData.SetBool("MKNet_Debug", true);
+        play.Tap("SettingsPanel.Hide");
         play.Tap("HUDPanel.ShowSettingsPanel");
         Assert.True(DebugButton().activeSelf);
         play.Tap("SettingsPanel.OnDebugPressed");
