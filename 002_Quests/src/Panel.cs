@@ -21,8 +21,6 @@ public class Panel : MonoBehaviour
 
     private bool hiding;
     private Action hideAction;
-    // A show asked for from within the panel's own OnShow (the map asks the HUD, which shows the map) is that same show.
-    private bool inShow;
 
     protected virtual void Awake()
     {
@@ -31,11 +29,6 @@ public class Panel : MonoBehaviour
 
     public void Show()
     {
-        if (inShow)
-        {
-            return;
-        }
-
         hiding = false;
         gameObject.SetActive(true);
 
@@ -56,15 +49,7 @@ public class Panel : MonoBehaviour
             manager.PanelShown(this);
         }
 
-        inShow = true;
-        try
-        {
-            OnShow();
-        }
-        finally
-        {
-            inShow = false;
-        }
+        OnShow();
     }
 
     public virtual void Hide()
