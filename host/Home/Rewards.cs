@@ -45,14 +45,6 @@ namespace Host
             var chests = Get<ChestRewardsPopup>(RewardsPanel<MapPanel>(), "chestRewardsPopup");
             var cells = Get<System.Collections.Generic.List<ChestCell>>(chests, "cells");
             for (int i = 0; i < cells.Count; i++) Set(cells[i], "index", i);
-            // The HUD's primary buttons (HUDPanel.Buttons), which the map reads on showing.
-            var hud = RewardsPanel<HUDPanel>();
-            var buttons = Get<System.Collections.Generic.List<KittyButton>>(hud, "buttons");
-            for (int i = buttons.Count; i < 4; i++)
-            {
-                buttons.Add(new GameObject(((HUDPanel.Buttons)i).ToString()).AddComponent<KittyButton>());
-                buttons[i].transform.SetParent(hud.transform, false);
-            }
         }
 
         // The cat collection panel's one category, its cats as cells, its rarity tabs, its card that animates on assigning.
