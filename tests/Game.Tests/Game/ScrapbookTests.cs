@@ -24,6 +24,11 @@ public class ScrapbookTests
         play.Tap("CharacterMessagePanel.OnConfirm");
         play.Wait(1);
         OpenDetails(play, 1);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(5);
+        ItemManager.Instance.SetItemOwned(ItemManager.Instance.ShopItems.First(x => x.ItemId == "00002a"));   // the lamp that the next stage asks for
+        Assert.False(ScrapbookController.Instance.GetCollectableWithID("Welcome").Unlocked);
+        OpenDetails(play, 1);
         play.Tap("QuestDetailsPopup.OnTitlePressed");
         play.Wait(1);
         play.Tap("StoryOverviewPanel.OnActionButtonPressed");
