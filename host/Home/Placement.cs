@@ -16,8 +16,7 @@ namespace Host
             Label(hud.FurniturePurchasePopup.BuyButton);
 
             var guide = Prefab<ItemPlacementGuide>("PlacementGuide");
-            var canvas = guide.FurniturePlacementCanvas;
-            Set(canvas, "itemPlacementGuide", guide);
+            Set(guide.FurniturePlacementCanvas, "itemPlacementGuide", guide);
             Set(Scene<ItemPlacement>(), "placementGuidePrefab", guide.gameObject);
 
             var inventory = Scene<PanelManager>().GetComponentInChildren<InventoryPanel>(true);
@@ -36,8 +35,9 @@ namespace Host
             // The grids that the store's and the inventory's cells are laid out in.
             foreach (CellResizer resizer in Scene<PanelManager>().GetComponentsInChildren<CellResizer>(true))
             {
+                if (Get<GridLayoutGroup>(resizer, "gridLayoutGroup")) continue;
                 Set(resizer, "contentRect", resizer.transform);
-                if (!Get<GridLayoutGroup>(resizer, "gridLayoutGroup")) Set(resizer, "gridLayoutGroup", resizer.gameObject.AddComponent<GridLayoutGroup>());
+                Set(resizer, "gridLayoutGroup", resizer.gameObject.AddComponent<GridLayoutGroup>());
             }
         }
 

@@ -174,7 +174,7 @@ public class EconomyTests
 
         Hold(play, sofa);
         play.Tap("FurniturePlacementCanvas.RotatePressed");
-        sofa.transform.position = at;
+        sofa.transform.position = at; // a drag, which the stand-in's input cannot make
         play.Tap("HUDPanel.ConfirmFurniturePressed");
         play.Wait(1);
         Assert.Equal(ItemPlacement.EditModes.None, ItemPlacement.Instance.CurrentEditMode);
@@ -198,7 +198,7 @@ public class EconomyTests
         Hold(play, HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems[0]);
         play.Tap("FurniturePlacementCanvas.ReturnToInventoryPressed");
         play.Wait(1);
-        MasterCamera.Instance.ReturnToPan();
+        MasterCamera.Instance.ReturnToPan(); // a pinch out of the room
 
         play.Tap("HUDPanel.ShowInventoryPanel");
         play.Tap("InventoryPanel.MainButtonPressed");
@@ -246,7 +246,7 @@ public class EconomyTests
         Assert.False(hud.FurniturePurchasePopup.BuyButton.Interactable);
         Assert.False(hud.FurnitureConfirmButtonButton.Interactable);
 
-        ItemPlacement.Instance.CurrentlySelectedFurniture.Item.transform.position += new Vector3(2f, 0f, 0f);
+        ItemPlacement.Instance.CurrentlySelectedFurniture.Item.transform.position += new Vector3(2f, 0f, 0f); // a drag
         play.Wait(1);
         Assert.True(hud.FurniturePurchasePopup.BuyButton.Interactable);
         Assert.True(hud.FurnitureConfirmButtonButton.Interactable);
