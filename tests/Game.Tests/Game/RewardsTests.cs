@@ -1,4 +1,4 @@
-// Rewards from the start: the lucky spin, the daily reward, passive coins, chests and cards, the yard trees.
+// Rewards from the start: the lucky spin, the daily reward, passive coins, chests and cards, the yard trees, keepsakes, each reward kind.
 using System;
 using Game.Tests.Networking;
 using System.Reflection;
@@ -14,7 +14,7 @@ public class RewardsTests
     public void TheFirstSpinIsFreeItsPrizeIsGrantedTheNextCostsGemsAndWithoutThemItIsRefused()
     {
         using var play = Play.Home();
-        PanelManager.Instance.ShowPanel(typeof(LuckySpinPanel), false);
+        play.Tap("SlidingDrawer.OnLuckySpin");
         var currency = PlayerCurrency.Instance;
         int coins = currency.Coins, gems = currency.Gems;
 
@@ -46,7 +46,7 @@ public class RewardsTests
         using (var play = Play.Home())
         {
             folder = play.Folder;
-            PanelManager.Instance.ShowPanel(typeof(LuckySpinPanel), false);
+            play.Tap("SlidingDrawer.OnLuckySpin");
             play.Tap("LuckySpinPanel.OnSpin");
             play.Wait(5);
             play.Tap("LuckySpinPanel.OnCollectRewards");
@@ -67,7 +67,7 @@ public class RewardsTests
             again.Wait(2);
             again.Tap("SplashScreenLoader.PlayButtonPressed");
             again.Wait(3);
-            PanelManager.Instance.ShowPanel(typeof(LuckySpinPanel), false);
+            again.Tap("SlidingDrawer.OnLuckySpin");
             Assert.Equal(0, (int)LuckySpinManager.Instance.SpinCount);
         }
     }
@@ -126,13 +126,13 @@ public class RewardsTests
     public void AnOpenedChestAddsItsCardsAndTheCardsPanelListsThem()
     {
         using var play = Play.Home();
-        PanelManager.Instance.GetPanel<CardRevealPanel>().ShowWithChestType(KittyChestsManager.KittyChestType.Medium);
+        play.Tap("HUDPanel.ShowCardRevealPanel");
         play.Tap("CardRevealPanel.OnReveal");
         Assert.Null(Play.Find<CardRevealPanel>());
-        Assert.Equal(2, KittyCardManager.Instance.GetCardList(KittyCardManager.KittyCardSort.None, KittyCard.Owned).Count);
+        Assert.Equal(3, KittyCardManager.Instance.GetCardList(KittyCardManager.KittyCardSort.None, KittyCard.Owned).Count);
 
-        PanelManager.Instance.ShowPanel(typeof(KittyCardsPanel));
-        Assert.Equal(2, Field<System.Collections.Generic.List<KittyCardCell>>(Play.Find<KittyCardsPanel>(), "cells").Count);
+        play.Tap("HUDPanel.ShowCardsPanel");
+        Assert.Equal(3, Field<System.Collections.Generic.List<KittyCardCell>>(Play.Find<KittyCardsPanel>(), "cells").Count);
     }
 
     [Fact]
@@ -185,7 +185,37 @@ public class RewardsTests
     }
 
     [Fact]
-    public void TheLivingRoomsSuitcaseOpensItsKeepsakeIsKeptAndListedWithTheOthers()
+    public void ACardChosenForAssigningListsOnlyTheCatsWithItsTraitAndOnlyThenIsItAssigned()
+    {
+        using var play = Play.Home();
+        play.Tap("HUDPanel.ShowCardRevealPanel");
+        play.Tap("CardRevealPanel.OnReveal");
+        var assign = PanelManager.Instance.GetPanel<InventoryCatCollectionPanel>();
+        var card = Field<UnityEngine.Transform>(assign, "cardPanel").GetComponent<UnityEngine.Animator>();
+
+        ChooseCard(play, "Tuna");
+        Assert.Equal("Tuna", Play.Find<InventoryCatCollectionPanel>().SelectedKittyCard?.name);
+        Assert.Null(assign.SelectedKitty);
+        play.Tap("InventoryCatCollectionPanel.OnAssign");
+        Assert.False(card.GetBool("Animate"));
+
+        play.Tap("InventoryCatCollectionPanel.OnBackPressed");
+        ChooseCard(play, "Playful");
+        Assert.Equal("R0004", assign.SelectedKitty?.catId);
+        play.Tap("InventoryCatCollectionPanel.OnAssign");
+        Assert.True(card.GetBool("Animate"));
+    }
+
+    // The inventory opened from the HUD on its cards, and a tap on the card of that trait.
+    static void ChooseCard(Play play, string trait)
+    {
+        play.Tap("HUDPanel.ShowInventoryPanel");
+        Array.Find(UnityEngine.Object.FindObjectsOfType<InventoryCardCell>(), c => Field<KittyCard>(c, "kittyCard").name == trait).OnCellSelected();
+        play.Wait(0.1f);
+    }
+
+    [Fact]
+    public void TheRenovatedLivingRoomsSuitcaseOpensItsKeepsakeIsKeptListedAndNotOfferedAgain()
     {
         using var play = Play.Home();
         Assert.Null(Play.Find<Suitcase>());
@@ -205,6 +235,13 @@ public class RewardsTests
         play.Tap("HUDPanel.ShowCatCollectionPanel");
         play.Tap("MyStuffPanel.OnKeepsakesSelected");
         Assert.Equal(4, UnityEngine.Object.FindObjectsOfType<CollectableCell>().Length);
+        Assert.Null(Play.Find<CollectableInfoPanel>());
+        play.Tap("CollectableCell.OnSelection");
+        Assert.NotNull(Play.Find<CollectableInfoPanel>());
+
+        using var again = Resume(play.Folder);
+        Assert.True(HouseController.Instance.IsRoomRenovated("R01"));
+        Assert.Null(Play.Find<Suitcase>());
     }
 
     [Fact]
