@@ -193,7 +193,7 @@ public class EconomyTests
     public void ASofaInStorageIsPlacedFromTheInventoryInTheRoomPickedForFree()
     {
         using var play = Home();
-        play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+        play.Tap("PlayerCurrency.AddCoins 200 Soft Store Pile");
         BuySofa(play);
         Hold(play, HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems[0]);
         play.Tap("FurniturePlacementCanvas.ReturnToInventoryPressed");
@@ -208,7 +208,7 @@ public class EconomyTests
         play.Wait(1);
         Assert.Single(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems);
         Assert.Equal((1, 1), Counts());
-        Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
+        Assert.Equal(100, PlayerCurrency.Instance.Coins.Value);
     }
 
     [Fact]
@@ -216,7 +216,7 @@ public class EconomyTests
     {
         using var play = RenovationOfTheBedroom();
         HardwareManager.Instance.AddHardware(HardwareManager.Instance.GetHardwareItem("Hammer"), 2);
-        play.Tap("PlayerCurrency.AddCoins 150 Soft Store Pile");
+        play.Tap("PlayerCurrency.AddCoins 250 Soft Store Pile");
         play.Tap("RenovatePanel.RenovateButtomPressed");
         play.Wait(1);
         BuySofa(play);
@@ -229,7 +229,7 @@ public class EconomyTests
         Assert.Empty(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems);
         Assert.Single(HouseController.Instance.GetRoom("R02").RoomFurniture.LoadedItems);
         Assert.Equal((1, 1), Counts());
-        Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
+        Assert.Equal(100, PlayerCurrency.Instance.Coins.Value);
     }
 
     [Fact]
