@@ -47,7 +47,7 @@ namespace UnityEngine
             if (typeof(ScriptableObject).IsAssignableFrom(systemTypeInstance) && File.Exists(file))
             {
                 // As an asset names its script: a field that holds a base class gets the asset's own class.
-                Type script = systemTypeInstance.IsAbstract ? ScriptOf(File.ReadAllText(file), systemTypeInstance) : systemTypeInstance;
+                Type script = ScriptOf(File.ReadAllText(file), systemTypeInstance);
                 ScriptableObject so = ScriptableObject.Create(script, true);
                 JsonConvert.PopulateObject(File.ReadAllText(file), so, UnityContractResolver.Settings);
                 so.name = Path.GetFileName(path);
@@ -77,6 +77,7 @@ namespace UnityEngine
         static Type ScriptOf(string json, Type baseType)
         {
             string script = (string)Newtonsoft.Json.Linq.JObject.Parse(json)["m_Script"];
+            if (script == null) return baseType;
             return baseType.Assembly.GetType(script) ?? AppDomain.CurrentDomain.GetAssemblies().Select(a => a.GetType(script)).First(t => t != null);
         }
 

@@ -131,6 +131,8 @@ public class ExplorationTests
     public void WhenItsTimeIsUpTheCatComesHomeAndDoneGrantsItsRewards()
     {
         using var play = Exploring();
+        // The period's common cats already found: the rewards are the trip's own, a found cat is the cats' job.
+        ExplorationManager.Instance.commonCatsFound.Value = 3;
         PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
         play.Tap("MapPanel.CloseMap");
         play.Wait(2);
@@ -178,6 +180,53 @@ public class ExplorationTests
         play.Wait(1);
         Assert.Empty(ExplorationManager.Instance.ExploringCats);
         Assert.NotNull(Play.Find<ExplorationPanel>());
+    }
+
+    [Fact]
+    public void TheMapsLocationsOpenByLevelAndAnIslandOnlyOnceItsChestSlotIsBought()
+    {
+        using var play = House();
+        play.Tap("HUDPanel.ShowMapPanel");
+        Assert.Contains("Park", LocationInventory.Instance.GetItems());
+        Assert.DoesNotContain("Beach", LocationInventory.Instance.GetItems());
+        Zoom(play, "Beach");
+        Assert.False(((KittyButton)typeof(MapZoomedView).GetField("visitButton", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(MapManager.Instance.ZoomedLocation)).gameObject.activeSelf);
+        play.Tap("MapZoomedView.ClosePanel");
+        play.Wait(1);
+
+        Island(play, "Treasure Trail");
+        Assert.False(MapManager.Instance.ZoomedLocation.gameObject.activeSelf);
+        var cells = (System.Collections.Generic.List<ChestCell>)typeof(ChestRewardsPopup).GetField("cells", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(typeof(MapPanel).GetField("chestRewardsPopup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<MapPanel>()));
+        try
+        {
+            UnityEngine.Purchasing.StandardPurchasingModule.TestStorePays = true;
+            Net.Server.ReceiptsValid = true;
+            cells[3].OnSelect();
+            play.Wait(2);
+        }
+        finally
+        {
+            UnityEngine.Purchasing.StandardPurchasingModule.TestStorePays = false;
+            Net.Server.ReceiptsValid = false;
+        }
+        Island(play, "Treasure Trail");
+        Assert.Equal("Treasure Trail", MapManager.Instance.ZoomedLocation.CurrentLocation.LocationItem.Id);
+        Assert.True(LocationManager.Instance.IsLocationLocked(LocationManager.Instance.GetLocationWithName("Mount Meow")));
+
+        play.Tap("MapPanel.CloseMap");
+        play.Tap("PlayerLevel.AddXP 100 QuestReward false");
+        play.Wait(1);
+        play.Tap("LevelUpPanel.Hide");
+        play.Wait(1);
+        play.Tap("HUDPanel.ShowMapPanel");
+        Assert.Contains("Beach", LocationInventory.Instance.GetItems());
+    }
+
+    // A tap on an island of the map.
+    static void Island(Play play, string island)
+    {
+        MapManager.Instance.GetMapLocationFromLocationItem(LocationManager.Instance.GetLocationWithName(island)).IslandTapped();
+        play.Wait(1);
     }
 
     // Home as the tutorial leaves it: the greeting panels closed and the first room renovated, the cats in it.
