@@ -31,6 +31,15 @@ namespace Host
             Set(manager, "zoomedLocation", view);
             Set(map, "zoomedView", zoomed.transform);
 
+            // The event's findables, listed over the map.
+            var findables = new GameObject("FindableItemsPanel");
+            findables.SetActive(false);
+            findables.transform.SetParent(map.transform, false);
+            var list = findables.AddComponent<FindableItemsPanel>();
+            AssetsOf(findables);
+            Get<MapFindableCell>(list, "mapFindableCellPrefab").gameObject.AddComponent<Image>();
+            Set(map, "findableItemsPanel", list);
+
             // The HUD's primary buttons, in the order of HUDPanel.Buttons.
             var hud = Scene<PanelManager>().GetComponentInChildren<HUDPanel>(true);
             var buttons = Get<List<KittyButton>>(hud, "buttons");

@@ -222,6 +222,30 @@ public class ExplorationTests
         Assert.Contains("Beach", LocationInventory.Instance.GetItems());
     }
 
+    [Fact]
+    public void TheEventsFindablesAreListedOverTheMapAndOneLeadsToTheLocationWhereItIsFound()
+    {
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            ServerDates(2, -1, 1);
+            using var play = House();
+            play.Tap("HUDPanel.ShowMapPanel");
+            FindableItemsPanel findables = Play.Find<MapPanel>().FindableItemsPanel;
+            findables.gameObject.SetActive(true);
+            var cell = Assert.Single(findables.FurnitureContainer.GetComponentsInChildren<MapFindableCell>());
+            Assert.Empty(findables.RareCatsContainer.GetComponentsInChildren<MapFindableCell>());
+            cell.OnSelect();
+            play.Wait(1);
+            Assert.Equal("Park", MapManager.Instance.ZoomedLocation.CurrentLocation.LocationItem.Id);
+            Assert.False(findables.gameObject.activeSelf);
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
+    }
+
     // A tap on an island of the map.
     static void Island(Play play, string island)
     {
