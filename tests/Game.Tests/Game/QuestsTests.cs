@@ -1,5 +1,6 @@
 // The quests, played from the start: the first FTU quest starts in the quick slot, completes on its trigger, is claimed and kept over a restart;
-// then the factories fill the slots, hardware is donated and a quest is skipped with gems.
+// then the factories fill the slots, hardware is donated, a story chain is run and claimed, and a quest is skipped with gems.
+using System.Linq;
 using Xunit;
 
 namespace Game.Tests.Game;
@@ -47,8 +48,7 @@ public class QuestsTests
         var quest = Assert.IsType<HardwareRequestQuestFactory.HardwareRequestQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
         Assert.Equal("Hammer", quest.HardwareName);
         Assert.Equal("Rachel Goodall", quest.QuestGiver.identifier);
-        Assert.IsType<CurrencyRequestQuestFactory.CurrencyRequestQuest>(KittyQuestManager.Instance.Quests.GetQuest(1));
-        Assert.Null(KittyQuestManager.Instance.Quests.GetQuest(2));
+        Assert.IsType<FurnitureGiveawayQuestFactory.FurnitureGiveawayQuest>(KittyQuestManager.Instance.Quests.GetQuest(2));
     }
 
     [Fact]
@@ -84,6 +84,55 @@ public class QuestsTests
         play.Tap("CharacterMessagePanel.OnConfirm");
         Assert.True(KittyQuestManager.Instance.Quests.GetQuest(0).IsComplete);
         Assert.Equal(1, HardwareManager.Instance.GetHardwareCount(hammer));
+    }
+
+    [Fact]
+    public void FurnitureIsDonatedToTheDailyGiveawayAndRefusedWhenNoneIsOwned()
+    {
+        using var play = Requested();
+        ShopItem lamp = ItemManager.Instance.ShopItems.First(x => x.ItemId == "00002a");
+        Assert.Equal(0, ItemManager.Instance.GetItemOwnedCount(lamp));
+        OpenDetails(play, 2);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(1);
+        Assert.NotNull(Play.Find<MessagePanel>());
+        play.Tap("MessagePanel.OnConfirm");
+        play.Wait(1);
+        Assert.False(KittyQuestManager.Instance.Quests.GetQuest(2).IsComplete);
+
+        ItemManager.Instance.SetItemOwned(lamp);
+        OpenDetails(play, 2);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(1);
+        play.Tap("MessagePanel.OnConfirm");
+        play.Wait(1);
+        Assert.True(KittyQuestManager.Instance.Quests.GetQuest(2).IsComplete);
+        Assert.Equal(0, ItemManager.Instance.GetItemOwnedCount(lamp));
+    }
+
+    [Fact]
+    public void StoryChainStageIsDonatedThenTheChainIsClaimedForItsReward()
+    {
+        using var play = Requested();
+        var quest = Assert.IsType<CurrencyRequestQuestFactory.CurrencyRequestQuest>(KittyQuestManager.Instance.Quests.GetQuest(1));
+        Assert.Equal("StoryCoins", quest.QuestTitle);
+        Assert.True(StoryChainController.Instance.StoryChainActive);
+        int coins = PlayerCurrency.Instance.Coins.Value, gems = PlayerCurrency.Instance.Gems.Value;
+        OpenDetails(play, 1);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(1);
+        play.Tap("CharacterMessagePanel.OnConfirm");
+        play.Wait(1);
+        Assert.Equal(coins - 10, PlayerCurrency.Instance.Coins.Value);
+
+        OpenDetails(play, 1);
+        play.Tap("QuestDetailsPopup.OnTitlePressed");
+        play.Wait(1);
+        play.Tap("StoryOverviewPanel.OnActionButtonPressed");
+        play.Wait(3);
+        Assert.False(StoryChainController.Instance.StoryChainActive);
+        Assert.Equal(gems + 10, PlayerCurrency.Instance.Gems.Value);
+        Assert.True(play.Logged("story_complete"));
     }
 
     [Fact]
