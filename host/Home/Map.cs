@@ -50,10 +50,9 @@ namespace Host
                 buttons.Add(button);
             }
 
-            // The menu over a cat draws on a canvas and plays its closing.
+            // The menu over a cat plays its closing.
             var menu = Get<CatMenu>(Get<GameObject>(Scene<KittyGenerator>(), "kittyPrefab").GetComponent<KittyController>(), "catMenuPrefab");
-            if (!menu.GetComponentInChildren<Canvas>(true)) new GameObject("Canvas").AddComponent<Canvas>().transform.SetParent(menu.transform, false);
-            menu.gameObject.AddComponent<Animator>();
+            if (!menu.GetComponent<Animator>()) menu.gameObject.AddComponent<Animator>();
 
             // The cat list scrolls: a scroll rect over a viewport over the cells.
             var select = Scene<PanelManager>().GetComponentInChildren<CatSelectionPanel>(true);

@@ -131,8 +131,6 @@ public class ExplorationTests
     public void WhenItsTimeIsUpTheCatComesHomeAndDoneGrantsItsRewards()
     {
         using var play = Exploring();
-        // The period's common cats already found: the rewards are the trip's own, a found cat is the cats' job.
-        ExplorationManager.Instance.commonCatsFound.Value = 3;
         PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
         play.Tap("MapPanel.CloseMap");
         play.Wait(2);
