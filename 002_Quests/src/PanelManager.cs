@@ -80,6 +80,12 @@ public class PanelManager : Singleton<PanelManager>
         Panel panel = GetPanel(type);
         Panel previous = GetActivePanel();
 
+        // The active panel is not shown again (the map's OnShow asks the HUD to show the map).
+        if (panel != null && panel == previous)
+        {
+            return;
+        }
+
         if (hidePrevious && previous != null && previous != panel)
         {
             previous.Hide();
