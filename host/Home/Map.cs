@@ -31,6 +31,15 @@ namespace Host
             Set(manager, "zoomedLocation", view);
             Set(map, "zoomedView", zoomed.transform);
 
+            // The event's findables, listed over the map.
+            var findables = new GameObject("FindableItemsPanel");
+            findables.SetActive(false);
+            findables.transform.SetParent(map.transform, false);
+            var list = findables.AddComponent<FindableItemsPanel>();
+            AssetsOf(findables);
+            Get<MapFindableCell>(list, "mapFindableCellPrefab").gameObject.AddComponent<Image>();
+            Set(map, "findableItemsPanel", list);
+
             // The HUD's primary buttons, in the order of HUDPanel.Buttons.
             var hud = Scene<PanelManager>().GetComponentInChildren<HUDPanel>(true);
             var buttons = Get<List<KittyButton>>(hud, "buttons");
@@ -41,10 +50,9 @@ namespace Host
                 buttons.Add(button);
             }
 
-            // The menu over a cat draws on a canvas and plays its closing.
+            // The menu over a cat plays its closing.
             var menu = Get<CatMenu>(Get<GameObject>(Scene<KittyGenerator>(), "kittyPrefab").GetComponent<KittyController>(), "catMenuPrefab");
-            if (!menu.GetComponentInChildren<Canvas>(true)) new GameObject("Canvas").AddComponent<Canvas>().transform.SetParent(menu.transform, false);
-            menu.gameObject.AddComponent<Animator>();
+            if (!menu.GetComponent<Animator>()) menu.gameObject.AddComponent<Animator>();
 
             // The cat list scrolls: a scroll rect over a viewport over the cells.
             var select = Scene<PanelManager>().GetComponentInChildren<CatSelectionPanel>(true);
