@@ -1,5 +1,4 @@
-// The Home scene's exploration and special event objects, each with its scene data from Resources/<Name>.json.
-using System;
+// The Home scene's special event objects.
 using System.Linq;
 using UnityEngine;
 
@@ -9,15 +8,6 @@ namespace Host
     {
         static void BuildHomeExploration()
         {
-            // Those that the Home managers do not already hold.
-            foreach (Type type in new[] { typeof(PlayerLevel), typeof(StoryMomentManager), typeof(SpecialEventManager) })
-            {
-                if (sleeping.Any(g => g.GetComponent(type) != null)) continue;
-                var component = Add(type);
-                var data = Resources.Load<TextAsset>(type.Name);
-                if (data != null) JsonUtility.FromJsonOverwrite(data.text, component);
-            }
-
             // The event-ended panel's candy conversion.
             var ended = sleeping.Select(g => g.GetComponentInChildren<EventEndedPanel>(true)).First(p => p != null);
             var conversion = new GameObject("CandyConversion");
