@@ -243,6 +243,55 @@ public class CatsTests
         Assert.All(HouseController.Instance.GetRoom("R01").RoomKitties.KittiesInRoom, k => Assert.True(k.Attributes.HasTreat));
     }
 
+    [Fact]
+    public void ACatMovedFromItsMenuGoesToThePickedRoomAndACancelledMovePutsItBack()
+    {
+        using var play = LivingRoom();
+        RenovateTheBedroom(play);
+        Move(play, "R0004");
+        play.Tap("RoomSelectorPanel.OnCancel");
+        play.Wait(1);
+        Assert.NotNull(InRoom("R01", "R0004"));
+        Assert.Contains(Saved(), k => k.catId == "R0004" && k.placed && k.roomNumber == "R01");
+
+        Move(play, "R0004");
+        Assert.Null(HouseController.Instance.FindCatInRooms("R0004"));
+        Assert.Contains(Saved(), k => k.catId == "R0004" && !k.placed);
+        PickRoom(play, "R02");
+        Assert.NotNull(InRoom("R02", "R0004"));
+        Assert.Null(InRoom("R01", "R0004"));
+        Assert.Contains(Saved(), k => k.catId == "R0004" && k.placed && k.roomNumber == "R02");
+    }
+
+    // The cat's menu, its move button, and yes to the question.
+    static void Move(Play play, string catId)
+    {
+        var kitty = HouseController.Instance.FindCatInRooms(catId).GetComponent<KittyController>();
+        MasterCamera.Instance.EnterKittyCam(kitty);
+        kitty.ShowCatMenu();
+        play.Wait(0.1f);
+        play.Tap("CatMenu.OnSwapSelected");
+        play.Tap("CharacterMessagePanel.OnConfirm");
+        play.Wait(1);
+        Assert.True(Play.Find<RoomSelectorPanel>().isActiveAndEnabled);
+    }
+
+    // Level two unlocks the bedroom; its renovation takes two hammers and a hundred coins (fifty of them the level's reward).
+    static void RenovateTheBedroom(Play play)
+    {
+        play.Tap("PlayerLevel.AddXP 100 QuestReward false");
+        play.Wait(1);
+        play.Tap("LevelUpPanel.Hide");
+        play.Wait(1);
+        HouseController.Instance.GetRoom("R02").LockedRoomTapped();
+        play.Wait(1);
+        HardwareManager.Instance.AddHardware(HardwareManager.Instance.GetHardwareItem("Hammer"), 2);
+        play.Tap("PlayerCurrency.AddCoins 50 Soft Store Pile");
+        play.Tap("RenovatePanel.RenovateButtomPressed");
+        play.Wait(1);
+        Assert.True(HouseController.Instance.IsRoomRenovated("R02"));
+    }
+
     // Home with the greeting closed and the living room renovated, as the player renovates it at level one (for free).
     static Play LivingRoom()
     {
