@@ -75,10 +75,11 @@ public class RoomCountPopup : MonoBehaviour
 
         AdditionalCatsPanel panel = Singleton<PanelManager>.Instance.GetPanel<AdditionalCatsPanel>();
 
-        // Runs after the expand panel confirms: close every panel that might hold the visiting
-        // cat, then move it in.
+        // Runs after the expand panel confirms: move the visiting cat in, then close every panel
+        // that might hold it (the profile drops a cat still visiting when it hides).
         panel.Configure(room, () =>
         {
+            AddCatToHouse(Singleton<PanelManager>.Instance.GetPanel<RoomSelectorPanel>().SelectedKitty);
             Singleton<PanelManager>.Instance.HidePanel(typeof(ProfilePanel));
             Singleton<PanelManager>.Instance.HidePanel(typeof(CollectionPanel));
 
@@ -96,8 +97,6 @@ public class RoomCountPopup : MonoBehaviour
             }
 
             Singleton<PanelManager>.Instance.HidePanel(typeof(LuckySpinPanel));
-
-            AddCatToHouse(Singleton<PanelManager>.Instance.GetPanel<RoomSelectorPanel>().SelectedKitty);            
         });
     }
     #endregion

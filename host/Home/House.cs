@@ -75,6 +75,7 @@ namespace Host
                 Set(room, "roomSize", new Vector2(10f, 10f));
                 Set(room, "keepsake", null);
                 Set(room, "renovateInfoPrefab", badge);
+                AssetsOf(go);
                 Get<RoomSelectionOverlay>(room, "roomSelectionOverlay").gameObject.AddComponent<MeshRenderer>();
                 room.RoomInfoPanel.gameObject.AddComponent<Canvas>();
                 room.RoomInfoPanel.gameObject.SetActive(false);

@@ -263,6 +263,39 @@ public class CatsTests
         Assert.Contains(Saved(), k => k.catId == "R0004" && k.placed && k.roomNumber == "R02");
     }
 
+    [Fact]
+    public void AFullRoomGetsAnExtraCatSlotForGemsThatTheVisitorMovesInto()
+    {
+        using var play = Visitor();
+        play.Tap("PlayerCurrency.AddCoins 20 Soft Store Pile");
+        Profile(play, HouseController.Instance.GetVisitingCats().Single());
+        play.Tap("ProfilePanel.OnAddToHome");
+        PickRoom(play, "R01");
+        play.Tap("NamePanel.OnCancel");
+        RoomManager living = HouseController.Instance.GetRoom("R01");
+        Assert.True(living.IsFullRoom);
+        RenovateTheBedroom(play);
+        play.Tap("SlidingDrawer.OnHurry");
+        play.Wait(1);
+        play.Tap("VisitingPanel.OnGo");
+        play.Wait(1);
+        CustomKittyAttributes second = HouseController.Instance.GetVisitingCats().Single();
+        Assert.NotNull(InRoom("R02", second.catId));
+        Profile(play, second);
+        play.Tap("ProfilePanel.OnAddToHome");
+        play.Wait(0.5f);
+        int coins = PlayerCurrency.Instance.Coins.Value;
+        int gems = PlayerCurrency.Instance.Gems.Value;
+        living.GetComponentInChildren<RoomCountPopup>().OnExpand();
+        play.Tap("AdditionalCatsPanel.OnAddCatSlot");
+        Assert.Equal(gems - PlayerDataManager.Instance.AdditionalCats.FirstCatCost, PlayerCurrency.Instance.Gems.Value);
+        Assert.Equal(1, living.RoomKitties.AdditionalNumberOfCats.Value);
+        play.Wait(1);
+        Assert.NotNull(InRoom("R01", second.catId));
+        Assert.Contains(Saved(), k => k.catId == second.catId && k.owned && k.placed && k.roomNumber == "R01");
+        Assert.Equal(coins - 10, PlayerCurrency.Instance.Coins.Value);
+    }
+
     // The cat's menu, its move button, and yes to the question.
     static void Move(Play play, string catId)
     {
