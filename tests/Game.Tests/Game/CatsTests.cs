@@ -325,6 +325,30 @@ public class CatsTests
         Assert.True(HouseController.Instance.IsRoomRenovated("R02"));
     }
 
+    [Fact]
+    public void AnOwnedCatLeftOutOfTheHouseIsPlacedAgainFromTheAlbumAtHalfTheCost()
+    {
+        using var play = Visitor();
+        CustomKittyAttributes cat = HouseController.Instance.GetVisitingCats().Single();
+        play.Tap("PlayerCurrency.AddCoins 20 Soft Store Pile");
+        Profile(play, cat);
+        play.Tap("ProfilePanel.OnAddToHome");
+        PickRoom(play, "R01");
+        play.Tap("NamePanel.OnCancel");
+        Move(play, cat.catId);
+        play.Tap("RoomSelectorPanel.OnCollection");
+        play.Wait(1);
+        Assert.Contains(Saved(), k => k.catId == cat.catId && k.owned && !k.placed);
+        play.Tap("HUDPanel.ShowCatCollectionPanel");
+        play.Tap("MyStuffPanel.OnAlbumSelected");
+        play.Wait(0.5f);
+        play.Tap("CollectionPanel.OnAction");
+        PickRoom(play, "R01");
+        Assert.Equal(5, PlayerCurrency.Instance.Coins.Value);
+        Assert.NotNull(InRoom("R01", cat.catId));
+        Assert.Contains(Saved(), k => k.catId == cat.catId && k.placed);
+    }
+
     // Home with the greeting closed and the living room renovated, as the player renovates it at level one (for free).
     static Play LivingRoom()
     {
