@@ -144,6 +144,19 @@ public class CatsTests
     }
 
     [Fact]
+    public void AVisitorLetGoFromItsProfileLeavesTheHouseAndTheCollection()
+    {
+        using var play = Visitor();
+        CustomKittyAttributes visitor = HouseController.Instance.GetVisitingCats().Single();
+        Profile(play, visitor);
+        play.Tap("ProfilePanel.ClosePressed");
+        play.Wait(1);
+        Assert.True(play.Logged("Lost cat for good"));
+        Assert.Null(HouseController.Instance.FindCatInRooms(visitor.catId));
+        Assert.Null(PlayerKitties.Instance.GetKitty(visitor.catId));
+    }
+
+    [Fact]
     public void AVisitorTakenHomeIsRefusedWithoutTheCoinsAndRefundedOnlyWhenTheRoomHasNoSpace()
     {
         using var play = Visitor();
