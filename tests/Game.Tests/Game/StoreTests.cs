@@ -3,6 +3,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 using Game.Tests.Networking;
+using Newtonsoft.Json.Linq;
 using TorvaRa;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -213,6 +214,55 @@ public class StoreTests
         });
         Assert.True(PlayerKitties.Instance.ContainsKittyId("R0011"));
         Assert.Equal(PlayerDataManager.Instance.IAP.BagOfCoins, (int)PlayerCurrency.Instance.Coins);
+    }
+
+    // During Halloween, once its story has begun, the next start shows the event's banner: it opens the event pack, which gives Nosfurratu, the coffin's notice and the pack's coins and gems once.
+    [Fact]
+    public void TheEventBannerOpensTheEventPackGrantedOnceWhenPaid()
+    {
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            Net.Server.ConfigFile["version"] = 2;
+            Net.Server.ConfigFile["config"]["Halloween_EventStartDate"] = DateTime.UtcNow.AddDays(-1).ToString("o");
+            Net.Server.ConfigFile["config"]["Halloween_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
+            string folder;
+            using (var play = Home())
+            {
+                folder = play.Folder;
+                HouseController.Instance.StateMachine.ChangeState(new SpecialEventState());
+                play.Wait(1);
+            }
+            using var again = new Play(folder);
+            again.Wait(2);
+            again.Tap("SplashScreenLoader.PlayButtonPressed");
+            again.Wait(3);
+            again.Tap("EventCatPanel.Hide");
+            again.Tap("SpecialCatPanel.Hide");
+            again.Tap("EventDealBanner.OnSelect");
+            again.Wait(1);
+            Assert.True(Play.Find<EventCatPanel>().isActiveAndEnabled);
+            int coins = PlayerCurrency.Instance.Coins, gems = PlayerCurrency.Instance.Gems;
+            again.Tap("EventCatPanel.OnBuy");
+            again.Wait(1);
+            Assert.False(PlayerKitties.Instance.ContainsKittyId("P0001"));
+            Paid(() =>
+            {
+                again.Tap("EventCatPanel.OnBuy");
+                again.Wait(1);
+                Assert.True(PlayerKitties.Instance.ContainsKittyId("P0001"));
+                Assert.False(Play.Find<EventDealBanner>());
+                again.Tap("HUDPanel.ShowSettingsPanel");
+                again.Tap("SettingsPanel.OnRestorePurchases");
+                again.Wait(1);
+            });
+            Assert.Equal(coins + PlayerDataManager.Instance.IAP.StackOfCoins, (int)PlayerCurrency.Instance.Coins);
+            Assert.Equal(gems + PlayerDataManager.Instance.IAP.PileOfGems, (int)PlayerCurrency.Instance.Gems);
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
     }
 
     // A new install against a new store account: the store stand-in forgets what was bought.
