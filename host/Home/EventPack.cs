@@ -24,6 +24,8 @@ namespace Host
             Set(offer, "badgePrefab", Child(panel.transform, typeof(EventCatPanelPackageDisplayer)).GetComponent<EventCatPanelPackageDisplayer>());
             Set(panel, "specialOfferItems", new List<EventCatPanel.SpecialOfferPackageConfigurer> { offer });
             var banner = panels.GetComponentInChildren<HUDPanel>(true).EventDealBanner;
+            // The banner stands hidden in the scene until an event's offer shows it.
+            banner.gameObject.SetActive(false);
             var bannerOffer = new EventDealBanner.SpecialOfferPackageConfigurer();
             Set(bannerOffer, "specialOfferPackage", pack);
             Set(bannerOffer, "badgePrefab", Child(banner.transform, typeof(EventDealBannerItemsBadge)).GetComponent<EventDealBannerItemsBadge>());

@@ -223,9 +223,7 @@ public class StoreTests
         var saved = (JObject)Net.Server.ConfigFile.DeepClone();
         try
         {
-            Net.Server.ConfigFile["version"] = 2;
-            Net.Server.ConfigFile["config"]["Halloween_EventStartDate"] = DateTime.UtcNow.AddDays(-1).ToString("o");
-            Net.Server.ConfigFile["config"]["Halloween_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
+            Halloween();
             string folder;
             using (var play = Home())
             {
@@ -263,6 +261,55 @@ public class StoreTests
         {
             Net.Server.ConfigFile = saved;
         }
+    }
+
+    // Once the event pack is bought, the next start during the event offers it no more.
+    [Fact]
+    public void ABoughtEventPackIsNotOfferedAgain()
+    {
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            Halloween();
+            string folder;
+            using (var play = Home())
+            {
+                folder = play.Folder;
+                HouseController.Instance.StateMachine.ChangeState(new SpecialEventState());
+                play.Wait(1);
+            }
+            using (var play = new Play(folder))
+            {
+                play.Wait(2);
+                play.Tap("SplashScreenLoader.PlayButtonPressed");
+                play.Wait(3);
+                play.Tap("EventDealBanner.OnSelect");
+                Paid(() =>
+                {
+                    play.Tap("EventCatPanel.OnBuy");
+                    play.Wait(1);
+                });
+            }
+            using var again = new Play(folder);
+            again.Wait(2);
+            again.Tap("SplashScreenLoader.PlayButtonPressed");
+            again.Wait(3);
+            Assert.True(PlayerKitties.Instance.ContainsKittyId("P0001"));
+            Assert.False(Play.Find<EventDealBanner>());
+            Assert.False(Play.Find<EventCatPanel>());
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
+    }
+
+    // Halloween runs by the server's dates, from yesterday to tomorrow.
+    static void Halloween()
+    {
+        Net.Server.ConfigFile["version"] = 2;
+        Net.Server.ConfigFile["config"]["Halloween_EventStartDate"] = DateTime.UtcNow.AddDays(-1).ToString("o");
+        Net.Server.ConfigFile["config"]["Halloween_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
     }
 
     // A new install against a new store account: the store stand-in forgets what was bought.
