@@ -174,6 +174,50 @@ public class SocialTests
         Assert.False(SocialManager.Instance.HasAuthenticated);
     }
 
+    [Fact]
+    public void ClosingTheLevelUpPanelAtLevelSevenAsksForARatingAndSureOpensTheStoreOnce()
+    {
+        using var play = Play.Home();
+        LevelUp(play);
+        Assert.Equal(2, PlayerLevel.Instance.Level.Value);
+        Assert.Null(Play.Find<RateUsPanel>());
+        while (PlayerLevel.Instance.Level.Value < 7) LevelUp(play);
+        Assert.True(Play.Find<RateUsPanel>().isActiveAndEnabled);
+
+        play.Tap("RateUsPanel.OnSurePressed");
+        Assert.True(play.Logged("OpenURL: market://"));
+        Assert.True(MKPlayerPrefs.GetBool("RateApp_Complete"));
+        LevelUp(play);
+        Assert.Equal(8, PlayerLevel.Instance.Level.Value);
+        Assert.Null(Play.Find<RateUsPanel>());
+    }
+
+    [Fact]
+    public void LaterLeavesTheRatingToAskAgainAtTheNextRatingLevel()
+    {
+        using var play = Play.Home();
+        while (PlayerLevel.Instance.Level.Value < 7) LevelUp(play);
+        play.Tap("RateUsPanel.OnLaterPressed");
+        Assert.Null(Play.Find<RateUsPanel>());
+        Assert.False(MKPlayerPrefs.GetBool("RateApp_Complete"));
+        LevelUp(play);
+        Assert.True(Play.Find<RateUsPanel>().isActiveAndEnabled);
+    }
+
+    // The offers that a closed level-up panel brings are closed, then the XP of the next level is added and its panel closed.
+    static void LevelUp(Play play)
+    {
+        for (Panel panel; (panel = PanelManager.Instance.GetActivePanel()) != null;)
+        {
+            play.Tap(panel.GetType().Name + ".Hide");
+            play.Wait(1);
+        }
+        play.Tap("PlayerLevel.AddXP " + PlayerLevel.Instance.PointsForNextLevel + " QuestReward false");
+        play.Wait(1);
+        play.Tap("LevelUpPanel.Hide");
+        play.Wait(1);
+    }
+
     static string Text(object owner, string field) =>
         ((TMPro.TextMeshProUGUI)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner)).text;
 
