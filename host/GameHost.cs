@@ -21,7 +21,7 @@ namespace Host
         // The scene singletons of Home, in the order that their objects stand in the scene.
         static readonly string[] HomeManagers =
         {
-            "PlayerDataManager", "PlayerManager", "PlayerInventory", "PlayerSession", "DebugMenu", "MasterCamera",
+            "PlayerDataManager", "PlayerManager", "PlayerInventory", "PlayerSession", "MasterCamera",
             "AppsFlyerController", "FacebookManager", "SocialManager", "PurchaseManager", "Notifications", "LockdownManager",
             "KittyManager", "KittyGenerator", "KittySpawner", "CatLevelManager", "ItemManager", "HatManager", "HardwareManager",
             "TreatsManager", "LuresManager", "CandyManager", "ExplorationManager",
@@ -46,6 +46,7 @@ namespace Host
             SceneManager.RegisterScene(1, "Home", BuildHome);
             SceneManager.RegisterScene(2, "FriendHouse", BuildFriendHouse);
             SceneManager.RegisterScene(3, "ToyHome", BuildHome);
+            SceneManager.RegisterScene(4, "DeleteAllData", BuildDeleteAllData);
             SceneManager.LoadScene(0);
             Wait(FrameTime);
         }

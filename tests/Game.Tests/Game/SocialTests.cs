@@ -204,6 +204,28 @@ public class SocialTests
         Assert.True(Play.Find<RateUsPanel>().isActiveAndEnabled);
     }
 
+    [Fact]
+    public void ResetDataInTheDebugMenuDeletesAllDataThroughItsSceneAndTheNextHomeStartsAfresh()
+    {
+        using var play = Play.Home();
+        int coins = PlayerCurrency.Instance.Coins.Value;
+        LevelUp(play);
+        MKUserData.SetBool("MKNet_Debug", true);
+        play.Tap("HUDPanel.ShowSettingsPanel");
+        play.Tap("SettingsPanel.OnDebugPressed");
+        play.Tap("DebugMenu.Press Reset");
+        play.Wait(1);
+        Assert.Equal("Splash", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.False(MKPlayerPrefs.HasKey("PlayerManager_Level"));
+
+        play.Wait(2);
+        play.Tap("GDPRPanel.Accept");
+        play.Wait(2);
+        play.Tap("SplashScreenLoader.PlayButtonPressed");
+        play.Wait(3);
+        Assert.Equal((1, coins), (PlayerLevel.Instance.Level.Value, PlayerCurrency.Instance.Coins.Value));
+    }
+
     // The offers that a closed level-up panel brings are closed, then the XP of the next level is added and its panel closed.
     static void LevelUp(Play play)
     {
