@@ -231,7 +231,10 @@ public class ExplorationTests
             play.Tap("HUDPanel.ShowMapPanel");
             FindableItemsPanel findables = Play.Find<MapPanel>().FindableItemsPanel;
             findables.gameObject.SetActive(true);
-            var cell = Assert.Single(findables.FurnitureContainer.GetComponentsInChildren<MapFindableCell>());
+            // The park's sofa, then the lamp that candy buys.
+            var cells = findables.FurnitureContainer.GetComponentsInChildren<MapFindableCell>();
+            Assert.Equal(2, cells.Length);
+            var cell = cells[0];
             Assert.Empty(findables.RareCatsContainer.GetComponentsInChildren<MapFindableCell>());
             cell.OnSelect();
             play.Wait(1);
@@ -242,6 +245,55 @@ public class ExplorationTests
         {
             Net.Server.ConfigFile = saved;
         }
+    }
+
+    [Fact]
+    public void AnEventItemIsBoughtWithCandy()
+    {
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            ServerDates(2, -1, 1);
+            using var play = House();
+            ShopItem lamp = CandyStore(play, 60);
+            play.Tap("CandyStorePanel.MainButtonPressed");
+            play.Wait(1);
+            Assert.Equal(10, CandyManager.Instance.CandyAmount.Value);
+            Assert.True(ItemManager.Instance.GetItemOwned(lamp));
+            Assert.Equal(1, CandyManager.Instance.ItemsBoughtCount);
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
+    }
+
+    [Fact]
+    public void AnEventItemDearerThanTheCandyHeldIsRefused()
+    {
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            ServerDates(2, -1, 1);
+            using var play = House();
+            CandyStore(play, 40);
+            Assert.False(PanelManager.Instance.GetPanel<CandyStorePanel>().MainButton.Interactable);
+            Assert.Equal(40, CandyManager.Instance.CandyAmount.Value);
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
+    }
+
+    // The candy store opened on the event's lamp (50 candy) with the candy given.
+    static ShopItem CandyStore(Play play, int candy)
+    {
+        CandyManager.Instance.CandyAmount.Value = candy;
+        var lamp = (ShopItem)Halloween.GetRewardsOfType(PlayerReward.Reward.Furniture).OfType<SpecialEventReward>().Single(r => r.CandyAmount == 50).RewardItem;
+        PanelManager.Instance.GetPanel<CandyStorePanel>().ShowWithSelectedItem(lamp);
+        play.Wait(1);
+        return lamp;
     }
 
     // A tap on an island of the map.
