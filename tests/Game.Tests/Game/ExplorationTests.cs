@@ -286,11 +286,40 @@ public class ExplorationTests
         }
     }
 
+    [Fact]
+    public void AtChristmasTheGiftBoxFillsWithTheItemsBoughtAndDoneGrantsItsRewards()
+    {
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            Net.Server.ConfigFile["version"] = 2;
+            Net.Server.ConfigFile["config"]["Christmas_EventStartDate"] = DateTime.UtcNow.AddDays(-1).ToString("o");
+            Net.Server.ConfigFile["config"]["Christmas_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
+            using var play = House();
+            Assert.Equal("Christmas", SpecialEventManager.Instance.GetCurrentEvent().name);
+            // Two items bought before this one: the lamp fills the small box (three), which the store shows on opening.
+            CandyManager.Instance.ItemsBoughtCount = 2;
+            CandyStore(play, 60);
+            play.Tap("CandyStorePanel.MainButtonPressed");
+            play.Wait(1);
+            PanelManager.Instance.GetPanel<CandyStorePanel>().Show();
+            play.Wait(2);
+            Assert.NotNull(Play.Find<GiftBoxRewardsPanel>());
+            play.Tap("GiftBoxRewardsPanel.OnDone");
+            play.Wait(1);
+            Assert.Equal(100, PlayerCurrency.Instance.Coins.Value);
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
+    }
+
     // The candy store opened on the event's lamp (50 candy) with the candy given.
     static ShopItem CandyStore(Play play, int candy)
     {
         CandyManager.Instance.CandyAmount.Value = candy;
-        var lamp = (ShopItem)Halloween.GetRewardsOfType(PlayerReward.Reward.Furniture).OfType<SpecialEventReward>().Single(r => r.CandyAmount == 50).RewardItem;
+        var lamp = (ShopItem)SpecialEventManager.Instance.GetCurrentEvent().GetRewardsOfType(PlayerReward.Reward.Furniture).OfType<SpecialEventReward>().Single(r => r.CandyAmount == 50).RewardItem;
         PanelManager.Instance.GetPanel<CandyStorePanel>().ShowWithSelectedItem(lamp);
         play.Wait(1);
         return lamp;
