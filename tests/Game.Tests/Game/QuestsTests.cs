@@ -167,6 +167,53 @@ public class QuestsTests
         Assert.True(play.Logged("quest_skipped"));
     }
 
+    [Fact]
+    public void TheLevelSixMomentPlaysItsLinesInTurnOnceAndStaysDoneAfterARestart()
+    {
+        string folder;
+        using (var play = Quests())
+        {
+            for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
+            {
+                play.Tap(PanelManager.Instance.GetActivePanel().GetType().Name + ".Hide");
+                play.Wait(1);
+            }
+            foreach (int xp in new[] { 100, 200, 300, 400, 500 })
+            {
+                play.Tap($"PlayerLevel.AddXP {xp} QuestReward false");
+                play.Wait(1);
+                play.Tap("LevelUpPanel.Hide");
+                play.Wait(1);
+            }
+            Assert.Equal(6, PlayerLevel.Instance.Level.Value);
+            Assert.True(play.Logged("Playing story moment Level6"));
+            Assert.Equal("Level6/WellDone", Line());
+            play.Tap("DialoguePanel.CloseDialogue");
+            Assert.Equal("Level6/Explore", Line());
+            play.Tap("DialoguePanel.CloseDialogue");
+            play.Wait(1);
+            Assert.Null(Play.Find<DialoguePanel>());
+            folder = play.Folder;
+        }
+        using var again = new Play(folder);
+        again.Wait(2);
+        again.Tap("SplashScreenLoader.PlayButtonPressed");
+        again.Wait(8);
+        Assert.Equal(6, PlayerLevel.Instance.Level.Value);
+        again.Tap("LevelUpPanel.Show");
+        again.Wait(1);
+        again.Tap("LevelUpPanel.Hide");
+        again.Wait(1);
+        Assert.Null(Play.Find<DialoguePanel>());
+        Assert.False(again.Logged("Playing story moment"));
+    }
+
+    static string Line()
+    {
+        var text = (TMPro.TextMeshProUGUI)typeof(DialoguePanel).GetField("dialogueText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<DialoguePanel>());
+        return text.text;
+    }
+
     // Home, with the first quest started and its details auto-shown and hidden again.
     static Play Quests()
     {
