@@ -1,5 +1,6 @@
 // The quests, played from the start: the first FTU quest starts in the quick slot, completes on its trigger, is claimed and kept over a restart;
-// then the factories fill the three slots (no more), hardware and furniture are donated, a story chain is run and claimed, and a quest is skipped with gems.
+// then the factories fill the three slots (no more), hardware and furniture are donated, a story chain is run and claimed, and a quest is skipped with gems;
+// the level-six story moment is read line by line and stays done over a restart, and the XP lock holds back a level.
 using System.Linq;
 using Xunit;
 
@@ -206,6 +207,21 @@ public class QuestsTests
         again.Wait(1);
         Assert.Null(Play.Find<DialoguePanel>());
         Assert.False(again.Logged("Playing story moment"));
+    }
+
+    [Fact]
+    public void WhileXPIsLockedNoLevelIsGained()
+    {
+        using var play = Quests();
+        LockdownManager.Instance.LockXP = true;
+        play.Tap("PlayerLevel.AddXP 500 QuestReward false");
+        play.Wait(1);
+        Assert.Equal(1, PlayerLevel.Instance.Level.Value);
+        Assert.Equal(99, PlayerLevel.Instance.XP.Value);
+
+        LockdownManager.Instance.LockXP = false;
+        play.Tap("PlayerLevel.AddXP 1 QuestReward false");
+        Assert.Equal(2, PlayerLevel.Instance.Level.Value);
     }
 
     static string Line()
