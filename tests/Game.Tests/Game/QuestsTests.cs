@@ -174,18 +174,7 @@ public class QuestsTests
         string folder;
         using (var play = Quests())
         {
-            for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
-            {
-                play.Tap(PanelManager.Instance.GetActivePanel().GetType().Name + ".Hide");
-                play.Wait(1);
-            }
-            foreach (int xp in new[] { 100, 200, 300, 400, 500 })
-            {
-                play.Tap($"PlayerLevel.AddXP {xp} QuestReward false");
-                play.Wait(1);
-                play.Tap("LevelUpPanel.Hide");
-                play.Wait(1);
-            }
+            LevelUp(play, 100, 200, 300, 400, 500);
             Assert.Equal(6, PlayerLevel.Instance.Level.Value);
             Assert.True(play.Logged("Playing story moment Level6"));
             Assert.Equal("Level6/WellDone", Line());
@@ -222,6 +211,55 @@ public class QuestsTests
         LockdownManager.Instance.LockXP = false;
         play.Tap("PlayerLevel.AddXP 1 QuestReward false");
         Assert.Equal(2, PlayerLevel.Instance.Level.Value);
+    }
+
+    [Fact]
+    public void AMeetCatQuestAtLevelFourCompletesWhenAVisitorIsKept()
+    {
+        using var play = Quests();
+        play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
+        LevelUp(play, 100, 200, 300);
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(6);
+        var quest = Assert.IsType<MeetCatQuestFactory.MeetCatQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        Assert.False(quest.IsComplete);
+
+        HouseController.Instance.GetRoom("R01").LockedRoomTapped();
+        play.Wait(1);
+        play.Tap("RenovatePanel.RenovateButtomPressed");
+        play.Wait(1);
+        play.Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
+        play.Tap("SlidingDrawer.OnHurry");
+        play.Wait(1);
+        play.Tap("VisitingPanel.OnGo");
+        play.Wait(1);
+        var kitty = HouseController.Instance.FindCatInRooms(HouseController.Instance.GetVisitingCats().Single().catId).GetComponent<KittyController>();
+        MasterCamera.Instance.EnterKittyCam(kitty);
+        kitty.ShowCatMenu();
+        play.Wait(0.1f);
+        play.Tap("CatMenu.OnInfoSelected");
+        play.Wait(0.5f);
+        play.Tap("ProfilePanel.OnAddToCollection");
+        play.Wait(1);
+        Assert.True(quest.IsComplete);
+    }
+
+    // Level-ups from the given XP, each panel closed; any panel open first is closed.
+    static void LevelUp(Play play, params int[] xps)
+    {
+        for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
+        {
+            play.Tap(PanelManager.Instance.GetActivePanel().GetType().Name + ".Hide");
+            play.Wait(1);
+        }
+        foreach (int xp in xps)
+        {
+            play.Tap($"PlayerLevel.AddXP {xp} QuestReward false");
+            play.Wait(1);
+            play.Tap("LevelUpPanel.Hide");
+            play.Wait(1);
+        }
     }
 
     static string Line()
