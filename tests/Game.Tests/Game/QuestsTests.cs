@@ -1,6 +1,7 @@
 // The quests, played from the start: the first FTU quest starts in the quick slot, completes on its trigger, is claimed and kept over a restart;
 // then the factories fill the three slots (no more), hardware and furniture are donated, a story chain is run and claimed, and a quest is skipped with gems;
-// the level-six story moment is read line by line and stays done over a restart, and the XP lock holds back a level.
+// the level-six story moment is read line by line and stays done over a restart, the XP lock holds back a level;
+// from level four a meet-cat quest completes when a visitor is kept, and from level five a kept common cat is sent on the giveaway quest.
 using System.Linq;
 using Xunit;
 
@@ -225,6 +226,36 @@ public class QuestsTests
         var quest = Assert.IsType<MeetCatQuestFactory.MeetCatQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
         Assert.False(quest.IsComplete);
 
+        KeepAVisitor(play);
+        Assert.True(quest.IsComplete);
+    }
+
+    [Fact]
+    public void ACatIsSentOnTheGiveawayQuestFromTheCatSelection()
+    {
+        using var play = Quests();
+        play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
+        LevelUp(play, 100, 200, 300, 400);
+        KeepAVisitor(play);
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(6);
+        var quest = Assert.IsType<KittyGiveawayQuestFactory.KittyGiveawayQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.CatSelectForGiveaway");
+        play.Wait(1);
+        var cell = Assert.Single(Play.Find<CatSelectionPanel>().GetComponentsInChildren<CatSelectCell>());
+        play.Tap("CatSelectCell.OnSelectPressed");
+        play.Tap("CatSelectionPanel.OnSelectPressed");
+        play.Wait(1);
+        Assert.True(quest.IsComplete);
+        Assert.Contains(cell.Kitty, PlayerKitties.Instance.KittiesOnVisitingQuests);
+        Assert.DoesNotContain(cell.Kitty, PlayerKitties.Instance.CatCollection);
+    }
+
+    // The living room renovated, a visit hurried with gems, and the visitor kept in the collection from its profile.
+    static void KeepAVisitor(Play play)
+    {
         HouseController.Instance.GetRoom("R01").LockedRoomTapped();
         play.Wait(1);
         play.Tap("RenovatePanel.RenovateButtomPressed");
@@ -242,7 +273,6 @@ public class QuestsTests
         play.Wait(0.5f);
         play.Tap("ProfilePanel.OnAddToCollection");
         play.Wait(1);
-        Assert.True(quest.IsComplete);
     }
 
     // Level-ups from the given XP, each panel closed; any panel open first is closed.
