@@ -1,7 +1,8 @@
 // The quests, played from the start: the first FTU quest starts in the quick slot, completes on its trigger, is claimed and kept over a restart;
 // then the factories fill the three slots (no more), hardware and furniture are donated, a story chain is run and claimed, and a quest is skipped with gems;
 // the level-six story moment is read line by line and stays done over a restart, the XP lock holds back a level;
-// from level four a meet-cat quest completes when a visitor is kept, and from level five a kept common cat is sent on the giveaway quest.
+// from level four a meet-cat quest completes when a visitor is kept, from level five a kept common cat is sent on the giveaway quest,
+// and from level six a furniture quest completes when a cat plays on a piece the player places.
 using System.Linq;
 using Xunit;
 
@@ -251,6 +252,31 @@ public class QuestsTests
         Assert.True(quest.IsComplete);
         Assert.Contains(cell.Kitty, PlayerKitties.Instance.KittiesOnVisitingQuests);
         Assert.DoesNotContain(cell.Kitty, PlayerKitties.Instance.CatCollection);
+    }
+
+    [Fact]
+    public void AFurnitureQuestAtLevelSixCompletesWhenACatPlaysOnThePiecePlaced()
+    {
+        using var play = Quests();
+        play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
+        LevelUp(play, 100, 200, 300, 400, 500);
+        play.Tap("DialoguePanel.CloseDialogue");
+        play.Tap("DialoguePanel.CloseDialogue");
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(6);
+        var quest = Assert.IsType<FurnitureInteractionQuestFactory.FurnitureInteractionQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        Assert.False(quest.IsComplete);
+
+        play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
+        play.Tap("HUDPanel.ShowStorePanel");
+        play.Tap("StorePanel.MainButtonPressed");
+        play.Wait(1);
+        play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
+        play.Tap("HUDPanel.ConfirmFurniturePressed");
+        play.Wait(1);
+        Assert.True(quest.IsComplete);
     }
 
     // The living room renovated, a visit hurried with gems, and the visitor kept in the collection from its profile.
