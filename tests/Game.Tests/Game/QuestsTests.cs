@@ -1,6 +1,6 @@
 // The quests, played from the start: the first FTU quest starts in the quick slot, completes on its trigger, is claimed and kept over a restart;
 // then the factories fill the three slots (no more), hardware and furniture are donated, a story chain is run and claimed, and a quest is skipped with gems;
-// the level-six story moment is read line by line and stays done over a restart, the XP lock holds back a level;
+// the level-six story moment is read line by line (a failed purchase's line queued behind it) and stays done over a restart, the XP lock holds back a level;
 // from level four a meet-cat quest completes when a visitor is kept, from level five a kept common cat is sent on the giveaway quest,
 // and from level six a furniture quest completes when a cat plays on a piece the player places.
 using System.Linq;
@@ -180,8 +180,16 @@ public class QuestsTests
             Assert.Equal(6, PlayerLevel.Instance.Level.Value);
             Assert.True(play.Logged("Playing story moment Level6"));
             Assert.Equal("Level6/WellDone", Line());
+
+            // A pack tapped while the moment speaks fails unpaid: its line waits in the queue.
+            play.Tap("HUDPanel.ShowShopPanelCurrency 0");
+            play.Tap("ShopCurrencyPanel.GivePileOfCoins");
+            play.Wait(1);
+            Assert.Equal("Level6/WellDone", Line());
             play.Tap("DialoguePanel.CloseDialogue");
             Assert.Equal("Level6/Explore", Line());
+            play.Tap("DialoguePanel.CloseDialogue");
+            Assert.StartsWith("IAP/Common/Term/", Line());
             play.Tap("DialoguePanel.CloseDialogue");
             play.Wait(1);
             Assert.Null(Play.Find<DialoguePanel>());
