@@ -144,6 +144,19 @@ public class CatsTests
     }
 
     [Fact]
+    public void AVisitorLetGoFromItsProfileLeavesTheHouseAndTheCollection()
+    {
+        using var play = Visitor();
+        CustomKittyAttributes visitor = HouseController.Instance.GetVisitingCats().Single();
+        Profile(play, visitor);
+        play.Tap("ProfilePanel.ClosePressed");
+        play.Wait(1);
+        Assert.True(play.Logged("Lost cat for good"));
+        Assert.Null(HouseController.Instance.FindCatInRooms(visitor.catId));
+        Assert.Null(PlayerKitties.Instance.GetKitty(visitor.catId));
+    }
+
+    [Fact]
     public void AVisitorTakenHomeIsRefusedWithoutTheCoinsAndRefundedOnlyWhenTheRoomHasNoSpace()
     {
         using var play = Visitor();
@@ -241,6 +254,112 @@ public class CatsTests
         TreatsManager.Instance.GiveTreatsAll(stock, cookie);
         Assert.Equal(1, stock.amount);
         Assert.All(HouseController.Instance.GetRoom("R01").RoomKitties.KittiesInRoom, k => Assert.True(k.Attributes.HasTreat));
+    }
+
+    [Fact]
+    public void ACatMovedFromItsMenuGoesToThePickedRoomAndACancelledMovePutsItBack()
+    {
+        using var play = LivingRoom();
+        RenovateTheBedroom(play);
+        Move(play, "R0004");
+        play.Tap("RoomSelectorPanel.OnCancel");
+        play.Wait(1);
+        Assert.NotNull(InRoom("R01", "R0004"));
+        Assert.Contains(Saved(), k => k.catId == "R0004" && k.placed && k.roomNumber == "R01");
+
+        Move(play, "R0004");
+        Assert.Null(HouseController.Instance.FindCatInRooms("R0004"));
+        Assert.Contains(Saved(), k => k.catId == "R0004" && !k.placed);
+        PickRoom(play, "R02");
+        Assert.NotNull(InRoom("R02", "R0004"));
+        Assert.Null(InRoom("R01", "R0004"));
+        Assert.Contains(Saved(), k => k.catId == "R0004" && k.placed && k.roomNumber == "R02");
+    }
+
+    [Fact]
+    public void AFullRoomGetsAnExtraCatSlotForGemsThatTheVisitorMovesInto()
+    {
+        using var play = Visitor();
+        play.Tap("PlayerCurrency.AddCoins 20 Soft Store Pile");
+        Profile(play, HouseController.Instance.GetVisitingCats().Single());
+        play.Tap("ProfilePanel.OnAddToHome");
+        PickRoom(play, "R01");
+        play.Tap("NamePanel.OnCancel");
+        RoomManager living = HouseController.Instance.GetRoom("R01");
+        Assert.True(living.IsFullRoom);
+        RenovateTheBedroom(play);
+        play.Tap("SlidingDrawer.OnHurry");
+        play.Wait(1);
+        play.Tap("VisitingPanel.OnGo");
+        play.Wait(1);
+        CustomKittyAttributes second = HouseController.Instance.GetVisitingCats().Single();
+        Assert.NotNull(InRoom("R02", second.catId));
+        Profile(play, second);
+        play.Tap("ProfilePanel.OnAddToHome");
+        play.Wait(0.5f);
+        int coins = PlayerCurrency.Instance.Coins.Value;
+        int gems = PlayerCurrency.Instance.Gems.Value;
+        living.GetComponentInChildren<RoomCountPopup>().OnExpand();
+        play.Tap("AdditionalCatsPanel.OnAddCatSlot");
+        Assert.Equal(gems - PlayerDataManager.Instance.AdditionalCats.FirstCatCost, PlayerCurrency.Instance.Gems.Value);
+        Assert.Equal(1, living.RoomKitties.AdditionalNumberOfCats.Value);
+        play.Wait(1);
+        Assert.NotNull(InRoom("R01", second.catId));
+        Assert.Contains(Saved(), k => k.catId == second.catId && k.owned && k.placed && k.roomNumber == "R01");
+        Assert.Equal(coins - 10, PlayerCurrency.Instance.Coins.Value);
+    }
+
+    // The cat's menu, its move button, and yes to the question.
+    static void Move(Play play, string catId)
+    {
+        var kitty = HouseController.Instance.FindCatInRooms(catId).GetComponent<KittyController>();
+        MasterCamera.Instance.EnterKittyCam(kitty);
+        kitty.ShowCatMenu();
+        play.Wait(0.1f);
+        play.Tap("CatMenu.OnSwapSelected");
+        play.Tap("CharacterMessagePanel.OnConfirm");
+        play.Wait(1);
+        Assert.True(Play.Find<RoomSelectorPanel>().isActiveAndEnabled);
+    }
+
+    // Level two unlocks the bedroom; its renovation takes two hammers and a hundred coins (fifty of them the level's reward).
+    static void RenovateTheBedroom(Play play)
+    {
+        play.Tap("PlayerLevel.AddXP 100 QuestReward false");
+        play.Wait(1);
+        play.Tap("LevelUpPanel.Hide");
+        play.Wait(1);
+        HouseController.Instance.GetRoom("R02").LockedRoomTapped();
+        play.Wait(1);
+        HardwareManager.Instance.AddHardware(HardwareManager.Instance.GetHardwareItem("Hammer"), 2);
+        play.Tap("PlayerCurrency.AddCoins 50 Soft Store Pile");
+        play.Tap("RenovatePanel.RenovateButtomPressed");
+        play.Wait(1);
+        Assert.True(HouseController.Instance.IsRoomRenovated("R02"));
+    }
+
+    [Fact]
+    public void AnOwnedCatLeftOutOfTheHouseIsPlacedAgainFromTheAlbumAtHalfTheCost()
+    {
+        using var play = Visitor();
+        CustomKittyAttributes cat = HouseController.Instance.GetVisitingCats().Single();
+        play.Tap("PlayerCurrency.AddCoins 20 Soft Store Pile");
+        Profile(play, cat);
+        play.Tap("ProfilePanel.OnAddToHome");
+        PickRoom(play, "R01");
+        play.Tap("NamePanel.OnCancel");
+        Move(play, cat.catId);
+        play.Tap("RoomSelectorPanel.OnCollection");
+        play.Wait(1);
+        Assert.Contains(Saved(), k => k.catId == cat.catId && k.owned && !k.placed);
+        play.Tap("HUDPanel.ShowCatCollectionPanel");
+        play.Tap("MyStuffPanel.OnAlbumSelected");
+        play.Wait(0.5f);
+        play.Tap("CollectionPanel.OnAction");
+        PickRoom(play, "R01");
+        Assert.Equal(5, PlayerCurrency.Instance.Coins.Value);
+        Assert.NotNull(InRoom("R01", cat.catId));
+        Assert.Contains(Saved(), k => k.catId == cat.catId && k.placed);
     }
 
     // Home with the greeting closed and the living room renovated, as the player renovates it at level one (for free).

@@ -1,5 +1,6 @@
 // The store: currency packs, special offers, restore and ads, as the player reaches them from Home.
 using System;
+using System.Linq;
 using System.Reflection;
 using Game.Tests.Networking;
 using TorvaRa;
@@ -54,6 +55,30 @@ public class StoreTests
         Assert.IsType<StorePanelChestsContainer>(store.CurrentInventoryCategoryContainer);
     }
 
+    // The lamp giveaway quest asks for a lamp the player lacks: its find button opens the store on the lamp.
+    [Fact]
+    public void AQuestsFindButtonOpensTheStoreWithItsFurnitureSelected()
+    {
+        using var play = Home();
+        play.Wait(6);
+        play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
+        Play.Find<QuestPopupPanel>().GetQuestCell(0).OnSelect();
+        play.Wait(0.5f);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(6);
+        Assert.IsType<FurnitureGiveawayQuestFactory.FurnitureGiveawayQuest>(KittyQuestManager.Instance.Quests.GetQuest(2));
+        Play.Find<QuestPopupPanel>().GetQuestCell(2).OnSelect();
+        play.Wait(0.5f);
+        play.Tap("QuestDetailsPopup.OnFindFurniture");
+        play.Wait(1);
+        Assert.True(Play.Find<StorePanel>().isActiveAndEnabled);
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
+        play.Tap("PlayerCurrency.AddCoins 150 Soft Store Pile");
+        play.Tap("StorePanel.MainButtonPressed");
+        play.Wait(1);
+        Assert.Equal("00002a", ItemPlacement.Instance.CurrentlySelectedFurniture.Item.Data.ItemId);
+    }
+
     [Fact]
     public void NoAdIsServedFromTheStartAServedOnePaysFreeCurrencyOrHurriesAVisit()
     {
@@ -100,6 +125,74 @@ public class StoreTests
             play.Wait(1);
             Assert.Equal(coins + iap.BagOfCoins, (int)PlayerCurrency.Instance.Coins);
         });
+    }
+
+    // Kola is offered from level 3 once the Tipple offer is over, at the next start: the banner opens its panel.
+    [Fact]
+    public void AfterTippleTheKolaBannerAtLevelThreeOpensItsOfferWhichGivesKolaWhenPaid()
+    {
+        string folder;
+        using (var play = Home())
+        {
+            folder = play.Folder;
+            Paid(() =>
+            {
+                play.Tap("SpecialCatPanel.OnBuy");
+                play.Wait(1);
+            });
+            play.Tap("RoomSelectorPanel.OnCancel");
+            foreach (int xp in new[] { 100, 200 })
+            {
+                play.Tap($"PlayerLevel.AddXP {xp} QuestReward false");
+                play.Wait(1);
+                play.Tap("LevelUpPanel.Hide");
+                play.Wait(1);
+            }
+            Assert.Equal(3, PlayerLevel.Instance.Level.Value);
+        }
+        using var again = new Play(folder);
+        again.Wait(2);
+        again.Tap("SplashScreenLoader.PlayButtonPressed");
+        again.Wait(3);
+        again.Tap("SpecialDealBanner.OnSelect");
+        again.Wait(1);
+        again.Tap("SpecialCatPanel.OnBuy");
+        again.Wait(1);
+        Assert.False(PlayerKitties.Instance.ContainsKittyId("LE005"));
+        Paid(() =>
+        {
+            again.Tap("SpecialCatPanel.OnBuy");
+            again.Wait(1);
+            again.Tap("RoomSelectorPanel.OnCancel");
+        });
+        Assert.True(PlayerKitties.Instance.ContainsKittyId("LE005"));
+        Assert.False(Play.Find<SpecialDealBanner>());
+    }
+
+    // Tipple, not yet in the collection, is bought from the album's rare tab: while its offer runs, the offer's pack.
+    [Fact]
+    public void TippleIsBoughtFromTheAlbumAsItsOfferWhenPaid()
+    {
+        using var play = Home();
+        int coins = PlayerCurrency.Instance.Coins;
+        play.Tap("SpecialCatPanel.Hide");
+        play.Tap("HUDPanel.ShowCatCollectionPanel");
+        play.Tap("MyStuffPanel.OnAlbumSelected");
+        play.Wait(0.5f);
+        var album = Play.Find<CollectionPanel>();
+        album.TabButtonSelected(UnityEngine.Object.FindObjectsOfType<CollectionTabButton>().First(tab => tab.Rarity == KittyController.Rarity.Rare));
+        UnityEngine.Object.FindObjectsOfType<CollectionCell>().First(cell => cell.Attributes.catId == "R0011").OnSelection();
+        play.Tap("CollectionPanel.OnAction");
+        play.Wait(1);
+        Assert.False(PlayerKitties.Instance.ContainsKittyId("R0011"));
+        Paid(() =>
+        {
+            play.Tap("CollectionPanel.OnAction");
+            play.Wait(1);
+            play.Tap("RoomSelectorPanel.OnCancel");
+        });
+        Assert.True(PlayerKitties.Instance.ContainsKittyId("R0011"));
+        Assert.Equal(coins + PlayerDataManager.Instance.IAP.BagOfCoins, (int)PlayerCurrency.Instance.Coins);
     }
 
     [Fact]
