@@ -1,5 +1,8 @@
 // The quests, played from the start: the first FTU quest starts in the quick slot, completes on its trigger, is claimed and kept over a restart;
-// then the factories fill the three slots (no more), hardware and furniture are donated, a story chain is run and claimed, and a quest is skipped with gems.
+// then the factories fill the three slots (no more), hardware and furniture are donated, a story chain is run and claimed, and a quest is skipped with gems;
+// the level-six story moment is read line by line (a failed purchase's line queued behind it) and stays done over a restart, the XP lock holds back a level;
+// from level four a meet-cat quest completes when a visitor is kept, from level five a kept common cat is sent on the giveaway quest,
+// and from level six a furniture quest completes when a cat plays on a piece the player places.
 using System.Linq;
 using Xunit;
 
@@ -165,6 +168,168 @@ public class QuestsTests
         Skip(play);
         Assert.Equal(0, PlayerCurrency.Instance.Gems.Value);
         Assert.True(play.Logged("quest_skipped"));
+    }
+
+    [Fact]
+    public void TheLevelSixMomentPlaysItsLinesInTurnOnceAndStaysDoneAfterARestart()
+    {
+        string folder;
+        using (var play = Quests())
+        {
+            LevelUp(play, 100, 200, 300, 400, 500);
+            Assert.Equal(6, PlayerLevel.Instance.Level.Value);
+            Assert.True(play.Logged("Playing story moment Level6"));
+            Assert.Equal("Level6/WellDone", Line());
+
+            // A pack tapped while the moment speaks fails unpaid: its line waits in the queue.
+            play.Tap("HUDPanel.ShowShopPanelCurrency 0");
+            play.Tap("ShopCurrencyPanel.GivePileOfCoins");
+            play.Wait(1);
+            Assert.Equal("Level6/WellDone", Line());
+            play.Tap("DialoguePanel.CloseDialogue");
+            Assert.Equal("Level6/Explore", Line());
+            play.Tap("DialoguePanel.CloseDialogue");
+            Assert.StartsWith("IAP/Common/Term/", Line());
+            play.Tap("DialoguePanel.CloseDialogue");
+            play.Wait(1);
+            Assert.Null(Play.Find<DialoguePanel>());
+            folder = play.Folder;
+        }
+        using var again = new Play(folder);
+        again.Wait(2);
+        again.Tap("SplashScreenLoader.PlayButtonPressed");
+        again.Wait(8);
+        Assert.Equal(6, PlayerLevel.Instance.Level.Value);
+        again.Tap("LevelUpPanel.Show");
+        again.Wait(1);
+        again.Tap("LevelUpPanel.Hide");
+        again.Wait(1);
+        Assert.Null(Play.Find<DialoguePanel>());
+        Assert.False(again.Logged("Playing story moment"));
+    }
+
+    [Fact]
+    public void WhileXPIsLockedNoLevelIsGained()
+    {
+        using var play = Quests();
+        LockdownManager.Instance.LockXP = true;
+        play.Tap("PlayerLevel.AddXP 500 QuestReward false");
+        play.Wait(1);
+        Assert.Equal(1, PlayerLevel.Instance.Level.Value);
+        Assert.Equal(99, PlayerLevel.Instance.XP.Value);
+
+        LockdownManager.Instance.LockXP = false;
+        play.Tap("PlayerLevel.AddXP 1 QuestReward false");
+        Assert.Equal(2, PlayerLevel.Instance.Level.Value);
+    }
+
+    [Fact]
+    public void AMeetCatQuestAtLevelFourCompletesWhenAVisitorIsKept()
+    {
+        using var play = Quests();
+        play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
+        LevelUp(play, 100, 200, 300);
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(6);
+        var quest = Assert.IsType<MeetCatQuestFactory.MeetCatQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        Assert.False(quest.IsComplete);
+
+        KeepAVisitor(play);
+        Assert.True(quest.IsComplete);
+    }
+
+    [Fact]
+    public void ACatIsSentOnTheGiveawayQuestFromTheCatSelection()
+    {
+        using var play = Quests();
+        play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
+        LevelUp(play, 100, 200, 300, 400);
+        KeepAVisitor(play);
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(6);
+        var quest = Assert.IsType<KittyGiveawayQuestFactory.KittyGiveawayQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.CatSelectForGiveaway");
+        play.Wait(1);
+        var cell = Assert.Single(Play.Find<CatSelectionPanel>().GetComponentsInChildren<CatSelectCell>());
+        play.Tap("CatSelectCell.OnSelectPressed");
+        play.Tap("CatSelectionPanel.OnSelectPressed");
+        play.Wait(1);
+        Assert.True(quest.IsComplete);
+        Assert.Contains(cell.Kitty, PlayerKitties.Instance.KittiesOnVisitingQuests);
+        Assert.DoesNotContain(cell.Kitty, PlayerKitties.Instance.CatCollection);
+    }
+
+    [Fact]
+    public void AFurnitureQuestAtLevelSixCompletesWhenACatPlaysOnThePiecePlaced()
+    {
+        using var play = Quests();
+        play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
+        LevelUp(play, 100, 200, 300, 400, 500);
+        play.Tap("DialoguePanel.CloseDialogue");
+        play.Tap("DialoguePanel.CloseDialogue");
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(6);
+        var quest = Assert.IsType<FurnitureInteractionQuestFactory.FurnitureInteractionQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        Assert.False(quest.IsComplete);
+
+        play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
+        play.Tap("HUDPanel.ShowStorePanel");
+        play.Tap("StorePanel.MainButtonPressed");
+        play.Wait(1);
+        play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
+        play.Tap("HUDPanel.ConfirmFurniturePressed");
+        play.Wait(1);
+        Assert.True(quest.IsComplete);
+    }
+
+    // The living room renovated, a visit hurried with gems, and the visitor kept in the collection from its profile.
+    static void KeepAVisitor(Play play)
+    {
+        HouseController.Instance.GetRoom("R01").LockedRoomTapped();
+        play.Wait(1);
+        play.Tap("RenovatePanel.RenovateButtomPressed");
+        play.Wait(1);
+        play.Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
+        play.Tap("SlidingDrawer.OnHurry");
+        play.Wait(1);
+        play.Tap("VisitingPanel.OnGo");
+        play.Wait(1);
+        var kitty = HouseController.Instance.FindCatInRooms(HouseController.Instance.GetVisitingCats().Single().catId).GetComponent<KittyController>();
+        MasterCamera.Instance.EnterKittyCam(kitty);
+        kitty.ShowCatMenu();
+        play.Wait(0.1f);
+        play.Tap("CatMenu.OnInfoSelected");
+        play.Wait(0.5f);
+        play.Tap("ProfilePanel.OnAddToCollection");
+        play.Wait(1);
+    }
+
+    // Level-ups from the given XP, each panel closed; any panel open first is closed.
+    static void LevelUp(Play play, params int[] xps)
+    {
+        for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
+        {
+            play.Tap(PanelManager.Instance.GetActivePanel().GetType().Name + ".Hide");
+            play.Wait(1);
+        }
+        foreach (int xp in xps)
+        {
+            play.Tap($"PlayerLevel.AddXP {xp} QuestReward false");
+            play.Wait(1);
+            play.Tap("LevelUpPanel.Hide");
+            play.Wait(1);
+        }
+    }
+
+    static string Line()
+    {
+        var text = (TMPro.TextMeshProUGUI)typeof(DialoguePanel).GetField("dialogueText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<DialoguePanel>());
+        return text.text;
     }
 
     // Home, with the first quest started and its details auto-shown and hidden again.
