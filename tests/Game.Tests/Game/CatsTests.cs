@@ -362,6 +362,26 @@ public class CatsTests
         Assert.Contains(Saved(), k => k.catId == cat.catId && k.placed);
     }
 
+    [Fact]
+    public void ACatWhoseXPMeetsItsLevelRisesAsItsBarFillsAndTheLevelUpPanelOpens()
+    {
+        using var play = LivingRoom();
+        CustomKittyAttributes jude = PlayerKitties.Instance.Jude;
+        int need = CatLevelManager.Instance.CalculateXPRequiredForLevel(1, jude.rarity);
+        Assert.Equal(15, need);
+        jude.levelXP = need + 2;
+        play.Tap("HUDPanel.ShowInventoryCatCollectionPanel");
+        play.Wait(0.5f);
+        // The collection's last tab is the heroes' (the tabs follow the rarities in order).
+        var tabs = Play.Find<InventoryCatCollectionPanel>().SubCategoryButtonParent;
+        tabs.GetChild(tabs.childCount - 1).GetComponent<InventoryShopPanelSubCategoryButton>().ButtonPressed();
+        play.Wait(3);
+        Assert.Equal(2, jude.level);
+        Assert.Equal(2, jude.levelXP);
+        Assert.Contains(Saved(), k => k?.catId == jude.catId && k.level == 2 && k.levelXP == 2);
+        Assert.True(Play.Find<CatLevelUpPanel>().isActiveAndEnabled);
+    }
+
     // Home with the greeting closed and the living room renovated, as the player renovates it at level one (for free).
     static Play LivingRoom()
     {
