@@ -382,6 +382,43 @@ public class CatsTests
         Assert.True(Play.Find<CatLevelUpPanel>().isActiveAndEnabled);
     }
 
+    [Fact]
+    public void AHatBoughtInTheStoreForItsCoinsIsWornByTheCatPickedInTheRoom()
+    {
+        using var play = LivingRoom();
+        ShopHatItem hat = HatManager.Instance.GetHatWithId("HAT0001");
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"), false);
+        play.Wait(0.5f);
+        play.Tap("PlayerCurrency.AddCoins 60 Soft Store Pile");
+        play.Tap("HUDPanel.ShowStorePanel");
+        play.Tap("StorePanel.CategoryButtonPressed 1");
+        play.Tap("StorePanel.MainButtonPressed");
+        play.Wait(1);
+        Assert.Equal(10, PlayerCurrency.Instance.Coins.Value);
+        Assert.False(PanelManager.Instance.GetPanel<StorePanel>().isActiveAndEnabled);
+        Assert.True(Play.Find<SelectCatPanel>().isActiveAndEnabled);
+        play.Tap("HatMenu.OnHat");
+        play.Wait(1);
+        Assert.Equal("HAT0001", PlayerKitties.Instance.Jude.hatId);
+        Assert.Equal(0, HatManager.Instance.GetHatOwnedCount(hat));
+    }
+
+    [Fact]
+    public void AHatTooDearForTheCoinsIsNeitherBoughtNorGiven()
+    {
+        using var play = LivingRoom();
+        int coins = PlayerCurrency.Instance.Coins.Value;
+        play.Tap("PlayerCurrency.SpendCoins " + coins + " Hats x x");
+        play.Tap("HUDPanel.ShowStorePanel");
+        play.Tap("StorePanel.CategoryButtonPressed 1");
+        play.Tap("StorePanel.MainButtonPressed");
+        play.Wait(1);
+        Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
+        Assert.Equal(0, HatManager.Instance.GetHatOwnedCount(HatManager.Instance.GetHatWithId("HAT0001")));
+        Assert.True(string.IsNullOrEmpty(PlayerKitties.Instance.Jude.hatId));
+        Assert.False(Play.Find<SelectCatPanel>()?.isActiveAndEnabled ?? false);
+    }
+
     // Home with the greeting closed and the living room renovated, as the player renovates it at level one (for free).
     static Play LivingRoom()
     {
