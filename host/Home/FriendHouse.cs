@@ -34,16 +34,9 @@ namespace Host
             rooms.SetParent(house.transform, false);
             foreach (var (number, x) in new[] { ("R01", 0f), ("R02", 12f) })
             {
-                var go = new GameObject(number);
-                go.SetActive(false);
-                go.transform.SetParent(rooms, false);
-                go.transform.position = new Vector3(x, 0f, 0f);
-                var room = go.AddComponent<RoomManager>();
-                Set(room, "roomNumber", number);
-                Set(room, "roomSize", new Vector2(10f, 10f));
-                Set(room, "keepsake", null);
+                var room = Room(rooms, number, x);
                 room.RoomInfoPanel.gameObject.SetActive(false);
-                go.SetActive(true);
+                room.gameObject.SetActive(true);
             }
 
             var panels = Add<PanelManager>();

@@ -66,22 +66,29 @@ namespace Host
             Set(house, "itemPlacement", house.gameObject.AddComponent<ItemPlacement>());
             foreach (var (number, x) in new[] { ("R01", 0f), ("R02", 12f) })
             {
-                var go = new GameObject(number);
-                go.SetActive(false);
-                go.transform.SetParent(rooms, false);
-                go.transform.position = new Vector3(x, 0f, 0f);
-                var room = go.AddComponent<RoomManager>();
-                Set(room, "roomNumber", number);
-                Set(room, "roomSize", new Vector2(10f, 10f));
-                Set(room, "keepsake", null);
+                var room = Room(rooms, number, x);
                 Set(room, "renovateInfoPrefab", badge);
-                AssetsOf(go);
+                AssetsOf(room.gameObject);
                 Get<RoomSelectionOverlay>(room, "roomSelectionOverlay").gameObject.AddComponent<MeshRenderer>();
                 room.RoomInfoPanel.gameObject.AddComponent<Canvas>();
                 room.RoomInfoPanel.gameObject.SetActive(false);
                 Set(room.RoomInfoPanel, "room", room);
-                go.SetActive(true);
+                room.gameObject.SetActive(true);
             }
+        }
+
+        // A room of the house, asleep until the caller has set its parts.
+        static RoomManager Room(Transform rooms, string number, float x)
+        {
+            var go = new GameObject(number);
+            go.SetActive(false);
+            go.transform.SetParent(rooms, false);
+            go.transform.position = new Vector3(x, 0f, 0f);
+            var room = go.AddComponent<RoomManager>();
+            Set(room, "roomNumber", number);
+            Set(room, "roomSize", new Vector2(10f, 10f));
+            Set(room, "keepsake", null);
+            return room;
         }
 
         // A reference to a prefab is an asset, not an object of the scene.
