@@ -45,7 +45,7 @@ namespace Host
             SceneManager.RegisterScene(0, "Splash", BuildSplash);
             SceneManager.RegisterScene(1, "Home", BuildHome);
             SceneManager.RegisterScene(2, "FriendHouse", BuildFriendHouse);
-            SceneManager.RegisterScene(3, "ToyHome", BuildHome);
+            SceneManager.RegisterScene(3, "ToyHome", BuildToyHome);
             SceneManager.RegisterScene(4, "DeleteAllData", BuildDeleteAllData);
             SceneManager.LoadScene(0);
             Wait(FrameTime);

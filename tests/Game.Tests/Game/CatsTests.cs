@@ -468,4 +468,26 @@ public class CatsTests
         play.Tap("RoomSelectorPanel.OnConfirm");
         play.Wait(1);
     }
+
+    [Fact]
+    public void PlayingWithJudeAndTheLaserPointerOpensTheToyHomeWithHisRoomAndBringsHimBackHome()
+    {
+        using var play = Play.Home();
+        HouseController.Instance.SetRenovatedRoom("R01");
+        var jude = PlayerKitties.Instance.CatCollection.First(k => k.catId == "S0000");
+        ToyInteractionLauncher.Instance.PrepareToyInteraction(ToyInteractionManager.ToyInteractionTypes.LaserPointer, jude.roomNumber, jude);
+        play.Wait(1);
+        Assert.Equal("ToyHome", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        Assert.Equal("R01", Play.Find<ToyRoom>().RoomId);
+        Assert.NotNull(Play.Find<ToyInteractionLaserPointer>());
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<KittyController>(), k => k.Attributes == jude);
+        Assert.True(play.Logged("CONFIGURING LASER POINTER"));
+
+        ToyInteractionManager.Instance.CompleteToyInteraction();
+        play.Wait(3);
+        Assert.Null(Play.Find<ToyInteractionLaserPointer>());
+        Assert.DoesNotContain(play.Log, line => line.StartsWith("Exception"));
+        Assert.NotNull(InRoom("R01", "S0000"));
+        Assert.Equal(InRoom("R01", "S0000"), MasterCamera.Instance.CurrentKittyCamKitty);
+    }
 }

@@ -1,0 +1,63 @@
+// Scene 3, the toy home: the cat catalogue and generator, a camera, and the toy interaction manager
+// with one room and the laser pointer. The launcher that loads it lives in Home and is kept.
+using System.Linq;
+using UnityEngine;
+
+namespace Host
+{
+    public partial class GameHost
+    {
+        static void BuildHomeToys()
+        {
+            Add<ToyInteractionLauncher>();
+        }
+
+        static void BuildToyHome()
+        {
+            prefabs = new GameObject("Prefabs").transform;
+            prefabs.gameObject.SetActive(false);
+
+            var camera = Add<Camera>();
+            camera.gameObject.tag = "MainCamera";
+
+            var kittyData = Add<KittyManager>();
+            JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("KittyManager").text, kittyData);
+            var kitty = Prefab<KittyController>("Kitty");
+            AssetsOf(kitty.gameObject);
+            Set(Add<KittyGenerator>(), "kittyPrefab", kitty.gameObject);
+            foreach (KittyItem item in kittyData.Kitties) Set(item, "rig", kitty.gameObject);
+
+            var laser = Prefab<ToyInteractionLaserPointer>("LaserPointer");
+            foreach (string part in new[] { "cameraPos", "laser", "kittySpawnPoint" })
+            {
+                var node = new GameObject(part).transform;
+                node.SetParent(laser.transform, false);
+                Fields(laser.GetType()).First(f => f.Name == part).SetValue(laser, node);
+            }
+            Set(laser, "laserClampRadius", 3f);
+
+            var manager = Add<ToyInteractionManager>();
+            var items = (System.Array)Get<object>(manager, "toyInteractions");
+            var itemType = items.GetType().GetElementType();
+            var entry = System.Activator.CreateInstance(itemType);
+            itemType.GetField("toyInteractionPrefab").SetValue(entry, laser.gameObject);
+            itemType.GetField("type").SetValue(entry, ToyInteractionManager.ToyInteractionTypes.LaserPointer);
+            var array = System.Array.CreateInstance(itemType, 1);
+            array.SetValue(entry, 0);
+            Set(manager, "toyInteractions", array);
+
+            var rooms = Get<System.Collections.Generic.List<ToyRoom>>(manager, "toyRooms");
+            foreach (string number in new[] { "R01" })
+            {
+                var room = Add<ToyRoom>();
+                room.gameObject.name = number;
+                Set(room, "roomId", number);
+                var spawn = new GameObject("InteractionSpawnPoint").transform;
+                spawn.SetParent(room.transform, false);
+                Set(room, "interactionSpawnPoint", spawn);
+                rooms.Add(room);
+            }
+            Wake();
+        }
+    }
+}
