@@ -1,5 +1,6 @@
 // Scene 3, the toy home: the cat catalogue and generator, a camera, and the toy interaction manager
-// with one room and the laser pointer. The launcher that loads it lives in Home and is kept.
+// with one room and the laser pointer. The launcher that loads it, and the toy catalogue with
+// its panel, live in Home.
 using System.Linq;
 using UnityEngine;
 
@@ -10,6 +11,12 @@ namespace Host
         static void BuildHomeToys()
         {
             Add<ToyInteractionLauncher>();
+            Scene<ToysManager>().Toys.Add(Resources.Load<ToyItem>("Toys/TOY0001"));
+            var panel = Scene<PanelManager>().GetComponentInChildren<ToyPanel>(true);
+            Set(panel, "toyCellPrefab", Prefab<ToyCell>("ToyCell"));
+            var scroll = new GameObject("Scroll").transform;
+            scroll.SetParent(panel.transform, false);
+            Set(panel, "scrollParent", scroll);
         }
 
         static void BuildToyHome()

@@ -474,6 +474,15 @@ public class CatsTests
     {
         using var play = Play.Home();
         HouseController.Instance.SetRenovatedRoom("R01");
+        ToyInventory.Instance.AddItem("TOY0001");
+        var toys = Singleton<PanelManager>.Instance.GetPanel<ToyPanel>();
+        toys.Show();
+        play.Wait(1);
+        string preview = ((TMPro.TextMeshProUGUI)typeof(ToyPanel).GetField("previewName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(toys)).text;
+        Assert.False(string.IsNullOrEmpty(preview));
+        Assert.Equal(ToysManager.Instance.GetToyItemFromId("TOY0001").Name, preview);
+        toys.Hide();
+        play.Wait(1);
         var jude = PlayerKitties.Instance.CatCollection.First(k => k.catId == "S0000");
         ToyInteractionLauncher.Instance.PrepareToyInteraction(ToyInteractionManager.ToyInteractionTypes.LaserPointer, jude.roomNumber, jude);
         play.Wait(1);
