@@ -195,18 +195,11 @@ public class ExplorationTests
         Island(play, "Treasure Trail");
         Assert.False(MapManager.Instance.ZoomedLocation.gameObject.activeSelf);
         var cells = (System.Collections.Generic.List<ChestCell>)typeof(ChestRewardsPopup).GetField("cells", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(typeof(MapPanel).GetField("chestRewardsPopup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<MapPanel>()));
-        try
+        Play.Paid(() =>
         {
-            UnityEngine.Purchasing.StandardPurchasingModule.TestStorePays = true;
-            Net.Server.ReceiptsValid = true;
             cells[3].OnSelect();
             play.Wait(2);
-        }
-        finally
-        {
-            UnityEngine.Purchasing.StandardPurchasingModule.TestStorePays = false;
-            Net.Server.ReceiptsValid = false;
-        }
+        });
         Island(play, "Treasure Trail");
         Assert.Equal("Treasure Trail", MapManager.Instance.ZoomedLocation.CurrentLocation.LocationItem.Id);
         Assert.True(LocationManager.Instance.IsLocationLocked(LocationManager.Instance.GetLocationWithName("Mount Meow")));

@@ -41,6 +41,19 @@ public sealed class Play : IDisposable
 
     public void Wait(float seconds) => Host.Wait(seconds);
 
+    /// <summary>Runs the action with the store stand-in paying and the backend taking the receipts; only a test's own call does this.</summary>
+    public static void Paid(Action action)
+    {
+        UnityEngine.Purchasing.StandardPurchasingModule.TestStorePays = true;
+        Net.Server.ReceiptsValid = true;
+        try { action(); }
+        finally
+        {
+            UnityEngine.Purchasing.StandardPurchasingModule.TestStorePays = false;
+            Net.Server.ReceiptsValid = false;
+        }
+    }
+
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
 
     public bool Logged(string text) => Log.Any(line => line.Contains(text));

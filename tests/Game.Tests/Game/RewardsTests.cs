@@ -167,18 +167,11 @@ public class RewardsTests
         play.Wait(2);
         Assert.Equal(KittyChestsManager.ChestFoundStates.Locked, chests.FoundChests[3].foundState);
 
-        try
+        Play.Paid(() =>
         {
-            UnityEngine.Purchasing.StandardPurchasingModule.TestStorePays = true;
-            Net.Server.ReceiptsValid = true;
             cells[3].OnSelect();
             play.Wait(2);
-        }
-        finally
-        {
-            UnityEngine.Purchasing.StandardPurchasingModule.TestStorePays = false;
-            Net.Server.ReceiptsValid = false;
-        }
+        });
         Assert.Equal(KittyChestsManager.ChestFoundStates.Locate, chests.FoundChests[3].foundState);
         Assert.True(chests.HasPurchasedBonusChestSlot1);
         Assert.False(chests.HasPurchasedBonusChestSlot2);

@@ -23,7 +23,7 @@ public class StoreTests
         play.Wait(1);
         Assert.Equal(coins, (int)PlayerCurrency.Instance.Coins);
 
-        Paid(() =>
+        Play.Paid(() =>
         {
             Net.Server.ReceiptsValid = false;
             play.Tap("ShopCurrencyPanel.GiveTrunkOfGems");
@@ -112,7 +112,7 @@ public class StoreTests
         play.Wait(1);
         Assert.False(PlayerKitties.Instance.ContainsKittyId("R0011"));
 
-        Paid(() =>
+        Play.Paid(() =>
         {
             play.Tap("SpecialCatPanel.OnBuy");
             play.Wait(1);
@@ -136,7 +136,7 @@ public class StoreTests
         using (var play = Home())
         {
             folder = play.Folder;
-            Paid(() =>
+            Play.Paid(() =>
             {
                 play.Tap("SpecialCatPanel.OnBuy");
                 play.Wait(1);
@@ -151,16 +151,13 @@ public class StoreTests
             }
             Assert.Equal(3, PlayerLevel.Instance.Level.Value);
         }
-        using var again = new Play(folder);
-        again.Wait(2);
-        again.Tap("SplashScreenLoader.PlayButtonPressed");
-        again.Wait(3);
+        using var again = Restart(folder);
         again.Tap("SpecialDealBanner.OnSelect");
         again.Wait(1);
         again.Tap("SpecialCatPanel.OnBuy");
         again.Wait(1);
         Assert.False(PlayerKitties.Instance.ContainsKittyId("LE005"));
-        Paid(() =>
+        Play.Paid(() =>
         {
             again.Tap("SpecialCatPanel.OnBuy");
             again.Wait(1);
@@ -186,7 +183,7 @@ public class StoreTests
         play.Tap("CollectionPanel.OnAction");
         play.Wait(1);
         Assert.False(PlayerKitties.Instance.ContainsKittyId("R0011"));
-        Paid(() =>
+        Play.Paid(() =>
         {
             play.Tap("CollectionPanel.OnAction");
             play.Wait(1);
@@ -201,12 +198,12 @@ public class StoreTests
     {
         using (var play = Home())
         {
-            Paid(() => play.Tap("SpecialCatPanel.OnBuy"));
+            Play.Paid(() => play.Tap("SpecialCatPanel.OnBuy"));
             play.Wait(1);
         }
         using var again = Play.Home();
         Assert.False(PlayerKitties.Instance.ContainsKittyId("R0011"));
-        Paid(() =>
+        Play.Paid(() =>
         {
             again.Tap("HUDPanel.ShowSettingsPanel");
             again.Tap("SettingsPanel.OnRestorePurchases");
@@ -223,18 +220,8 @@ public class StoreTests
         var saved = (JObject)Net.Server.ConfigFile.DeepClone();
         try
         {
-            Halloween();
-            string folder;
-            using (var play = Home())
-            {
-                folder = play.Folder;
-                HouseController.Instance.StateMachine.ChangeState(new SpecialEventState());
-                play.Wait(1);
-            }
-            using var again = new Play(folder);
-            again.Wait(2);
-            again.Tap("SplashScreenLoader.PlayButtonPressed");
-            again.Wait(3);
+            string folder = HalloweenBegun();
+            using var again = Restart(folder);
             again.Tap("EventCatPanel.Hide");
             again.Tap("SpecialCatPanel.Hide");
             again.Tap("EventDealBanner.OnSelect");
@@ -244,7 +231,7 @@ public class StoreTests
             again.Tap("EventCatPanel.OnBuy");
             again.Wait(1);
             Assert.False(PlayerKitties.Instance.ContainsKittyId("P0001"));
-            Paid(() =>
+            Play.Paid(() =>
             {
                 again.Tap("EventCatPanel.OnBuy");
                 again.Wait(1);
@@ -270,30 +257,17 @@ public class StoreTests
         var saved = (JObject)Net.Server.ConfigFile.DeepClone();
         try
         {
-            Halloween();
-            string folder;
-            using (var play = Home())
+            string folder = HalloweenBegun();
+            using (var play = Restart(folder))
             {
-                folder = play.Folder;
-                HouseController.Instance.StateMachine.ChangeState(new SpecialEventState());
-                play.Wait(1);
-            }
-            using (var play = new Play(folder))
-            {
-                play.Wait(2);
-                play.Tap("SplashScreenLoader.PlayButtonPressed");
-                play.Wait(3);
                 play.Tap("EventDealBanner.OnSelect");
-                Paid(() =>
+                Play.Paid(() =>
                 {
                     play.Tap("EventCatPanel.OnBuy");
                     play.Wait(1);
                 });
             }
-            using var again = new Play(folder);
-            again.Wait(2);
-            again.Tap("SplashScreenLoader.PlayButtonPressed");
-            again.Wait(3);
+            using var again = Restart(folder);
             Assert.True(PlayerKitties.Instance.ContainsKittyId("P0001"));
             Assert.False(Play.Find<EventDealBanner>());
             Assert.False(Play.Find<EventCatPanel>());
@@ -312,22 +286,30 @@ public class StoreTests
         Net.Server.ConfigFile["config"]["Halloween_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
     }
 
+    // Halloween by the server's dates, its story begun on a first run; gives that run's folder.
+    static string HalloweenBegun()
+    {
+        Halloween();
+        using var play = Home();
+        HouseController.Instance.StateMachine.ChangeState(new SpecialEventState());
+        play.Wait(1);
+        return play.Folder;
+    }
+
+    // The next start on that folder, into Home.
+    static Play Restart(string folder)
+    {
+        var play = new Play(folder);
+        play.Wait(2);
+        play.Tap("SplashScreenLoader.PlayButtonPressed");
+        play.Wait(3);
+        return play;
+    }
+
     // A new install against a new store account: the store stand-in forgets what was bought.
     static Play Home()
     {
         typeof(MKIAPManager).GetField("store", BindingFlags.Static | BindingFlags.NonPublic).SetValue(null, null);
         return Play.Home();
-    }
-
-    static void Paid(Action action)
-    {
-        StandardPurchasingModule.TestStorePays = true;
-        Net.Server.ReceiptsValid = true;
-        try { action(); }
-        finally
-        {
-            StandardPurchasingModule.TestStorePays = false;
-            Net.Server.ReceiptsValid = false;
-        }
     }
 }
