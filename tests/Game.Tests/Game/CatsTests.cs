@@ -143,6 +143,36 @@ public class CatsTests
         Assert.NotNull(InRoom("R01", visitor.catId));
     }
 
+    // Nothing in the first commit opens WatchAdPanel: the test shows it as a scene's button would.
+    [Fact]
+    public void TheWatchAdPanelBringsAVisitorForAServedAdOrThirtyGemsAndNothingWithoutThem()
+    {
+        using var play = LivingRoom();
+        PanelManager.Instance.ShowPanel(typeof(WatchAdPanel), false);
+        play.Tap("WatchAdPanel.OnHurry");
+        play.Tap("WatchAdPanel.OnWatch");
+        play.Wait(1);
+        Assert.True(play.Logged("Not enough gems"));
+        Assert.True(play.Logged("Ad failed"));
+        Assert.True(Play.Find<WatchAdPanel>());
+        Assert.False(Play.Find<VisitingPanel>());
+
+        play.Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
+        play.Tap("WatchAdPanel.OnHurry");
+        play.Wait(1);
+        Assert.Equal(70, PlayerCurrency.Instance.Gems.Value);
+        Assert.False(Play.Find<WatchAdPanel>());
+        Assert.True(Play.Find<VisitingPanel>());
+
+        play.Tap("VisitingPanel.Hide");
+        PanelManager.Instance.ShowPanel(typeof(WatchAdPanel), false);
+        Ads.AdService.TestProvideAd(Utils.AdPlacementIds.Default);
+        play.Tap("WatchAdPanel.OnWatch");
+        play.Wait(1);
+        Assert.False(Play.Find<WatchAdPanel>());
+        Assert.True(Play.Find<VisitingPanel>());
+    }
+
     [Fact]
     public void AVisitorLetGoFromItsProfileLeavesTheHouseAndTheCollection()
     {
@@ -253,7 +283,22 @@ public class CatsTests
         stock.amount = 3;
         TreatsManager.Instance.GiveTreatsAll(stock, cookie);
         Assert.Equal(1, stock.amount);
-        Assert.All(HouseController.Instance.GetRoom("R01").RoomKitties.KittiesInRoom, k => Assert.True(k.Attributes.HasTreat));
+        var kitties = HouseController.Instance.GetRoom("R01").RoomKitties.KittiesInRoom;
+        Assert.All(kitties, k => Assert.True(k.Attributes.HasTreat));
+
+        // A treat ends when its hours are up, and the cat can then be given another; the eating
+        // ends as the animator's KittyTreatCompleteBehaviour reports it (the stand-in plays nothing).
+        play.Wait(1);
+        foreach (KittyController k in kitties)
+        {
+            k.TreatAnimComplete();
+            k.Attributes.treatStart = System.DateTime.Now.AddHours(-cookie.Duration);
+        }
+        Assert.All(kitties, k => Assert.False(k.Attributes.HasTreat));
+        stock.amount = 3;
+        TreatsManager.Instance.GiveTreatsAll(stock, cookie);
+        Assert.Equal(1, stock.amount);
+        Assert.All(kitties, k => Assert.True(k.Attributes.HasTreat));
     }
 
     [Fact]
@@ -472,8 +517,7 @@ public class CatsTests
     [Fact]
     public void PlayingWithJudeAndTheLaserPointerOpensTheToyHomeWithHisRoomAndBringsHimBackHome()
     {
-        using var play = Play.Home();
-        HouseController.Instance.SetRenovatedRoom("R01");
+        using var play = LivingRoom();
         ToyInventory.Instance.AddItem("TOY0001");
         var toys = Singleton<PanelManager>.Instance.GetPanel<ToyPanel>();
         toys.Show();
@@ -484,7 +528,11 @@ public class CatsTests
         toys.Hide();
         play.Wait(1);
         var jude = PlayerKitties.Instance.CatCollection.First(k => k.catId == "S0000");
-        ToyInteractionLauncher.Instance.PrepareToyInteraction(ToyInteractionManager.ToyInteractionTypes.LaserPointer, jude.roomNumber, jude);
+        var kitty = InRoom("R01", "S0000");
+        MasterCamera.Instance.EnterKittyCam(kitty);
+        kitty.ShowCatMenu();
+        play.Wait(0.1f);
+        play.Tap("CatMenu.OnToySelected");
         play.Wait(1);
         Assert.Equal("ToyHome", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.Equal("R01", Play.Find<ToyRoom>().RoomId);

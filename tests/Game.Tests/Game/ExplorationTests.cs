@@ -240,6 +240,34 @@ public class ExplorationTests
         }
     }
 
+    // Nothing in the first commit applies an event reward itself (exploration converts them
+    // first): the test applies the running event's own rewards.
+    [Fact]
+    public void AnEventsExplorationRewardRevealsItsFurnitureAsOwnedAndAPurchaseRewardShowsNothing()
+    {
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            ServerDates(2, -1, 1);
+            using var play = House();
+            var rewards = SpecialEventManager.Instance.GetCurrentEvent().GetRewardsOfType(PlayerReward.Reward.Furniture).OfType<SpecialEventReward>().ToList();
+            SpecialEventReward lamp = rewards.Single(r => r.CandyAmount == 50), sofa = rewards.Single(r => r != lamp);
+            lamp.ApplyReward();
+            play.Wait(1);
+            Assert.Null(Play.Find<UnlockSpecialPanel>());
+            Assert.False(ItemManager.Instance.GetItemOwned((ShopItem)lamp.RewardItem));
+
+            sofa.ApplyReward();
+            play.Wait(1);
+            Assert.NotNull(Play.Find<UnlockSpecialPanel>());
+            Assert.True(ItemManager.Instance.GetItemOwned((ShopItem)sofa.RewardItem));
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
+    }
+
     [Fact]
     public void AnEventItemIsBoughtWithCandy()
     {

@@ -128,6 +128,28 @@ public class StoreTests
         });
     }
 
+    // Nothing in the first commit opens SpecialDealPanel: the test shows it as a scene's button would.
+    [Fact]
+    public void TheCoinsAndGemsDealIsRefusedUnpaidAndWhenPaidIsOwnedAndRetiresTheOfferBanner()
+    {
+        using var play = Home();
+        string pack = PurchaseManager.Instance.coinsGemsSpecialPack1.friendlyID;
+        play.Tap("SpecialCatPanel.Hide");
+        PanelManager.Instance.ShowPanel(typeof(SpecialDealPanel), false);
+        play.Tap("SpecialDealPanel.OnBuy");
+        play.Wait(1);
+        Assert.False(MKIAPManager.HasPurchasedItem(pack));
+        Assert.True(Play.Find<SpecialDealBanner>());
+
+        Play.Paid(() =>
+        {
+            play.Tap("SpecialDealPanel.OnBuy");
+            play.Wait(1);
+        });
+        Assert.True(MKIAPManager.HasPurchasedItem(pack));
+        Assert.False(Play.Find<SpecialDealBanner>());
+    }
+
     // Kola is offered from level 3 once the Tipple offer is over, at the next start: the banner opens its panel.
     [Fact]
     public void AfterTippleTheKolaBannerAtLevelThreeOpensItsOfferWhichGivesKolaWhenPaid()
