@@ -64,7 +64,7 @@ namespace Host
             var house = Scene<HouseController>();
             Transform rooms = Get<Transform>(house, "roomTransform");
             Set(house, "itemPlacement", house.gameObject.AddComponent<ItemPlacement>());
-            foreach (var (number, x) in new[] { ("R01", 0f), ("R02", 12f) })
+            foreach (var (number, x) in new[] { ("R01", 0f), ("R02", 12f), ("FY02", 24f) })
             {
                 var room = Room(rooms, number, x);
                 Set(room, "renovateInfoPrefab", badge);

@@ -91,6 +91,8 @@ namespace Host
                     anchors[i].SetParent(go.transform, false);
                 }
                 Set(location.MapZoomedAnchors, "kittyAnchors", anchors);
+                // Its zone on the map is a button too.
+                location.ZoneImage.gameObject.AddComponent<KittyButton>();
                 Get<List<MapLocation>>(manager, "mapLocations").Add(location);
             }
         }

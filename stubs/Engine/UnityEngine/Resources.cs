@@ -64,8 +64,8 @@ namespace UnityEngine
             }
             else if (typeof(Component).IsAssignableFrom(systemTypeInstance) && !systemTypeInstance.IsAbstract && File.Exists(file))
             {
-                // A prefab: an object with that component, its fields from the file.
-                Component c = new GameObject(Path.GetFileName(path)).AddComponent(systemTypeInstance);
+                // A prefab: an object with that component (or the subclass that the file names), its fields from the file.
+                Component c = new GameObject(Path.GetFileName(path)).AddComponent(ScriptOf(File.ReadAllText(file), systemTypeInstance));
                 JsonConvert.PopulateObject(File.ReadAllText(file), c, UnityContractResolver.Settings);
                 result = c;
             }

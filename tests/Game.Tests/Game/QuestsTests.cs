@@ -208,6 +208,44 @@ public class QuestsTests
         Assert.False(again.Logged("Playing story moment"));
     }
 
+    // With the yard FY02 renovated at level 5 the loop starts the Mystery Island group: its introduction,
+    // then the map locked but for the island, which a paw taps; the island opened, the lure moment follows.
+    [Fact]
+    public void TheMysteryIslandGroupPlaysInTurnWithThePawOnTheIslandAndStaysDoneAfterARestart()
+    {
+        string folder;
+        using (var play = Quests())
+        {
+            HouseController.Instance.SetRenovatedRoom("FY02");
+            LevelUp(play, 100, 200, 300, 400);
+            Assert.Equal(5, PlayerLevel.Instance.Level.Value);
+            Assert.Equal("MysteryIsland/Introduction", Line());
+            play.Tap("DialoguePanel.CloseDialogue");
+            play.Wait(1);
+            MapPanel map = Play.Find<MapPanel>();
+            MapLocation park = MapManager.Instance.GetMapLocationFromLocationItem(LocationManager.Instance.GetLocationWithName("Park"));
+            Assert.NotNull(Play.Find<TutorialHand>());
+            Assert.True(map.MysteryIslandButton.Interactable);
+            Assert.False(park.LocationButton.Interactable);
+            play.Tap("MapPanel.OnMysteryIsland");
+            play.Wait(1);
+            Assert.Null(Play.Find<TutorialHand>());
+            Assert.True(park.LocationButton.Interactable);
+            Assert.False(StoryMomentManager.Instance.HasCompletedMysteryIsland);
+            Assert.Equal("MysteryIsland/Lures", Line());
+            play.Tap("DialoguePanel.CloseDialogue");
+            play.Wait(1);
+            Assert.True(StoryMomentManager.Instance.HasCompletedMysteryIsland);
+            Assert.DoesNotContain(play.Log, line => line.StartsWith("Exception"));
+            folder = play.Folder;
+        }
+        using var again = new Play(folder);
+        again.Wait(2);
+        again.Tap("SplashScreenLoader.PlayButtonPressed");
+        again.Wait(8);
+        Assert.False(again.Logged("Playing story moment"));
+    }
+
     [Fact]
     public void WhileXPIsLockedNoLevelIsGained()
     {
