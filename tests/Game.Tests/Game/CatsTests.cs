@@ -106,6 +106,17 @@ public class CatsTests
         Assert.Equal(coins - 20, PlayerCurrency.Instance.Coins.Value);
         Assert.Equal(cookies + 1, PlayerTreats.Instance.GetTreat("Cookie").amount);
         Assert.Contains("\"amount\":" + (cookies + 1), MKPlayerPrefs.GetString("PlayerTreats_Collection"));
+
+        // The store's treats tab: the arrow picks the next pack size, bought for its price.
+        var treats = PlayerDataManager.Instance.Treats;
+        play.Tap("HUDPanel.ShowStorePanel");
+        play.Tap("StorePanel.CategoryButtonPressed 2");
+        play.Tap("StoreTreatsCell.OnRightArrowClick");
+        play.Tap("PlayerCurrency.AddCoins 1000 Soft Store Pile");
+        coins = PlayerCurrency.Instance.Coins.Value;
+        play.Tap("StoreTreatsCell.OnBuy");
+        Assert.Equal(cookies + 1 + treats.PackAmounts[1], PlayerTreats.Instance.GetTreat("Cookie").amount);
+        Assert.Equal(coins - treats.GetTreatCostWithPack(TreatsManager.Instance.GetTreatWithName("Cookie"), treats.PackAmounts[1]), PlayerCurrency.Instance.Coins.Value);
     }
 
     [Fact]
@@ -384,7 +395,7 @@ public class CatsTests
     }
 
     [Fact]
-    public void AnOwnedCatLeftOutOfTheHouseIsPlacedAgainFromTheAlbumAtHalfTheCost()
+    public void AnOwnedCatLeftOutOfTheHouseIsPlacedAgainFromTheAlbumOrTheInventoryAtHalfTheCost()
     {
         using var play = Visitor();
         CustomKittyAttributes cat = HouseController.Instance.GetVisitingCats().Single();
@@ -393,18 +404,37 @@ public class CatsTests
         play.Tap("ProfilePanel.OnAddToHome");
         PickRoom(play, "R01");
         play.Tap("NamePanel.OnCancel");
-        Move(play, cat.catId);
-        play.Tap("RoomSelectorPanel.OnCollection");
-        play.Wait(1);
-        Assert.Contains(Saved(), k => k.catId == cat.catId && k.owned && !k.placed);
+        void LeftOut()
+        {
+            Move(play, cat.catId);
+            play.Tap("RoomSelectorPanel.OnCollection");
+            play.Wait(1);
+            Assert.Contains(Saved(), k => k.catId == cat.catId && k.owned && !k.placed);
+        }
+        void PlacedFor(int coinsLeft)
+        {
+            PickRoom(play, "R01");
+            Assert.Equal(coinsLeft, PlayerCurrency.Instance.Coins.Value);
+            Assert.NotNull(InRoom("R01", cat.catId));
+            Assert.Contains(Saved(), k => k.catId == cat.catId && k.placed);
+        }
+
+        LeftOut();
         play.Tap("HUDPanel.ShowCatCollectionPanel");
         play.Tap("MyStuffPanel.OnAlbumSelected");
         play.Wait(0.5f);
         play.Tap("CollectionPanel.OnAction");
-        PickRoom(play, "R01");
-        Assert.Equal(5, PlayerCurrency.Instance.Coins.Value);
-        Assert.NotNull(InRoom("R01", cat.catId));
-        Assert.Contains(Saved(), k => k.catId == cat.catId && k.placed);
+        PlacedFor(5);
+
+        LeftOut();
+        play.Tap("HUDPanel.ShowInventoryCatCollectionPanel");
+        play.Wait(0.5f);
+        // The tabs follow the rarities in order; the tab's only cat is selected.
+        var tabs = Play.Find<InventoryCatCollectionPanel>().SubCategoryButtonParent;
+        tabs.GetChild((int)cat.rarity).GetComponent<InventoryShopPanelSubCategoryButton>().ButtonPressed();
+        play.Wait(0.5f);
+        play.Tap("InventoryCatCollectionPanel.MainButtonPressed");
+        PlacedFor(0);
     }
 
     [Fact]

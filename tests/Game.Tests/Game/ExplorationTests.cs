@@ -145,6 +145,40 @@ public class ExplorationTests
         Assert.Equal(rewards.OfType<CoinReward>().Sum(r => r.GetReward().amount), PlayerCurrency.Instance.Coins.Value);
     }
 
+    // The trip's roll forced to a common cat (as ExplorationManager.ForceNextRewards does): its reveal panel
+    // places it for coins, and without them sends the player to the coin shop.
+    [Fact]
+    public void ACommonCatFoundExploringIsPlacedFromItsRevealPanelOnlyForTheCoins()
+    {
+        using var play = Exploring();
+        var cat = new CatReward(new PlayerReward(PlayerReward.Reward.Cat, 0, "Exploration")) { Parent = PanelManager.Instance.ScalarParent, IsCommon = true };
+        ExplorationManager.Instance.ForceNextRewards(new System.Collections.Generic.List<IReward<PlayerReward>> { cat });
+        PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
+        play.Tap("MapPanel.CloseMap");
+        play.Wait(2);
+        play.Tap("ExplorationPanel.OnDone");
+        play.Wait(1);
+        int placed = PlayerKitties.Instance.CatCollection.Count(k => k.placed);
+        play.Tap("UnlockSpecialPanel.OnAddToHouse");
+        play.Wait(1);
+        Assert.True(Play.Find<MessagePanel>());
+        Assert.False(Play.Find<RoomSelectorPanel>());
+        Assert.Equal(placed, PlayerKitties.Instance.CatCollection.Count(k => k.placed));
+        play.Tap("MessagePanel.OnCancel");
+
+        int cost = Utils.Currency.AddCatToHouseCost();
+        play.Tap($"PlayerCurrency.AddCoins {cost} Soft Store Pile");
+        play.Tap("UnlockSpecialPanel.OnAddToHouse");
+        play.Wait(0.5f);
+        Play.Find<RoomSelectorPanel>().SelectedRoom = HouseController.Instance.GetRoom("R01");
+        play.Tap("RoomSelectorPanel.OnConfirm");
+        play.Wait(1);
+        Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
+        CustomKittyAttributes found = PlayerKitties.Instance.CatCollection.Last();
+        Assert.True(found.owned && found.placed && found.roomNumber == "R01");
+        Assert.NotNull(HouseController.Instance.FindCatInRooms(found.catId));
+    }
+
     [Fact]
     public void ARushWithoutGemsIsRefusedAndWithGemsTheCatComesBackAtOnce()
     {

@@ -325,6 +325,43 @@ public class QuestsTests
         Assert.True(quest.IsComplete);
     }
 
+    [Fact]
+    public void AnExplorationQuestAtLevelSevenGoesToItsParkAndCompletesWhenACatComesBackFromThere()
+    {
+        using var play = Quests();
+        play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
+        LevelUp(play, 100, 200, 300, 400, 500, 600);
+        play.Tap("DialoguePanel.CloseDialogue");
+        play.Tap("DialoguePanel.CloseDialogue");
+        // Level 7's panel waited behind the level 6 moment; closing it asks for a rating.
+        play.Wait(1);
+        play.Tap("LevelUpPanel.Hide");
+        play.Tap("RateUsPanel.OnLaterPressed");
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnActionButton");
+        play.Wait(6);
+        var quest = Assert.IsType<ExplorationQuestFactory.ExplorationQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        HouseController.Instance.GetRoom("R01").LockedRoomTapped();
+        play.Wait(1);
+        play.Tap("RenovatePanel.RenovateButtomPressed");
+        play.Wait(1);
+
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnFindFurniture");
+        play.Wait(1);
+        Assert.Equal("Park", MapManager.Instance.ZoomedLocation.CurrentLocation.LocationItem.Id);
+        play.Tap("MapZoomedView.VisitButtonPressed");
+        play.Tap("CatSelectCell.OnSelectPressed");
+        play.Tap("CatSelectionPanel.OnSelectPressed");
+        play.Tap("LuresPanel.OnGo");
+        CustomKittyAttributes explorer = Assert.Single(ExplorationManager.Instance.ExploringCats);
+        Assert.False(quest.IsComplete);
+        explorer.explorationReturn = System.DateTime.Now.AddSeconds(-1);
+        play.Tap("MapPanel.CloseMap");
+        play.Wait(2);
+        Assert.True(quest.IsComplete);
+    }
+
     // The living room renovated, a visit hurried with gems, and the visitor kept in the collection from its profile.
     static void KeepAVisitor(Play play)
     {
