@@ -73,6 +73,10 @@ namespace Host
             while (tabs.Count <= Constants.InventoryCategory.Cards) tabs.Add(null);
             while (tabButtons.Count <= Constants.InventoryCategory.Cards) tabButtons.Add(Prefab<InventoryShopPanelCategoryButton>("Tab" + tabButtons.Count));
             tabs[Constants.InventoryCategory.Cards] = cards;
+            // Its treats tab (Constants.InventoryCategory.Treats), one cell a treat.
+            var treats = ScriptableObject.CreateInstance<InventoryPanelTreatsContainer>();
+            Set(treats, "cellPrefab", Prefab<InventoryTreatsCell>("TreatsCell").gameObject);
+            tabs[Constants.InventoryCategory.Treats] = treats;
         }
 
         static T RewardsPanel<T>() where T : Panel

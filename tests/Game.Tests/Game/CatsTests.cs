@@ -262,11 +262,11 @@ public class CatsTests
     public void ATreatGivenInTheRoomGoesToTheCatWhoseMenuIsTappedAndUsesOneUp()
     {
         using var play = LivingRoom();
-        TreatItem cookie = TreatsManager.Instance.GetTreatWithName("Cookie");
         int cookies = PlayerTreats.Instance.GetTreat("Cookie").amount;
         MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"), false);
         play.Wait(1);
-        TreatsManager.Instance.GiveTreat(cookie);
+        play.Tap("HUDPanel.ShowTreatsPanel");
+        play.Tap("InventoryTreatsCell.OnCellSelected");
         play.Wait(0.5f);
         var menu = Play.Find<TreatsMenu>();
         string catId = menu.GetComponentInParent<KittyController>().Attributes.catId;

@@ -81,7 +81,7 @@ public class StoreTests
     }
 
     [Fact]
-    public void NoAdIsServedFromTheStartAServedOnePaysFreeCurrencyOrHurriesAVisit()
+    public void NoAdIsServedFromTheStartAServedOnePaysFreeCurrencyATreatOrHurriesAVisit()
     {
         using var play = Home();
         int coins = PlayerCurrency.Instance.Coins, gems = PlayerCurrency.Instance.Gems;
@@ -95,6 +95,15 @@ public class StoreTests
         play.Wait(1);
         var ads = PlayerDataManager.Instance.Ads;
         Assert.Contains(((int)PlayerCurrency.Instance.Coins, (int)PlayerCurrency.Instance.Gems), new[] { (coins + ads.CoinsReward, gems), (coins, gems + ads.GemsReward) });
+
+        // The inventory's treats tab: an ad for treats.
+        play.Tap("HUDPanel.ShowTreatsPanel");
+        int treats = PlayerTreats.Instance.TreatsCollection.Sum(t => t.amount);
+        Ads.AdService.TestProvideAd(Utils.AdPlacementIds.Default);
+        Play.Find<InventoryPanel>().WatchAdButton.OnPlay();
+        play.Wait(1);
+        Assert.Equal(treats + ads.TreatRewardAmount, PlayerTreats.Instance.TreatsCollection.Sum(t => t.amount));
+        play.Tap("InventoryPanel.Hide");
 
         Ads.AdService.TestProvideAd(Utils.AdPlacementIds.Default);
         play.Tap("SlidingDrawer.OnWatch");
