@@ -313,6 +313,12 @@ public class QuestsTests
         play.Wait(6);
         var quest = Assert.IsType<FurnitureInteractionQuestFactory.FurnitureInteractionQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
         Assert.False(quest.IsComplete);
+        // Its find button goes to the cat that it names, once that cat's room is renovated.
+        RenovateTheLivingRoom(play);
+        OpenDetails(play);
+        play.Tap("QuestDetailsPopup.OnFind");
+        play.Wait(1);
+        Assert.Equal("S0000", MasterCamera.Instance.CurrentKittyCamKitty?.Attributes.catId);
 
         play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
         MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
@@ -341,10 +347,7 @@ public class QuestsTests
         play.Tap("QuestDetailsPopup.OnActionButton");
         play.Wait(6);
         var quest = Assert.IsType<ExplorationQuestFactory.ExplorationQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
-        HouseController.Instance.GetRoom("R01").LockedRoomTapped();
-        play.Wait(1);
-        play.Tap("RenovatePanel.RenovateButtomPressed");
-        play.Wait(1);
+        RenovateTheLivingRoom(play);
 
         OpenDetails(play);
         play.Tap("QuestDetailsPopup.OnFindFurniture");
@@ -362,13 +365,19 @@ public class QuestsTests
         Assert.True(quest.IsComplete);
     }
 
-    // The living room renovated, a visit hurried with gems, and the visitor kept in the collection from its profile.
-    static void KeepAVisitor(Play play)
+    // The player's tap on the living room, then on its renovation.
+    static void RenovateTheLivingRoom(Play play)
     {
         HouseController.Instance.GetRoom("R01").LockedRoomTapped();
         play.Wait(1);
         play.Tap("RenovatePanel.RenovateButtomPressed");
         play.Wait(1);
+    }
+
+    // The living room renovated, a visit hurried with gems, and the visitor kept in the collection from its profile.
+    static void KeepAVisitor(Play play)
+    {
+        RenovateTheLivingRoom(play);
         play.Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
         play.Tap("SlidingDrawer.OnHurry");
         play.Wait(1);
