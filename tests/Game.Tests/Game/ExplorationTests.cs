@@ -51,10 +51,16 @@ public class ExplorationTests
             again.Wait(3);
             EventCheck(again);
             Assert.NotNull(Play.Find<EventEndedPanel>());
+            CandyManager.Instance.CandyAmount.Value = 30;
+            int coins = PlayerCurrency.Instance.Coins.Value;
             again.Tap("EventEndedPanel.OnGo");
             again.Wait(1);
             again.Tap("EventEndedPanel.OnGo");
-            again.Wait(4);
+            again.Wait(1);
+            // The candy turns into coins on the conversion animation's events (the stand-in animator raises none).
+            Play.Find<CandyConversion>().UpdateCoinAmount();
+            Assert.Equal(coins + 30 * PlayerDataManager.Instance.Candy.CoinConversionRate, PlayerCurrency.Instance.Coins.Value);
+            again.Wait(3);
             Assert.Null(Play.Find<EventEndedPanel>());
             Assert.True(Halloween.IsComplete());
         }
