@@ -73,6 +73,10 @@ namespace Host
             while (tabs.Count <= Constants.InventoryCategory.Cards) tabs.Add(null);
             while (tabButtons.Count <= Constants.InventoryCategory.Cards) tabButtons.Add(Prefab<InventoryShopPanelCategoryButton>("Tab" + tabButtons.Count));
             tabs[Constants.InventoryCategory.Cards] = cards;
+            // Its hats tab (the second), one cell a hat owned.
+            var hats = ScriptableObject.CreateInstance<InventoryPanelHatsContainer>();
+            Set(hats, "cellPrefab", Prefab<InventoryHatCell>("HatCell").gameObject);
+            tabs[1] = hats;
             // Its treats tab (Constants.InventoryCategory.Treats), one cell a treat.
             var treats = ScriptableObject.CreateInstance<InventoryPanelTreatsContainer>();
             Set(treats, "cellPrefab", Prefab<InventoryTreatsCell>("TreatsCell").gameObject);

@@ -131,7 +131,10 @@ public class CatsTests
         PlayerKitties.Instance.SelectedKitty = jude.Attributes;
         HouseController.Instance.SetRenovatedRoom("R01");
         Assert.Equal(CameraNode.CameraNodeTypes.Kitty, MasterCamera.Instance.CurrentCamType);
-        HatManager.Instance.GiveHat(hat);
+        // The inventory's hats tab: a tap on the hat's cell.
+        play.Tap("HUDPanel.ShowInventoryPanel");
+        play.Tap("InventoryPanel.CategoryButtonPressed 1");
+        play.Tap("InventoryHatCell.OnCellSelected");
         play.Wait(1);
         Assert.Equal("HAT0001", PlayerKitties.Instance.GetKitty("S0000").hatId);
         Assert.Equal(1, HatManager.Instance.GetHatOwnedCount(hat));
