@@ -1,5 +1,5 @@
 // The Home scene's reward parts as their prefabs hold them: the wheel and its slots, the daily cells, the card cells,
-// the keepsakes, the chest cells, the cat collection and the inventory's cards.
+// the keepsakes, the chest cells, the cat collection and the inventory's cards, hats and treats tabs.
 using System.Linq;
 using UnityEngine;
 using UnityEngine.UI;
