@@ -25,11 +25,8 @@ public class CatsTests
             Assert.Contains(Saved(), k => k.catId == "S0000");
             Assert.Equal(Saved().Length, MKPlayerPrefs.GetInt(Count));
         }
-        using (var again = new Play(folder))
+        using (var again = Play.Resume(folder))
         {
-            again.Wait(2);
-            again.Tap("SplashScreenLoader.PlayButtonPressed");
-            again.Wait(3);
             Assert.NotNull(InRoom("R01", "S0000"));
             Assert.Equal(1, PlayerKitties.Instance.CatCollection.Count(k => k.catId == "S0000"));
         }
@@ -48,11 +45,8 @@ public class CatsTests
             MKPlayerPrefs.SetInt(Count, cats.Length);
             MKPlayerPrefs.Save(true);
         }
-        using (var again = new Play(folder))
+        using (var again = Play.Resume(folder))
         {
-            again.Wait(2);
-            again.Tap("SplashScreenLoader.PlayButtonPressed");
-            again.Wait(3);
             var boots = PlayerKitties.Instance.CatCollection.Single(k => k.catId == "S1000");
             Assert.Equal(KittyController.Rarity.Hero, boots.rarity);
             Assert.Equal(1, boots.level);

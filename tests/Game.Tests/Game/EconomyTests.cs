@@ -26,11 +26,8 @@ public class EconomyTests
             Assert.Equal(10, PlayerCurrency.Instance.Gems.Value);
             Assert.False(PlayerCurrency.Instance.CanSpendCoins(71));
         }
-        using (var again = new Play(folder))
+        using (var again = Play.Resume(folder))
         {
-            again.Wait(2);
-            again.Tap("SplashScreenLoader.PlayButtonPressed");
-            again.Wait(3);
             Assert.Equal(70, PlayerCurrency.Instance.Coins.Value);
             Assert.Equal(10, PlayerCurrency.Instance.Gems.Value);
         }
@@ -55,11 +52,8 @@ public class EconomyTests
             Assert.True(PlayerLevel.Instance.LevelUpPanelShown);
             Assert.False(HouseController.Instance.IsRoomLocked("R02"));
         }
-        using (var again = new Play(folder))
+        using (var again = Play.Resume(folder))
         {
-            again.Wait(2);
-            again.Tap("SplashScreenLoader.PlayButtonPressed");
-            again.Wait(3);
             Assert.Equal(2, PlayerLevel.Instance.Level.Value);
             Assert.Equal(30, PlayerLevel.Instance.XP.Value);
         }
@@ -128,11 +122,8 @@ public class EconomyTests
             Assert.Equal((1, 1), Counts());
             Assert.Equal(ItemPlacement.EditModes.None, ItemPlacement.Instance.CurrentEditMode);
         }
-        using (var again = new Play(folder))
+        using (var again = Play.Resume(folder))
         {
-            again.Wait(2);
-            again.Tap("SplashScreenLoader.PlayButtonPressed");
-            again.Wait(3);
             Assert.Equal("00001a", Assert.Single(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems).Data.ItemId);
             Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
             Assert.Equal((1, 1), Counts());

@@ -45,10 +45,7 @@ public class ExplorationTests
             }
 
             ServerDates(3, -3, -2);
-            using var again = new Play(folder);
-            again.Wait(2);
-            again.Tap("SplashScreenLoader.PlayButtonPressed");
-            again.Wait(3);
+            using var again = Play.Resume(folder);
             EventCheck(again);
             Assert.NotNull(Play.Find<EventEndedPanel>());
             CandyManager.Instance.CandyAmount.Value = 30;
@@ -105,10 +102,7 @@ public class ExplorationTests
             Assert.Null(HouseController.Instance.FindCatInRooms("R0004"));
             Assert.NotNull(MapManager.Instance.ZoomedLocation.GetFirstIcon());
         }
-        using var again = new Play(folder);
-        again.Wait(2);
-        again.Tap("SplashScreenLoader.PlayButtonPressed");
-        again.Wait(3);
+        using var again = Play.Resume(folder);
         Assert.Equal("Park", Assert.Single(ExplorationManager.Instance.ExploringCats).location);
         Assert.True(PlayerKitties.Instance.GetKitty("R0004").exploring);
     }

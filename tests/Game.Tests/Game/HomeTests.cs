@@ -26,11 +26,8 @@ public class HomeTests
             living.RoomFurniture.SaveItemsForRoom();
         }
 
-        using (var again = new Play(folder))
+        using (var again = Play.Resume(folder, 10))
         {
-            again.Wait(2);
-            again.Tap("SplashScreenLoader.PlayButtonPressed");
-            again.Wait(10);
             var house = HouseController.Instance;
             Assert.True(house.StateMachine.IsState(typeof(VisitingState)));
             RoomManager living = house.GetRoom("R01");

@@ -37,6 +37,16 @@ public sealed class Play : IDisposable
         return play;
     }
 
+    /// <summary>The next start on a folder: the splash (consent already stored), then Play, then the given seconds of frames.</summary>
+    public static Play Resume(string folder, float seconds = 3)
+    {
+        var play = new Play(folder);
+        play.Wait(2);
+        play.Tap("SplashScreenLoader.PlayButtonPressed");
+        play.Wait(seconds);
+        return play;
+    }
+
     public void Tap(string line) => Host.Tap(line);
 
     public void Wait(float seconds) => Host.Wait(seconds);

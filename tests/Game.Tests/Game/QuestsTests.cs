@@ -35,10 +35,7 @@ public class QuestsTests
             play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
             folder = play.Folder;
         }
-        using var again = new Play(folder);
-        again.Wait(2);
-        again.Tap("SplashScreenLoader.PlayButtonPressed");
-        again.Wait(5);
+        using var again = Play.Resume(folder, 5);
         var quest = Assert.IsType<FtuTriggerQuestFactory.FtuTriggerQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
         Assert.True(quest.IsComplete);
         Assert.Equal(1, KittyQuestManager.Instance.Quests.CurrentActive);
@@ -195,10 +192,7 @@ public class QuestsTests
             Assert.Null(Play.Find<DialoguePanel>());
             folder = play.Folder;
         }
-        using var again = new Play(folder);
-        again.Wait(2);
-        again.Tap("SplashScreenLoader.PlayButtonPressed");
-        again.Wait(8);
+        using var again = Play.Resume(folder, 8);
         Assert.Equal(6, PlayerLevel.Instance.Level.Value);
         again.Tap("LevelUpPanel.Show");
         again.Wait(1);
@@ -239,10 +233,7 @@ public class QuestsTests
             Assert.DoesNotContain(play.Log, line => line.StartsWith("Exception"));
             folder = play.Folder;
         }
-        using var again = new Play(folder);
-        again.Wait(2);
-        again.Tap("SplashScreenLoader.PlayButtonPressed");
-        again.Wait(8);
+        using var again = Play.Resume(folder, 8);
         Assert.False(again.Logged("Playing story moment"));
     }
 

@@ -62,11 +62,8 @@ public class RewardsTests
             LuckySpinManager.Instance.LastSpinDate.Value = DateTime.Now.AddHours(-25);
         }
 
-        using (var again = new Play(folder))
+        using (var again = Play.Resume(folder))
         {
-            again.Wait(2);
-            again.Tap("SplashScreenLoader.PlayButtonPressed");
-            again.Wait(3);
             again.Tap("SlidingDrawer.OnLuckySpin");
             Assert.Equal(0, (int)LuckySpinManager.Instance.SpinCount);
         }
@@ -76,7 +73,7 @@ public class RewardsTests
     public void ADayLaterTheDailyRewardIsShownCollectedOnceAndTheNextDayComesUp()
     {
         string folder = DayLater(day: 0);
-        using (var play = Resume(folder))
+        using (var play = Play.Resume(folder, 5))
         {
             Assert.NotNull(Play.Find<DailyRewardsPanel>());
             int coins = PlayerCurrency.Instance.Coins;
@@ -86,7 +83,7 @@ public class RewardsTests
             Assert.Equal(1, (int)DataController.Instance.DailyRewardCurrentDay);
             Assert.Null(Play.Find<DailyRewardsPanel>());
         }
-        using (var again = Resume(folder))
+        using (var again = Play.Resume(folder, 5))
         {
             Assert.Null(Play.Find<DailyRewardsPanel>());
         }
@@ -95,7 +92,7 @@ public class RewardsTests
     [Fact]
     public void PastTheSetDaysTheWeekIsRandomisedAndKept()
     {
-        using var play = Resume(DayLater(day: 42));
+        using var play = Play.Resume(DayLater(day: 42), 5);
         int coins = PlayerCurrency.Instance.Coins;
         play.Tap("DailyRewardsPanel.OnCollect");
         play.Wait(2);
@@ -146,10 +143,7 @@ public class RewardsTests
             MKPlayerPrefs.SetString("PassiveRewardsManager_CollectionDate", DateTime.Now.AddHours(-3).ToBinary().ToString());
             MKPlayerPrefs.Save();
         }
-        using var again = new Play(folder);
-        again.Wait(2);
-        again.Tap("SplashScreenLoader.PlayButtonPressed");
-        again.Wait(1);
+        using var again = Play.Resume(folder, 1);
         int coins = PlayerCurrency.Instance.Coins;
         again.Wait(6);
         Assert.True(PlayerCurrency.Instance.Coins > coins);
@@ -232,7 +226,7 @@ public class RewardsTests
         play.Tap("CollectableCell.OnSelection");
         Assert.NotNull(Play.Find<CollectableInfoPanel>());
 
-        using var again = Resume(play.Folder);
+        using var again = Play.Resume(play.Folder, 5);
         Assert.True(HouseController.Instance.IsRoomRenovated("R01"));
         Assert.Null(Play.Find<Suitcase>());
     }
@@ -307,15 +301,6 @@ public class RewardsTests
         DataController.Instance.DailyRewardCurrentDay.Value = day;
         DataController.Instance.DailyRewardLastCheckDate.Value = DateTime.Now.AddDays(-1.1);
         return play.Folder;
-    }
-
-    static Play Resume(string folder)
-    {
-        var play = new Play(folder);
-        play.Wait(2);
-        play.Tap("SplashScreenLoader.PlayButtonPressed");
-        play.Wait(5);
-        return play;
     }
 
     static T Field<T>(object target, string name)

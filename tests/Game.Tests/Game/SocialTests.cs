@@ -125,10 +125,7 @@ public class SocialTests
                 Net.Server.Data[id].Version += 5;
                 Net.Server.Data[id].Integers["PlayerCurrency_Coins"] = 999;
             }
-            using var play = new Play(folder);
-            play.Wait(2);
-            play.Tap("SplashScreenLoader.PlayButtonPressed");
-            play.Wait(3);
+            using var play = Play.Resume(folder);
             var panel = Play.Find<ConflictResolverPanel>();
             Assert.NotNull(panel);
             var displays = UnityEngine.Object.FindObjectsOfType<DataSummaryDisplay>();

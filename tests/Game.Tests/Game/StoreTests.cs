@@ -182,7 +182,7 @@ public class StoreTests
             }
             Assert.Equal(3, PlayerLevel.Instance.Level.Value);
         }
-        using var again = Restart(folder);
+        using var again = Play.Resume(folder);
         again.Tap("SpecialDealBanner.OnSelect");
         again.Wait(1);
         again.Tap("SpecialCatPanel.OnBuy");
@@ -252,7 +252,7 @@ public class StoreTests
         try
         {
             string folder = HalloweenBegun();
-            using var again = Restart(folder);
+            using var again = Play.Resume(folder);
             again.Tap("EventCatPanel.Hide");
             again.Tap("SpecialCatPanel.Hide");
             again.Tap("EventDealBanner.OnSelect");
@@ -289,7 +289,7 @@ public class StoreTests
         try
         {
             string folder = HalloweenBegun();
-            using (var play = Restart(folder))
+            using (var play = Play.Resume(folder))
             {
                 play.Tap("EventDealBanner.OnSelect");
                 Play.Paid(() =>
@@ -298,7 +298,7 @@ public class StoreTests
                     play.Wait(1);
                 });
             }
-            using var again = Restart(folder);
+            using var again = Play.Resume(folder);
             Assert.True(PlayerKitties.Instance.ContainsKittyId("P0001"));
             Assert.False(Play.Find<EventDealBanner>());
             Assert.False(Play.Find<EventCatPanel>());
@@ -325,16 +325,6 @@ public class StoreTests
         HouseController.Instance.StateMachine.ChangeState(new SpecialEventState());
         play.Wait(1);
         return play.Folder;
-    }
-
-    // The next start on that folder, into Home.
-    static Play Restart(string folder)
-    {
-        var play = new Play(folder);
-        play.Wait(2);
-        play.Tap("SplashScreenLoader.PlayButtonPressed");
-        play.Wait(3);
-        return play;
     }
 
     // A new install against a new store account: the store stand-in forgets what was bought.
