@@ -6,17 +6,23 @@ namespace Host
 {
     public partial class GameHost
     {
-        static void BuildFriendHouse()
+        // A scene of its own's cats: the KittyManager with its data and the KittyGenerator, one cat prefab for every rig.
+        static void AddKitties()
         {
-            prefabs = new GameObject("Prefabs").transform;
-            prefabs.gameObject.SetActive(false);
-
             var kittyData = Add<KittyManager>();
             JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("KittyManager").text, kittyData);
             var kitty = Prefab<KittyController>("Kitty");
             AssetsOf(kitty.gameObject);
             Set(Add<KittyGenerator>(), "kittyPrefab", kitty.gameObject);
             foreach (KittyItem item in kittyData.Kitties) Set(item, "rig", kitty.gameObject);
+        }
+
+        static void BuildFriendHouse()
+        {
+            prefabs = new GameObject("Prefabs").transform;
+            prefabs.gameObject.SetActive(false);
+
+            AddKitties();
 
             var furniture = Prefab<FurnitureItem>("Furniture");
             var items = Add<ItemManager>();

@@ -27,12 +27,7 @@ namespace Host
             var camera = Add<Camera>();
             camera.gameObject.tag = "MainCamera";
 
-            var kittyData = Add<KittyManager>();
-            JsonUtility.FromJsonOverwrite(Resources.Load<TextAsset>("KittyManager").text, kittyData);
-            var kitty = Prefab<KittyController>("Kitty");
-            AssetsOf(kitty.gameObject);
-            Set(Add<KittyGenerator>(), "kittyPrefab", kitty.gameObject);
-            foreach (KittyItem item in kittyData.Kitties) Set(item, "rig", kitty.gameObject);
+            AddKitties();
 
             var laser = Prefab<ToyInteractionLaserPointer>("LaserPointer");
             foreach (string part in new[] { "cameraPos", "laser", "kittySpawnPoint" })
