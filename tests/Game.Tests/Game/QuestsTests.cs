@@ -258,10 +258,7 @@ public class QuestsTests
         using var play = Quests();
         play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
         LevelUp(play, 100, 200, 300);
-        OpenDetails(play);
-        play.Tap("QuestDetailsPopup.OnActionButton");
-        play.Wait(6);
-        var quest = Assert.IsType<MeetCatQuestFactory.MeetCatQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        var quest = Assert.IsType<MeetCatQuestFactory.MeetCatQuest>(ClaimTheFtuQuest(play));
         Assert.False(quest.IsComplete);
 
         KeepAVisitor(play);
@@ -275,10 +272,7 @@ public class QuestsTests
         play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
         LevelUp(play, 100, 200, 300, 400);
         KeepAVisitor(play);
-        OpenDetails(play);
-        play.Tap("QuestDetailsPopup.OnActionButton");
-        play.Wait(6);
-        var quest = Assert.IsType<KittyGiveawayQuestFactory.KittyGiveawayQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        var quest = Assert.IsType<KittyGiveawayQuestFactory.KittyGiveawayQuest>(ClaimTheFtuQuest(play));
         OpenDetails(play);
         play.Tap("QuestDetailsPopup.CatSelectForGiveaway");
         play.Wait(1);
@@ -299,10 +293,7 @@ public class QuestsTests
         LevelUp(play, 100, 200, 300, 400, 500);
         play.Tap("DialoguePanel.CloseDialogue");
         play.Tap("DialoguePanel.CloseDialogue");
-        OpenDetails(play);
-        play.Tap("QuestDetailsPopup.OnActionButton");
-        play.Wait(6);
-        var quest = Assert.IsType<FurnitureInteractionQuestFactory.FurnitureInteractionQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        var quest = Assert.IsType<FurnitureInteractionQuestFactory.FurnitureInteractionQuest>(ClaimTheFtuQuest(play));
         Assert.False(quest.IsComplete);
         // Its find button goes to the cat that it names, once that cat's room is renovated.
         RenovateTheLivingRoom(play);
@@ -334,10 +325,7 @@ public class QuestsTests
         play.Wait(1);
         play.Tap("LevelUpPanel.Hide");
         play.Tap("RateUsPanel.OnLaterPressed");
-        OpenDetails(play);
-        play.Tap("QuestDetailsPopup.OnActionButton");
-        play.Wait(6);
-        var quest = Assert.IsType<ExplorationQuestFactory.ExplorationQuest>(KittyQuestManager.Instance.Quests.GetQuest(0));
+        var quest = Assert.IsType<ExplorationQuestFactory.ExplorationQuest>(ClaimTheFtuQuest(play));
         RenovateTheLivingRoom(play);
 
         OpenDetails(play);
@@ -421,10 +409,17 @@ public class QuestsTests
     {
         var play = Quests();
         play.Tap("KittyQuestManager.TriggerFTUProgresS GiveCatTreat");
+        ClaimTheFtuQuest(play);
+        return play;
+    }
+
+    // The completed FTU quest claimed from its details; gives the quest that refills its slot.
+    static TorvaRa.Quests.IQuest ClaimTheFtuQuest(Play play)
+    {
         OpenDetails(play);
         play.Tap("QuestDetailsPopup.OnActionButton");
         play.Wait(6);
-        return play;
+        return KittyQuestManager.Instance.Quests.GetQuest(0);
     }
 
     static void Skip(Play play)
