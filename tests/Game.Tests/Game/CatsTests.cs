@@ -145,7 +145,7 @@ public class CatsTests
         play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
         Profile(play, visitor);
         play.Tap("ProfilePanel.OnAddToHome");
-        PickRoom(play, "R01");
+        play.PickRoom("R01");
         Assert.Equal(90, PlayerCurrency.Instance.Coins.Value);
         Assert.Contains(Saved(), k => k.catId == visitor.catId && k.owned && k.placed && !k.isVisiting);
         Assert.NotNull(InRoom("R01", visitor.catId));
@@ -201,14 +201,14 @@ public class CatsTests
         CustomKittyAttributes visitor = HouseController.Instance.GetVisitingCats().Single();
         Profile(play, visitor);
         play.Tap("ProfilePanel.OnAddToHome");
-        PickRoom(play, "R01");
+        play.PickRoom("R01");
         if (Play.Find<MessagePanel>() != null) play.Tap("MessagePanel.OnConfirm");
         Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
         Assert.False(PlayerKitties.Instance.IsOwned(visitor));
 
         play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
         play.Tap("ProfilePanel.OnAddToHome");
-        PickRoom(play, "R02");
+        play.PickRoom("R02");
         Assert.Equal(90, PlayerCurrency.Instance.Coins.Value);
         play.Tap("MessagePanel.OnConfirm");
         Assert.Equal(100, PlayerCurrency.Instance.Coins.Value);
@@ -249,7 +249,7 @@ public class CatsTests
         play.Tap("MyStuffPanel.OnAlbumSelected");
         play.Wait(0.5f);
         play.Tap("CollectionPanel.OnAction");
-        PickRoom(play, "R01");
+        play.PickRoom("R01");
         Assert.Equal(90, PlayerCurrency.Instance.Coins.Value);
         Assert.Contains(Saved(), k => k.catId == visitor.catId && k.owned && k.placed);
         Assert.NotNull(InRoom("R01", visitor.catId));
@@ -323,7 +323,7 @@ public class CatsTests
         Move(play, "R0004");
         Assert.Null(HouseController.Instance.FindCatInRooms("R0004"));
         Assert.Contains(Saved(), k => k.catId == "R0004" && !k.placed);
-        PickRoom(play, "R02");
+        play.PickRoom("R02");
         Assert.NotNull(InRoom("R02", "R0004"));
         Assert.Null(InRoom("R01", "R0004"));
         Assert.Contains(Saved(), k => k.catId == "R0004" && k.placed && k.roomNumber == "R02");
@@ -336,7 +336,7 @@ public class CatsTests
         play.Tap("PlayerCurrency.AddCoins 20 Soft Store Pile");
         Profile(play, HouseController.Instance.GetVisitingCats().Single());
         play.Tap("ProfilePanel.OnAddToHome");
-        PickRoom(play, "R01");
+        play.PickRoom("R01");
         play.Tap("NamePanel.OnCancel");
         RoomManager living = HouseController.Instance.GetRoom("R01");
         Assert.True(living.IsFullRoom);
@@ -399,7 +399,7 @@ public class CatsTests
         play.Tap("PlayerCurrency.AddCoins 20 Soft Store Pile");
         Profile(play, cat);
         play.Tap("ProfilePanel.OnAddToHome");
-        PickRoom(play, "R01");
+        play.PickRoom("R01");
         play.Tap("NamePanel.OnCancel");
         void LeftOut()
         {
@@ -410,7 +410,7 @@ public class CatsTests
         }
         void PlacedFor(int coinsLeft)
         {
-            PickRoom(play, "R01");
+            play.PickRoom("R01");
             Assert.Equal(coinsLeft, PlayerCurrency.Instance.Coins.Value);
             Assert.NotNull(InRoom("R01", cat.catId));
             Assert.Contains(Saved(), k => k.catId == cat.catId && k.placed);
@@ -530,15 +530,6 @@ public class CatsTests
         play.Tap("CatMenu.OnInfoSelected");
         play.Wait(0.5f);
         Assert.True(Play.Find<ProfilePanel>().isActiveAndEnabled);
-    }
-
-    // The room the player taps in the room selector.
-    static void PickRoom(Play play, string room)
-    {
-        play.Wait(0.5f);
-        Play.Find<RoomSelectorPanel>().SelectedRoom = HouseController.Instance.GetRoom(room);
-        play.Tap("RoomSelectorPanel.OnConfirm");
-        play.Wait(1);
     }
 
     [Fact]

@@ -193,7 +193,7 @@ public class EconomyTests
 
         play.Tap("HUDPanel.ShowInventoryPanel");
         play.Tap("InventoryPanel.MainButtonPressed");
-        PickRoom(play, "R01");
+        play.PickRoom("R01");
         play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
         play.Tap("HUDPanel.ConfirmFurniturePressed");
         play.Wait(1);
@@ -213,7 +213,7 @@ public class EconomyTests
         BuySofa(play);
         Hold(play, HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems[0]);
         play.Tap("FurniturePlacementCanvas.SwapRoomPressed");
-        PickRoom(play, "R02");
+        play.PickRoom("R02");
         play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
         play.Tap("HUDPanel.ConfirmFurniturePressed");
         play.Wait(1);
@@ -292,14 +292,6 @@ public class EconomyTests
         play.Wait(1);
     }
 
-    // The room that the player taps while the room selector is open.
-    static void PickRoom(Play play, string room)
-    {
-        play.Wait(1);
-        Play.Find<RoomSelectorPanel>().SelectedRoom = HouseController.Instance.GetRoom(room);
-        play.Tap("RoomSelectorPanel.OnConfirm");
-        play.Wait(1);
-    }
 
     static (int, int) Counts() => (ItemManager.Instance.GetItemOwnedCount(ItemManager.Instance.ShopItems[0]), ItemManager.Instance.GetItemPlacedCount(ItemManager.Instance.ShopItems[0]));
 

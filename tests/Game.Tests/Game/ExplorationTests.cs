@@ -169,10 +169,7 @@ public class ExplorationTests
         int cost = Utils.Currency.AddCatToHouseCost();
         play.Tap($"PlayerCurrency.AddCoins {cost} Soft Store Pile");
         play.Tap("UnlockSpecialPanel.OnAddToHouse");
-        play.Wait(0.5f);
-        Play.Find<RoomSelectorPanel>().SelectedRoom = HouseController.Instance.GetRoom("R01");
-        play.Tap("RoomSelectorPanel.OnConfirm");
-        play.Wait(1);
+        play.PickRoom("R01");
         Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
         CustomKittyAttributes found = PlayerKitties.Instance.CatCollection.Last();
         Assert.True(found.owned && found.placed && found.roomNumber == "R01");

@@ -49,6 +49,15 @@ public sealed class Play : IDisposable
 
     public void Tap(string line) => Host.Tap(line);
 
+    /// <summary>The room that the player taps while the room selector is open (the stand-in's physics hit nothing), then its confirm.</summary>
+    public void PickRoom(string room)
+    {
+        Wait(1);
+        Find<RoomSelectorPanel>().SelectedRoom = HouseController.Instance.GetRoom(room);
+        Tap("RoomSelectorPanel.OnConfirm");
+        Wait(1);
+    }
+
     public void Wait(float seconds) => Host.Wait(seconds);
 
     /// <summary>Runs the action with the store stand-in paying and the backend taking the receipts; only a test's own call does this.</summary>
