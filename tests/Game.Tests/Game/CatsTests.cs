@@ -495,15 +495,8 @@ public class CatsTests
     static Play LivingRoom()
     {
         var play = Play.Home();
-        for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
-        {
-            play.Tap(PanelManager.Instance.GetActivePanel().GetType().Name + ".Hide");
-            play.Wait(1);
-        }
-        HouseController.Instance.GetRoom("R01").LockedRoomTapped();
-        play.Wait(1);
-        play.Tap("RenovatePanel.RenovateButtomPressed");
-        play.Wait(1);
+        play.HideOpenPanels();
+        play.RenovateTheLivingRoom();
         Assert.True(HouseController.Instance.IsRoomRenovated("R01"));
         return play;
     }

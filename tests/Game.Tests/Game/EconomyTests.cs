@@ -247,11 +247,7 @@ public class EconomyTests
     static Play Home()
     {
         var play = Play.Home();
-        for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
-        {
-            play.Tap(PanelManager.Instance.GetActivePanel().GetType().Name + ".Hide");
-            play.Wait(1);
-        }
+        play.HideOpenPanels();
         return play;
     }
 

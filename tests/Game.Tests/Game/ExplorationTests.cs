@@ -388,11 +388,7 @@ public class ExplorationTests
     static Play House()
     {
         var play = Play.Home();
-        for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
-        {
-            play.Tap(PanelManager.Instance.GetActivePanel().GetType().Name + ".Hide");
-            play.Wait(1);
-        }
+        play.HideOpenPanels();
         HouseController.Instance.SetRenovatedRoom("R01");
         return play;
     }

@@ -49,6 +49,25 @@ public sealed class Play : IDisposable
 
     public void Tap(string line) => Host.Tap(line);
 
+    /// <summary>The open panels closed in turn, as the greeting ones are after a start (five at the most).</summary>
+    public void HideOpenPanels()
+    {
+        for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
+        {
+            Tap(PanelManager.Instance.GetActivePanel().GetType().Name + ".Hide");
+            Wait(1);
+        }
+    }
+
+    /// <summary>The player's tap on the living room, then on its renovation.</summary>
+    public void RenovateTheLivingRoom()
+    {
+        HouseController.Instance.GetRoom("R01").LockedRoomTapped();
+        Wait(1);
+        Tap("RenovatePanel.RenovateButtomPressed");
+        Wait(1);
+    }
+
     /// <summary>The room that the player taps while the room selector is open (the stand-in's physics hit nothing), then its confirm.</summary>
     public void PickRoom(string room)
     {

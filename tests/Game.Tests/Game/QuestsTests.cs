@@ -296,7 +296,7 @@ public class QuestsTests
         var quest = Assert.IsType<FurnitureInteractionQuestFactory.FurnitureInteractionQuest>(ClaimTheFtuQuest(play));
         Assert.False(quest.IsComplete);
         // Its find button goes to the cat that it names, once that cat's room is renovated.
-        RenovateTheLivingRoom(play);
+        play.RenovateTheLivingRoom();
         OpenDetails(play);
         play.Tap("QuestDetailsPopup.OnFind");
         play.Wait(1);
@@ -326,7 +326,7 @@ public class QuestsTests
         play.Tap("LevelUpPanel.Hide");
         play.Tap("RateUsPanel.OnLaterPressed");
         var quest = Assert.IsType<ExplorationQuestFactory.ExplorationQuest>(ClaimTheFtuQuest(play));
-        RenovateTheLivingRoom(play);
+        play.RenovateTheLivingRoom();
 
         OpenDetails(play);
         play.Tap("QuestDetailsPopup.OnFindFurniture");
@@ -344,19 +344,10 @@ public class QuestsTests
         Assert.True(quest.IsComplete);
     }
 
-    // The player's tap on the living room, then on its renovation.
-    static void RenovateTheLivingRoom(Play play)
-    {
-        HouseController.Instance.GetRoom("R01").LockedRoomTapped();
-        play.Wait(1);
-        play.Tap("RenovatePanel.RenovateButtomPressed");
-        play.Wait(1);
-    }
-
     // The living room renovated, a visit hurried with gems, and the visitor kept in the collection from its profile.
     static void KeepAVisitor(Play play)
     {
-        RenovateTheLivingRoom(play);
+        play.RenovateTheLivingRoom();
         play.Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
         play.Tap("SlidingDrawer.OnHurry");
         play.Wait(1);
@@ -375,11 +366,7 @@ public class QuestsTests
     // Level-ups from the given XP, each panel closed; any panel open first is closed.
     static void LevelUp(Play play, params int[] xps)
     {
-        for (int i = 0; i < 5 && PanelManager.Instance.GetActivePanel() != null; i++)
-        {
-            play.Tap(PanelManager.Instance.GetActivePanel().GetType().Name + ".Hide");
-            play.Wait(1);
-        }
+        play.HideOpenPanels();
         foreach (int xp in xps)
         {
             play.Tap($"PlayerLevel.AddXP {xp} QuestReward false");
