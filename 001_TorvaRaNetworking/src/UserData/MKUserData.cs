@@ -940,6 +940,7 @@ namespace TorvaRa.Networking.UserData
 		{
 			// No success or failure is reported here; the resolver's choice decides the outcome.
 			saveInProgress = null;
+			ServerSave.ClearOutStandingPref();
 
 			// Current data is server copy plus any newly accumulated changes
 			ProcessConflict(HarvestLocalData(),

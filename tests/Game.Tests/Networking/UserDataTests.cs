@@ -145,8 +145,13 @@ public class UserDataTests
             Net.Server.Data[id].Integers["coins"] = 9;
             Net.Server.Data[id].Strings[MKUserData.LAST_SAVE_DEVICE_ID] = "another device";
         }
+        MKUserData.SetInt("gems", 4);
         Assert.False(SaveCoins(6));
         Assert.Equal(9, MKUserData.GetInt("coins"));
+        MKUserData.SetInt("hats", 1);
+        Assert.True(SaveCoins(9));   // the discarded coins and gems are not sent again
+        Assert.Equal((3, 9), Stored(id));
+        lock (Net.Server.Gate) Assert.Equal((false, 1), (Net.Server.Data[id].Integers.ContainsKey("gems"), Net.Server.Data[id].Integers["hats"]));
 
         lock (Net.Server.Gate)   // this device's own save, one version on
         {
@@ -155,7 +160,7 @@ public class UserDataTests
         }
         Assert.True(SaveCoins(7));
         Assert.Single(shown);
-        Assert.Equal((4, 7), Stored(id));
+        Assert.Equal((5, 7), Stored(id));
     }
 
     [Fact]
