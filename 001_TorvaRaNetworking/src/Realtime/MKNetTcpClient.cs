@@ -252,12 +252,14 @@ namespace TorvaRa.Networking.Realtime
 				try
 				{
 					int numBytes = networkStream.EndRead(result);
-					// Zero bytes means the peer has shut down; the loop reads again only while
-					// still Connected.
+					// Zero bytes means the peer has shut down, so the client closes; the loop reads
+					// again only while still Connected.
 					if (numBytes > 0)
 					{
 						incomingMessages += Encoding.UTF8.GetString(buffer, 0, numBytes);
 					}
+					else
+						Close();
 					if(Connected)
 						networkStream.BeginRead(buffer, 0, BUFFER_SIZE, ReadAsyncCallback, null);
 				}

@@ -33,6 +33,19 @@ public class RealtimeTests
         Assert.Equal(1, ready);
     }
 
+    // A read loop that goes on reading the closed socket overflows the stack, and the test run aborts: no way to fail it more gently.
+    [Fact]
+    public void AClientClosesWhenTheServerClosesItsSocket()
+    {
+        Net.Start();
+        Net.User();
+        using var client = new MKNetTcpClient("127.0.0.1", 5181);
+        Net.Until(() => { client.Update(); return client.Ready; });
+
+        client.SendRawMessage("{\"command\":\"DISCONNECT\"}");   // the server closes the socket on this line
+        Net.Until(() => !client.Connected);
+    }
+
     [Fact]
     public void AMessageHeldByTheRateLimiterGoesOutOnceTokensReturn()
     {
