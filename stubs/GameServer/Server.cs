@@ -319,6 +319,8 @@ namespace GameServer
                 Email = email, FirstName = Str(b, N.FirstName), LastName = Str(b, N.LastName), UserId = uid,
                 Code = RandomNumberGenerator.GetInt32(100000, 1000000).ToString(), Verified = old?.Verified ?? false
             };
+            // The mail the backend would send: the code shows on the console, where a user can read it.
+            Console.WriteLine($"GameServer: verification code for {email}: {Emails[email].Code}");
             return null;
         }
 
