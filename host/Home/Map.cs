@@ -39,6 +39,8 @@ namespace Host
             AssetsOf(findables);
             Get<MapFindableCell>(list, "mapFindableCellPrefab").gameObject.AddComponent<Image>();
             Set(map, "findableItemsPanel", list);
+            // The event's panel over the map is a button.
+            map.EventsPanel.gameObject.AddComponent<KittyButton>();
 
             // The HUD's primary buttons, in the order of HUDPanel.Buttons.
             var hud = Scene<PanelManager>().GetComponentInChildren<HUDPanel>(true);

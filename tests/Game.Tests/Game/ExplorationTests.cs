@@ -253,6 +253,9 @@ public class ExplorationTests
             ServerDates(2, -1, 1);
             using var play = House();
             play.Tap("HUDPanel.ShowMapPanel");
+            play.Wait(1);
+            // The map sets its event panel's button each frame without a throw.
+            Assert.False(play.Logged("Exception"));
             FindableItemsPanel findables = Play.Find<MapPanel>().FindableItemsPanel;
             findables.gameObject.SetActive(true);
             // The park's sofa, then the lamp that candy buys.
