@@ -1,6 +1,6 @@
-// Scene 3, the toy home: the cat catalogue and generator, a camera, and the toy interaction manager
-// with one room and the laser pointer. The launcher that loads it, and the toy catalogue with
-// its panel, live in Home.
+// Scene 3, the toy home: the cat catalogue and generator, a camera, the panel whose exit goes home, and the
+// toy interaction manager with a toy room for each room of the house and the laser pointer. The launcher
+// that loads it, and the toy catalogue with its panel, live in Home.
 using System.Linq;
 using UnityEngine;
 
@@ -28,6 +28,7 @@ namespace Host
             camera.gameObject.tag = "MainCamera";
 
             AddKitties();
+            Add<ToyUIPanel>();
 
             var laser = Prefab<ToyInteractionLaserPointer>("LaserPointer");
             foreach (string part in new[] { "cameraPos", "laser", "kittySpawnPoint" })
@@ -49,7 +50,7 @@ namespace Host
             Set(manager, "toyInteractions", array);
 
             var rooms = Get<System.Collections.Generic.List<ToyRoom>>(manager, "toyRooms");
-            foreach (string number in new[] { "R01" })
+            foreach (string number in new[] { "R01", "R02", "FY02" })
             {
                 var room = Add<ToyRoom>();
                 room.gameObject.name = number;

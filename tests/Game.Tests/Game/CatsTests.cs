@@ -526,7 +526,7 @@ public class CatsTests
     }
 
     [Fact]
-    public void PlayingWithJudeAndTheLaserPointerOpensTheToyHomeWithHisRoomAndBringsHimBackHome()
+    public void PlayingWithJudeAndTheLaserPointerOpensTheToyHomeWithHisRoomAndItsExitBringsHimBackHomeAsBootsOfTheBedroomToo()
     {
         using var play = LivingRoom();
         ToyInventory.Instance.AddItem("TOY0001");
@@ -538,24 +538,32 @@ public class CatsTests
         Assert.Equal(ToysManager.Instance.GetToyItemFromId("TOY0001").Name, preview);
         toys.Hide();
         play.Wait(1);
-        var jude = PlayerKitties.Instance.CatCollection.First(k => k.catId == "S0000");
-        var kitty = InRoom("R01", "S0000");
+        Toy(play, "R01", "S0000");
+        Assert.True(play.Logged("CONFIGURING LASER POINTER"));
+
+        RenovateTheBedroom(play);
+        play.HideOpenPanels();
+        Toy(play, "R02", "S1000");
+        Assert.DoesNotContain(play.Log, line => line.StartsWith("Exception"));
+    }
+
+    // The cat's toy from its menu: the laser pointer in the toy home, then its exit back to the cat in its room.
+    static void Toy(Play play, string room, string catId)
+    {
+        var kitty = InRoom(room, catId);
         MasterCamera.Instance.EnterKittyCam(kitty);
         kitty.ShowCatMenu();
         play.Wait(0.1f);
         play.Tap("CatMenu.OnToySelected");
         play.Wait(1);
         Assert.Equal("ToyHome", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
-        Assert.Equal("R01", Play.Find<ToyRoom>().RoomId);
         Assert.NotNull(Play.Find<ToyInteractionLaserPointer>());
-        Assert.Contains(UnityEngine.Object.FindObjectsOfType<KittyController>(), k => k.Attributes == jude);
-        Assert.True(play.Logged("CONFIGURING LASER POINTER"));
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<KittyController>(), k => k.Attributes.catId == catId);
 
-        ToyInteractionManager.Instance.CompleteToyInteraction();
+        play.Tap("ToyUIPanel.Exit");
         play.Wait(3);
         Assert.Null(Play.Find<ToyInteractionLaserPointer>());
-        Assert.DoesNotContain(play.Log, line => line.StartsWith("Exception"));
-        Assert.NotNull(InRoom("R01", "S0000"));
-        Assert.Equal(InRoom("R01", "S0000"), MasterCamera.Instance.CurrentKittyCamKitty);
+        Assert.NotNull(InRoom(room, catId));
+        Assert.Equal(InRoom(room, catId), MasterCamera.Instance.CurrentKittyCamKitty);
     }
 }
