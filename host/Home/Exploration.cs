@@ -14,6 +14,10 @@ namespace Host
             conversion.SetActive(false);
             conversion.transform.SetParent(ended.transform);
             conversion.AddComponent<CandyConversion>();
+            // Its clip shows the candy, then turns it into coins, within the panel's wait of 2.5 s.
+            var clip = conversion.AddComponent<Animator>();
+            clip.AddEvent(0.5f, "UpdateCandyAmount");
+            clip.AddEvent(1.5f, "UpdateCoinAmount");
             Set(ended, "candyConversion", conversion.transform);
         }
     }

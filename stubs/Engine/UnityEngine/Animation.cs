@@ -1,4 +1,4 @@
-// Stands in for Unity's animation system, which plays nothing: Animator keeps its parameters; curves evaluate linearly.
+// Stands in for Unity's animation system, which plays nothing: Animator keeps its parameters and calls its clip's events; curves evaluate linearly.
 using System;
 using System.Collections.Generic;
 
@@ -16,7 +16,9 @@ namespace UnityEngine
     public class Animator : Behaviour
     {
         readonly Dictionary<string, object> parameters = new Dictionary<string, object>();
+        readonly List<(float time, string functionName)> events = new List<(float, string)>();
         string state = "";
+        float clipTime = -1f;
 
         public RuntimeAnimatorController runtimeAnimatorController { get; set; }
         public float speed { get; set; } = 1f;
@@ -30,6 +32,20 @@ namespace UnityEngine
         public void SetFloat(string name, float value) { parameters[name] = value; }
         public void Play(string stateName) { state = stateName; }
         public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) { return new AnimatorStateInfo { stateName = state, normalizedTime = 1f }; }
+
+        // An event of the clip that it plays from when its object is shown: a method by name, as a scene's clip holds it.
+        public void AddEvent(float time, string functionName) { events.Add((time, functionName)); }
+
+        // The frame loop plays the clip: each event that its time reaches calls that method on the GameObject's scripts.
+        internal void Advance(float deltaTime)
+        {
+            if (!isActiveAndEnabled) { clipTime = -1f; return; }
+            float from = clipTime;
+            clipTime = Mathf.Max(clipTime, 0f) + deltaTime * speed;
+            foreach (var e in events.ToArray())
+                if (e.time > from && e.time <= clipTime)
+                    foreach (MonoBehaviour script in GetComponents<MonoBehaviour>()) Lifecycle.Call(script, e.functionName);
+        }
     }
 
     public abstract class StateMachineBehaviour : ScriptableObject

@@ -11,6 +11,7 @@ namespace UnityEngine
     {
         internal static readonly List<GameObject> objects = new List<GameObject>();
         internal static readonly List<MonoBehaviour> behaviours = new List<MonoBehaviour>();
+        internal static readonly List<Animator> animators = new List<Animator>();
         static readonly List<(Object obj, float time)> pendingDestroys = new List<(Object, float)>();
         static readonly List<(int generation, Action action)> posted = new List<(int, Action)>();
         static int generation;
@@ -43,6 +44,7 @@ namespace UnityEngine
             CallAll("Update");
             Invocation.Run();
             Coroutine.Pass(false);
+            foreach (Animator animator in animators.ToArray()) animator.Advance(deltaTime);
             CallAll("LateUpdate");
             (int, Action)[] work;
             lock (posted) { work = posted.ToArray(); posted.Clear(); }
@@ -58,6 +60,7 @@ namespace UnityEngine
             }
             objects.RemoveAll(o => o.destroyed);
             behaviours.RemoveAll(b => b.destroyed);
+            animators.RemoveAll(a => a.destroyed);
             Input.EndFrame();
             PlayerPrefs.Flush();
         }
@@ -91,6 +94,7 @@ namespace UnityEngine
                 if (go && go.transform.parent == null) Lifecycle.Guard(() => Lifecycle.Destroy(go));
             objects.Clear();
             behaviours.Clear();
+            animators.Clear();
             pendingDestroys.Clear();
             lock (posted) { posted.Clear(); generation++; }
             Coroutine.Clear();

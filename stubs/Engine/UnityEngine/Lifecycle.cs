@@ -46,6 +46,7 @@ namespace UnityEngine
             c.go = go;
             go.components.Add(c);
             if (c is MonoBehaviour mb) EngineLoop.behaviours.Add(mb);
+            if (c is Animator animator) EngineLoop.animators.Add(animator);
             return c;
         }
 

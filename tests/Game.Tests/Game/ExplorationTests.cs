@@ -53,11 +53,9 @@ public class ExplorationTests
             again.Tap("EventEndedPanel.OnGo");
             again.Wait(1);
             again.Tap("EventEndedPanel.OnGo");
-            again.Wait(1);
-            // The candy turns into coins on the conversion animation's events (the stand-in animator raises none).
-            Play.Find<CandyConversion>().UpdateCoinAmount();
+            again.Wait(4);
+            // The candy turned into coins on the conversion animation's events.
             Assert.Equal(coins + 30 * PlayerDataManager.Instance.Candy.CoinConversionRate, PlayerCurrency.Instance.Coins.Value);
-            again.Wait(3);
             Assert.Null(Play.Find<EventEndedPanel>());
             Assert.True(Halloween.IsComplete());
         }
