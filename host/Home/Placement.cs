@@ -1,4 +1,4 @@
-// Furniture placement's part of Home: the purchase popup's buy button with its label, the placement guide prefab
+// Furniture placement's part of Home: the purchase popup, hidden, with its buy button's label, the placement guide prefab
 // that ItemPlacement puts on each piece, the inventory's first tab, the furniture owned, and the
 // grids that the store's and the inventory's cells are laid out in. Runs after the house is built.
 using System.Collections.Generic;
@@ -14,6 +14,7 @@ namespace Host
         {
             var hud = Scene<PanelManager>().GetComponentInChildren<HUDPanel>(true);
             Label(hud.FurniturePurchasePopup.BuyButton);
+            hud.FurniturePurchasePopup.gameObject.SetActive(false); // hidden until a piece is bought or placed
 
             var guide = Prefab<ItemPlacementGuide>("PlacementGuide");
             Set(guide.FurniturePlacementCanvas, "itemPlacementGuide", guide);

@@ -110,7 +110,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void ASofaBoughtInTheStoreIsPaidForPlacedInTheRoomAndStillThereAfterARestart()
+    public void ASofaBoughtInTheStoreIsPaidForPlacedInTheRoomAndStillThereAfterARestartToBeSentToStorage()
     {
         string folder;
         using (var play = Home())
@@ -124,9 +124,17 @@ public class EconomyTests
         }
         using (var again = Play.Resume(folder))
         {
-            Assert.Equal("00001a", Assert.Single(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems).Data.ItemId);
+            FurnitureItem sofa = Assert.Single(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems);
+            Assert.Equal("00001a", sofa.Data.ItemId);
             Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
             Assert.Equal((1, 1), Counts());
+
+            Enter("R01");
+            Hold(again, sofa);
+            again.Tap("FurniturePlacementCanvas.ReturnToInventoryPressed");
+            again.Wait(1);
+            Assert.Equal(ItemPlacement.EditModes.None, ItemPlacement.Instance.CurrentEditMode);
+            Assert.Equal((1, 0), Counts());
         }
     }
 
