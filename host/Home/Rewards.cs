@@ -17,7 +17,9 @@ namespace Host
             Set(spin, "segmentPositions", RewardsSlots(wheel.transform, 8));
 
             var daily = RewardsPanel<DailyRewardsPanel>();
-            ((Component)RewardsField(daily, "dailyRewardsCell")).gameObject.AddComponent<Image>();
+            var day = ((Component)RewardsField(daily, "dailyRewardsCell")).gameObject;
+            day.AddComponent<Image>();
+            day.AddComponent<Animator>(); // the cell of the day pulses
             Set(daily, "highlightPositions", RewardsSlots(daily.transform, 6));
             ((Component)RewardsField(daily, "daySevenBackground")).gameObject.AddComponent<Animator>();
 

@@ -70,12 +70,13 @@ public class RewardsTests
     }
 
     [Fact]
-    public void ADayLaterTheDailyRewardIsShownCollectedOnceAndTheNextDayComesUp()
+    public void ADayLaterTheDailyRewardIsShownTheLoopGoesOnItIsCollectedOnceAndTheNextDayComesUp()
     {
         string folder = DayLater(day: 0);
         using (var play = Play.Resume(folder, 5))
         {
             Assert.NotNull(Play.Find<DailyRewardsPanel>());
+            Assert.False(HouseController.Instance.StateMachine.IsState(typeof(DailyRewardsState))); // the loop goes on
             int coins = PlayerCurrency.Instance.Coins;
             play.Tap("DailyRewardsPanel.OnCollect");
             play.Wait(2);
