@@ -15,6 +15,8 @@ namespace Host
             if (!sleeping.Contains(hud.gameObject)) sleeping.Add(hud.gameObject);
             var buttons = (Transform)typeof(HUDPanel).GetField("mainButtonPanel", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(hud);
             buttons.gameObject.AddComponent<HorizontalLayoutGroup>();
+            // The hardware counter that hardware storms fly to is a button, which pulses as they land.
+            Get<Transform>(Scene<ParticleStorms>(), "hardwareTarget").gameObject.AddComponent<KittyButton>();
             foreach (var camera in panels.GetComponentsInChildren<WatchVideoCamera>(true).Where(c => !c.GetComponent<KittyButton>()))
             {
                 camera.gameObject.AddComponent<KittyButton>();

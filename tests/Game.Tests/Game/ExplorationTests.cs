@@ -145,19 +145,22 @@ public class ExplorationTests
         Assert.Equal(rewards.OfType<CoinReward>().Sum(r => r.GetReward().amount), PlayerCurrency.Instance.Coins.Value);
     }
 
-    // The trip's roll forced to a common cat (as ExplorationManager.ForceNextRewards does): its reveal panel
-    // places it for coins, and without them sends the player to the coin shop.
+    // The trip's roll forced to a hammer and a common cat (as ExplorationManager.ForceNextRewards does): the hammer
+    // is added, then the cat's reveal panel places it for coins, and without them sends the player to the coin shop.
     [Fact]
-    public void ACommonCatFoundExploringIsPlacedFromItsRevealPanelOnlyForTheCoins()
+    public void AHammerAndACommonCatFoundExploringTheCatIsPlacedFromItsRevealPanelOnlyForTheCoins()
     {
         using var play = Exploring();
+        MaterialItem hammer = HardwareManager.Instance.GetHardwareItem("Hammer");
+        var hardware = new HardwareReward(new PlayerReward(PlayerReward.Reward.Hardware, 1, "Exploration"), hammer, LocationManager.Instance.GetLocationWithName("Park"));
         var cat = new CatReward(new PlayerReward(PlayerReward.Reward.Cat, 0, "Exploration")) { Parent = PanelManager.Instance.ScalarParent, IsCommon = true };
-        ExplorationManager.Instance.ForceNextRewards(new System.Collections.Generic.List<IReward<PlayerReward>> { cat });
+        ExplorationManager.Instance.ForceNextRewards(new System.Collections.Generic.List<IReward<PlayerReward>> { hardware, cat });
         PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
         play.Tap("MapPanel.CloseMap");
         play.Wait(2);
         play.Tap("ExplorationPanel.OnDone");
         play.Wait(1);
+        Assert.Equal(1, HardwareManager.Instance.GetHardwareCount(hammer));
         int placed = PlayerKitties.Instance.CatCollection.Count(k => k.placed);
         play.Tap("UnlockSpecialPanel.OnAddToHouse");
         play.Wait(1);

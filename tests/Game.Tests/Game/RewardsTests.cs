@@ -103,7 +103,7 @@ public class RewardsTests
     }
 
     [Fact]
-    public void ATapOnATreeThatOffersARewardGrantsItOnceAndStartsTheCooldown()
+    public void ATapOnATreeThatOffersARewardGrantsItOnceAndStartsTheCooldownHardwareToo()
     {
         using var play = Play.Home();
         var tree = Array.Find(UnityEngine.Object.FindObjectsOfType<TreeReward>(), t => t.IsAnimating);
@@ -118,6 +118,14 @@ public class RewardsTests
         coins = PlayerCurrency.Instance.Coins; gems = PlayerCurrency.Instance.Gems;
         MouseUp(tree);
         Assert.Equal((coins, gems), ((int)PlayerCurrency.Instance.Coins, (int)PlayerCurrency.Instance.Gems));
+
+        // Another pulsing tree whose prize is hardware: its hammer flies to the counter and the tree stops pulsing.
+        var hardware = Array.Find(UnityEngine.Object.FindObjectsOfType<TreeReward>(), t => t.IsAnimating && !t.HasAddedReward);
+        UnityEngine.Random.InitState(14);
+        MouseUp(hardware);
+        play.Wait(1);
+        Assert.Equal(1, HardwareManager.Instance.GetHardwareCount(HardwareManager.Instance.GetHardwareItem("Hammer")));
+        Assert.Null(hardware.completionDelegate);
     }
 
     [Fact]
