@@ -26,6 +26,7 @@ namespace Host
 
             var kitty = Prefab<KittyController>("Kitty");
             kitty.gameObject.AddComponent<DragKitty>();
+            kitty.gameObject.AddComponent<BoxCollider>(); // where a tap or a drag hits the cat
             Node(kitty.transform, "CatCamera");
             AssetsOf(kitty.gameObject);
             // Each menu over a cat draws on a world-space canvas of its own.

@@ -114,7 +114,7 @@ public class CatsTests
     }
 
     [Fact]
-    public void AHatGivenToTheCatInViewIsWornAndUsedUpButASecondHatIsRefused()
+    public void AHatGivenToTheCatInViewIsWornAndUsedUpASecondIsRefusedInTheRoomItGoesToACatWithout()
     {
         using var play = Play.Home();
         ShopHatItem hat = HatManager.Instance.GetHatWithId("HAT0001");
@@ -125,15 +125,29 @@ public class CatsTests
         PlayerKitties.Instance.SelectedKitty = jude.Attributes;
         HouseController.Instance.SetRenovatedRoom("R01");
         Assert.Equal(CameraNode.CameraNodeTypes.Kitty, MasterCamera.Instance.CurrentCamType);
-        // The inventory's hats tab: a tap on the hat's cell.
-        play.Tap("HUDPanel.ShowInventoryPanel");
-        play.Tap("InventoryPanel.CategoryButtonPressed 1");
-        play.Tap("InventoryHatCell.OnCellSelected");
+        HatCell(play);
         play.Wait(1);
         Assert.Equal("HAT0001", PlayerKitties.Instance.GetKitty("S0000").hatId);
         Assert.Equal(1, HatManager.Instance.GetHatOwnedCount(hat));
         HatManager.Instance.GiveHat(hat);
         Assert.Equal(1, HatManager.Instance.GetHatOwnedCount(hat));
+
+        // In the room, the hat's cell offers it to the cats without one: Sir Herbert takes it.
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"), false);
+        play.Wait(0.5f);
+        HatCell(play);
+        play.Tap("HatMenu.OnHat");
+        play.Wait(1);
+        Assert.Equal("HAT0001", PlayerKitties.Instance.GetKitty("R0004").hatId);
+        Assert.Equal(0, HatManager.Instance.GetHatOwnedCount(hat));
+    }
+
+    // The inventory's hats tab: a tap on the hat's cell.
+    static void HatCell(Play play)
+    {
+        play.Tap("HUDPanel.ShowInventoryPanel");
+        play.Tap("InventoryPanel.CategoryButtonPressed 1");
+        play.Tap("InventoryHatCell.OnCellSelected");
     }
 
     [Fact]
