@@ -129,13 +129,14 @@ public class AcquireFurnitureQuestFactory : KittyQuestFactory
 		{
 			ItemManager.Instance.onItemOwned -= this.OnItemOwned;
 			ItemManager.Instance.onItemOwnedCountChange -= this.OnItemCountChanged;
+			ItemPlacement.Instance.onItemPlaced -= this.OnItemPlaced;
 
 			base.OnEndQuest(wasCompleted);
 		}
 
 		private void SubscribeToEvents()
 		{
-			// Bought items raise the count event, found and given items the owned event.
+			// Found and given items raise the owned event, other count changes the count event.
 			ItemManager.Instance.onItemOwned -= this.OnItemOwned;
 			ItemManager.Instance.onItemOwned += this.OnItemOwned;
 			ItemManager.Instance.onItemOwnedCountChange -= this.OnItemCountChanged;
@@ -144,7 +145,15 @@ public class AcquireFurnitureQuestFactory : KittyQuestFactory
 
 		private void OnItemOwned(ShopItem item)
 		{
+			// A store purchase raises this as its preview starts; the bought copy is counted once placed.
+			ItemPlacement.Instance.onItemPlaced -= this.OnItemPlaced;
+			ItemPlacement.Instance.onItemPlaced += this.OnItemPlaced;
 			OnItemCountChanged(item, ItemManager.Instance.GetItemOwnedCount(item));
+		}
+
+		private void OnItemPlaced(FurnitureItem item)
+		{
+			OnItemCountChanged(item.Data, ItemManager.Instance.GetItemOwnedCount(item.Data));
 		}
 
 		private void OnItemCountChanged(ShopItem item, int count)

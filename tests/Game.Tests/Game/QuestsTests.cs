@@ -137,7 +137,11 @@ public class QuestsTests
         Assert.Equal(1, StoryChainController.Instance.CurrentStage);
         Assert.False(lamp.IsComplete);
 
-        ItemManager.Instance.SetItemOwned(ItemManager.Instance.ShopItems.First(x => x.ItemId == "00002a"));
+        // The lamp bought in the store that the quest's find button opens, and placed.
+        OpenDetails(play, 1);
+        play.Tap("QuestDetailsPopup.OnFindFurniture");
+        play.Wait(1);
+        BuyAndPlace(play, 150);
         Assert.True(lamp.IsComplete);
         OpenDetails(play, 1);
         play.Tap("QuestDetailsPopup.OnTitlePressed");
@@ -302,14 +306,8 @@ public class QuestsTests
         play.Wait(1);
         Assert.Equal("S0000", MasterCamera.Instance.CurrentKittyCamKitty?.Attributes.catId);
 
-        play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
-        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
         play.Tap("HUDPanel.ShowStorePanel");
-        play.Tap("StorePanel.MainButtonPressed");
-        play.Wait(1);
-        play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
-        play.Tap("HUDPanel.ConfirmFurniturePressed");
-        play.Wait(1);
+        BuyAndPlace(play, 100);
         Assert.True(quest.IsComplete);
     }
 
@@ -360,6 +358,18 @@ public class QuestsTests
         play.Tap("CatMenu.OnInfoSelected");
         play.Wait(0.5f);
         play.Tap("ProfilePanel.OnAddToCollection");
+        play.Wait(1);
+    }
+
+    // The piece that the open store shows bought with the coins given, and placed in the living room.
+    static void BuyAndPlace(Play play, int coins)
+    {
+        play.Tap($"PlayerCurrency.AddCoins {coins} Soft Store Pile");
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
+        play.Tap("StorePanel.MainButtonPressed");
+        play.Wait(1);
+        play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
+        play.Tap("HUDPanel.ConfirmFurniturePressed");
         play.Wait(1);
     }
 
