@@ -42,13 +42,18 @@ public class RoomFurniture : MonoBehaviour
         }
     }
 
-    public void RemoveItemFromRoom(FurnitureItem item, bool save = true)
+    /// <summary>
+    /// The placement editor has counted the piece out of the placed ones before it removes it;
+    /// another caller (placedCounted false) leaves that to this. The room is saved either way.
+    /// </summary>
+    public void RemoveItemFromRoom(FurnitureItem item, bool placedCounted = true)
     {
         loadedItems.Remove(item);
-        if (save)
+        if (!placedCounted)
         {
-            SaveItemsForRoom();
+            ItemManager.Instance.SetItemPlaced(item.Data, false);
         }
+        SaveItemsForRoom();
     }
 
     public void SaveItemsForRoom()

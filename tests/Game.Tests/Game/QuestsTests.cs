@@ -94,25 +94,33 @@ public class QuestsTests
     [Fact]
     public void FurnitureIsDonatedToTheDailyGiveawayAndRefusedWhenNoneIsOwned()
     {
-        using var play = Requested();
-        ShopItem lamp = ItemManager.Instance.ShopItems.First(x => x.ItemId == "00002a");
-        Assert.Equal(0, ItemManager.Instance.GetItemOwnedCount(lamp));
-        OpenDetails(play, 2);
-        play.Tap("QuestDetailsPopup.OnActionButton");
-        play.Wait(1);
-        Assert.NotNull(Play.Find<MessagePanel>());
-        play.Tap("MessagePanel.OnConfirm");
-        play.Wait(1);
-        Assert.False(KittyQuestManager.Instance.Quests.GetQuest(2).IsComplete);
+        string folder;
+        ShopItem lamp;
+        using (var play = Requested())
+        {
+            lamp = ItemManager.Instance.ShopItems.First(x => x.ItemId == "00002a");
+            Assert.Equal(0, ItemManager.Instance.GetItemOwnedCount(lamp));
+            OpenDetails(play, 2);
+            play.Tap("QuestDetailsPopup.OnActionButton");
+            play.Wait(1);
+            Assert.NotNull(Play.Find<MessagePanel>());
+            play.Tap("MessagePanel.OnConfirm");
+            play.Wait(1);
+            Assert.False(KittyQuestManager.Instance.Quests.GetQuest(2).IsComplete);
 
-        ItemManager.Instance.SetItemOwned(lamp);
-        OpenDetails(play, 2);
-        play.Tap("QuestDetailsPopup.OnActionButton");
-        play.Wait(1);
-        play.Tap("MessagePanel.OnConfirm");
-        play.Wait(1);
-        Assert.True(KittyQuestManager.Instance.Quests.GetQuest(2).IsComplete);
-        Assert.Equal(0, ItemManager.Instance.GetItemOwnedCount(lamp));
+            BuyWhatTheQuestAsks(play, 2);
+            OpenDetails(play, 2);
+            play.Tap("QuestDetailsPopup.OnActionButton");
+            play.Wait(1);
+            play.Tap("MessagePanel.OnConfirm");
+            play.Wait(1);
+            Assert.True(KittyQuestManager.Instance.Quests.GetQuest(2).IsComplete);
+            folder = play.Folder;
+        }
+        // The placed lamp is given away for good: a restart finds it neither in the living room nor owned.
+        using var again = Play.Resume(folder);
+        Assert.DoesNotContain(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems, x => x.Data.ItemId == "00002a");
+        Assert.Equal((0, 0), (ItemManager.Instance.GetItemOwnedCount(lamp), ItemManager.Instance.GetItemPlacedCount(lamp)));
     }
 
     [Fact]
@@ -137,11 +145,7 @@ public class QuestsTests
         Assert.Equal(1, StoryChainController.Instance.CurrentStage);
         Assert.False(lamp.IsComplete);
 
-        // The lamp bought in the store that the quest's find button opens, and placed.
-        OpenDetails(play, 1);
-        play.Tap("QuestDetailsPopup.OnFindFurniture");
-        play.Wait(1);
-        BuyAndPlace(play, 150);
+        BuyWhatTheQuestAsks(play, 1);
         Assert.True(lamp.IsComplete);
         OpenDetails(play, 1);
         play.Tap("QuestDetailsPopup.OnTitlePressed");
@@ -359,6 +363,15 @@ public class QuestsTests
         play.Wait(0.5f);
         play.Tap("ProfilePanel.OnAddToCollection");
         play.Wait(1);
+    }
+
+    // The lamp that a quest asks for, bought in the store that its find button opens, and placed.
+    static void BuyWhatTheQuestAsks(Play play, long slot)
+    {
+        OpenDetails(play, slot);
+        play.Tap("QuestDetailsPopup.OnFindFurniture");
+        play.Wait(1);
+        BuyAndPlace(play, 150);
     }
 
     // The piece that the open store shows bought with the coins given, and placed in the living room.
