@@ -140,7 +140,8 @@ public class StoryMomentManager : Singleton<StoryMomentManager>
     }
 
     /// <summary>
-    /// Plays the waiting moment of a triggered group in progress; false when none is in progress.
+    /// Plays the waiting moment of a triggered group in progress; false when none could play, so
+    /// the caller fires the group's trigger again.
     /// </summary>
     public bool ContinueCurrentGroup()
     {
@@ -150,8 +151,7 @@ public class StoryMomentManager : Singleton<StoryMomentManager>
             return false;
         }
 
-        TryPlay(group, MomentTriggers.None);
-        return true;
+        return TryPlay(group, MomentTriggers.None);
     }
 
     /// <summary>

@@ -210,10 +210,11 @@ public class QuestsTests
         Assert.False(again.Logged("Playing story moment"));
     }
 
-    // With the yard FY02 renovated at level 5 the loop starts the Mystery Island group: its introduction,
-    // then the map locked but for the island, which a paw taps; the island opened, the lure moment follows.
+    // With the yard FY02 renovated at level 5 the loop starts the Mystery Island group: its introduction, quit
+    // there and played again at the next start, then the map locked but for the island, which a paw taps;
+    // the island opened, the lure moment follows.
     [Fact]
-    public void TheMysteryIslandGroupPlaysInTurnWithThePawOnTheIslandAndStaysDoneAfterARestart()
+    public void TheMysteryIslandGroupPlaysInTurnWithThePawOnTheIslandResumesAfterAQuitAndStaysDoneAfterARestart()
     {
         string folder;
         using (var play = Quests())
@@ -221,6 +222,13 @@ public class QuestsTests
             HouseController.Instance.SetRenovatedRoom("FY02");
             LevelUp(play, 100, 200, 300, 400);
             Assert.Equal(5, PlayerLevel.Instance.Level.Value);
+            Assert.Equal("MysteryIsland/Introduction", Line());
+            play.Tap("DialoguePanel.CloseDialogue");
+            play.Wait(1);
+            folder = play.Folder;
+        }
+        using (var play = Play.Resume(folder, 8))
+        {
             Assert.Equal("MysteryIsland/Introduction", Line());
             play.Tap("DialoguePanel.CloseDialogue");
             play.Wait(1);
@@ -239,7 +247,6 @@ public class QuestsTests
             play.Wait(1);
             Assert.True(StoryMomentManager.Instance.HasCompletedMysteryIsland);
             Assert.DoesNotContain(play.Log, line => line.StartsWith("Exception"));
-            folder = play.Folder;
         }
         using var again = Play.Resume(folder, 8);
         Assert.False(again.Logged("Playing story moment"));
