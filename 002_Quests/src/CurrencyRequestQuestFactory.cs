@@ -94,9 +94,11 @@ public class CurrencyRequestQuestFactory : KittyQuestFactory
 			CharacterMessagePanel panel = CharacterMessagePanel.ShowDonationMessage(character.Sprite, string.Format(Translation.Get(GetDonationMessageTerm(this.GetType().Name)), character.Name, this.NumberRequired), Singleton<SpriteLookup>.Instance.GetSprite(gems ? "Gem_Shadow" : "Coin_Shadow"), this.NumberRequired);
 			panel.SetMessageDelegate(() =>
 			{
-				balance.Value -= this.NumberRequired;
-				this.donated = true;
-				DataChanged(true);
+				if (gems ? PlayerCurrency.Instance.SpendGems(this.NumberRequired, "QuestDonation", this.QuestTitle) : PlayerCurrency.Instance.SpendCoins(this.NumberRequired, PlayerCurrency.SpendTypes.Renovation, "QuestDonation", this.QuestTitle))
+				{
+					this.donated = true;
+					DataChanged(true);
+				}
 			});
 		}
 

@@ -137,6 +137,7 @@ public class QuestsTests
         play.Tap("CharacterMessagePanel.OnConfirm");
         play.Wait(1);
         Assert.Equal(coins - 10, PlayerCurrency.Instance.Coins.Value);
+        Assert.True(play.Logged("currency_spent currency_name=coins, amount_spent=10,"));
 
         OpenDetails(play, 1);
         play.Tap("QuestDetailsPopup.OnActionButton");
