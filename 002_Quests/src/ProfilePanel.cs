@@ -417,7 +417,7 @@ public class ProfilePanel : Panel
                 attributes.placed = false;
                 PlayerKitties.Instance.SaveCats();
             }
-            PlayerKitties.Instance.CatCollection.Remove(attributes);
+            PlayerKitties.Instance.RemoveCatFromCollection(attributes);
             PlayerKitties.Instance.SaveCats();
         }
 

@@ -182,15 +182,22 @@ public class CatsTests
     }
 
     [Fact]
-    public void AVisitorLetGoFromItsProfileLeavesTheHouseAndTheCollection()
+    public void AVisitorLetGoFromItsProfileLeavesTheHouseAndTheCollectionForGood()
     {
-        using var play = Visitor();
-        CustomKittyAttributes visitor = HouseController.Instance.GetVisitingCats().Single();
-        Profile(play, visitor);
-        play.Tap("ProfilePanel.ClosePressed");
-        play.Wait(1);
-        Assert.True(play.Logged("Lost cat for good"));
-        Assert.Null(HouseController.Instance.FindCatInRooms(visitor.catId));
+        string folder;
+        CustomKittyAttributes visitor;
+        using (var play = Visitor())
+        {
+            visitor = HouseController.Instance.GetVisitingCats().Single();
+            Profile(play, visitor);
+            play.Tap("ProfilePanel.ClosePressed");
+            play.Wait(1);
+            Assert.True(play.Logged("Lost cat for good"));
+            Assert.Null(HouseController.Instance.FindCatInRooms(visitor.catId));
+            Assert.Null(PlayerKitties.Instance.GetKitty(visitor.catId));
+            folder = play.Folder;
+        }
+        using var again = Play.Resume(folder);
         Assert.Null(PlayerKitties.Instance.GetKitty(visitor.catId));
     }
 
