@@ -201,12 +201,12 @@ public class QuestsTests
             Assert.Null(Play.Find<DialoguePanel>());
             folder = play.Folder;
         }
+        // The next level-up after a restart, its panel shown and closed, plays no moment.
         using var again = Play.Resume(folder, 8);
         Assert.Equal(6, PlayerLevel.Instance.Level.Value);
-        again.Tap("LevelUpPanel.Show");
-        again.Wait(1);
-        again.Tap("LevelUpPanel.Hide");
-        again.Wait(1);
+        LevelUp(again, 600);
+        Assert.Equal(7, PlayerLevel.Instance.Level.Value);
+        Assert.False(again.Logged("Nothing answers"));
         Assert.Null(Play.Find<DialoguePanel>());
         Assert.False(again.Logged("Playing story moment"));
     }
