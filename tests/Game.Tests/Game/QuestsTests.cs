@@ -94,25 +94,33 @@ public class QuestsTests
     [Fact]
     public void FurnitureIsDonatedToTheDailyGiveawayAndRefusedWhenNoneIsOwned()
     {
-        using var play = Requested();
-        ShopItem lamp = ItemManager.Instance.ShopItems.First(x => x.ItemId == "00002a");
-        Assert.Equal(0, ItemManager.Instance.GetItemOwnedCount(lamp));
-        OpenDetails(play, 2);
-        play.Tap("QuestDetailsPopup.OnActionButton");
-        play.Wait(1);
-        Assert.NotNull(Play.Find<MessagePanel>());
-        play.Tap("MessagePanel.OnConfirm");
-        play.Wait(1);
-        Assert.False(KittyQuestManager.Instance.Quests.GetQuest(2).IsComplete);
+        string folder;
+        ShopItem lamp;
+        using (var play = Requested())
+        {
+            lamp = ItemManager.Instance.ShopItems.First(x => x.ItemId == "00002a");
+            Assert.Equal(0, ItemManager.Instance.GetItemOwnedCount(lamp));
+            OpenDetails(play, 2);
+            play.Tap("QuestDetailsPopup.OnActionButton");
+            play.Wait(1);
+            Assert.NotNull(Play.Find<MessagePanel>());
+            play.Tap("MessagePanel.OnConfirm");
+            play.Wait(1);
+            Assert.False(KittyQuestManager.Instance.Quests.GetQuest(2).IsComplete);
 
-        ItemManager.Instance.SetItemOwned(lamp);
-        OpenDetails(play, 2);
-        play.Tap("QuestDetailsPopup.OnActionButton");
-        play.Wait(1);
-        play.Tap("MessagePanel.OnConfirm");
-        play.Wait(1);
-        Assert.True(KittyQuestManager.Instance.Quests.GetQuest(2).IsComplete);
-        Assert.Equal(0, ItemManager.Instance.GetItemOwnedCount(lamp));
+            BuyWhatTheQuestAsks(play, 2);
+            OpenDetails(play, 2);
+            play.Tap("QuestDetailsPopup.OnActionButton");
+            play.Wait(1);
+            play.Tap("MessagePanel.OnConfirm");
+            play.Wait(1);
+            Assert.True(KittyQuestManager.Instance.Quests.GetQuest(2).IsComplete);
+            folder = play.Folder;
+        }
+        // The placed lamp is given away for good: a restart finds it neither in the living room nor owned.
+        using var again = Play.Resume(folder);
+        Assert.DoesNotContain(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems, x => x.Data.ItemId == "00002a");
+        Assert.Equal((0, 0), (ItemManager.Instance.GetItemOwnedCount(lamp), ItemManager.Instance.GetItemPlacedCount(lamp)));
     }
 
     [Fact]
@@ -129,6 +137,7 @@ public class QuestsTests
         play.Tap("CharacterMessagePanel.OnConfirm");
         play.Wait(1);
         Assert.Equal(coins - 10, PlayerCurrency.Instance.Coins.Value);
+        Assert.True(play.Logged("currency_spent currency_name=coins, amount_spent=10,"));
 
         OpenDetails(play, 1);
         play.Tap("QuestDetailsPopup.OnActionButton");
@@ -137,7 +146,7 @@ public class QuestsTests
         Assert.Equal(1, StoryChainController.Instance.CurrentStage);
         Assert.False(lamp.IsComplete);
 
-        ItemManager.Instance.SetItemOwned(ItemManager.Instance.ShopItems.First(x => x.ItemId == "00002a"));
+        BuyWhatTheQuestAsks(play, 1);
         Assert.True(lamp.IsComplete);
         OpenDetails(play, 1);
         play.Tap("QuestDetailsPopup.OnTitlePressed");
@@ -192,20 +201,21 @@ public class QuestsTests
             Assert.Null(Play.Find<DialoguePanel>());
             folder = play.Folder;
         }
+        // The next level-up after a restart, its panel shown and closed, plays no moment.
         using var again = Play.Resume(folder, 8);
         Assert.Equal(6, PlayerLevel.Instance.Level.Value);
-        again.Tap("LevelUpPanel.Show");
-        again.Wait(1);
-        again.Tap("LevelUpPanel.Hide");
-        again.Wait(1);
+        LevelUp(again, 600);
+        Assert.Equal(7, PlayerLevel.Instance.Level.Value);
+        Assert.False(again.Logged("Nothing answers"));
         Assert.Null(Play.Find<DialoguePanel>());
         Assert.False(again.Logged("Playing story moment"));
     }
 
-    // With the yard FY02 renovated at level 5 the loop starts the Mystery Island group: its introduction,
-    // then the map locked but for the island, which a paw taps; the island opened, the lure moment follows.
+    // With the yard FY02 renovated at level 5 the loop starts the Mystery Island group: its introduction, quit
+    // there and played again at the next start, then the map locked but for the island, which a paw taps;
+    // the island opened, the lure moment follows.
     [Fact]
-    public void TheMysteryIslandGroupPlaysInTurnWithThePawOnTheIslandAndStaysDoneAfterARestart()
+    public void TheMysteryIslandGroupPlaysInTurnWithThePawOnTheIslandResumesAfterAQuitAndStaysDoneAfterARestart()
     {
         string folder;
         using (var play = Quests())
@@ -213,6 +223,13 @@ public class QuestsTests
             HouseController.Instance.SetRenovatedRoom("FY02");
             LevelUp(play, 100, 200, 300, 400);
             Assert.Equal(5, PlayerLevel.Instance.Level.Value);
+            Assert.Equal("MysteryIsland/Introduction", Line());
+            play.Tap("DialoguePanel.CloseDialogue");
+            play.Wait(1);
+            folder = play.Folder;
+        }
+        using (var play = Play.Resume(folder, 8))
+        {
             Assert.Equal("MysteryIsland/Introduction", Line());
             play.Tap("DialoguePanel.CloseDialogue");
             play.Wait(1);
@@ -231,7 +248,6 @@ public class QuestsTests
             play.Wait(1);
             Assert.True(StoryMomentManager.Instance.HasCompletedMysteryIsland);
             Assert.DoesNotContain(play.Log, line => line.StartsWith("Exception"));
-            folder = play.Folder;
         }
         using var again = Play.Resume(folder, 8);
         Assert.False(again.Logged("Playing story moment"));
@@ -302,14 +318,8 @@ public class QuestsTests
         play.Wait(1);
         Assert.Equal("S0000", MasterCamera.Instance.CurrentKittyCamKitty?.Attributes.catId);
 
-        play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
-        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
         play.Tap("HUDPanel.ShowStorePanel");
-        play.Tap("StorePanel.MainButtonPressed");
-        play.Wait(1);
-        play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
-        play.Tap("HUDPanel.ConfirmFurniturePressed");
-        play.Wait(1);
+        BuyAndPlace(play, 100);
         Assert.True(quest.IsComplete);
     }
 
@@ -360,6 +370,27 @@ public class QuestsTests
         play.Tap("CatMenu.OnInfoSelected");
         play.Wait(0.5f);
         play.Tap("ProfilePanel.OnAddToCollection");
+        play.Wait(1);
+    }
+
+    // The lamp that a quest asks for, bought in the store that its find button opens, and placed.
+    static void BuyWhatTheQuestAsks(Play play, long slot)
+    {
+        OpenDetails(play, slot);
+        play.Tap("QuestDetailsPopup.OnFindFurniture");
+        play.Wait(1);
+        BuyAndPlace(play, 150);
+    }
+
+    // The piece that the open store shows bought with the coins given, and placed in the living room.
+    static void BuyAndPlace(Play play, int coins)
+    {
+        play.Tap($"PlayerCurrency.AddCoins {coins} Soft Store Pile");
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
+        play.Tap("StorePanel.MainButtonPressed");
+        play.Wait(1);
+        play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
+        play.Tap("HUDPanel.ConfirmFurniturePressed");
         play.Wait(1);
     }
 
