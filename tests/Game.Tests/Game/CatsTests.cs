@@ -496,7 +496,7 @@ public class CatsTests
     {
         var play = Play.Home();
         play.HideOpenPanels();
-        play.RenovateTheLivingRoom();
+        play.Renovate();
         Assert.True(HouseController.Instance.IsRoomRenovated("R01"));
         return play;
     }

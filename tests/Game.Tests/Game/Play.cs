@@ -59,10 +59,10 @@ public sealed class Play : IDisposable
         }
     }
 
-    /// <summary>The player's tap on the living room, then on its renovation.</summary>
-    public void RenovateTheLivingRoom()
+    /// <summary>The player's tap on a room (the living room by default), then on its renovation.</summary>
+    public void Renovate(string room = "R01")
     {
-        HouseController.Instance.GetRoom("R01").LockedRoomTapped();
+        HouseController.Instance.GetRoom(room).LockedRoomTapped();
         Wait(1);
         Tap("RenovatePanel.RenovateButtomPressed");
         Wait(1);

@@ -202,7 +202,7 @@ public class QuestsTests
         Assert.False(again.Logged("Playing story moment"));
     }
 
-    // With the yard FY02 renovated at level 5 the loop starts the Mystery Island group: its introduction,
+    // Level 5 unlocks the yard FY02; renovated, the loop starts the Mystery Island group: its introduction,
     // then the map locked but for the island, which a paw taps; the island opened, the lure moment follows.
     [Fact]
     public void TheMysteryIslandGroupPlaysInTurnWithThePawOnTheIslandAndStaysDoneAfterARestart()
@@ -210,9 +210,10 @@ public class QuestsTests
         string folder;
         using (var play = Quests())
         {
-            HouseController.Instance.SetRenovatedRoom("FY02");
             LevelUp(play, 100, 200, 300, 400);
             Assert.Equal(5, PlayerLevel.Instance.Level.Value);
+            play.Renovate("FY02");
+            play.Wait(1);
             Assert.Equal("MysteryIsland/Introduction", Line());
             play.Tap("DialoguePanel.CloseDialogue");
             play.Wait(1);
@@ -296,7 +297,7 @@ public class QuestsTests
         var quest = Assert.IsType<FurnitureInteractionQuestFactory.FurnitureInteractionQuest>(ClaimTheFtuQuest(play));
         Assert.False(quest.IsComplete);
         // Its find button goes to the cat that it names, once that cat's room is renovated.
-        play.RenovateTheLivingRoom();
+        play.Renovate();
         OpenDetails(play);
         play.Tap("QuestDetailsPopup.OnFind");
         play.Wait(1);
@@ -326,7 +327,7 @@ public class QuestsTests
         play.Tap("LevelUpPanel.Hide");
         play.Tap("RateUsPanel.OnLaterPressed");
         var quest = Assert.IsType<ExplorationQuestFactory.ExplorationQuest>(ClaimTheFtuQuest(play));
-        play.RenovateTheLivingRoom();
+        play.Renovate();
 
         OpenDetails(play);
         play.Tap("QuestDetailsPopup.OnFindFurniture");
@@ -347,7 +348,7 @@ public class QuestsTests
     // The living room renovated, a visit hurried with gems, and the visitor kept in the collection from its profile.
     static void KeepAVisitor(Play play)
     {
-        play.RenovateTheLivingRoom();
+        play.Renovate();
         play.Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
         play.Tap("SlidingDrawer.OnHurry");
         play.Wait(1);
