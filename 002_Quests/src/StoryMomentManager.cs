@@ -23,7 +23,7 @@ public class StoryMomentManager : Singleton<StoryMomentManager>
         MI1_Introduction, MI2_LureIntro, MI5_AssignCards, MI6_LevelUp, H1_Introduction
     }
 
-    public enum AnytimeMomentTriggers { None, Level6, Candy, GiveawayGeneric }
+    public enum AnytimeMomentTriggers { None, Level6, Candy, GiveawayGeneric, Halloween, Christmas }
 
     public enum MomentGroupTriggers { None, MysteryIsland, IntroduceHats }
 

@@ -40,6 +40,8 @@ public class ExplorationTests
             {
                 folder = play.Folder;
                 EventCheck(play);
+                Assert.Equal("Halloween/Introduction", Play.Line());
+                play.Tap("DialoguePanel.CloseDialogue");
                 Assert.True(Halloween.IsStarted());
                 Assert.Null(Play.Find<EventEndedPanel>());
             }
@@ -71,7 +73,7 @@ public class ExplorationTests
     public void ClosingTheEndedPanelEarlyStillCompletesTheEventWhichIsNotConcludedAgain()
     {
         using var play = Play.Home();
-        TorvaRa.MKPlayerPrefs.SetBool("Completed_Moments_Candy", true);
+        TorvaRa.MKPlayerPrefs.SetBool("Completed_Moments_Halloween", true);
         EventCheck(play);
         play.Tap("EventEndedPanel.OnClose");
         Assert.Null(Play.Find<EventEndedPanel>());
@@ -328,9 +330,12 @@ public class ExplorationTests
         {
             ServerDates(2, -1, 1);
             using var play = House();
-            CandyStore(play, 40);
+            // The store opens on its first item, the sofa that the park gives (100 candy; the lamp is 50).
+            CandyManager.Instance.CandyAmount.Value = 60;
+            play.Tap("HUDPanel.ShowCandyStorePanel");
+            play.Wait(1);
             Assert.False(PanelManager.Instance.GetPanel<CandyStorePanel>().MainButton.Interactable);
-            Assert.Equal(40, CandyManager.Instance.CandyAmount.Value);
+            Assert.Equal(60, CandyManager.Instance.CandyAmount.Value);
         }
         finally
         {
@@ -338,6 +343,8 @@ public class ExplorationTests
         }
     }
 
+    // Christmas, in its own theme, is introduced by its own moment (the candy store's opening starts no
+    // other event); its three items bought with candy fill the small box, which the store shows on opening, and Done grants it.
     [Fact]
     public void AtChristmasTheGiftBoxFillsWithTheItemsBoughtAndDoneGrantsItsRewards()
     {
@@ -348,13 +355,24 @@ public class ExplorationTests
             Net.Server.ConfigFile["config"]["Christmas_EventStartDate"] = DateTime.UtcNow.AddDays(-1).ToString("o");
             Net.Server.ConfigFile["config"]["Christmas_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
             using var play = House();
-            Assert.Equal("Christmas", SpecialEventManager.Instance.GetCurrentEvent().name);
-            // Two items bought before this one: the lamp fills the small box (three), which the store shows on opening.
-            CandyManager.Instance.ItemsBoughtCount = 2;
-            CandyStore(play, 60);
-            play.Tap("CandyStorePanel.MainButtonPressed");
-            play.Wait(1);
-            PanelManager.Instance.GetPanel<CandyStorePanel>().Show();
+            SpecialEvent christmas = SpecialEventManager.Instance.GetCurrentEvent();
+            Assert.Equal("Christmas", christmas.name);
+            Assert.Equal("Christmas", SpecialEventManager.GetTheme(christmas).name);
+            EventCheck(play);
+            Assert.Equal("Christmas/Introduction", Play.Line());
+            play.Tap("DialoguePanel.CloseDialogue");
+            CandyManager.Instance.CandyAmount.Value = 180;
+            for (int i = 0; i < 3; i++)
+            {
+                play.Tap("HUDPanel.ShowCandyStorePanel");
+                play.Wait(1);
+                Play.Find<CandyStorePanel>().GetComponentsInChildren<CandyStoreItemCell>()[i].OnCellSelected();
+                play.Tap("CandyStorePanel.MainButtonPressed");
+                play.Wait(1);
+            }
+            Assert.Equal(0, CandyManager.Instance.CandyAmount.Value);
+            Assert.False(Halloween.IsStarted());
+            play.Tap("HUDPanel.ShowCandyStorePanel");
             play.Wait(2);
             Assert.NotNull(Play.Find<GiftBoxRewardsPanel>());
             play.Tap("GiftBoxRewardsPanel.OnDone");

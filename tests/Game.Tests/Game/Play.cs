@@ -92,6 +92,13 @@ public sealed class Play : IDisposable
         }
     }
 
+    /// <summary>The line that the open dialogue shows.</summary>
+    public static string Line()
+    {
+        var text = (TMPro.TextMeshProUGUI)typeof(DialoguePanel).GetField("dialogueText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Find<DialoguePanel>());
+        return text.text;
+    }
+
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();
 
     public bool Logged(string text) => Log.Any(line => line.Contains(text));

@@ -176,17 +176,17 @@ public class QuestsTests
             LevelUp(play, 100, 200, 300, 400, 500);
             Assert.Equal(6, PlayerLevel.Instance.Level.Value);
             Assert.True(play.Logged("Playing story moment Level6"));
-            Assert.Equal("Level6/WellDone", Line());
+            Assert.Equal("Level6/WellDone", Play.Line());
 
             // A pack tapped while the moment speaks fails unpaid: its line waits in the queue.
             play.Tap("HUDPanel.ShowShopPanelCurrency 0");
             play.Tap("ShopCurrencyPanel.GivePileOfCoins");
             play.Wait(1);
-            Assert.Equal("Level6/WellDone", Line());
+            Assert.Equal("Level6/WellDone", Play.Line());
             play.Tap("DialoguePanel.CloseDialogue");
-            Assert.Equal("Level6/Explore", Line());
+            Assert.Equal("Level6/Explore", Play.Line());
             play.Tap("DialoguePanel.CloseDialogue");
-            Assert.StartsWith("IAP/Common/Term/", Line());
+            Assert.StartsWith("IAP/Common/Term/", Play.Line());
             play.Tap("DialoguePanel.CloseDialogue");
             play.Wait(1);
             Assert.Null(Play.Find<DialoguePanel>());
@@ -214,7 +214,7 @@ public class QuestsTests
             Assert.Equal(5, PlayerLevel.Instance.Level.Value);
             play.Renovate("FY02");
             play.Wait(1);
-            Assert.Equal("MysteryIsland/Introduction", Line());
+            Assert.Equal("MysteryIsland/Introduction", Play.Line());
             play.Tap("DialoguePanel.CloseDialogue");
             play.Wait(1);
             MapPanel map = Play.Find<MapPanel>();
@@ -227,7 +227,7 @@ public class QuestsTests
             Assert.Null(Play.Find<TutorialHand>());
             Assert.True(park.LocationButton.Interactable);
             Assert.False(StoryMomentManager.Instance.HasCompletedMysteryIsland);
-            Assert.Equal("MysteryIsland/Lures", Line());
+            Assert.Equal("MysteryIsland/Lures", Play.Line());
             play.Tap("DialoguePanel.CloseDialogue");
             play.Wait(1);
             Assert.True(StoryMomentManager.Instance.HasCompletedMysteryIsland);
@@ -375,12 +375,6 @@ public class QuestsTests
             play.Tap("LevelUpPanel.Hide");
             play.Wait(1);
         }
-    }
-
-    static string Line()
-    {
-        var text = (TMPro.TextMeshProUGUI)typeof(DialoguePanel).GetField("dialogueText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<DialoguePanel>());
-        return text.text;
     }
 
     // Home, with the first quest started and its details auto-shown and hidden again.

@@ -324,6 +324,7 @@ public class StoreTests
         using var play = Home();
         HouseController.Instance.StateMachine.ChangeState(new SpecialEventState());
         play.Wait(1);
+        play.Tap("DialoguePanel.CloseDialogue");
         return play.Folder;
     }
 
