@@ -3,6 +3,8 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
 using Newtonsoft.Json;
 
 namespace UnityEngine
@@ -20,7 +22,10 @@ namespace UnityEngine
 
         internal static ScriptableObject Create(Type type, bool fill, int depth = 0)
         {
-            var so = (ScriptableObject)Activator.CreateInstance(type, true);
+            // As Unity does, a type with no parameterless constructor (CatBioItem) is made without one: only the base's runs.
+            ConstructorInfo ctor = type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
+            var so = (ScriptableObject)(ctor != null ? ctor.Invoke(null) : RuntimeHelpers.GetUninitializedObject(type));
+            if (ctor == null) typeof(ScriptableObject).GetConstructor(Type.EmptyTypes).Invoke(so, null);
             so.name = "";
             if (fill) Placeholders.Fill(so, depth, null);
             return so;

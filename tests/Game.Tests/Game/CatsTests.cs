@@ -84,6 +84,18 @@ public class CatsTests
         Assert.False(panels.GetPanel<AdoptedKittyPanel>().gameObject.activeSelf);
     }
 
+    // A choice of cats, shown as a scene's button would: the second one adopted goes to the living room.
+    [Fact]
+    public void AdoptingTheSecondOfAChoiceOfCatsPlacesThatCatInTheLivingRoom()
+    {
+        using var play = Play.Home();
+        var panel = Singleton<PanelManager>.Instance.GetPanel<ChooseCatPanel>();
+        panel.ConfigureWithCats(PlayerDataManager.Instance.ChooseCats.Kitties);
+        panel.GetComponentsInChildren<ChooseCatCell>()[1].OnAdopt();
+        Assert.False(panel.gameObject.activeSelf);
+        Assert.NotNull(InRoom("R01", "S2000"));
+    }
+
     [Fact]
     public void ATreatPackIsBoughtForItsCoinsAndWithoutThemTheCoinShopOpens()
     {

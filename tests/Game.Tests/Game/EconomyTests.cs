@@ -110,7 +110,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void ASofaBoughtInTheStoreIsPaidForPlacedInTheRoomAndStillThereAfterARestart()
+    public void TwoSofasBoughtInTheStoreArePaidForPlacedInTheRoomAndStillThereAfterARestart()
     {
         string folder;
         using (var play = Home())
@@ -121,12 +121,19 @@ public class EconomyTests
             Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
             Assert.Equal((1, 1), Counts());
             Assert.Equal(ItemPlacement.EditModes.None, ItemPlacement.Instance.CurrentEditMode);
+            // The store sells two sofas: after one its cell is not sold out, and a second one is counted too.
+            play.Tap("HUDPanel.ShowStorePanel");
+            Assert.True(Object.FindObjectsOfType<StoreFurnitureCell>().Single(c => c.Item == ItemManager.Instance.ShopItems[0]).IsAvailable);
+            play.Tap("StorePanel.Hide");
+            play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+            BuySofa(play);
+            Assert.Equal((2, 2), Counts());
         }
         using (var again = Play.Resume(folder))
         {
-            Assert.Equal("00001a", Assert.Single(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems).Data.ItemId);
+            Assert.All(HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems, item => Assert.Equal("00001a", item.Data.ItemId));
             Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
-            Assert.Equal((1, 1), Counts());
+            Assert.Equal((2, 2), Counts());
         }
     }
 

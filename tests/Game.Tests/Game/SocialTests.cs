@@ -27,6 +27,7 @@ public class SocialTests
         play.Tap("SettingsPanel.NotificationButtonPressed");
         Assert.True(Notifications.Instance.Active);
         Assert.Contains(Manager.Instance.Scheduled, n => n.Id == (int)NotificationID.DayThirty);
+        Assert.Contains(Manager.Instance.Scheduled, n => n.Id == (int)NotificationID.DayOne);
         play.Tap("SettingsPanel.NotificationButtonPressed");
         Assert.False(Notifications.Instance.Active);
         Assert.Empty(Manager.Instance.Scheduled);
