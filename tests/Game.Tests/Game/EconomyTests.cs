@@ -110,7 +110,7 @@ public class EconomyTests
     }
 
     [Fact]
-    public void ASofaBoughtInTheStoreIsPaidForPlacedInTheRoomAndStillThereAfterARestartToBeSentToStorage()
+    public void ASofaBoughtInTheStoreIsPaidForPlacedInTheRoomNotSoldOutAndStillThereAfterARestartToBeSentToStorage()
     {
         string folder;
         using (var play = Home())
@@ -121,6 +121,9 @@ public class EconomyTests
             Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
             Assert.Equal((1, 1), Counts());
             Assert.Equal(ItemPlacement.EditModes.None, ItemPlacement.Instance.CurrentEditMode);
+            // The store sells two sofas: after one its cell is not sold out.
+            play.Tap("HUDPanel.ShowStorePanel");
+            Assert.True(Object.FindObjectsOfType<StoreFurnitureCell>().Single(c => c.Item == ItemManager.Instance.ShopItems[0]).IsAvailable);
         }
         using (var again = Play.Resume(folder))
         {

@@ -59,10 +59,10 @@ public sealed class Play : IDisposable
         }
     }
 
-    /// <summary>The player's tap on the living room, then on its renovation.</summary>
-    public void RenovateTheLivingRoom()
+    /// <summary>The player's tap on a room (the living room by default), then on its renovation.</summary>
+    public void Renovate(string room = "R01")
     {
-        HouseController.Instance.GetRoom("R01").LockedRoomTapped();
+        HouseController.Instance.GetRoom(room).LockedRoomTapped();
         Wait(1);
         Tap("RenovatePanel.RenovateButtomPressed");
         Wait(1);
@@ -90,6 +90,13 @@ public sealed class Play : IDisposable
             UnityEngine.Purchasing.StandardPurchasingModule.TestStorePays = false;
             Net.Server.ReceiptsValid = false;
         }
+    }
+
+    /// <summary>The line that the open dialogue shows.</summary>
+    public static string Line()
+    {
+        var text = (TMPro.TextMeshProUGUI)typeof(DialoguePanel).GetField("dialogueText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Find<DialoguePanel>());
+        return text.text;
     }
 
     public static T Find<T>() where T : UnityEngine.Object => UnityEngine.Object.FindObjectsOfType<T>().FirstOrDefault();

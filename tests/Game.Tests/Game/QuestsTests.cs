@@ -185,17 +185,17 @@ public class QuestsTests
             LevelUp(play, 100, 200, 300, 400, 500);
             Assert.Equal(6, PlayerLevel.Instance.Level.Value);
             Assert.True(play.Logged("Playing story moment Level6"));
-            Assert.Equal("Level6/WellDone", Line());
+            Assert.Equal("Level6/WellDone", Play.Line());
 
             // A pack tapped while the moment speaks fails unpaid: its line waits in the queue.
             play.Tap("HUDPanel.ShowShopPanelCurrency 0");
             play.Tap("ShopCurrencyPanel.GivePileOfCoins");
             play.Wait(1);
-            Assert.Equal("Level6/WellDone", Line());
+            Assert.Equal("Level6/WellDone", Play.Line());
             play.Tap("DialoguePanel.CloseDialogue");
-            Assert.Equal("Level6/Explore", Line());
+            Assert.Equal("Level6/Explore", Play.Line());
             play.Tap("DialoguePanel.CloseDialogue");
-            Assert.StartsWith("IAP/Common/Term/", Line());
+            Assert.StartsWith("IAP/Common/Term/", Play.Line());
             play.Tap("DialoguePanel.CloseDialogue");
             play.Wait(1);
             Assert.Null(Play.Find<DialoguePanel>());
@@ -211,7 +211,7 @@ public class QuestsTests
         Assert.False(again.Logged("Playing story moment"));
     }
 
-    // With the yard FY02 renovated at level 5 the loop starts the Mystery Island group: its introduction, quit
+    // Level 5 unlocks the yard FY02; renovated, the loop starts the Mystery Island group: its introduction, quit
     // there and played again at the next start, then the map locked but for the island, which a paw taps;
     // the island opened, the lure moment follows.
     [Fact]
@@ -220,17 +220,18 @@ public class QuestsTests
         string folder;
         using (var play = Quests())
         {
-            HouseController.Instance.SetRenovatedRoom("FY02");
             LevelUp(play, 100, 200, 300, 400);
             Assert.Equal(5, PlayerLevel.Instance.Level.Value);
-            Assert.Equal("MysteryIsland/Introduction", Line());
+            play.Renovate("FY02");
+            play.Wait(1);
+            Assert.Equal("MysteryIsland/Introduction", Play.Line());
             play.Tap("DialoguePanel.CloseDialogue");
             play.Wait(1);
             folder = play.Folder;
         }
         using (var play = Play.Resume(folder, 8))
         {
-            Assert.Equal("MysteryIsland/Introduction", Line());
+            Assert.Equal("MysteryIsland/Introduction", Play.Line());
             play.Tap("DialoguePanel.CloseDialogue");
             play.Wait(1);
             MapPanel map = Play.Find<MapPanel>();
@@ -243,7 +244,7 @@ public class QuestsTests
             Assert.Null(Play.Find<TutorialHand>());
             Assert.True(park.LocationButton.Interactable);
             Assert.False(StoryMomentManager.Instance.HasCompletedMysteryIsland);
-            Assert.Equal("MysteryIsland/Lures", Line());
+            Assert.Equal("MysteryIsland/Lures", Play.Line());
             play.Tap("DialoguePanel.CloseDialogue");
             play.Wait(1);
             Assert.True(StoryMomentManager.Instance.HasCompletedMysteryIsland);
@@ -312,7 +313,7 @@ public class QuestsTests
         var quest = Assert.IsType<FurnitureInteractionQuestFactory.FurnitureInteractionQuest>(ClaimTheFtuQuest(play));
         Assert.False(quest.IsComplete);
         // Its find button goes to the cat that it names, once that cat's room is renovated.
-        play.RenovateTheLivingRoom();
+        play.Renovate();
         OpenDetails(play);
         play.Tap("QuestDetailsPopup.OnFind");
         play.Wait(1);
@@ -336,7 +337,7 @@ public class QuestsTests
         play.Tap("LevelUpPanel.Hide");
         play.Tap("RateUsPanel.OnLaterPressed");
         var quest = Assert.IsType<ExplorationQuestFactory.ExplorationQuest>(ClaimTheFtuQuest(play));
-        play.RenovateTheLivingRoom();
+        play.Renovate();
 
         OpenDetails(play);
         play.Tap("QuestDetailsPopup.OnFindFurniture");
@@ -357,7 +358,7 @@ public class QuestsTests
     // The living room renovated, a visit hurried with gems, and the visitor kept in the collection from its profile.
     static void KeepAVisitor(Play play)
     {
-        play.RenovateTheLivingRoom();
+        play.Renovate();
         play.Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
         play.Tap("SlidingDrawer.OnHurry");
         play.Wait(1);
@@ -405,12 +406,6 @@ public class QuestsTests
             play.Tap("LevelUpPanel.Hide");
             play.Wait(1);
         }
-    }
-
-    static string Line()
-    {
-        var text = (TMPro.TextMeshProUGUI)typeof(DialoguePanel).GetField("dialogueText", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<DialoguePanel>());
-        return text.text;
     }
 
     // Home, with the first quest started and its details auto-shown and hidden again.
