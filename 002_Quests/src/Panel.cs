@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using UnityEngine;
 
 // Base of every screen under the PanelManager. Show activates the object and plays the "Show"
@@ -72,11 +73,20 @@ public class Panel : MonoBehaviour
             panelAnimator.SetTrigger("Hide");
         }
 
-        OnHide();
+        // The hide animation has no length here, so the hide completes on the next frame, once
+        // its caller is done. A Show before then, or an OnHide that shows the panel again,
+        // cancels it.
+        StartCoroutine(CompleteHide());
+    }
 
-        // The hide animation has no length here, so the hide completes at once. An OnHide that
-        // shows the panel again cancels it.
-        HideComplete();
+    private IEnumerator CompleteHide()
+    {
+        yield return null;
+        if (hiding)
+        {
+            OnHide();
+            HideComplete();
+        }
     }
 
     public virtual void HideComplete()

@@ -341,6 +341,12 @@ public class CatsTests
         RoomManager living = HouseController.Instance.GetRoom("R01");
         Assert.True(living.IsFullRoom);
         RenovateTheBedroom(play);
+        // A move into the full room is refused; the next move's pick, a room with space, places the cat.
+        Move(play, "S1000");
+        play.PickRoom("R01");
+        Move(play, "S1000");
+        play.PickRoom("R02");
+        Assert.NotNull(InRoom("R02", "S1000"));
         play.Tap("SlidingDrawer.OnHurry");
         play.Wait(1);
         play.Tap("VisitingPanel.OnGo");
