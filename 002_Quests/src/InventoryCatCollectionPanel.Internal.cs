@@ -547,7 +547,7 @@ public partial class InventoryCatCollectionPanel : InventoryShopBasePanel
 
                     // Normal cats are spawned with a naming prompt and camera focus; other
                     // rarities add a rig through their KittyItem.
-                    if (kitty.rarity == KittyController.Rarity.Normal)
+                    if (kitty.rarity == KittyController.Rarity.Common)
                     {
                         Singleton<PanelManager>.Instance.GetPanel<NamePanel>().Configure(kitty);
                         GameObject kittyGO = HouseController.Instance.AddKitty(kitty, room);
@@ -612,7 +612,7 @@ public partial class InventoryCatCollectionPanel : InventoryShopBasePanel
 
                     Singleton<KittyQuestManager>.Instance.TriggerFTUProgresS(FtuTriggerQuestFactory.FTUQuestTrigger.MovedCatIntoHouse);
 
-                    if (kitty.rarity == KittyController.Rarity.Normal)
+                    if (kitty.rarity == KittyController.Rarity.Common)
                     {
                         Singleton<PanelManager>.Instance.GetPanel<NamePanel>().Configure(kitty);
                         GameObject kittyGO = HouseController.Instance.AddKitty(kitty, room);

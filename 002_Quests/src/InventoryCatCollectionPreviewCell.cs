@@ -49,7 +49,7 @@ public class InventoryCatCollectionPreviewCell : InventoryShopPanelPreviewCell
 
         // Normal cats keep the base of 100; other rarities add their item multiplier when
         // positive.
-        if (attributes.rarity != KittyController.Rarity.Normal)
+        if (attributes.rarity != KittyController.Rarity.Common)
         {
             KittyItem kittyItem = KittyManager.Instance.GetKittyItem(attributes.catId);
             if (kittyItem == null)

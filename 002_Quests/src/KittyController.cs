@@ -11,8 +11,7 @@ using UnityEngine.AI;
 [RequireComponent(typeof(Animator))]
 public class KittyController : MonoBehaviour
 {
-    // Basic and Normal are the older names of Common: generated cats.
-    public enum Rarity { Common, Rare, UltraRare, LimitedEdition, Special, Hero, Basic = Common, Normal = Common }
+    public enum Rarity { Common, Rare, UltraRare, LimitedEdition, Special, Hero }
 
     public enum Gender { Male, Female }
 

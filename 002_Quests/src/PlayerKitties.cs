@@ -261,7 +261,7 @@ public class PlayerKitties : MonoBehaviour
         }
 
         if ( showFindable)
-            if ( rarity != KittyController.Rarity.Basic)
+            if ( rarity != KittyController.Rarity.Common)
                 result = result.Union( KittyManager.Instance.GetAttributesFromRarity( rarity), new CustomKittyAttributesComparer()).ToList();
 
         return result;
@@ -276,7 +276,7 @@ public class PlayerKitties : MonoBehaviour
     {
         return rarity switch
         {
-            KittyController.Rarity.Basic => catCollection.Where(x => x.rarity == rarity),
+            KittyController.Rarity.Common => catCollection.Where(x => x.rarity == rarity),
             _ => catCollection.Where( x => x.rarity == rarity && KittyManager.Instance.GetAttributesFromRarity( rarity).FirstOrDefault(y => y.catId == x.catId) != null),
         };
     }
@@ -682,7 +682,7 @@ public class PlayerKitties : MonoBehaviour
             }
             else if (kitty.owned && kitty.placed && ! kitty.exploring)
             {
-                if ( kitty.rarity != KittyController.Rarity.Basic)
+                if ( kitty.rarity != KittyController.Rarity.Common)
                     catGO = KittyGenerator.Instance.LoadKittyRig( kitty);
                 else
                     catGO = KittyGenerator.Instance.LoadKitty( kitty);
@@ -865,7 +865,7 @@ public class PlayerKitties : MonoBehaviour
             if ( kitty == null)
                 continue;
             
-            if ( kitty.rarity != KittyController.Rarity.Basic)
+            if ( kitty.rarity != KittyController.Rarity.Common)
             {
                 go = KittyGenerator.Instance.LoadKittyRig(kitty);
                 FriendHouseController.Instance.AddCat(go, FriendHouseController.Instance.GetRoom( kitty.roomNumber), kitty);
@@ -1049,7 +1049,7 @@ public class PlayerKitties : MonoBehaviour
 
     public int GetHomeCount(KittyController.Rarity rarity)
     {
-        if ( rarity == KittyController.Rarity.Basic)
+        if ( rarity == KittyController.Rarity.Common)
             return CatCollectionInHouse.Where(x => x.rarity == rarity).ToList().Count;
 
         return GetFilteredList(CatCollectionInHouse, rarity).Count;
@@ -1057,7 +1057,7 @@ public class PlayerKitties : MonoBehaviour
 
     public int GetCollectionCount(KittyController.Rarity rarity)
     {
-        if ( rarity == KittyController.Rarity.Basic)
+        if ( rarity == KittyController.Rarity.Common)
             return CatCollection.Where(x => x.rarity == rarity).ToList().Count;
 
         return GetFilteredList(CatCollection, rarity).Count;
@@ -1069,7 +1069,7 @@ public class PlayerKitties : MonoBehaviour
     /// </summary>
     public int GetFindableCount( KittyController.Rarity rarity)
     {
-        if ( rarity == KittyController.Rarity.Basic || rarity == KittyController.Rarity.Hero)
+        if ( rarity == KittyController.Rarity.Common || rarity == KittyController.Rarity.Hero)
             return 0;
 
         List<CustomKittyAttributes> ownedCats = new List<CustomKittyAttributes>();

@@ -450,9 +450,10 @@ public class CatsTests
         jude.levelXP = need + 2;
         play.Tap("HUDPanel.ShowInventoryCatCollectionPanel");
         play.Wait(0.5f);
-        // The collection's last tab is the heroes' (the tabs follow the rarities in order).
+        // One tab a rarity, in order: the heroes' is the last.
         var tabs = Play.Find<InventoryCatCollectionPanel>().SubCategoryButtonParent;
-        tabs.GetChild(tabs.childCount - 1).GetComponent<InventoryShopPanelSubCategoryButton>().ButtonPressed();
+        Assert.Equal((int)jude.rarity + 1, tabs.childCount);
+        tabs.GetChild((int)jude.rarity).GetComponent<InventoryShopPanelSubCategoryButton>().ButtonPressed();
         play.Wait(3);
         Assert.Equal(2, jude.level);
         Assert.Equal(2, jude.levelXP);
