@@ -4,9 +4,10 @@ using TorvaRa;
 using UnityEngine;
 
 /// <summary>
-/// Sends a visiting cat every visitIntervalMinutes. When a visit is due the VisitingPanel is
-/// offered once; going there spawns a generated cat as a visitor in the first room with space,
-/// and the timer holds until the player keeps or declines it (LiftVisitingKittyUILocks).
+/// Sends a visiting cat every visitIntervalMinutes. When a visit is due and a room has space,
+/// the VisitingPanel is offered once; going there spawns a generated cat as a visitor in the
+/// first room with space, and the timer holds until the player keeps or declines it
+/// (LiftVisitingKittyUILocks).
 /// </summary>
 public class KittySpawner : Singleton<KittySpawner>
 {
@@ -36,7 +37,7 @@ public class KittySpawner : Singleton<KittySpawner>
     private void Update()
     {
         if (visitOffered || isPaused || SpawnTimeSpan() > TimeSpan.Zero || LockdownManager.Instance.LockCatVisits
-            || !StoryMomentManager.Instance.AllTutorialGroupsCompleted())
+            || !StoryMomentManager.Instance.AllTutorialGroupsCompleted() || FindNextRoomWithAvailableSpace() == null)
         {
             return;
         }

@@ -340,6 +340,10 @@ public class CatsTests
         play.Tap("NamePanel.OnCancel");
         RoomManager living = HouseController.Instance.GetRoom("R01");
         Assert.True(living.IsFullRoom);
+        // With no room free no visit is offered, even hurried.
+        play.Tap("SlidingDrawer.OnHurry");
+        play.Wait(1);
+        Assert.False(Play.Find<VisitingPanel>());
         RenovateTheBedroom(play);
         // A move into the full room is refused; the next move's pick, a room with space, places the cat.
         Move(play, "S1000");
