@@ -146,6 +146,7 @@ public class MasterCamera : Singleton<MasterCamera>
         }
         MoveTo(node, CameraNode.CameraNodeTypes.Kitty, animate);
         currentKitty = kitty;
+        PlayerKitties.Instance.SelectedKitty = kitty.Attributes;
     }
 
     // Above the room for placing furniture; a view already open stays where the player moved it.

@@ -122,7 +122,6 @@ public class CatsTests
         HatManager.Instance.IncreaseHatOwned(hat);
         KittyController jude = InRoom("R01", "S0000");
         MasterCamera.Instance.EnterKittyCam(jude, false);
-        PlayerKitties.Instance.SelectedKitty = jude.Attributes;
         HouseController.Instance.SetRenovatedRoom("R01");
         Assert.Equal(CameraNode.CameraNodeTypes.Kitty, MasterCamera.Instance.CurrentCamType);
         // The inventory's hats tab: a tap on the hat's cell.
@@ -274,6 +273,15 @@ public class CatsTests
         Assert.Contains(Saved(), k => k.catId == catId && k.treatId == "Cookie");
         Assert.NotNull(Play.Find<KittyTreat>());
         Assert.True(PlayerKitties.Instance.GetKitty(catId).HasTreat);
+
+        // A tap on another cat (its camera and menu, as DragKitty does), then a treat: it goes to the cat in view.
+        KittyController other = HouseController.Instance.GetRoom("R01").RoomKitties.KittiesInRoom.First(k => k.Attributes.catId != catId);
+        MasterCamera.Instance.EnterKittyCam(other);
+        other.ShowCatMenu();
+        play.Tap("HUDPanel.ShowTreatsPanel");
+        play.Tap("InventoryTreatsCell.OnCellSelected");
+        play.Wait(0.5f);
+        Assert.Contains(Saved(), k => k.catId == other.Attributes.catId && k.treatId == "Cookie");
     }
 
     [Fact]
