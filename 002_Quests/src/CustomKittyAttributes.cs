@@ -167,11 +167,16 @@ public class CustomKittyAttributes
         luckMultiplier = coinMultiplier = xpMultiplier = 1f;
     }
 
-    // True when there is no treat or its duration, in hours, has run out.
+    // True when there is no treat or its duration, in hours, has run out; its bonus ends with it.
     public bool IsTreatComplete()
     {
         TreatItem treat = string.IsNullOrEmpty(treatId) ? null : TreatsManager.Instance.GetTreatWithName(treatId);
-        return treat == null || (DateTime.Now - (DateTime)treatStart).TotalHours >= treat.Duration;
+        bool complete = treat == null || (DateTime.Now - (DateTime)treatStart).TotalHours >= treat.Duration;
+        if (complete)
+        {
+            luckMultiplier = coinMultiplier = xpMultiplier = 1f;
+        }
+        return complete;
     }
 
     public void SetHat(string hat)

@@ -145,6 +145,28 @@ public class ExplorationTests
         Assert.Equal(rewards.OfType<CoinReward>().Sum(r => r.GetReward().amount), PlayerCurrency.Instance.Coins.Value);
     }
 
+    // A cookie given in the cat's camera runs out during the trip: the trip's rolls no longer double.
+    [Fact]
+    public void ATreatThatRunsOutDuringTheTripNoLongerMultipliesItsRewards()
+    {
+        using var play = Exploring(home =>
+        {
+            MasterCamera.Instance.EnterKittyCam(HouseController.Instance.FindCatInRooms("R0004").GetComponent<KittyController>());
+            home.Tap("HUDPanel.ShowTreatsPanel");
+            home.Tap("InventoryTreatsCell.OnCellSelected");
+            home.Wait(1);
+        });
+        CustomKittyAttributes herbert = PlayerKitties.Instance.GetKitty("R0004");
+        Assert.Equal(2f, herbert.coinMultiplier);
+        herbert.treatStart = DateTime.Now.AddHours(-TreatsManager.Instance.GetTreatWithName("Cookie").Duration);
+        herbert.explorationReturn = DateTime.Now.AddSeconds(-1);
+        play.Tap("MapPanel.CloseMap");
+        play.Wait(2);
+        Assert.NotNull(Play.Find<ExplorationPanel>());
+        Assert.True(play.Logged("kitty.xpMultiplier: 1"));
+        Assert.Equal(1f, herbert.coinMultiplier);
+    }
+
     // The trip's roll forced to a common cat (as ExplorationManager.ForceNextRewards does): its reveal panel
     // places it for coins, and without them sends the player to the coin shop.
     [Fact]
@@ -400,10 +422,11 @@ public class ExplorationTests
         play.Wait(1);
     }
 
-    // Sir Herbert Sherbet sent to the park without lures, the park's zoomed view open.
-    static Play Exploring()
+    // Sir Herbert Sherbet sent to the park without lures (after the given taps at home), the park's zoomed view open.
+    static Play Exploring(Action<Play> atHome = null)
     {
         var play = House();
+        atHome?.Invoke(play);
         play.Tap("HUDPanel.ShowMapPanel");
         Zoom(play, "Park");
         play.Tap("MapZoomedView.VisitButtonPressed");
