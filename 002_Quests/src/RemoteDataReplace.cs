@@ -1,3 +1,4 @@
+using UnityEngine;
 using UnityEngine.SceneManagement;
 using TorvaRa.Networking.UserData;
 
@@ -12,10 +13,16 @@ public static class RemoteDataReplace
         SceneManager.LoadScene("DeleteAllData");
     }
 
-    // The player kept the server's copy: MKUserData replaces the local data with it.
+    // The player kept the server's copy: MKUserData replaces the local data with it, and as in the
+    // delete-all-data scene the kept PlayerManager goes, so nothing of the old session survives.
     public static void ResolveWithRemoteData(MKUserData.ConflictResolutionCallback callback)
     {
         callback(ConflictResolutionType.Remote);
+        PlayerManager playerManager = Object.FindObjectOfType<PlayerManager>();
+        if (playerManager != null)
+        {
+            Object.Destroy(playerManager.gameObject);
+        }
         SceneManager.LoadScene(0);
     }
 }

@@ -135,6 +135,16 @@ public class SocialTests
             play.Wait(3);
             Assert.Equal(keepLocal ? 1 : 0, UnityEngine.SceneManagement.SceneManager.GetActiveScene().buildIndex);
             Assert.Equal(keepLocal, MKUserData.GetInt("PlayerCurrency_Coins") != 999);
+            if (!keepLocal)   // the server's copy holds no consent; then back in Home its coins stay, and the next ones add to them
+            {
+                play.Tap("GDPRPanel.Accept");
+                play.Wait(2);
+                play.Tap("SplashScreenLoader.PlayButtonPressed");
+                play.Wait(3);
+                Assert.Equal(999, PlayerCurrency.Instance.Coins.Value);
+                play.Tap("PlayerCurrency.AddCoins 5 Soft Store Pile");
+                Assert.Equal(1004, MKUserData.GetInt("PlayerCurrency_Coins"));
+            }
         }
     }
 
