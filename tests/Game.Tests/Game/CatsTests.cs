@@ -92,6 +92,7 @@ public class CatsTests
         var panel = Singleton<PanelManager>.Instance.GetPanel<ChooseCatPanel>();
         panel.ConfigureWithCats(PlayerDataManager.Instance.ChooseCats.Kitties);
         panel.GetComponentsInChildren<ChooseCatCell>()[1].OnAdopt();
+        play.Wait(1);
         Assert.False(panel.gameObject.activeSelf);
         Assert.NotNull(InRoom("R01", "S2000"));
     }
@@ -134,7 +135,6 @@ public class CatsTests
         HatManager.Instance.IncreaseHatOwned(hat);
         KittyController jude = InRoom("R01", "S0000");
         MasterCamera.Instance.EnterKittyCam(jude, false);
-        PlayerKitties.Instance.SelectedKitty = jude.Attributes;
         HouseController.Instance.SetRenovatedRoom("R01");
         Assert.Equal(CameraNode.CameraNodeTypes.Kitty, MasterCamera.Instance.CurrentCamType);
         HatCell(play);
@@ -307,6 +307,15 @@ public class CatsTests
         Assert.Contains(Saved(), k => k.catId == catId && k.treatId == "Cookie");
         Assert.NotNull(Play.Find<KittyTreat>());
         Assert.True(PlayerKitties.Instance.GetKitty(catId).HasTreat);
+
+        // A tap on another cat (its camera and menu, as DragKitty does), then a treat: it goes to the cat in view.
+        KittyController other = HouseController.Instance.GetRoom("R01").RoomKitties.KittiesInRoom.First(k => k.Attributes.catId != catId);
+        MasterCamera.Instance.EnterKittyCam(other);
+        other.ShowCatMenu();
+        play.Tap("HUDPanel.ShowTreatsPanel");
+        play.Tap("InventoryTreatsCell.OnCellSelected");
+        play.Wait(0.5f);
+        Assert.Contains(Saved(), k => k.catId == other.Attributes.catId && k.treatId == "Cookie");
     }
 
     [Fact]
@@ -373,7 +382,17 @@ public class CatsTests
         play.Tap("NamePanel.OnCancel");
         RoomManager living = HouseController.Instance.GetRoom("R01");
         Assert.True(living.IsFullRoom);
+        // With no room free no visit is offered, even hurried.
+        play.Tap("SlidingDrawer.OnHurry");
+        play.Wait(1);
+        Assert.False(Play.Find<VisitingPanel>());
         RenovateTheBedroom(play);
+        // A move into the full room is refused; the next move's pick, a room with space, places the cat.
+        Move(play, "S1000");
+        play.PickRoom("R01");
+        Move(play, "S1000");
+        play.PickRoom("R02");
+        Assert.NotNull(InRoom("R02", "S1000"));
         play.Tap("SlidingDrawer.OnHurry");
         play.Wait(1);
         play.Tap("VisitingPanel.OnGo");
@@ -477,9 +496,10 @@ public class CatsTests
         jude.levelXP = need + 2;
         play.Tap("HUDPanel.ShowInventoryCatCollectionPanel");
         play.Wait(0.5f);
-        // The collection's last tab is the heroes' (the tabs follow the rarities in order).
+        // One tab a rarity, in order: the heroes' is the last.
         var tabs = Play.Find<InventoryCatCollectionPanel>().SubCategoryButtonParent;
-        tabs.GetChild(tabs.childCount - 1).GetComponent<InventoryShopPanelSubCategoryButton>().ButtonPressed();
+        Assert.Equal((int)jude.rarity + 1, tabs.childCount);
+        tabs.GetChild((int)jude.rarity).GetComponent<InventoryShopPanelSubCategoryButton>().ButtonPressed();
         play.Wait(3);
         Assert.Equal(2, jude.level);
         Assert.Equal(2, jude.levelXP);
