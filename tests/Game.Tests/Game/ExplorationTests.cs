@@ -212,7 +212,7 @@ public class ExplorationTests
     }
 
     [Fact]
-    public void TheMapsLocationsOpenByLevelAndAnIslandOnlyOnceItsChestSlotIsBought()
+    public void TheMapsLocationsOpenByLevelAndAnIslandOnlyOnceItsChestSlotIsBoughtWhereACatFindsAChest()
     {
         using var play = House();
         play.Tap("HUDPanel.ShowMapPanel");
@@ -234,6 +234,16 @@ public class ExplorationTests
         Island(play, "Treasure Trail");
         Assert.Equal("Treasure Trail", MapManager.Instance.ZoomedLocation.CurrentLocation.LocationItem.Id);
         Assert.True(LocationManager.Instance.IsLocationLocked(LocationManager.Instance.GetLocationWithName("Mount Meow")));
+
+        // A cat sent there and hurried back with gems finds a chest.
+        Send(play);
+        play.Tap("PlayerCurrency.AddGems 10 Premium Store Pile");
+        MapManager.Instance.ZoomedLocation.GetFirstIcon().OnRush();
+        play.Wait(1);
+        Assert.NotNull(Play.Find<ExplorationPanel>());
+        Assert.Contains(KittyChestsManager.Instance.FoundChests, c => c.foundState == KittyChestsManager.ChestFoundStates.Found);
+        play.Tap("ExplorationPanel.OnDone");
+        play.Wait(1);
 
         play.Tap("MapPanel.CloseMap");
         play.Tap("PlayerLevel.AddXP 100 QuestReward false");
@@ -406,12 +416,18 @@ public class ExplorationTests
         var play = House();
         play.Tap("HUDPanel.ShowMapPanel");
         Zoom(play, "Park");
+        Send(play);
+        Assert.Single(ExplorationManager.Instance.ExploringCats);
+        return play;
+    }
+
+    // From the zoomed view: the visit, the one cat at home picked, and off without lures.
+    static void Send(Play play)
+    {
         play.Tap("MapZoomedView.VisitButtonPressed");
         play.Tap("CatSelectCell.OnSelectPressed");
         play.Tap("CatSelectionPanel.OnSelectPressed");
         play.Tap("LuresPanel.OnGo");
-        Assert.Single(ExplorationManager.Instance.ExploringCats);
-        return play;
     }
 
     // The server's config moves the event's dates (days from now); a newer version replaces the one that the game keeps.
