@@ -128,21 +128,31 @@ public class ExplorationTests
     }
 
     [Fact]
-    public void WhenItsTimeIsUpTheCatComesHomeAndDoneGrantsItsRewards()
+    public void WhenItsTimeIsUpTheCatComesHomeAndDoneGrantsItsRewardsWithTheEventsCandy()
     {
-        using var play = Exploring();
-        PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
-        play.Tap("MapPanel.CloseMap");
-        play.Wait(2);
-        Assert.NotNull(Play.Find<ExplorationPanel>());
-        Assert.Empty(ExplorationManager.Instance.ExploringCats);
-        Assert.NotNull(HouseController.Instance.FindCatInRooms("R0004"));
-        var rewards = (System.Collections.Generic.List<IReward<PlayerReward>>)typeof(ExplorationPanel).GetField("rewards", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<ExplorationPanel>());
-        play.Tap("ExplorationPanel.OnDone");
-        play.Wait(1);
-        Assert.Null(Play.Find<ExplorationPanel>());
-        Assert.Equal(rewards.OfType<XPReward>().Sum(r => r.GetReward().amount), PlayerLevel.Instance.XP.Value);
-        Assert.Equal(rewards.OfType<CoinReward>().Sum(r => r.GetReward().amount), PlayerCurrency.Instance.Coins.Value);
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            ServerDates(2, -1, 1);
+            using var play = Exploring();
+            PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
+            play.Tap("MapPanel.CloseMap");
+            play.Wait(2);
+            Assert.NotNull(Play.Find<ExplorationPanel>());
+            Assert.Empty(ExplorationManager.Instance.ExploringCats);
+            Assert.NotNull(HouseController.Instance.FindCatInRooms("R0004"));
+            var rewards = (System.Collections.Generic.List<IReward<PlayerReward>>)typeof(ExplorationPanel).GetField("rewards", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<ExplorationPanel>());
+            play.Tap("ExplorationPanel.OnDone");
+            play.Wait(1);
+            Assert.Null(Play.Find<ExplorationPanel>());
+            Assert.Equal(rewards.OfType<XPReward>().Sum(r => r.GetReward().amount), PlayerLevel.Instance.XP.Value);
+            Assert.Equal(rewards.OfType<CoinReward>().Sum(r => r.GetReward().amount), PlayerCurrency.Instance.Coins.Value);
+            Assert.Equal(Assert.Single(rewards.OfType<CandyReward>()).GetReward().amount, CandyManager.Instance.CandyAmount.Value);
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
     }
 
     // The trip's roll forced to a common cat (as ExplorationManager.ForceNextRewards does): its reveal panel
