@@ -187,7 +187,7 @@ public class ExplorationTests
     }
 
     [Fact]
-    public void ARushWithoutGemsIsRefusedAndWithGemsTheCatComesBackAtOnce()
+    public void ARushWithoutGemsIsRefusedAndWithGemsTheCatComesBackAtOnceWithTheGemsItFound()
     {
         using var play = Exploring();
         MapKittyIcon icon = MapManager.Instance.ZoomedLocation.GetFirstIcon();
@@ -197,11 +197,16 @@ public class ExplorationTests
         Assert.NotNull(Play.Find<MessagePanel>());
 
         play.Tap("PlayerCurrency.AddGems 10 Premium Store Pile");
+        // A roll that finds gems on the trip, and neither a cat nor furniture to cut them from the rewards.
+        UnityEngine.Random.InitState(20);
         icon.OnRush();
         play.Wait(1);
         Assert.Empty(ExplorationManager.Instance.ExploringCats);
         Assert.Equal(10 - icon.RushGemRequirement, PlayerCurrency.Instance.Gems.Value);
         Assert.NotNull(Play.Find<ExplorationPanel>());
+        play.Tap("ExplorationPanel.OnDone");
+        play.Wait(1);
+        Assert.True(PlayerCurrency.Instance.Gems.Value > 10 - icon.RushGemRequirement);
     }
 
     [Fact]
