@@ -90,6 +90,19 @@ public class RewardsTests
     }
 
     [Fact]
+    public void OnTheSeventhDayTheDailyRewardIsACatAndTheDayMovesOn()
+    {
+        using var play = Play.Resume(DayLater(day: 6), 5);
+        int cats = PlayerKitties.Instance.CatCollection.Count;
+        play.Tap("DailyRewardsPanel.OnCollect");
+        play.Wait(2);
+        Assert.Equal(7, (int)DataController.Instance.DailyRewardCurrentDay);
+        Assert.Null(Play.Find<DailyRewardsPanel>());
+        Assert.NotNull(Play.Find<UnlockSpecialPanel>());
+        Assert.Equal(cats + 1, PlayerKitties.Instance.CatCollection.Count);
+    }
+
+    [Fact]
     public void PastTheSetDaysTheWeekIsRandomisedAndKept()
     {
         using var play = Play.Resume(DayLater(day: 42), 5);
