@@ -136,6 +136,8 @@ public class ExplorationTests
             ServerDates(2, -1, 1);
             using var play = Exploring();
             PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
+            // A roll without hardware, whose particles on Done find no button on the host's hardware counter.
+            UnityEngine.Random.InitState(11);
             play.Tap("MapPanel.CloseMap");
             play.Wait(2);
             Assert.NotNull(Play.Find<ExplorationPanel>());
