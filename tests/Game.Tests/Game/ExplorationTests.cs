@@ -128,21 +128,33 @@ public class ExplorationTests
     }
 
     [Fact]
-    public void WhenItsTimeIsUpTheCatComesHomeAndDoneGrantsItsRewards()
+    public void WhenItsTimeIsUpTheCatComesHomeAndDoneGrantsItsRewardsWithTheEventsCandy()
     {
-        using var play = Exploring();
-        PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
-        play.Tap("MapPanel.CloseMap");
-        play.Wait(2);
-        Assert.NotNull(Play.Find<ExplorationPanel>());
-        Assert.Empty(ExplorationManager.Instance.ExploringCats);
-        Assert.NotNull(HouseController.Instance.FindCatInRooms("R0004"));
-        var rewards = (System.Collections.Generic.List<IReward<PlayerReward>>)typeof(ExplorationPanel).GetField("rewards", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<ExplorationPanel>());
-        play.Tap("ExplorationPanel.OnDone");
-        play.Wait(1);
-        Assert.Null(Play.Find<ExplorationPanel>());
-        Assert.Equal(rewards.OfType<XPReward>().Sum(r => r.GetReward().amount), PlayerLevel.Instance.XP.Value);
-        Assert.Equal(rewards.OfType<CoinReward>().Sum(r => r.GetReward().amount), PlayerCurrency.Instance.Coins.Value);
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            ServerDates(2, -1, 1);
+            using var play = Exploring();
+            PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
+            // A roll without hardware, whose particles on Done find no button on the host's hardware counter.
+            UnityEngine.Random.InitState(11);
+            play.Tap("MapPanel.CloseMap");
+            play.Wait(2);
+            Assert.NotNull(Play.Find<ExplorationPanel>());
+            Assert.Empty(ExplorationManager.Instance.ExploringCats);
+            Assert.NotNull(HouseController.Instance.FindCatInRooms("R0004"));
+            var rewards = (System.Collections.Generic.List<IReward<PlayerReward>>)typeof(ExplorationPanel).GetField("rewards", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<ExplorationPanel>());
+            play.Tap("ExplorationPanel.OnDone");
+            play.Wait(1);
+            Assert.Null(Play.Find<ExplorationPanel>());
+            Assert.Equal(rewards.OfType<XPReward>().Sum(r => r.GetReward().amount), PlayerLevel.Instance.XP.Value);
+            Assert.Equal(rewards.OfType<CoinReward>().Sum(r => r.GetReward().amount), PlayerCurrency.Instance.Coins.Value);
+            Assert.Equal(Assert.Single(rewards.OfType<CandyReward>()).GetReward().amount, CandyManager.Instance.CandyAmount.Value);
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
     }
 
     // A cookie given in the cat's camera runs out during the trip: the trip's rolls no longer double.
@@ -202,7 +214,7 @@ public class ExplorationTests
     }
 
     [Fact]
-    public void ARushWithoutGemsIsRefusedAndWithGemsTheCatComesBackAtOnce()
+    public void ARushWithoutGemsIsRefusedAndWithGemsTheCatComesBackAtOnceWithTheGemsItFound()
     {
         using var play = Exploring();
         MapKittyIcon icon = MapManager.Instance.ZoomedLocation.GetFirstIcon();
@@ -212,11 +224,16 @@ public class ExplorationTests
         Assert.NotNull(Play.Find<MessagePanel>());
 
         play.Tap("PlayerCurrency.AddGems 10 Premium Store Pile");
+        // A roll that finds gems on the trip, and neither a cat nor furniture to cut them from the rewards.
+        UnityEngine.Random.InitState(20);
         icon.OnRush();
         play.Wait(1);
         Assert.Empty(ExplorationManager.Instance.ExploringCats);
         Assert.Equal(10 - icon.RushGemRequirement, PlayerCurrency.Instance.Gems.Value);
         Assert.NotNull(Play.Find<ExplorationPanel>());
+        play.Tap("ExplorationPanel.OnDone");
+        play.Wait(1);
+        Assert.True(PlayerCurrency.Instance.Gems.Value > 10 - icon.RushGemRequirement);
     }
 
     [Fact]
@@ -237,7 +254,7 @@ public class ExplorationTests
     }
 
     [Fact]
-    public void TheMapsLocationsOpenByLevelAndAnIslandOnlyOnceItsChestSlotIsBought()
+    public void TheMapsLocationsOpenByLevelAndAnIslandOnlyOnceItsChestSlotIsBoughtWhereACatFindsAChest()
     {
         using var play = House();
         play.Tap("HUDPanel.ShowMapPanel");
@@ -259,6 +276,16 @@ public class ExplorationTests
         Island(play, "Treasure Trail");
         Assert.Equal("Treasure Trail", MapManager.Instance.ZoomedLocation.CurrentLocation.LocationItem.Id);
         Assert.True(LocationManager.Instance.IsLocationLocked(LocationManager.Instance.GetLocationWithName("Mount Meow")));
+
+        // A cat sent there and hurried back with gems finds a chest.
+        Send(play);
+        play.Tap("PlayerCurrency.AddGems 10 Premium Store Pile");
+        MapManager.Instance.ZoomedLocation.GetFirstIcon().OnRush();
+        play.Wait(1);
+        Assert.NotNull(Play.Find<ExplorationPanel>());
+        Assert.Contains(KittyChestsManager.Instance.FoundChests, c => c.foundState == KittyChestsManager.ChestFoundStates.Found);
+        play.Tap("ExplorationPanel.OnDone");
+        play.Wait(1);
 
         play.Tap("MapPanel.CloseMap");
         play.Tap("PlayerLevel.AddXP 100 QuestReward false");
@@ -451,12 +478,18 @@ public class ExplorationTests
         atHome?.Invoke(play);
         play.Tap("HUDPanel.ShowMapPanel");
         Zoom(play, "Park");
+        Send(play);
+        Assert.Single(ExplorationManager.Instance.ExploringCats);
+        return play;
+    }
+
+    // From the zoomed view: the visit, the one cat at home picked, and off without lures.
+    static void Send(Play play)
+    {
         play.Tap("MapZoomedView.VisitButtonPressed");
         play.Tap("CatSelectCell.OnSelectPressed");
         play.Tap("CatSelectionPanel.OnSelectPressed");
         play.Tap("LuresPanel.OnGo");
-        Assert.Single(ExplorationManager.Instance.ExploringCats);
-        return play;
     }
 
     // The server's config moves the event's dates (days from now); a newer version replaces the one that the game keeps.
