@@ -135,10 +135,10 @@ public class ExplorationTests
         {
             ServerDates(2, -1, 1);
             using var play = Exploring();
-            PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
-            // A roll without hardware, whose particles on Done find no button on the host's hardware counter.
-            UnityEngine.Random.InitState(11);
             play.Tap("MapPanel.CloseMap");
+            play.Wait(1);
+            play.Tap("DialoguePanel.CloseDialogue");   // the event's introduction, as the loop goes on
+            PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
             play.Wait(2);
             Assert.NotNull(Play.Find<ExplorationPanel>());
             Assert.Empty(ExplorationManager.Instance.ExploringCats);
