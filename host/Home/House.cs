@@ -12,6 +12,8 @@ namespace Host
     public partial class GameHost
     {
         static Transform prefabs;
+        // The house's rooms and where each stands; the toy home has a toy room for each.
+        static readonly (string number, float x)[] houseRooms = { ("R01", 0f), ("R02", 12f), ("FY02", 24f) };
 
         static void BuildHomeHouse()
         {
@@ -65,7 +67,7 @@ namespace Host
             var house = Scene<HouseController>();
             Transform rooms = Get<Transform>(house, "roomTransform");
             Set(house, "itemPlacement", house.gameObject.AddComponent<ItemPlacement>());
-            foreach (var (number, x) in new[] { ("R01", 0f), ("R02", 12f), ("FY02", 24f) })
+            foreach (var (number, x) in houseRooms)
             {
                 var room = Room(rooms, number, x);
                 Set(room, "renovateInfoPrefab", badge);

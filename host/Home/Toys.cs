@@ -50,7 +50,7 @@ namespace Host
             Set(manager, "toyInteractions", array);
 
             var rooms = Get<System.Collections.Generic.List<ToyRoom>>(manager, "toyRooms");
-            foreach (string number in new[] { "R01", "R02", "FY02" })
+            foreach (var (number, _) in houseRooms)
             {
                 var room = Add<ToyRoom>();
                 room.gameObject.name = number;

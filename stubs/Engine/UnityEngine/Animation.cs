@@ -42,7 +42,7 @@ namespace UnityEngine
             if (!isActiveAndEnabled) { clipTime = -1f; return; }
             float from = clipTime;
             clipTime = Mathf.Max(clipTime, 0f) + deltaTime * speed;
-            foreach (var e in events.ToArray())
+            foreach (var e in events)
                 if (e.time > from && e.time <= clipTime)
                     foreach (MonoBehaviour script in GetComponents<MonoBehaviour>()) Lifecycle.Call(script, e.functionName);
         }
