@@ -430,10 +430,7 @@ public class CatsTests
     // Level two unlocks the bedroom; its renovation takes two hammers and a hundred coins (fifty of them the level's reward).
     static void RenovateTheBedroom(Play play)
     {
-        play.Tap("PlayerLevel.AddXP 100 QuestReward false");
-        play.Wait(1);
-        play.Tap("LevelUpPanel.Hide");
-        play.Wait(1);
+        play.LevelUp(100);
         HouseController.Instance.GetRoom("R02").LockedRoomTapped();
         play.Wait(1);
         HardwareManager.Instance.AddHardware(HardwareManager.Instance.GetHardwareItem("Hammer"), 2);

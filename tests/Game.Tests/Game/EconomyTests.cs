@@ -266,10 +266,7 @@ public class EconomyTests
     static Play RenovationOfTheBedroom()
     {
         var play = Home();
-        play.Tap("PlayerLevel.AddXP 100 QuestReward false");
-        play.Wait(1);
-        play.Tap("LevelUpPanel.Hide");
-        play.Wait(1);
+        play.LevelUp(100);
         HouseController.Instance.GetRoom("R02").LockedRoomTapped();
         play.Wait(1);
         Assert.True(Play.Find<RenovatePanel>().isActiveAndEnabled);

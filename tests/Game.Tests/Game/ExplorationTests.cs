@@ -288,10 +288,7 @@ public class ExplorationTests
         play.Wait(1);
 
         play.Tap("MapPanel.CloseMap");
-        play.Tap("PlayerLevel.AddXP 100 QuestReward false");
-        play.Wait(1);
-        play.Tap("LevelUpPanel.Hide");
-        play.Wait(1);
+        play.LevelUp(100);
         play.Tap("HUDPanel.ShowMapPanel");
         Assert.Contains("Beach", LocationInventory.Instance.GetItems());
     }

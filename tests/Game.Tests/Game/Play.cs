@@ -68,6 +68,18 @@ public sealed class Play : IDisposable
         Wait(1);
     }
 
+    /// <summary>The levels that these XP rewards bring, each level-up panel closed as it shows.</summary>
+    public void LevelUp(params int[] xps)
+    {
+        foreach (int xp in xps)
+        {
+            Tap($"PlayerLevel.AddXP {xp} QuestReward false");
+            Wait(1);
+            Tap("LevelUpPanel.Hide");
+            Wait(1);
+        }
+    }
+
     /// <summary>The room that the player taps while the room selector is open (the stand-in's physics hit nothing), then its confirm.</summary>
     public void PickRoom(string room)
     {

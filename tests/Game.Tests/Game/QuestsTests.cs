@@ -399,13 +399,7 @@ public class QuestsTests
     static void LevelUp(Play play, params int[] xps)
     {
         play.HideOpenPanels();
-        foreach (int xp in xps)
-        {
-            play.Tap($"PlayerLevel.AddXP {xp} QuestReward false");
-            play.Wait(1);
-            play.Tap("LevelUpPanel.Hide");
-            play.Wait(1);
-        }
+        play.LevelUp(xps);
     }
 
     // Home, with the first quest started and its details auto-shown and hidden again.

@@ -237,15 +237,8 @@ public class SocialTests
     // The offers that a closed level-up panel brings are closed, then the XP of the next level is added and its panel closed.
     static void LevelUp(Play play)
     {
-        for (Panel panel; (panel = PanelManager.Instance.GetActivePanel()) != null;)
-        {
-            play.Tap(panel.GetType().Name + ".Hide");
-            play.Wait(1);
-        }
-        play.Tap("PlayerLevel.AddXP " + PlayerLevel.Instance.PointsForNextLevel + " QuestReward false");
-        play.Wait(1);
-        play.Tap("LevelUpPanel.Hide");
-        play.Wait(1);
+        play.HideOpenPanels();
+        play.LevelUp(PlayerLevel.Instance.PointsForNextLevel);
     }
 
     static string Text(object owner, string field) =>

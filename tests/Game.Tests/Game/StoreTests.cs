@@ -173,28 +173,13 @@ public class StoreTests
                 play.Wait(1);
             });
             play.Tap("RoomSelectorPanel.OnCancel");
-            foreach (int xp in new[] { 100, 200 })
-            {
-                play.Tap($"PlayerLevel.AddXP {xp} QuestReward false");
-                play.Wait(1);
-                play.Tap("LevelUpPanel.Hide");
-                play.Wait(1);
-            }
+            play.LevelUp(100, 200);
             Assert.Equal(3, PlayerLevel.Instance.Level.Value);
         }
         using var again = Play.Resume(folder);
         again.Tap("SpecialDealBanner.OnSelect");
         again.Wait(1);
-        again.Tap("SpecialCatPanel.OnBuy");
-        again.Wait(1);
-        Assert.False(PlayerKitties.Instance.ContainsKittyId("LE005"));
-        Play.Paid(() =>
-        {
-            again.Tap("SpecialCatPanel.OnBuy");
-            again.Wait(1);
-            again.Tap("RoomSelectorPanel.OnCancel");
-        });
-        Assert.True(PlayerKitties.Instance.ContainsKittyId("LE005"));
+        BoughtOnlyWhenPaid(again, "SpecialCatPanel.OnBuy", "LE005");
         Assert.False(Play.Find<SpecialDealBanner>());
     }
 
@@ -211,16 +196,7 @@ public class StoreTests
         var album = Play.Find<CollectionPanel>();
         album.TabButtonSelected(UnityEngine.Object.FindObjectsOfType<CollectionTabButton>().First(tab => tab.Rarity == KittyController.Rarity.Rare));
         UnityEngine.Object.FindObjectsOfType<CollectionCell>().First(cell => cell.Attributes.catId == "R0011").OnSelection();
-        play.Tap("CollectionPanel.OnAction");
-        play.Wait(1);
-        Assert.False(PlayerKitties.Instance.ContainsKittyId("R0011"));
-        Play.Paid(() =>
-        {
-            play.Tap("CollectionPanel.OnAction");
-            play.Wait(1);
-            play.Tap("RoomSelectorPanel.OnCancel");
-        });
-        Assert.True(PlayerKitties.Instance.ContainsKittyId("R0011"));
+        BoughtOnlyWhenPaid(play, "CollectionPanel.OnAction", "R0011");
         Assert.Equal(coins + PlayerDataManager.Instance.IAP.BagOfCoins, (int)PlayerCurrency.Instance.Coins);
     }
 
@@ -326,6 +302,21 @@ public class StoreTests
         play.Wait(1);
         play.Tap("DialoguePanel.CloseDialogue");
         return play.Folder;
+    }
+
+    // The buy tap is refused unpaid; paid, the cat joins the collection (its room's choice cancelled).
+    static void BoughtOnlyWhenPaid(Play play, string buy, string catId)
+    {
+        play.Tap(buy);
+        play.Wait(1);
+        Assert.False(PlayerKitties.Instance.ContainsKittyId(catId));
+        Play.Paid(() =>
+        {
+            play.Tap(buy);
+            play.Wait(1);
+            play.Tap("RoomSelectorPanel.OnCancel");
+        });
+        Assert.True(PlayerKitties.Instance.ContainsKittyId(catId));
     }
 
     // A new install against a new store account: the store stand-in forgets what was bought.
