@@ -257,10 +257,7 @@ public class HatManager : MonoBehaviour {
         {
             panel.ConfigureForTreats();
             panel.SetConfirmDelegate((RoomManager room) => {
-                // The camera change waits a frame, so SelectCat runs while CurrentRoom may still
-                // be the previous room.
-                MasterCamera.Instance.StartCoroutine(SetCamNode(room));
-                SelectCat(hat);
+                MasterCamera.Instance.StartCoroutine(SetCamNode(room, hat));
             },
                                   () => {
                 OnCancelled();
@@ -268,10 +265,11 @@ public class HatManager : MonoBehaviour {
         }
     }
 
-    private IEnumerator SetCamNode(RoomManager room)
+    private IEnumerator SetCamNode(RoomManager room, ShopHatItem hat)
     {
         yield return new WaitForEndOfFrame();
         MasterCamera.Instance.EnterRoomCam(room, false);
+        SelectCat(hat);
     }
 
     private void DisableNonTargetCats(RoomManager room)
@@ -334,6 +332,9 @@ public class HatManager : MonoBehaviour {
                 }
                 PlayerKitties.Instance.SelectedKitty = kc.Attributes;
                 AssignHatToCat (hat);
+                ItemPlacement.Instance.LockFurnitureEditing = false;
+                Singleton<PanelManager>.Instance.GetPanel<SelectCatPanel>().AllowRoomChange(null);
+                RestoreAllCats(HouseController.Instance.CurrentRoom);
                 Singleton<PanelManager>.Instance.GetPanel<SelectCatPanel>().Hide();
             });
         }

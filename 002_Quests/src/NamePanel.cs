@@ -169,7 +169,7 @@ public class NamePanel : Panel
             PlayerKitties.Instance.SaveCats();
 
             KittyController kitty = MasterCamera.Instance.CameraNode.GetComponentInParent<KittyController>();
-            kitty.UpdateCatMenu(kitty.Attributes, oldName);
+            if (kitty != null) kitty.UpdateCatMenu(kitty.Attributes, oldName);
 
             if (confirmDelegate != null)
             {

@@ -417,10 +417,7 @@ public class TreatsManager : MonoBehaviour
 
 				// Started on MasterCamera so the room switch runs a frame later, after the
 				// selector panel finishes its confirm.
-				MasterCamera.Instance.StartCoroutine(SetCamNode(room));
-
-                // Proceed to select a cat
-                SelectCat(treat);	
+				MasterCamera.Instance.StartCoroutine(SetCamNode(room, treat));
 
             }, delegate () { 
                 
@@ -431,10 +428,13 @@ public class TreatsManager : MonoBehaviour
             });
         }
     }
-        private IEnumerator SetCamNode(RoomManager room) {
+        private IEnumerator SetCamNode(RoomManager room, TreatItem treat) {
             yield return new WaitForEndOfFrame();
 
             MasterCamera.Instance.EnterRoomCam(room);
+
+            // Proceed to select a cat
+            SelectCat(treat);
         }
 
     /// <summary>

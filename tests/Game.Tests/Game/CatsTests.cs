@@ -526,6 +526,64 @@ public class CatsTests
     }
 
     [Fact]
+    public void ACatRenamedFromTheAlbumOverTheHouseClosesTheNamePanelAndTheAlbumShowsTheName()
+    {
+        using var play = LivingRoom();
+        play.Tap("HUDPanel.ShowCatCollectionPanel");
+        play.Tap("MyStuffPanel.OnAlbumSelected");
+        play.Wait(0.5f);
+        Play.Find<CollectionPanel>().GetComponentsInChildren<CollectionTabButton>().Single(b => b.Rarity == KittyController.Rarity.Rare).OnTabPressed();
+        play.Tap("CollectionPanel.OnInfoSelected");
+        Play.Find<NamePanel>().GetComponentInChildren<TMPro.TMP_InputField>().text = "Biscuit";
+        play.Tap("NamePanel.OnConfirm");
+        Assert.Null(Play.Find<NamePanel>());
+        Assert.Contains(Play.Find<CollectionPanel>().GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text == "Biscuit");
+    }
+
+    [Fact]
+    public void ATreatAndAHatGivenFromTheHouseViewGoToTheCatPickedInTheRoomChosen()
+    {
+        using var play = LivingRoom();
+        int cookies = PlayerTreats.Instance.GetTreat("Cookie").amount;
+        play.Tap("HUDPanel.ShowTreatsPanel");
+        play.Tap("InventoryTreatsCell.OnCellSelected");
+        play.PickRoom("R01");
+        play.Tap("TreatsMenu.OnTreat");
+        play.Wait(0.5f);
+        Assert.Equal(cookies - 1, PlayerTreats.Instance.GetTreat("Cookie").amount);
+
+        MasterCamera.Instance.ReturnToPan(false);
+        play.Tap("PlayerCurrency.AddCoins 60 Soft Store Pile");
+        play.Tap("HUDPanel.ShowStorePanel");
+        play.Tap("StorePanel.CategoryButtonPressed 1");
+        play.Tap("StorePanel.MainButtonPressed");
+        play.PickRoom("R01");
+        play.Tap("HatMenu.OnHat");
+        play.Wait(1);
+        Assert.Equal("HAT0001", PlayerKitties.Instance.Jude.hatId);
+    }
+
+    [Fact]
+    public void AHatGivenFromItsIconOverACatLeavesTheOtherCatsAndTheFurnitureFree()
+    {
+        using var play = LivingRoom();
+        ShopHatItem hat = HatManager.Instance.GetHatWithId("HAT0001");
+        HatManager.Instance.IncreaseHatOwned(hat);
+        HatManager.Instance.IncreaseHatOwned(hat);
+        MasterCamera.Instance.EnterKittyCam(InRoom("R01", "S0000"), false);
+        HatCell(play);
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"), false);
+        play.Wait(0.5f);
+        HatCell(play);
+        Assert.False(InRoom("R01", "S0000").GetComponent<DragKitty>().enabled);
+        play.Tap("HatMenu.OnHat");
+        play.Wait(1);
+        Assert.Equal("HAT0001", PlayerKitties.Instance.GetKitty("R0004").hatId);
+        Assert.True(InRoom("R01", "S0000").GetComponent<DragKitty>().enabled);
+        Assert.False(ItemPlacement.Instance.LockFurnitureEditing);
+    }
+
+    [Fact]
     public void AHatTooDearForTheCoinsIsNeitherBoughtNorGiven()
     {
         using var play = LivingRoom();
