@@ -1,4 +1,4 @@
-// A special event's pack: the event offer panel and the HUD's event banner list the pack (Resources/SpecialOffers/HalloweenPack.json), each with its badge; the pack's furniture is among the shop's items.
+// The special events' packs: the event offer panel and the HUD's event banner list each pack (Resources/SpecialOffers/HalloweenPack.json, ChristmasPack.json), each with its badge; the packs' furniture is among the shop's items.
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
@@ -10,26 +10,33 @@ namespace Host
         // Named to run after the house's part, which fills the shop's items.
         static void BuildHomeStoreEventPack()
         {
-            var pack = Resources.Load<SpecialOfferPackage>("SpecialOffers/HalloweenPack");
             var items = Scene<ItemManager>();
-            foreach (ShopItem item in pack.ShopItems.Where(i => !items.ShopItems.Contains(i)))
-            {
-                Set(item, "furniturePrefab", Get<FurnitureItem>(items.ShopItems[0], "furniturePrefab"));
-                items.ShopItems.Add(item);
-            }
             PanelManager panels = sleeping.Select(o => o.GetComponent<PanelManager>()).First(c => c);
             var panel = panels.GetComponentInChildren<EventCatPanel>(true);
-            var offer = new EventCatPanel.SpecialOfferPackageConfigurer();
-            Set(offer, "specialOfferPackage", pack);
-            Set(offer, "badgePrefab", Child(panel.transform, typeof(EventCatPanelPackageDisplayer)).GetComponent<EventCatPanelPackageDisplayer>());
-            Set(panel, "specialOfferItems", new List<EventCatPanel.SpecialOfferPackageConfigurer> { offer });
             var banner = panels.GetComponentInChildren<HUDPanel>(true).EventDealBanner;
             // The banner stands hidden in the scene until an event's offer shows it.
             banner.gameObject.SetActive(false);
-            var bannerOffer = new EventDealBanner.SpecialOfferPackageConfigurer();
-            Set(bannerOffer, "specialOfferPackage", pack);
-            Set(bannerOffer, "badgePrefab", Child(banner.transform, typeof(EventDealBannerItemsBadge)).GetComponent<EventDealBannerItemsBadge>());
-            Set(banner, "specialOfferItems", new List<EventDealBanner.SpecialOfferPackageConfigurer> { bannerOffer });
+            var offers = new List<EventCatPanel.SpecialOfferPackageConfigurer>();
+            var bannerOffers = new List<EventDealBanner.SpecialOfferPackageConfigurer>();
+            foreach (string name in new[] { "HalloweenPack", "ChristmasPack" })
+            {
+                var pack = Resources.Load<SpecialOfferPackage>("SpecialOffers/" + name);
+                foreach (ShopItem item in pack.ShopItems.Where(i => !items.ShopItems.Contains(i)))
+                {
+                    Set(item, "furniturePrefab", Get<FurnitureItem>(items.ShopItems[0], "furniturePrefab"));
+                    items.ShopItems.Add(item);
+                }
+                var offer = new EventCatPanel.SpecialOfferPackageConfigurer();
+                Set(offer, "specialOfferPackage", pack);
+                Set(offer, "badgePrefab", Child(panel.transform, typeof(EventCatPanelPackageDisplayer)).GetComponent<EventCatPanelPackageDisplayer>());
+                offers.Add(offer);
+                var bannerOffer = new EventDealBanner.SpecialOfferPackageConfigurer();
+                Set(bannerOffer, "specialOfferPackage", pack);
+                Set(bannerOffer, "badgePrefab", Child(banner.transform, typeof(EventDealBannerItemsBadge)).GetComponent<EventDealBannerItemsBadge>());
+                bannerOffers.Add(bannerOffer);
+            }
+            Set(panel, "specialOfferItems", offers);
+            Set(banner, "specialOfferItems", bannerOffers);
         }
     }
 }

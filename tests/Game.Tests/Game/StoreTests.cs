@@ -285,18 +285,89 @@ public class StoreTests
         }
     }
 
-    // Halloween runs by the server's dates, from yesterday to tomorrow.
-    static void Halloween()
+    // At Christmas a later start passes the special offer state and offers the Christmas pack: refused unpaid, paid it gives Santa Paws.
+    [Fact]
+    public void AtChristmasALaterStartOffersTheChristmasPackWhichGivesSantaPawsWhenPaid()
     {
-        Net.Server.ConfigFile["version"] = 2;
-        Net.Server.ConfigFile["config"]["Halloween_EventStartDate"] = DateTime.UtcNow.AddDays(-1).ToString("o");
-        Net.Server.ConfigFile["config"]["Halloween_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            using var again = Play.Resume(HalloweenBegun("Christmas"));
+            Assert.False(again.Logged("NullReferenceException"));
+            Assert.True(Play.Find<EventCatPanel>().isActiveAndEnabled);
+            BoughtOnlyWhenPaid(again, "EventCatPanel.OnBuy", "P0003");
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
     }
 
-    // Halloween by the server's dates, its story begun on a first run; gives that run's folder.
-    static string HalloweenBegun()
+    // The event pack paid, its item's notice adds it to the house: the candy store opens on it and the event's own character introduces it (at Christmas after the purchase's line still queued).
+    [Theory]
+    [InlineData("Halloween", 0, "IAP/PurchasedCoffinBed/Description")]
+    [InlineData("Christmas", 1, "IAP/PurchasedSantaSleigh/Description")]
+    public void ThePaidEventPacksItemIsIntroducedByTheEventsCharacter(string eventName, int queued, string line)
     {
-        Halloween();
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            using var again = Play.Resume(HalloweenBegun(eventName));
+            Play.Paid(() =>
+            {
+                again.Tap("EventCatPanel.OnBuy");
+                again.Wait(1);
+            });
+            again.Tap("DialoguePanel.CloseDialogue");
+            again.Tap("UnlockSpecialPanel.OnAddShopItem");
+            for (int i = 0; i < queued; i++) again.Tap("DialoguePanel.CloseDialogue");
+            again.Wait(1);
+            Assert.Equal(line, Play.Line());
+            Assert.True(Play.Find<CandyStorePanel>().isActiveAndEnabled);
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
+    }
+
+    // At Christmas the hat that the candy store sells is the event's own: bought with candy, it is unlocked.
+    [Fact]
+    public void AtChristmasTheCandyStoresHatBoughtWithCandyIsUnlocked()
+    {
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            using var again = Play.Resume(HalloweenBegun("Christmas"));
+            again.HideOpenPanels();
+            CandyManager.Instance.CandyAmount.Value = 30;
+            again.Tap("HUDPanel.ShowCandyStorePanel");
+            again.Wait(1);
+            Play.Find<CandyStorePanel>().GetComponentsInChildren<CandyStoreItemCell>()[2].OnCellSelected();
+            again.Tap("CandyStorePanel.MainButtonPressed");
+            again.Wait(1);
+            var hat = (ShopHatItem)((SpecialEventReward)SpecialEventManager.Instance.GetCurrentEvent().GetRewardsOfType(PlayerReward.Reward.Hat).Single()).RewardItem;
+            Assert.Equal(0, CandyManager.Instance.CandyAmount.Value);
+            Assert.True(HatManager.Instance.IsHatUnlocked(hat));
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
+    }
+
+    // Halloween (or the event named) runs by the server's dates, from yesterday to tomorrow.
+    static void Halloween(string eventName = "Halloween")
+    {
+        Net.Server.ConfigFile["version"] = 2;
+        Net.Server.ConfigFile["config"][eventName + "_EventStartDate"] = DateTime.UtcNow.AddDays(-1).ToString("o");
+        Net.Server.ConfigFile["config"][eventName + "_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
+    }
+
+    // Halloween (or the event named) by the server's dates, its story begun on a first run; gives that run's folder.
+    static string HalloweenBegun(string eventName = "Halloween")
+    {
+        Halloween(eventName);
         using var play = Home();
         HouseController.Instance.StateMachine.ChangeState(new SpecialEventState());
         play.Wait(1);
