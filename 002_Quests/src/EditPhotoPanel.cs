@@ -266,7 +266,11 @@ public class EditPhotoPanel : Panel
     {
         foreach (StickerType type in System.Enum.GetValues(typeof(StickerType)))
         {
+            FillItems(type);
+            foreach (StickerCell cell in cells.OrderBy(x => Random.value).Take(1))
+                cell.OnCreateSticker();
         }
+        FillItems((StickerType)selectedTab.Index);
     }
 
     public void OnDelete()

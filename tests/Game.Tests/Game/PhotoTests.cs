@@ -42,6 +42,24 @@ public class PhotoTests
     }
 
     [Fact]
+    public void RandomisePutsAStickerOfEachTypeOnThePhotoThatUndoRemovesAndDonePaints()
+    {
+        using var play = Play.Home();
+        TakePhoto(play);
+        play.Tap("PhotoPanel.OnEdit");
+        var edit = Play.Find<EditPhotoPanel>();
+        play.Tap("EditPhotoPanel.OnRandomise");
+        Assert.Equal(edit.Stickers.Select(s => s.Type).Distinct(), edit.UsedStickers.Select(s => s.Sticker.Type));
+        play.Tap("UndoManager.Undo");
+        Assert.Empty(edit.UsedStickers);
+        Assert.Empty(edit.UndoManager.undoableEvents);
+        play.Tap("EditPhotoPanel.OnRandomise");
+        play.Tap("EditPhotoPanel.OnDone");
+        Assert.True(File.Exists(Path.Combine(play.Folder, "Photos/1.png")));
+        Assert.Null(Play.Find<EditPhotoPanel>());
+    }
+
+    [Fact]
     public void TheAlbumListsThePhotosAndTheViewerPagesThroughThemBothWays()
     {
         using var play = Play.Home();
