@@ -137,12 +137,7 @@ public class CandyStoreItemsContainer : InventoryShopPanelCategoryContainer
                     CandyStorePanel.MainButton.SetText(GetMainButtonTitle());
                 }
 
-                // Only narrows interactability: a button that is already disabled stays disabled
-                // here.
-                if (CandyStorePanel.MainButton.Interactable)
-                {
-                    CandyStorePanel.MainButton.Interactable = Singleton<CandyManager>.Instance.CanSpendCandy(selectedCandyAmount);
-                }
+                CandyStorePanel.MainButton.Interactable = Singleton<CandyManager>.Instance.CanSpendCandy(selectedCandyAmount);
                 
                 var shopFurnitureItem = rewardItem as ShopFurnitureItem;
                 if (shopFurnitureItem != null)

@@ -488,6 +488,7 @@ public class DialoguePanel : Panel
             else
             {
                 reshowOnHide = false;
+                dialogueComponents = null;
                 Hide();
             }
         }

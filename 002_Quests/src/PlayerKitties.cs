@@ -845,10 +845,8 @@ public class PlayerKitties : MonoBehaviour
                 newCollection.Add( kitty);
             }
         }
-        // This goes through the setter, so collectionCount is not lowered here. If duplicates were
-        // dropped, the next SaveCats call sees fewer cats than the stored count and skips the
-        // save.
         CatCollection = newCollection;
+        collectionCount = newCollection.Count;
     }
     #endregion Save Data Sync Issues
 
