@@ -101,7 +101,7 @@ public class LuresPanel : Panel
         {
             ExplorationManager.Instance.AddExploringCat(kitty, location);
             // The cat leaves the house; its return puts it back in its room.
-            HouseController.Instance.RemoveKitty(kitty);
+            HouseController.Instance.RemoveCat(HouseController.Instance.GetRoom(kitty.roomNumber).RoomKitties.KittiesInRoom.Find(x => x.Attributes.catId == kitty.catId));
         }
 
         MapManager.Instance.CurrentExplorerKitty = null;

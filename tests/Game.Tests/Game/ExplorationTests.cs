@@ -236,6 +236,27 @@ public class ExplorationTests
         Assert.True(PlayerCurrency.Instance.Gems.Value > 10 - icon.RushGemRequirement);
     }
 
+    // On a first start the living room is not renovated yet: the cat sent from it leaves the house all the same,
+    // and a rush brings it back there with its rewards.
+    [Fact]
+    public void ACatSentFromTheUnrenovatedLivingRoomLeavesTheHouseAndARushBringsItBackWithItsRewards()
+    {
+        using var play = Play.Home();
+        play.HideOpenPanels();
+        play.Tap("HUDPanel.ShowMapPanel");
+        Zoom(play, "Park");
+        Send(play);
+        Assert.False(HouseController.Instance.GetRoom("R01").RoomKitties.ContainsCat("R0004"));
+
+        play.Tap("PlayerCurrency.AddGems 10 Premium Store Pile");
+        MapManager.Instance.ZoomedLocation.GetFirstIcon().OnRush();
+        play.Wait(1);
+        play.Tap("ExplorationPanel.OnDone");
+        play.Wait(1);
+        Assert.True(PlayerLevel.Instance.XP.Value > 0);
+        Assert.True(HouseController.Instance.GetRoom("R01").RoomKitties.ContainsCat("R0004"));
+    }
+
     [Fact]
     public void AWatchedAdBringsTheCatBackHalfAnHourSoonerAndNoAdChangesNothing()
     {
