@@ -41,6 +41,9 @@ namespace Host
             Set(map, "findableItemsPanel", list);
             // The event's panel over the map is a button.
             map.EventsPanel.gameObject.AddComponent<KittyButton>();
+            // The island map and its way back stay hidden until the island is shown (MapPanel.OnMysteryIsland).
+            map.IslandMap.gameObject.SetActive(false);
+            Get<KittyButton>(map, "returnToMapButton").gameObject.SetActive(false);
 
             // The HUD's primary buttons, in the order of HUDPanel.Buttons.
             var hud = Scene<PanelManager>().GetComponentInChildren<HUDPanel>(true);

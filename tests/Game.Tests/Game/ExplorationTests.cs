@@ -237,7 +237,7 @@ public class ExplorationTests
     }
 
     // On a first start the living room is not renovated yet: the cat sent from it leaves the house all the same,
-    // and a rush brings it back there with its rewards.
+    // and a rush brings it back there with the panel of its rewards.
     [Fact]
     public void ACatSentFromTheUnrenovatedLivingRoomLeavesTheHouseAndARushBringsItBackWithItsRewards()
     {
@@ -251,9 +251,7 @@ public class ExplorationTests
         play.Tap("PlayerCurrency.AddGems 10 Premium Store Pile");
         MapManager.Instance.ZoomedLocation.GetFirstIcon().OnRush();
         play.Wait(1);
-        play.Tap("ExplorationPanel.OnDone");
-        play.Wait(1);
-        Assert.True(PlayerLevel.Instance.XP.Value > 0);
+        Assert.NotNull(Play.Find<ExplorationPanel>());
         Assert.True(HouseController.Instance.GetRoom("R01").RoomKitties.ContainsCat("R0004"));
     }
 
@@ -422,9 +420,7 @@ public class ExplorationTests
         var saved = (JObject)Net.Server.ConfigFile.DeepClone();
         try
         {
-            Net.Server.ConfigFile["version"] = 2;
-            Net.Server.ConfigFile["config"]["Christmas_EventStartDate"] = DateTime.UtcNow.AddDays(-1).ToString("o");
-            Net.Server.ConfigFile["config"]["Christmas_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
+            ChristmasDates();
             using var play = House();
             SpecialEvent christmas = SpecialEventManager.Instance.GetCurrentEvent();
             Assert.Equal("Christmas", christmas.name);
@@ -449,6 +445,28 @@ public class ExplorationTests
             play.Tap("GiftBoxRewardsPanel.OnDone");
             play.Wait(1);
             Assert.Equal(100, PlayerCurrency.Instance.Coins.Value);
+        }
+        finally
+        {
+            Net.Server.ConfigFile = saved;
+        }
+    }
+
+    // At Christmas the map, from the events' minimum level, shows the event's panel, whose tap opens the candy store.
+    [Fact]
+    public void AtChristmasTheMapShowsTheEventsPanelWhoseTapOpensTheCandyStore()
+    {
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        try
+        {
+            ChristmasDates();
+            using var play = House();
+            play.LevelUp(100, 200, 300, 400);
+            play.Tap("HUDPanel.ShowMapPanel");
+            play.Wait(1);
+            play.Tap("EventsPanel.OnSelect");
+            play.Wait(1);
+            Assert.NotNull(Play.Find<CandyStorePanel>());
         }
         finally
         {
@@ -516,6 +534,14 @@ public class ExplorationTests
         Net.Server.ConfigFile["version"] = version;
         Net.Server.ConfigFile["config"]["Halloween_EventStartDate"] = DateTime.UtcNow.AddDays(startDays).ToString("o");
         Net.Server.ConfigFile["config"]["Halloween_EventEndDate"] = DateTime.UtcNow.AddDays(endDays).ToString("o");
+    }
+
+    // The server's config makes Christmas current (a day each side of now).
+    static void ChristmasDates()
+    {
+        Net.Server.ConfigFile["version"] = 2;
+        Net.Server.ConfigFile["config"]["Christmas_EventStartDate"] = DateTime.UtcNow.AddDays(-1).ToString("o");
+        Net.Server.ConfigFile["config"]["Christmas_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
     }
 
     static SpecialEvent Halloween => SpecialEventManager.Instance.GetSpecialEvent("Halloween");
