@@ -26,6 +26,8 @@ namespace Host
 
             var furniture = Prefab<FurnitureItem>("Furniture");
             var items = Add<ItemManager>();
+            // Only its catalogue serves here, for the friend's furniture: disabled, it runs no Start, which counts the player's own house.
+            items.enabled = false;
             foreach (string id in new[] { "00001a", "00002a" })
             {
                 var item = Resources.Load<ShopFurnitureItem>("Furniture/" + id);

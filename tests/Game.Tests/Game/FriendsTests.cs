@@ -57,15 +57,7 @@ public class FriendsTests
         using var play = Play.Home();
         try
         {
-            FB.TestLogIn("100", "Ann Lee", new[] { ("201", "Bo Ray") });
-            OpenFriends(play);
-            play.Tap("FriendsConnectPanel.OnFacebookConnect");
-            play.Tap("FacebookConnectPanel.LoginPressed");
-            play.Wait(1);
-            OpenFriends(play);
-            play.Tap("FriendsConnectPanel.OnExpand");
-            play.Tap("FacebookFriendCell.VisitButtonPressed");
-            play.Wait(3);
+            Visit(play);
             Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
             Assert.Equal(2, FriendHouseController.Instance.RoomsRenovated.Count);
             Assert.Equal(new[] { "00001a" }, FriendHouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems.Select(i => i.Data.ItemId));
@@ -77,6 +69,36 @@ public class FriendsTests
             Assert.Null(FriendHouseController.Instance);
         }
         finally { FB.LogOut(); }
+    }
+
+    // A visit throws nothing, and the player's own furniture counts are not taken from the friend's rooms.
+    [Fact]
+    public void AVisitLogsNoExceptionAndLeavesThePlayersFurnitureCounts()
+    {
+        using var play = Play.Home();
+        try
+        {
+            string counts = TorvaRa.MKPlayerPrefs.GetString(ItemManager.prefsKey, "");
+            Visit(play);
+            Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
+            Assert.False(play.Logged("Exception"));
+            Assert.Equal(counts, TorvaRa.MKPlayerPrefs.GetString(ItemManager.prefsKey, ""));
+        }
+        finally { FB.LogOut(); }
+    }
+
+    // Logged in with one friend, Bo, whose house the friends panel visits.
+    static void Visit(Play play)
+    {
+        FB.TestLogIn("100", "Ann Lee", new[] { ("201", "Bo Ray") });
+        OpenFriends(play);
+        play.Tap("FriendsConnectPanel.OnFacebookConnect");
+        play.Tap("FacebookConnectPanel.LoginPressed");
+        play.Wait(1);
+        OpenFriends(play);
+        play.Tap("FriendsConnectPanel.OnExpand");
+        play.Tap("FacebookFriendCell.VisitButtonPressed");
+        play.Wait(3);
     }
 
     // The HUD's friends button returns at once, so the friends panel is opened as its button would.
