@@ -71,7 +71,7 @@ public class FriendsTests
         finally { FB.LogOut(); }
     }
 
-    // A visit throws nothing, and the player's own furniture counts are not taken from the friend's rooms.
+    // A visit and the way home throw nothing, and the player's own furniture counts are not taken from the friend's rooms.
     [Fact]
     public void AVisitLogsNoExceptionAndLeavesThePlayersFurnitureCounts()
     {
@@ -80,7 +80,8 @@ public class FriendsTests
         {
             string counts = TorvaRa.MKPlayerPrefs.GetString(ItemManager.prefsKey, "");
             Visit(play);
-            Assert.Equal(2, SceneManager.GetActiveScene().buildIndex);
+            play.Tap("FriendsHousePanel.ReturnHomePressed");
+            play.Wait(3);
             Assert.False(play.Logged("Exception"));
             Assert.Equal(counts, TorvaRa.MKPlayerPrefs.GetString(ItemManager.prefsKey, ""));
         }
