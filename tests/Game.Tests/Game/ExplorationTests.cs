@@ -138,6 +138,8 @@ public class ExplorationTests
             play.Tap("MapPanel.CloseMap");
             play.Wait(1);
             play.Tap("DialoguePanel.CloseDialogue");   // the event's introduction, as the loop goes on
+            play.Wait(1);
+            play.Tap("LuckySpinPanel.Hide");           // then the lucky spin that it offers
             PlayerKitties.Instance.GetKitty("R0004").explorationReturn = DateTime.Now.AddSeconds(-1);
             play.Wait(2);
             Assert.NotNull(Play.Find<ExplorationPanel>());

@@ -24,8 +24,8 @@ public sealed class Play : IDisposable
         Host.Start();
     }
 
-    /// <summary>A first run through the splash into Home: consent given or declined, then Play.</summary>
-    public static Play Home(bool consent = true)
+    /// <summary>A first run through the splash into Home: consent given or declined, then Play; Home opens on the tutorial's line.</summary>
+    public static Play First(bool consent = true)
     {
         var play = new Play();
         play.Wait(2);
@@ -34,7 +34,22 @@ public sealed class Play : IDisposable
         play.Tap("SplashScreenLoader.PlayButtonPressed");
         play.Wait(3);
         Assert.Equal("Home", SceneManager.GetActiveScene().name);
+        Assert.Equal("LuckySpin/Introduction", Line());
         return play;
+    }
+
+    /// <summary>A first run whose tutorial line is read (the loop then offers the lucky spin), and the next start, which brings
+    /// what the unfinished tutorial held back at the first: Sir Herbert Sherbet, the backend user, the yard's trees, the special cat offer.</summary>
+    public static Play Home(bool consent = true)
+    {
+        string folder;
+        using (var play = First(consent))
+        {
+            play.Tap("DialoguePanel.CloseDialogue");
+            play.Wait(3);
+            folder = play.Folder;
+        }
+        return Resume(folder);
     }
 
     /// <summary>The next start on a folder: the splash (consent already stored), then Play, then the given seconds of frames.</summary>

@@ -2,7 +2,8 @@
 // then the factories fill the three slots (no more), hardware and furniture are donated, a story chain is run and claimed, and a quest is skipped with gems;
 // the level-six story moment is read line by line (a failed purchase's line queued behind it) and stays done over a restart, the XP lock holds back a level;
 // from level four a meet-cat quest completes when a visitor is kept, from level five a kept common cat is sent on the giveaway quest,
-// and from level six a furniture quest completes when a cat plays on a piece the player places.
+// and from level six a furniture quest completes when a cat plays on a piece the player places; once Mystery Island is done the hats
+// are introduced, and a trip to the beach brings its hat.
 using System.Linq;
 using Xunit;
 
@@ -251,7 +252,53 @@ public class QuestsTests
             Assert.DoesNotContain(play.Log, line => line.StartsWith("Exception"));
         }
         using var again = Play.Resume(folder, 8);
-        Assert.False(again.Logged("Playing story moment"));
+        Assert.False(again.Logged("Playing story moment MysteryIsland"));
+    }
+
+    // Mystery Island played through at level 5: the hats are introduced next, and once read their group is done.
+    [Fact]
+    public void OnceMysteryIslandIsDoneTheHatsIntroductionPlaysAndItsGroupCompletes()
+    {
+        using var play = Quests();
+        LevelUp(play, 100, 200, 300, 400);
+        play.Renovate("FY02");
+        play.Wait(1);
+        play.Tap("DialoguePanel.CloseDialogue");
+        play.Wait(1);
+        play.Tap("MapPanel.OnMysteryIsland");
+        play.Wait(1);
+        play.Tap("DialoguePanel.CloseDialogue");
+        play.Wait(1);
+        Assert.Equal("Hats/Introduction", Play.Line());
+        play.Tap("DialoguePanel.CloseDialogue");
+        play.Wait(1);
+        Assert.True(TorvaRa.MKPlayerPrefs.HasKey("Completed_Moment_Groups_IntroduceHats"));
+        Assert.Null(Play.Find<DialoguePanel>());
+    }
+
+    // At level 2 the beach opens, its lifeguard introduced as the map opens: a cat sent there from the renovated living room
+    // comes back with its hat found.
+    [Fact]
+    public void ATripToTheBeachBringsItsHat()
+    {
+        using var play = Quests();
+        LevelUp(play, 100);
+        play.Renovate();
+        ShopHatItem hat = HatManager.Instance.GetHatWithId("HAT0001");
+        play.Tap("HUDPanel.ShowMapPanel");
+        play.Tap("DialoguePanel.CloseDialogue");
+        MapManager.Instance.GetMapLocationFromLocationItem(LocationManager.Instance.GetLocationWithName("Beach")).IconTapped();
+        play.Wait(1);
+        play.Tap("MapZoomedView.VisitButtonPressed");
+        play.Tap("CatSelectCell.OnSelectPressed");
+        play.Tap("CatSelectionPanel.OnSelectPressed");
+        play.Tap("LuresPanel.OnGo");
+        Assert.Single(ExplorationManager.Instance.ExploringCats).explorationReturn = System.DateTime.Now.AddSeconds(-1);
+        Assert.False(HatManager.Instance.IsHatUnlocked(hat));
+        play.Tap("MapPanel.CloseMap");
+        play.Wait(2);
+        Assert.NotNull(Play.Find<ExplorationPanel>());
+        Assert.True(HatManager.Instance.IsHatUnlocked(hat));
     }
 
     [Fact]

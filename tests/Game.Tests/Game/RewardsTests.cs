@@ -118,6 +118,7 @@ public class RewardsTests
     [Fact]
     public void ATapOnATreeThatOffersARewardGrantsItOnceAndStartsTheCooldownHardwareToo()
     {
+        UnityEngine.Random.InitState(1);   // the yard's rolls: two trees or more pulse
         using var play = Play.Home();
         var tree = Array.Find(UnityEngine.Object.FindObjectsOfType<TreeReward>(), t => t.IsAnimating);
         int coins = PlayerCurrency.Instance.Coins, gems = PlayerCurrency.Instance.Gems;

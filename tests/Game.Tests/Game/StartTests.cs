@@ -1,4 +1,4 @@
-// The start: splash, MKNet, consent once, preload, Play into Home.
+// The start: splash, MKNet, consent once, preload, Play into Home, which opens on the lucky spin's introduction.
 using TorvaRa;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -37,6 +37,17 @@ public class StartTests
             again.Wait(3);
             Assert.Equal("Home", SceneManager.GetActiveScene().name);
         }
+    }
+
+    // The first start opens on the line that introduces the lucky spin; once it is read, the loop offers the lucky spin.
+    [Fact]
+    public void TheFirstLineIntroducesTheLuckySpinWhichTheLoopThenOffers()
+    {
+        using var play = Play.First();
+        Assert.Null(Play.Find<LuckySpinPanel>());
+        play.Tap("DialoguePanel.CloseDialogue");
+        play.Wait(3);
+        Assert.NotNull(Play.Find<LuckySpinPanel>());
     }
 
     [Fact]
