@@ -284,7 +284,7 @@ public class QuestsTests
         using var play = Quests();
         LevelUp(play, 100);
         play.Renovate();
-        ShopHatItem hat = HatManager.Instance.GetHatWithId("HAT0001");
+        ShopHatItem hat = HatManager.Instance.GetHatWithId("HAT0002");
         play.Tap("HUDPanel.ShowMapPanel");
         play.Tap("DialoguePanel.CloseDialogue");
         MapManager.Instance.GetMapLocationFromLocationItem(LocationManager.Instance.GetLocationWithName("Beach")).IconTapped();
