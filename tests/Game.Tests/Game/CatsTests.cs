@@ -169,7 +169,7 @@ public class CatsTests
         CustomKittyAttributes visitor = HouseController.Instance.GetVisitingCats().Single();
         Assert.Equal(70, PlayerCurrency.Instance.Gems.Value);
         play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
-        Profile(play, visitor);
+        play.Profile(visitor);
         play.Tap("ProfilePanel.OnAddToHome");
         play.PickRoom("R01");
         Assert.Equal(90, PlayerCurrency.Instance.Coins.Value);
@@ -215,7 +215,7 @@ public class CatsTests
         using (var play = Visitor())
         {
             visitor = HouseController.Instance.GetVisitingCats().Single();
-            Profile(play, visitor);
+            play.Profile(visitor);
             play.Tap("ProfilePanel.ClosePressed");
             play.Wait(1);
             Assert.True(play.Logged("Lost cat for good"));
@@ -232,7 +232,7 @@ public class CatsTests
     {
         using var play = Visitor();
         CustomKittyAttributes visitor = HouseController.Instance.GetVisitingCats().Single();
-        Profile(play, visitor);
+        play.Profile(visitor);
         play.Tap("ProfilePanel.OnAddToHome");
         play.PickRoom("R01");
         if (Play.Find<MessagePanel>() != null) play.Tap("MessagePanel.OnConfirm");
@@ -253,7 +253,7 @@ public class CatsTests
     {
         using var play = Visitor();
         CustomKittyAttributes visitor = HouseController.Instance.GetVisitingCats().Single();
-        Profile(play, visitor);
+        play.Profile(visitor);
         play.Tap("ProfilePanel.OnInfoSelected");
         var input = (TMPro.TMP_InputField)typeof(NamePanel).GetField("input", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<NamePanel>());
         input.text = "Shit Head";
@@ -272,7 +272,7 @@ public class CatsTests
     {
         using var play = Visitor();
         CustomKittyAttributes visitor = HouseController.Instance.GetVisitingCats().Single();
-        Profile(play, visitor);
+        play.Profile(visitor);
         play.Tap("ProfilePanel.OnAddToCollection");
         play.Wait(1);
         Assert.Null(HouseController.Instance.FindCatInRooms(visitor.catId));
@@ -376,7 +376,7 @@ public class CatsTests
     {
         using var play = Visitor();
         play.Tap("PlayerCurrency.AddCoins 20 Soft Store Pile");
-        Profile(play, HouseController.Instance.GetVisitingCats().Single());
+        play.Profile(HouseController.Instance.GetVisitingCats().Single());
         play.Tap("ProfilePanel.OnAddToHome");
         play.PickRoom("R01");
         play.Tap("NamePanel.OnCancel");
@@ -399,7 +399,7 @@ public class CatsTests
         play.Wait(1);
         CustomKittyAttributes second = HouseController.Instance.GetVisitingCats().Single();
         Assert.NotNull(InRoom("R02", second.catId));
-        Profile(play, second);
+        play.Profile(second);
         play.Tap("ProfilePanel.OnAddToHome");
         play.Wait(0.5f);
         int coins = PlayerCurrency.Instance.Coins.Value;
@@ -446,7 +446,7 @@ public class CatsTests
         using var play = Visitor();
         CustomKittyAttributes cat = HouseController.Instance.GetVisitingCats().Single();
         play.Tap("PlayerCurrency.AddCoins 20 Soft Store Pile");
-        Profile(play, cat);
+        play.Profile(cat);
         play.Tap("ProfilePanel.OnAddToHome");
         play.PickRoom("R01");
         play.Tap("NamePanel.OnCancel");
@@ -613,24 +613,40 @@ public class CatsTests
     static Play Visitor()
     {
         var play = LivingRoom();
-        play.Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
-        play.Tap("SlidingDrawer.OnHurry");
-        play.Wait(1);
-        play.Tap("VisitingPanel.OnGo");
-        play.Wait(1);
+        play.HurryAVisit();
         return play;
     }
 
-    // A tap on the cat opens its menu (as DragKitty does on release); its info button opens the profile.
-    static void Profile(Play play, CustomKittyAttributes cat)
+
+    // Sir Herbert Sherbet's profile, then the first visitor's (the first common cat, made Smart): each trait that a profile reads is one of the game's.
+    [Fact]
+    public void TheProfilesOfSirHerbertSherbetAndTheFirstVisitorShowTheirTraits()
     {
-        var kitty = HouseController.Instance.FindCatInRooms(cat.catId).GetComponent<KittyController>();
-        MasterCamera.Instance.EnterKittyCam(kitty);
-        kitty.ShowCatMenu();
-        play.Wait(0.1f);
-        play.Tap("CatMenu.OnInfoSelected");
-        play.Wait(0.5f);
-        Assert.True(Play.Find<ProfilePanel>().isActiveAndEnabled);
+        using var play = Visitor();
+        play.Profile(PlayerKitties.Instance.GetKitty(PlayerKitties.Instance.SirHerbertSherbetIdentifier));
+        play.Profile(HouseController.Instance.GetVisitingCats().Single());
+        Assert.False(play.Logged("Unable to find CatBioItem"));
+    }
+
+    // A saved collection holding Sir Herbert twice is repaired at load, and the cats save again afterwards (his move unplaces him).
+    [Fact]
+    public void ACollectionSavedWithACatTwiceIsRepairedAndTheCatsSaveAgain()
+    {
+        string folder;
+        using (var play = Play.Home())
+        {
+            folder = play.Folder;
+            // The saved collection with Sir Herbert twice, and its count as SaveCats writes it.
+            var cats = Saved().Append(Saved().Single(k => k.catId == "R0004")).ToArray();
+            MKPlayerPrefs.SetString(Collection, JsonHelper.ToJson(cats));
+            MKPlayerPrefs.SetInt(Count, cats.Length);
+            MKPlayerPrefs.Save(true);
+        }
+        using var again = Play.Resume(folder);
+        again.HideOpenPanels();
+        again.Renovate();
+        Move(again, "R0004");
+        Assert.False(Assert.Single(Saved(), k => k.catId == "R0004").placed);
     }
 
     [Fact]

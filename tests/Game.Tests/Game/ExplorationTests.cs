@@ -1,8 +1,6 @@
 // Exploration, the map and the special events, from the start.
 using System;
 using System.Linq;
-using Game.Tests.Networking;
-using Newtonsoft.Json.Linq;
 using Xunit;
 
 namespace Game.Tests.Game;
@@ -13,29 +11,21 @@ public class ExplorationTests
     [Fact]
     public void TheCurrentEventComesFromTheServersDatesWithItsTheme()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent("Halloween", () =>
         {
-            ServerDates(2, -1, 1);
             using var play = Play.Home();
             SpecialEvent current = SpecialEventManager.Instance.GetCurrentEvent();
             Assert.Equal("Halloween", current?.name);
             Assert.Equal("Halloween", SpecialEventManager.GetTheme(current).name);
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     [Fact]
     public void AnEventIsIntroducedThenOnceOverConcludedByGo()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        string folder;
-        try
+        Play.AtEvent("Halloween", () =>
         {
-            ServerDates(2, -1, 1);
+            string folder;
             using (var play = Play.Home())
             {
                 folder = play.Folder;
@@ -46,7 +36,7 @@ public class ExplorationTests
                 Assert.Null(Play.Find<EventEndedPanel>());
             }
 
-            ServerDates(3, -3, -2);
+            Play.EventDates("Halloween", 3, -3, -2);
             using var again = Play.Resume(folder);
             EventCheck(again);
             Assert.NotNull(Play.Find<EventEndedPanel>());
@@ -60,11 +50,7 @@ public class ExplorationTests
             Assert.Equal(coins + 30 * PlayerDataManager.Instance.Candy.CoinConversionRate, PlayerCurrency.Instance.Coins.Value);
             Assert.Null(Play.Find<EventEndedPanel>());
             Assert.True(Halloween.IsComplete());
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     [Fact]
@@ -130,10 +116,8 @@ public class ExplorationTests
     [Fact]
     public void WhenItsTimeIsUpTheCatComesHomeAndDoneGrantsItsRewardsWithTheEventsCandy()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent("Halloween", () =>
         {
-            ServerDates(2, -1, 1);
             using var play = Exploring();
             play.Tap("MapPanel.CloseMap");
             play.Wait(1);
@@ -152,11 +136,7 @@ public class ExplorationTests
             Assert.Equal(rewards.OfType<XPReward>().Sum(r => r.GetReward().amount), PlayerLevel.Instance.XP.Value);
             Assert.Equal(rewards.OfType<CoinReward>().Sum(r => r.GetReward().amount), PlayerCurrency.Instance.Coins.Value);
             Assert.Equal(Assert.Single(rewards.OfType<CandyReward>()).GetReward().amount, CandyManager.Instance.CandyAmount.Value);
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     // A cookie given in the cat's camera runs out during the trip: the trip's rolls no longer double.
@@ -317,10 +297,8 @@ public class ExplorationTests
     [Fact]
     public void TheEventsFindablesAreListedOverTheMapAndOneLeadsToTheLocationWhereItIsFound()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent("Halloween", () =>
         {
-            ServerDates(2, -1, 1);
             using var play = House();
             play.Tap("HUDPanel.ShowMapPanel");
             play.Wait(1);
@@ -337,11 +315,7 @@ public class ExplorationTests
             play.Wait(1);
             Assert.Equal("Park", MapManager.Instance.ZoomedLocation.CurrentLocation.LocationItem.Id);
             Assert.False(findables.gameObject.activeSelf);
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     // Nothing in the first commit applies an event reward itself (exploration converts them
@@ -349,10 +323,8 @@ public class ExplorationTests
     [Fact]
     public void AnEventsExplorationRewardRevealsItsFurnitureAsOwnedAndAPurchaseRewardShowsNothing()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent("Halloween", () =>
         {
-            ServerDates(2, -1, 1);
             using var play = House();
             var rewards = SpecialEventManager.Instance.GetCurrentEvent().GetRewardsOfType(PlayerReward.Reward.Furniture).OfType<SpecialEventReward>().ToList();
             SpecialEventReward lamp = rewards.Single(r => r.CandyAmount == 50), sofa = rewards.Single(r => r != lamp);
@@ -365,20 +337,14 @@ public class ExplorationTests
             play.Wait(1);
             Assert.NotNull(Play.Find<UnlockSpecialPanel>());
             Assert.True(ItemManager.Instance.GetItemOwned((ShopItem)sofa.RewardItem));
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     [Fact]
     public void AnEventItemIsBoughtWithCandy()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent("Halloween", () =>
         {
-            ServerDates(2, -1, 1);
             using var play = House();
             ShopItem lamp = CandyStore(play, 60);
             play.Tap("CandyStorePanel.MainButtonPressed");
@@ -386,20 +352,14 @@ public class ExplorationTests
             Assert.Equal(10, CandyManager.Instance.CandyAmount.Value);
             Assert.True(ItemManager.Instance.GetItemOwned(lamp));
             Assert.Equal(1, CandyManager.Instance.ItemsBoughtCount);
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     [Fact]
     public void AnEventItemDearerThanTheCandyHeldIsRefused()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent("Halloween", () =>
         {
-            ServerDates(2, -1, 1);
             using var play = House();
             // The store opens on its first item, the sofa that the park gives (100 candy; the lamp is 50).
             CandyManager.Instance.CandyAmount.Value = 60;
@@ -407,11 +367,7 @@ public class ExplorationTests
             play.Wait(1);
             Assert.False(PanelManager.Instance.GetPanel<CandyStorePanel>().MainButton.Interactable);
             Assert.Equal(60, CandyManager.Instance.CandyAmount.Value);
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     // Christmas, in its own theme, is introduced by its own moment (the candy store's opening starts no
@@ -419,10 +375,8 @@ public class ExplorationTests
     [Fact]
     public void AtChristmasTheGiftBoxFillsWithTheItemsBoughtAndDoneGrantsItsRewards()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent("Christmas", () =>
         {
-            ChristmasDates();
             using var play = House();
             SpecialEvent christmas = SpecialEventManager.Instance.GetCurrentEvent();
             Assert.Equal("Christmas", christmas.name);
@@ -447,21 +401,15 @@ public class ExplorationTests
             play.Tap("GiftBoxRewardsPanel.OnDone");
             play.Wait(1);
             Assert.Equal(100, PlayerCurrency.Instance.Coins.Value);
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     // At Christmas the map, from the events' minimum level, shows the event's panel, whose tap opens the candy store.
     [Fact]
     public void AtChristmasTheMapShowsTheEventsPanelWhoseTapOpensTheCandyStore()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent("Christmas", () =>
         {
-            ChristmasDates();
             using var play = House();
             play.LevelUp(100, 200, 300, 400);
             play.Tap("HUDPanel.ShowMapPanel");
@@ -469,11 +417,7 @@ public class ExplorationTests
             play.Tap("EventsPanel.OnSelect");
             play.Wait(1);
             Assert.NotNull(Play.Find<CandyStorePanel>());
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     // The candy store opened on the event's lamp (50 candy) with the candy given.
@@ -528,22 +472,6 @@ public class ExplorationTests
         play.Tap("CatSelectCell.OnSelectPressed");
         play.Tap("CatSelectionPanel.OnSelectPressed");
         play.Tap("LuresPanel.OnGo");
-    }
-
-    // The server's config moves the event's dates (days from now); a newer version replaces the one that the game keeps.
-    static void ServerDates(int version, int startDays, int endDays)
-    {
-        Net.Server.ConfigFile["version"] = version;
-        Net.Server.ConfigFile["config"]["Halloween_EventStartDate"] = DateTime.UtcNow.AddDays(startDays).ToString("o");
-        Net.Server.ConfigFile["config"]["Halloween_EventEndDate"] = DateTime.UtcNow.AddDays(endDays).ToString("o");
-    }
-
-    // The server's config makes Christmas current (a day each side of now).
-    static void ChristmasDates()
-    {
-        Net.Server.ConfigFile["version"] = 2;
-        Net.Server.ConfigFile["config"]["Christmas_EventStartDate"] = DateTime.UtcNow.AddDays(-1).ToString("o");
-        Net.Server.ConfigFile["config"]["Christmas_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
     }
 
     static SpecialEvent Halloween => SpecialEventManager.Instance.GetSpecialEvent("Halloween");

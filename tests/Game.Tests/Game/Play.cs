@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Game.Tests.Networking;
 using Host;
+using Newtonsoft.Json.Linq;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
@@ -104,6 +105,28 @@ public sealed class Play : IDisposable
         Wait(1);
     }
 
+    /// <summary>A visit hurried with gems and gone to.</summary>
+    public void HurryAVisit()
+    {
+        Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
+        Tap("SlidingDrawer.OnHurry");
+        Wait(1);
+        Tap("VisitingPanel.OnGo");
+        Wait(1);
+    }
+
+    /// <summary>A tap on the cat opens its menu (as DragKitty does on release); its info button opens the profile.</summary>
+    public void Profile(CustomKittyAttributes cat)
+    {
+        var kitty = HouseController.Instance.FindCatInRooms(cat.catId).GetComponent<KittyController>();
+        MasterCamera.Instance.EnterKittyCam(kitty);
+        kitty.ShowCatMenu();
+        Wait(0.1f);
+        Tap("CatMenu.OnInfoSelected");
+        Wait(0.5f);
+        Assert.True(Find<ProfilePanel>().isActiveAndEnabled);
+    }
+
     public void Wait(float seconds) => Host.Wait(seconds);
 
     /// <summary>Runs the action with the store stand-in paying and the backend taking the receipts; only a test's own call does this.</summary>
@@ -117,6 +140,23 @@ public sealed class Play : IDisposable
             UnityEngine.Purchasing.StandardPurchasingModule.TestStorePays = false;
             Net.Server.ReceiptsValid = false;
         }
+    }
+
+    /// <summary>Runs the action with the event named current by the server's dates (yesterday to tomorrow); the server's config is restored after.</summary>
+    public static void AtEvent(string eventName, Action action)
+    {
+        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
+        EventDates(eventName, 2, -1, 1);
+        try { action(); }
+        finally { Net.Server.ConfigFile = saved; }
+    }
+
+    /// <summary>The server's config moves the event's dates (days from now); a newer version replaces the config that the game keeps.</summary>
+    public static void EventDates(string eventName, int version, int startDays, int endDays)
+    {
+        Net.Server.ConfigFile["version"] = version;
+        Net.Server.ConfigFile["config"][eventName + "_EventStartDate"] = DateTime.UtcNow.AddDays(startDays).ToString("o");
+        Net.Server.ConfigFile["config"][eventName + "_EventEndDate"] = DateTime.UtcNow.AddDays(endDays).ToString("o");
     }
 
     /// <summary>The line that the open dialogue shows.</summary>

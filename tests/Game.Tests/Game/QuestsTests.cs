@@ -406,17 +406,8 @@ public class QuestsTests
     static void KeepAVisitor(Play play)
     {
         play.Renovate();
-        play.Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
-        play.Tap("SlidingDrawer.OnHurry");
-        play.Wait(1);
-        play.Tap("VisitingPanel.OnGo");
-        play.Wait(1);
-        var kitty = HouseController.Instance.FindCatInRooms(HouseController.Instance.GetVisitingCats().Single().catId).GetComponent<KittyController>();
-        MasterCamera.Instance.EnterKittyCam(kitty);
-        kitty.ShowCatMenu();
-        play.Wait(0.1f);
-        play.Tap("CatMenu.OnInfoSelected");
-        play.Wait(0.5f);
+        play.HurryAVisit();
+        play.Profile(HouseController.Instance.GetVisitingCats().Single());
         play.Tap("ProfilePanel.OnAddToCollection");
         play.Wait(1);
     }

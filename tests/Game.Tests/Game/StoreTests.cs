@@ -3,7 +3,6 @@ using System;
 using System.Linq;
 using System.Reflection;
 using Game.Tests.Networking;
-using Newtonsoft.Json.Linq;
 using TorvaRa;
 using UnityEngine.Purchasing;
 using Xunit;
@@ -224,10 +223,9 @@ public class StoreTests
     [Fact]
     public void TheEventBannerOpensTheEventPackGrantedOnceWhenPaid()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent("Halloween", () =>
         {
-            string folder = HalloweenBegun();
+            string folder = EventBegun();
             using var again = Play.Resume(folder);
             again.Tap("EventCatPanel.Hide");
             again.Tap("SpecialCatPanel.Hide");
@@ -250,21 +248,16 @@ public class StoreTests
             });
             Assert.Equal(coins + PlayerDataManager.Instance.IAP.StackOfCoins, (int)PlayerCurrency.Instance.Coins);
             Assert.Equal(gems + PlayerDataManager.Instance.IAP.PileOfGems, (int)PlayerCurrency.Instance.Gems);
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     // Once the event pack is bought, the next start during the event offers it no more.
     [Fact]
     public void ABoughtEventPackIsNotOfferedAgain()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent("Halloween", () =>
         {
-            string folder = HalloweenBegun();
+            string folder = EventBegun();
             using (var play = Play.Resume(folder))
             {
                 play.Tap("EventDealBanner.OnSelect");
@@ -278,29 +271,20 @@ public class StoreTests
             Assert.True(PlayerKitties.Instance.ContainsKittyId("P0001"));
             Assert.False(Play.Find<EventDealBanner>());
             Assert.False(Play.Find<EventCatPanel>());
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     // At Christmas a later start passes the special offer state and offers the Christmas pack: refused unpaid, paid it gives Santa Paws.
     [Fact]
     public void AtChristmasALaterStartOffersTheChristmasPackWhichGivesSantaPawsWhenPaid()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent("Christmas", () =>
         {
-            using var again = Play.Resume(HalloweenBegun("Christmas"));
+            using var again = Play.Resume(EventBegun());
             Assert.False(again.Logged("NullReferenceException"));
             Assert.True(Play.Find<EventCatPanel>().isActiveAndEnabled);
             BoughtOnlyWhenPaid(again, "EventCatPanel.OnBuy", "P0003");
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     // The event pack paid, its item's notice adds it to the house: the candy store opens on it and the event's own character introduces it (at Christmas after the purchase's line still queued).
@@ -309,10 +293,9 @@ public class StoreTests
     [InlineData("Christmas", 1, "IAP/PurchasedSantaSleigh/Description")]
     public void ThePaidEventPacksItemIsIntroducedByTheEventsCharacter(string eventName, int queued, string line)
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent(eventName, () =>
         {
-            using var again = Play.Resume(HalloweenBegun(eventName));
+            using var again = Play.Resume(EventBegun());
             Play.Paid(() =>
             {
                 again.Tap("EventCatPanel.OnBuy");
@@ -324,21 +307,16 @@ public class StoreTests
             again.Wait(1);
             Assert.Equal(line, Play.Line());
             Assert.True(Play.Find<CandyStorePanel>().isActiveAndEnabled);
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
     // At Christmas the hat that the candy store sells is the event's own: bought with candy, it is unlocked.
     [Fact]
     public void AtChristmasTheCandyStoresHatBoughtWithCandyIsUnlocked()
     {
-        var saved = (JObject)Net.Server.ConfigFile.DeepClone();
-        try
+        Play.AtEvent("Christmas", () =>
         {
-            using var again = Play.Resume(HalloweenBegun("Christmas"));
+            using var again = Play.Resume(EventBegun());
             again.HideOpenPanels();
             CandyManager.Instance.CandyAmount.Value = 30;
             again.Tap("HUDPanel.ShowCandyStorePanel");
@@ -349,25 +327,12 @@ public class StoreTests
             var hat = (ShopHatItem)((SpecialEventReward)SpecialEventManager.Instance.GetCurrentEvent().GetRewardsOfType(PlayerReward.Reward.Hat).Single()).RewardItem;
             Assert.Equal(0, CandyManager.Instance.CandyAmount.Value);
             Assert.True(HatManager.Instance.IsHatUnlocked(hat));
-        }
-        finally
-        {
-            Net.Server.ConfigFile = saved;
-        }
+        });
     }
 
-    // Halloween (or the event named) runs by the server's dates, from yesterday to tomorrow.
-    static void Halloween(string eventName = "Halloween")
+    // The current event's story begun on a first run; gives that run's folder.
+    static string EventBegun()
     {
-        Net.Server.ConfigFile["version"] = 2;
-        Net.Server.ConfigFile["config"][eventName + "_EventStartDate"] = DateTime.UtcNow.AddDays(-1).ToString("o");
-        Net.Server.ConfigFile["config"][eventName + "_EventEndDate"] = DateTime.UtcNow.AddDays(1).ToString("o");
-    }
-
-    // Halloween (or the event named) by the server's dates, its story begun on a first run; gives that run's folder.
-    static string HalloweenBegun(string eventName = "Halloween")
-    {
-        Halloween(eventName);
         using var play = Home();
         HouseController.Instance.StateMachine.ChangeState(new SpecialEventState());
         play.Wait(1);
