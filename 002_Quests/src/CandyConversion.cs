@@ -68,5 +68,6 @@ public class CandyConversion : MonoBehaviour
         ParticleStorms.Instance.SpawnCoinStorm(CentreScreenSpace, ParticleStorms.SMALL_COUNT);
 
         PlayerCurrency.Instance.AddCoins(coinsEarned, PlayerCurrency.CurrencyTypes.Soft, "CandyConversion");
+        Singleton<CandyManager>.Instance.CandyAmount.Value = 0;
     }
 }

@@ -39,6 +39,18 @@ public class ContentCodePanel : Panel
 				{
 					MessagePanel.ShowMessage(MessagePanel.MessageType.Generic, new string[] { "Code response malformed, please contact support.", "Okay" });
 				}
+				else
+				{
+					foreach (PlayerReward reward in content.rewards)
+					{
+						switch (reward.type)
+						{
+							case PlayerReward.Reward.Coins: new CoinReward(reward).ApplyReward(); break;
+							case PlayerReward.Reward.Gems: new GemReward(reward).ApplyReward(); break;
+							case PlayerReward.Reward.XP: new XPReward(reward).ApplyReward(); break;
+						}
+					}
+				}
 			}
 			else
 			{

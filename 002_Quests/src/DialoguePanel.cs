@@ -433,6 +433,7 @@ public class DialoguePanel : Panel
         base.OnHide();
 
         showing = false;
+        dialogueComponents = null;
 
         SetCharacterSprite(null);
 
@@ -488,7 +489,6 @@ public class DialoguePanel : Panel
             else
             {
                 reshowOnHide = false;
-                dialogueComponents = null;
                 Hide();
             }
         }

@@ -50,6 +50,9 @@ public class ExplorationTests
             Assert.Equal(coins + 30 * PlayerDataManager.Instance.Candy.CoinConversionRate, PlayerCurrency.Instance.Coins.Value);
             Assert.Null(Play.Find<EventEndedPanel>());
             Assert.True(Halloween.IsComplete());
+            Assert.Equal(0, CandyManager.Instance.CandyAmount.Value);
+            using var restarted = Play.Resume(folder);
+            Assert.Equal(0, CandyManager.Instance.CandyAmount.Value);
         });
     }
 

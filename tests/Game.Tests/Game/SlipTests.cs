@@ -1,4 +1,4 @@
-// Slips in the first commit's lines, each on a player's path from the start: a dialogue shown twice, the candy store's Buy button.
+// Slips in the first commit's lines, each on a player's path from the start: a dialogue shown twice, or again once hidden, the candy store's Buy button.
 using System.Linq;
 using Xunit;
 
@@ -23,6 +23,24 @@ public class SlipTests
         play.Wait(1);
         Assert.True(Play.Find<DialoguePanel>());
         Assert.Equal("IAP/Common/Term/UnknownError", Play.Line());
+    }
+
+    [Fact]
+    public void ARefusedPurchasesLineHiddenByAnotherPanelOrAHideShowsAgain()
+    {
+        using var play = Play.Home();
+        play.HideOpenPanels();
+        foreach (string hide in new[] { "HUDPanel.ShowStorePanel", "DialoguePanel.Hide", "DialoguePanel.CloseDialogue" })
+        {
+            play.Tap("HUDPanel.ShowShopPanelCurrency 1");
+            play.Tap("ShopCurrencyPanel.GivePileOfGems");
+            play.Wait(1);
+            Assert.True(Play.Find<DialoguePanel>());
+            Assert.Equal("IAP/Common/Term/UnknownError", Play.Line());
+            play.Tap(hide);
+            play.Wait(1);
+            Assert.False(Play.Find<DialoguePanel>());
+        }
     }
 
     [Fact]

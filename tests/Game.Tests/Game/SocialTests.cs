@@ -95,10 +95,15 @@ public class SocialTests
         using var play = Play.Home();
         play.Wait(2);
         PanelManager.Instance.ShowPanel(typeof(ContentCodePanel));
+        Type(play, "codeInput", "WELCOME");
+        play.Tap("ContentCodePanel.ButtonEvent_RedeemCode");
+        play.Wait(1);
+        Assert.Equal(50, PlayerCurrency.Instance.Gems.Value);
         Type(play, "codeInput", "COINS100");
         play.Tap("ContentCodePanel.ButtonEvent_RedeemCode");
         play.Wait(1);
         Assert.Null(Message());
+        Assert.Equal(100, PlayerCurrency.Instance.Coins.Value);
         play.Tap("ContentCodePanel.ButtonEvent_RedeemCode");
         play.Wait(1);
         Assert.Equal("You have already redeemed this code.", Message());
@@ -106,6 +111,7 @@ public class SocialTests
         play.Tap("ContentCodePanel.ButtonEvent_RedeemCode");
         play.Wait(1);
         Assert.Equal("Code is invalid, please check code and try again.", Message());
+        Assert.Equal((100, 50), (PlayerCurrency.Instance.Coins.Value, PlayerCurrency.Instance.Gems.Value));
     }
 
     [Fact]
