@@ -1,4 +1,4 @@
-// Slips in the first commit's lines, each on a player's path from the start: a dialogue shown twice, or again once hidden, the candy store's Buy button.
+// Slips in the first commit's lines, each on a player's path from the start: a dialogue shown again once closed or hidden, the candy store's Buy button.
 using System.Linq;
 using Xunit;
 
@@ -8,29 +8,11 @@ namespace Game.Tests.Game;
 public class SlipTests
 {
     [Fact]
-    public void ASecondRefusedPurchaseShowsItsLineAgain()
+    public void ARefusedPurchasesLineClosedOrHiddenByAnotherPanelOrAHideShowsAgain()
     {
         using var play = Play.Home();
         play.HideOpenPanels();
-        play.Tap("HUDPanel.ShowShopPanelCurrency 0");
-        play.Tap("ShopCurrencyPanel.GivePileOfCoins");
-        play.Wait(1);
-        Assert.Equal("IAP/Common/Term/UnknownError", Play.Line());
-        play.Tap("DialoguePanel.CloseDialogue");
-        play.Wait(1);
-        Assert.False(Play.Find<DialoguePanel>());
-        play.Tap("ShopCurrencyPanel.GivePileOfCoins");
-        play.Wait(1);
-        Assert.True(Play.Find<DialoguePanel>());
-        Assert.Equal("IAP/Common/Term/UnknownError", Play.Line());
-    }
-
-    [Fact]
-    public void ARefusedPurchasesLineHiddenByAnotherPanelOrAHideShowsAgain()
-    {
-        using var play = Play.Home();
-        play.HideOpenPanels();
-        foreach (string hide in new[] { "HUDPanel.ShowStorePanel", "DialoguePanel.Hide", "DialoguePanel.CloseDialogue" })
+        foreach (string hide in new[] { "DialoguePanel.CloseDialogue", "HUDPanel.ShowStorePanel", "DialoguePanel.Hide" })
         {
             play.Tap("HUDPanel.ShowShopPanelCurrency 1");
             play.Tap("ShopCurrencyPanel.GivePileOfGems");
