@@ -618,13 +618,15 @@ public class CatsTests
     }
 
 
-    // Sir Herbert Sherbet's profile, then the first visitor's (the first common cat, made Smart): each trait that a profile reads is one of the game's.
+    // Sir Herbert Sherbet's profile, the first visitor's (the first common cat, made Smart), then Jude's with his personality: each trait that a profile reads is one of the game's.
     [Fact]
     public void TheProfilesOfSirHerbertSherbetAndTheFirstVisitorShowTheirTraits()
     {
         using var play = Visitor();
         play.Profile(PlayerKitties.Instance.GetKitty(PlayerKitties.Instance.SirHerbertSherbetIdentifier));
         play.Profile(HouseController.Instance.GetVisitingCats().Single());
+        play.Profile(PlayerKitties.Instance.Jude);
+        Assert.Contains(UnityEngine.Object.FindObjectsOfType<ProfileCell>(), cell => cell.Value == "Cats/Bio/Common/Personality/Confident");
         Assert.False(play.Logged("Unable to find CatBioItem"));
     }
 

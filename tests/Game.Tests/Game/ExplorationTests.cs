@@ -266,6 +266,14 @@ public class ExplorationTests
         play.Tap("MapZoomedView.ClosePanel");
         play.Wait(1);
 
+        // Level 2 opens the Beach, whose character introduces it as the map opens.
+        play.Tap("MapPanel.CloseMap");
+        play.LevelUp(100);
+        play.Tap("HUDPanel.ShowMapPanel");
+        Assert.Contains("Beach", LocationInventory.Instance.GetItems());
+        Assert.Equal("Characters/Lifeguard/Introduction", Play.Line());
+        play.Tap("DialoguePanel.CloseDialogue");
+
         Island(play, "Treasure Trail");
         Assert.False(MapManager.Instance.ZoomedLocation.gameObject.activeSelf);
         var cells = (System.Collections.Generic.List<ChestCell>)typeof(ChestRewardsPopup).GetField("cells", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(typeof(MapPanel).GetField("chestRewardsPopup", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<MapPanel>()));
@@ -287,11 +295,6 @@ public class ExplorationTests
         Assert.Contains(KittyChestsManager.Instance.FoundChests, c => c.foundState == KittyChestsManager.ChestFoundStates.Found);
         play.Tap("ExplorationPanel.OnDone");
         play.Wait(1);
-
-        play.Tap("MapPanel.CloseMap");
-        play.LevelUp(100);
-        play.Tap("HUDPanel.ShowMapPanel");
-        Assert.Contains("Beach", LocationInventory.Instance.GetItems());
     }
 
     [Fact]

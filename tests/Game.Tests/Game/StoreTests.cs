@@ -274,7 +274,7 @@ public class StoreTests
         });
     }
 
-    // At Christmas a later start passes the special offer state and offers the Christmas pack: refused unpaid, paid it gives Santa Paws.
+    // At Christmas a later start passes the special offer state and offers the Christmas pack: refused unpaid, paid it gives Santa Paws and Rudolph.
     [Fact]
     public void AtChristmasALaterStartOffersTheChristmasPackWhichGivesSantaPawsWhenPaid()
     {
@@ -284,6 +284,7 @@ public class StoreTests
             Assert.False(again.Logged("NullReferenceException"));
             Assert.True(Play.Find<EventCatPanel>().isActiveAndEnabled);
             BoughtOnlyWhenPaid(again, "EventCatPanel.OnBuy", "P0003");
+            Assert.True(PlayerKitties.Instance.ContainsKittyId("P0002"));
         });
     }
 
