@@ -89,6 +89,15 @@ public class KittyCardManager : Singleton<KittyCardManager>
     }
 
     /// <summary>
+    /// One copy spent, as a card given to a cat is; the card stays found.
+    /// </summary>
+    public void UseCard(KittyCard card)
+    {
+        MKPlayerPrefs.SetInt(KittyCard.CountKey(card), KittyCard.OwnedCount(card) - 1);
+        MKPlayerPrefs.Save();
+    }
+
+    /// <summary>
     /// The cats whose trait of the card's category is the card's trait.
     /// </summary>
     public List<CustomKittyAttributes> FilteredList(KittyCard card, List<CustomKittyAttributes> kitties)

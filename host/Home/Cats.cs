@@ -32,6 +32,10 @@ namespace Host
             // The treat shop pulses the count of the treat just bought.
             Component shop = panels.GetComponentInChildren<ShopTreatsPanel>(true);
             foreach (string count in new[] { "cookie", "cupcake", "jellyMice" }) Get<Transform>(shop, count).gameObject.AddComponent<Animator>();
+            // The particles that a treat gives off as it is eaten.
+            var particles = Prefab<ParticleSystem>("TreatParticles");
+            TreatObject[] treatObjects = Scene<TreatsManager>().TreatObjects;
+            for (int i = 0; i < treatObjects.Length; i++) treatObjects[i].particles = new[] { particles };
             // Each treat that a cat walks to and eats.
             foreach (string item in new[] { "Cookie", "Cupcake", "JellyMice" })
             {

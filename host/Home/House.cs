@@ -37,11 +37,17 @@ namespace Host
             Set(Scene<KittyGenerator>(), "kittyPrefab", kitty.gameObject);
             foreach (KittyItem item in Scene<KittyManager>().Kitties) Set(item, "rig", kitty.gameObject);
 
-            var furniture = Prefab<FurnitureItem>("Furniture");
-            Set(furniture, "furnitureBuffer", furniture.gameObject.AddComponent<BoxCollider>());
+            // The cat's controller: the states whose behaviours report back, eating a treat and playing on each piece of furniture.
+            var animator = kitty.GetComponent<Animator>();
+            animator.AddState("Treat", 3f, ScriptableObject.CreateInstance<KittyTreatAnimBehaviour>(), ScriptableObject.CreateInstance<KittyTreatExitAnimBehaviour>(), ScriptableObject.CreateInstance<KittyTreatCompleteBehaviour>());
+
             var items = Scene<ItemManager>();
-            foreach (string id in new[] { "00001a", "00002a" })
+            foreach (var (id, trigger) in new[] { ("00001a", "Sofa"), ("00002a", "Lamp") })
             {
+                var furniture = Prefab<FurnitureItem>("Furniture");
+                Set(furniture, "furnitureBuffer", furniture.gameObject.AddComponent<BoxCollider>());
+                Set(furniture, "interactionTrigger", trigger);
+                animator.AddState(trigger, 5f, ScriptableObject.CreateInstance<KittyFurnitureAnimBehaviour>());
                 var item = Resources.Load<ShopFurnitureItem>("Furniture/" + id);
                 Set(item, "furniturePrefab", furniture);
                 items.ShopItems.Add(item);

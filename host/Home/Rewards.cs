@@ -59,7 +59,8 @@ namespace Host
             Get<System.Collections.Generic.List<InventoryShopPanelCategoryContainer>>(collection, "containers").Add(cats);
             Get<System.Collections.Generic.List<InventoryShopPanelCategoryButton>>(collection, "categoryButtons").Add(Prefab<InventoryShopPanelCategoryButton>("Cats"));
             Set(collection, "subCategoryButtonPrefab", Prefab<InventoryShopPanelSubCategoryButton>("Tab").gameObject);
-            Get<Transform>(collection, "cardPanel").gameObject.AddComponent<Animator>();
+            // The card's Animate state: as it ends, the card is given to the cat.
+            Get<Transform>(collection, "cardPanel").gameObject.AddComponent<Animator>().AddState("Animate", 1.5f, ScriptableObject.CreateInstance<KittyCardAssignBehaviour>());
             var preview = new GameObject("Preview").AddComponent<InventoryCatCollectionPreviewCell>();
             preview.transform.SetParent(collection.transform, false);
             Set(collection, "panelPreviewCell", preview);

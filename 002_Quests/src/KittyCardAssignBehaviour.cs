@@ -1,0 +1,51 @@
+using UnityEngine;
+
+/// <summary>
+/// Gives the selected card to the selected cat when the card panel's Animate state is left: one
+/// copy is spent for one XP, which the level bar adds to the cat's XP and level. While assigning
+/// all, the next owned card follows.
+/// </summary>
+public class KittyCardAssignBehaviour : StateMachineBehaviour
+{
+    // OnStateExit is called when a transition ends and the state machine finishes evaluating this state
+    public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
+    {
+        InventoryCatCollectionPanel panel = animator.GetComponentInParent<InventoryCatCollectionPanel>();
+        if (panel == null)
+        {
+            return;
+        }
+
+        KittyCard? card = panel.SelectedKittyCard;
+        if (card == null || !KittyCard.Owned(card.Value) || panel.SelectedKitty == null)
+        {
+            EndAssigning(panel);
+            return;
+        }
+
+        panel.LevelProgress.Animate(panel.SelectedKitty.levelXP, 1, delegate
+        {
+            // The next owned card is selected while this one still counts, then this one is spent.
+            if (panel.AssigningAll)
+            {
+                panel.OnAssignCard();
+            }
+            Singleton<KittyCardManager>.Instance.UseCard(card.Value);
+
+            if (panel.AssigningAll && Singleton<KittyCardManager>.Instance.PlayerHasCards)
+            {
+                animator.SetTrigger("Animate");
+            }
+            else
+            {
+                EndAssigning(panel);
+            }
+        });
+    }
+
+    private static void EndAssigning(InventoryCatCollectionPanel panel)
+    {
+        panel.AssigningAll = false;
+        panel.AssignAllButton.gameObject.SetActive(true);
+    }
+}
