@@ -25,14 +25,16 @@ public class KittyCardAssignBehaviour : StateMachineBehaviour
 
         panel.LevelProgress.Animate(panel.SelectedKitty.levelXP, 1, delegate
         {
-            // The next owned card is selected while this one still counts, then this one is spent.
-            if (panel.AssigningAll)
+            // Assigning all goes on unless a level-up has opened its panel over the cat: the next
+            // owned card is selected while this one still counts, then this one is spent.
+            bool next = panel.AssigningAll && !Singleton<PanelManager>.Instance.IsPanelActive<CatLevelUpPanel>();
+            if (next)
             {
                 panel.OnAssignCard();
             }
             Singleton<KittyCardManager>.Instance.UseCard(card.Value);
 
-            if (panel.AssigningAll && Singleton<KittyCardManager>.Instance.PlayerHasCards)
+            if (next && Singleton<KittyCardManager>.Instance.PlayerHasCards)
             {
                 animator.SetTrigger("Animate");
             }
