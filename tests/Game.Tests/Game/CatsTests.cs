@@ -298,14 +298,14 @@ public class CatsTests
         play.Tap("HUDPanel.ShowTreatsPanel");
         play.Tap("InventoryTreatsCell.OnCellSelected");
         play.Wait(0.5f);
-        var menu = Play.Find<TreatsMenu>();
-        string catId = menu.GetComponentInParent<KittyController>().Attributes.catId;
+        var cat = Play.Find<TreatsMenu>().GetComponentInParent<KittyController>();
+        string catId = cat.Attributes.catId;
         play.Tap("TreatsMenu.OnTreat");
         play.Wait(0.5f);
         Assert.Null(Play.Find<TreatsMenu>());
         Assert.Equal(cookies - 1, PlayerTreats.Instance.GetTreat("Cookie").amount);
         Assert.Contains(Saved(), k => k.catId == catId && k.treatId == "Cookie");
-        Assert.NotNull(Play.Find<KittyTreat>());
+        Assert.Equal(KittyController.CurrentActions.RunningTreatAnim, cat.CurrentAction);
         Assert.True(PlayerKitties.Instance.GetKitty(catId).HasTreat);
 
         // A tap on another cat (its camera and menu, as DragKitty does), then a treat: it goes to the cat in view.
@@ -316,6 +316,12 @@ public class CatsTests
         play.Tap("InventoryTreatsCell.OnCellSelected");
         play.Wait(0.5f);
         Assert.Contains(Saved(), k => k.catId == other.Attributes.catId && k.treatId == "Cookie");
+        Assert.Equal(KittyController.CurrentActions.RunningTreatAnim, other.CurrentAction);
+
+        // With frames alone each cat eats its treat, which is hidden, and goes back to idling and walking.
+        play.Wait(5);
+        Assert.Null(Play.Find<KittyTreat>());
+        Assert.All(new[] { cat, other }, k => Assert.NotEqual(KittyController.CurrentActions.RunningTreatAnim, k.CurrentAction));
     }
 
     [Fact]
@@ -336,19 +342,46 @@ public class CatsTests
         var kitties = HouseController.Instance.GetRoom("R01").RoomKitties.KittiesInRoom;
         Assert.All(kitties, k => Assert.True(k.Attributes.HasTreat));
 
-        // A treat ends when its hours are up, and the cat can then be given another; the eating
-        // ends as the animator's KittyTreatCompleteBehaviour reports it (the stand-in plays nothing).
-        play.Wait(1);
-        foreach (KittyController k in kitties)
-        {
-            k.TreatAnimComplete();
-            k.Attributes.treatStart = System.DateTime.Now.AddHours(-cookie.Duration);
-        }
+        // A treat ends when its hours are up, and the cat can then be given another, once it has eaten the first.
+        play.Wait(5);
+        foreach (KittyController k in kitties) k.Attributes.treatStart = System.DateTime.Now.AddHours(-cookie.Duration);
         Assert.All(kitties, k => Assert.False(k.Attributes.HasTreat));
         stock.amount = 3;
         TreatsManager.Instance.GiveTreatsAll(stock, cookie);
         Assert.Equal(1, stock.amount);
         Assert.All(kitties, k => Assert.True(k.Attributes.HasTreat));
+    }
+
+    // A sofa placed in the living room, then a later start: with frames alone each cat plays on it, leaves it, and the
+    // activities list (my stuff) has the cat with the sofa as the piece it last used.
+    [Fact]
+    public void ACatPlaysOnASofaPlacedInItsRoomLeavesItAndItsActivityNamesTheSofa()
+    {
+        string folder;
+        using (var play = LivingRoom())
+        {
+            folder = play.Folder;
+            MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
+            play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
+            play.Tap("HUDPanel.ShowStorePanel");
+            play.Tap("StorePanel.MainButtonPressed");
+            play.Wait(1);
+            play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
+            play.Tap("HUDPanel.ConfirmFurniturePressed");
+            play.Wait(1);
+        }
+        using var again = Play.Resume(folder);
+        again.HideOpenPanels();
+        again.Wait(120);
+        var kitties = HouseController.Instance.GetRoom("R01").RoomKitties.KittiesInRoom;
+        Assert.Equal(2, kitties.Count);
+        Assert.All(kitties, k => Assert.NotEqual(KittyController.CurrentActions.RunningPropAnim, k.CurrentAction));
+
+        again.Tap("HUDPanel.ShowCatCollectionPanel");
+        again.Tap("MyStuffPanel.OnActivitiesSelected");
+        var listed = UnityEngine.Object.FindObjectsOfType<ActivityCell>().Select(c => (CustomKittyAttributes)typeof(ActivityCell).GetField("kitty", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c)).Where(k => k != null);
+        Assert.Equal(kitties.Select(k => k.Attributes.catId).OrderBy(id => id), listed.Select(k => k.catId).OrderBy(id => id));
+        Assert.All(listed, k => Assert.Equal("00001a", k.lastUsedItemId));
     }
 
     [Fact]

@@ -1,5 +1,6 @@
 // Rewards from the start: the lucky spin, the daily reward, passive coins, chests and cards, the yard trees, keepsakes, each reward kind.
 using System;
+using System.Linq;
 using Game.Tests.Networking;
 using System.Reflection;
 using TorvaRa;
@@ -213,7 +214,49 @@ public class RewardsTests
         ChooseCard(play, "Playful");
         Assert.Equal("R0004", assign.SelectedKitty?.catId);
         play.Tap("InventoryCatCollectionPanel.OnAssign");
-        Assert.True(card.GetBool("Animate"));
+        play.Wait(3);
+        Assert.Equal(1, assign.SelectedKitty.levelXP);
+    }
+
+    // A chest's cards (two to four copies of each), the card of Sir Herbert Sherbet's trait chosen: Assign spends one copy for
+    // one XP as the card's animation ends; Assign all spends every card left, card after card, for an XP each, then shows its
+    // button again; the counts and the XP are kept after a restart.
+    [Fact]
+    public void AssignSpendsTheChosenCardForOneXPAndAssignAllSpendsEveryCardLeftAndBothAreKept()
+    {
+        string folder;
+        int owned;
+        using (var play = Play.Home())
+        {
+            folder = play.Folder;
+            play.Tap("HUDPanel.ShowCardRevealPanel");
+            play.Tap("CardRevealPanel.OnReveal");
+            var cards = KittyCardManager.Instance.GetCardList(KittyCardManager.KittyCardSort.None, null);
+            owned = cards.Sum(KittyCard.OwnedCount);
+            KittyCard playful = cards.Single(c => c.name == "Playful");
+            int copies = KittyCard.OwnedCount(playful);
+            ChooseCard(play, "Playful");
+            var assign = PanelManager.Instance.GetPanel<InventoryCatCollectionPanel>();
+            CustomKittyAttributes sherbet = assign.SelectedKitty;
+            Assert.Equal("R0004", sherbet.catId);
+
+            play.Tap("InventoryCatCollectionPanel.OnAssign");
+            play.Wait(3);
+            Assert.Equal(copies - 1, KittyCard.OwnedCount(playful));
+            Assert.Equal(1, sherbet.levelXP);
+            Assert.True(assign.AssignAllButton.gameObject.activeSelf);
+
+            play.Tap("InventoryCatCollectionPanel.OnAssignAll");
+            play.Wait(2 * owned);
+            Assert.False(KittyCardManager.Instance.PlayerHasCards);
+            Assert.Equal(owned, sherbet.levelXP);
+            Assert.Equal(1, sherbet.level);
+            Assert.False(assign.AssigningAll);
+            Assert.True(assign.AssignAllButton.gameObject.activeSelf);
+        }
+        using var again = Play.Resume(folder);
+        Assert.False(KittyCardManager.Instance.PlayerHasCards);
+        Assert.Equal(owned, PlayerKitties.Instance.GetKitty("R0004").levelXP);
     }
 
     // The inventory opened from the HUD on its cards, and a tap on the card of that trait.
