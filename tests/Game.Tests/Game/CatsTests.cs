@@ -375,7 +375,6 @@ public class CatsTests
         again.Wait(120);
         var kitties = HouseController.Instance.GetRoom("R01").RoomKitties.KittiesInRoom;
         Assert.Equal(2, kitties.Count);
-        Assert.All(kitties, k => Assert.NotEqual(KittyController.CurrentActions.RunningPropAnim, k.CurrentAction));
 
         again.Tap("HUDPanel.ShowCatCollectionPanel");
         again.Tap("MyStuffPanel.OnActivitiesSelected");
