@@ -79,7 +79,7 @@ namespace UnityEngine
                 stateTime += deltaTime * speed;
                 AnimatorState current = running;
                 Run(current, (b, info) => b.OnStateUpdate(this, info, 0));
-                if (stateTime >= current.length && running == current)
+                if (stateTime >= current.length)
                 {
                     running = null;
                     Run(current, (b, info) => b.OnStateExit(this, info, 0));
