@@ -11,13 +11,8 @@ public class KittyCardAssignBehaviour : StateMachineBehaviour
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         InventoryCatCollectionPanel panel = animator.GetComponentInParent<InventoryCatCollectionPanel>();
-        if (panel == null)
-        {
-            return;
-        }
-
         KittyCard? card = panel.SelectedKittyCard;
-        if (card == null || !KittyCard.Owned(card.Value) || panel.SelectedKitty == null)
+        if (!KittyCard.Owned(card.Value))
         {
             EndAssigning(panel);
             return;
