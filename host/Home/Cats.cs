@@ -36,6 +36,8 @@ namespace Host
             var particles = Prefab<ParticleSystem>("TreatParticles");
             TreatObject[] treatObjects = Scene<TreatsManager>().TreatObjects;
             for (int i = 0; i < treatObjects.Length; i++) treatObjects[i].particles = new[] { particles };
+            // The point that a cat playing on furniture leaves it by for its treat.
+            new GameObject("Treat_Entry").transform.SetParent(Get<GameObject>(Scene<TreatsManager>(), "treatsTransitionPoints").transform, false);
             // Each treat that a cat walks to and eats.
             foreach (string item in new[] { "Cookie", "Cupcake", "JellyMice" })
             {

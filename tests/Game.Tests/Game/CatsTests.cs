@@ -381,6 +381,17 @@ public class CatsTests
         var listed = UnityEngine.Object.FindObjectsOfType<ActivityCell>().Select(c => (CustomKittyAttributes)typeof(ActivityCell).GetField("kitty", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(c)).Where(k => k != null);
         Assert.Equal(kitties.Select(k => k.Attributes.catId).OrderBy(id => id), listed.Select(k => k.catId).OrderBy(id => id));
         Assert.All(listed, k => Assert.Equal("00001a", k.lastUsedItemId));
+
+        // A treat given to a cat at play on the sofa (its camera and menu) is set by the treat's point, for the cat to eat once it leaves the piece.
+        again.HideOpenPanels();
+        for (int i = 0; i < 30 && !kitties.Any(k => k.CurrentAction == KittyController.CurrentActions.RunningPropAnim); i++) again.Wait(1);
+        KittyController playing = kitties.First(k => k.CurrentAction == KittyController.CurrentActions.RunningPropAnim);
+        MasterCamera.Instance.EnterKittyCam(playing);
+        playing.ShowCatMenu();
+        again.Tap("HUDPanel.ShowTreatsPanel");
+        again.Tap("InventoryTreatsCell.OnCellSelected");
+        again.Wait(0.5f);
+        Assert.True(playing.Attributes.HasTreat);
     }
 
     [Fact]
