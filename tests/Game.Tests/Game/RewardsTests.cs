@@ -195,34 +195,12 @@ public class RewardsTests
         Assert.False(chests.HasPurchasedBonusChestSlot2);
     }
 
-    [Fact]
-    public void ACardChosenForAssigningListsOnlyTheCatsWithItsTraitAndOnlyThenIsItAssigned()
-    {
-        using var play = Play.Home();
-        play.Tap("HUDPanel.ShowCardRevealPanel");
-        play.Tap("CardRevealPanel.OnReveal");
-        var assign = PanelManager.Instance.GetPanel<InventoryCatCollectionPanel>();
-        var card = Field<UnityEngine.Transform>(assign, "cardPanel").GetComponent<UnityEngine.Animator>();
-
-        ChooseCard(play, "Tuna");
-        Assert.Equal("Tuna", Play.Find<InventoryCatCollectionPanel>().SelectedKittyCard?.name);
-        Assert.Null(assign.SelectedKitty);
-        play.Tap("InventoryCatCollectionPanel.OnAssign");
-        Assert.False(card.GetBool("Animate"));
-
-        play.Tap("InventoryCatCollectionPanel.OnBackPressed");
-        ChooseCard(play, "Playful");
-        Assert.Equal("R0004", assign.SelectedKitty?.catId);
-        play.Tap("InventoryCatCollectionPanel.OnAssign");
-        play.Wait(3);
-        Assert.Equal(1, assign.SelectedKitty.levelXP);
-    }
-
-    // A chest's cards (two to four copies of each), the card of Sir Herbert Sherbet's trait chosen: Assign spends one copy for
+    // A chest's cards (two to four copies of each): a card of no cat's trait lists no cat and Assign spends nothing; the card of
+    // Sir Herbert Sherbet's trait lists him, and Assign spends one copy for
     // one XP as the card's animation ends; Assign all spends every card left, card after card, for an XP each, then shows its
     // button again; the counts and the XP are kept after a restart.
     [Fact]
-    public void AssignSpendsTheChosenCardForOneXPAndAssignAllSpendsEveryCardLeftAndBothAreKept()
+    public void ACardListsOnlyTheCatsWithItsTraitAssignSpendsItForOneXPAndAssignAllSpendsEveryCardLeftAndBothAreKept()
     {
         string folder;
         int owned;
@@ -235,8 +213,16 @@ public class RewardsTests
             owned = cards.Sum(KittyCard.OwnedCount);
             KittyCard playful = cards.Single(c => c.name == "Playful");
             int copies = KittyCard.OwnedCount(playful);
-            ChooseCard(play, "Playful");
             var assign = PanelManager.Instance.GetPanel<InventoryCatCollectionPanel>();
+            ChooseCard(play, "Tuna");
+            Assert.Equal("Tuna", assign.SelectedKittyCard?.name);
+            Assert.Null(assign.SelectedKitty);
+            play.Tap("InventoryCatCollectionPanel.OnAssign");
+            play.Wait(3);
+            Assert.Equal(owned, cards.Sum(KittyCard.OwnedCount));
+
+            play.Tap("InventoryCatCollectionPanel.OnBackPressed");
+            ChooseCard(play, "Playful");
             CustomKittyAttributes sherbet = assign.SelectedKitty;
             Assert.Equal("R0004", sherbet.catId);
 
