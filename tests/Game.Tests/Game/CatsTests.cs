@@ -361,14 +361,8 @@ public class CatsTests
         using (var play = LivingRoom())
         {
             folder = play.Folder;
-            MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
             play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
-            play.Tap("HUDPanel.ShowStorePanel");
-            play.Tap("StorePanel.MainButtonPressed");
-            play.Wait(1);
-            play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
-            play.Tap("HUDPanel.ConfirmFurniturePressed");
-            play.Wait(1);
+            play.BuySofa();
         }
         using var again = Play.Resume(folder);
         again.HideOpenPanels();

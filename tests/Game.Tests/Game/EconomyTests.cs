@@ -117,7 +117,7 @@ public class EconomyTests
         {
             folder = play.Folder;
             play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
-            BuySofa(play);
+            play.BuySofa();
             Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
             Assert.Equal((1, 1), Counts());
             Assert.Equal(ItemPlacement.EditModes.None, ItemPlacement.Instance.CurrentEditMode);
@@ -170,7 +170,7 @@ public class EconomyTests
     {
         using var play = Home();
         play.Tap("PlayerCurrency.AddCoins 100 Soft Store Pile");
-        BuySofa(play);
+        play.BuySofa();
         FurnitureItem sofa = HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems[0];
         Vector3 at = sofa.transform.position + new Vector3(1f, 0f, 1f);
 
@@ -196,7 +196,7 @@ public class EconomyTests
     {
         using var play = Home();
         play.Tap("PlayerCurrency.AddCoins 200 Soft Store Pile");
-        BuySofa(play);
+        play.BuySofa();
         Hold(play, HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems[0]);
         play.Tap("FurniturePlacementCanvas.ReturnToInventoryPressed");
         play.Wait(1);
@@ -221,7 +221,7 @@ public class EconomyTests
         play.Tap("PlayerCurrency.AddCoins 250 Soft Store Pile");
         play.Tap("RenovatePanel.RenovateButtomPressed");
         play.Wait(1);
-        BuySofa(play);
+        play.BuySofa();
         Hold(play, HouseController.Instance.GetRoom("R01").RoomFurniture.LoadedItems[0]);
         play.Tap("FurniturePlacementCanvas.SwapRoomPressed");
         play.PickRoom("R02");
@@ -239,7 +239,7 @@ public class EconomyTests
     {
         using var play = Home();
         play.Tap("PlayerCurrency.AddCoins 250 Soft Store Pile");
-        BuySofa(play);
+        play.BuySofa();
         play.Tap("HUDPanel.ShowStorePanel");
         Object.FindObjectsOfType<StoreFurnitureCell>().First(cell => cell.Item.ItemId == "00002a").OnCellSelected();
         play.Tap("StorePanel.MainButtonPressed");
@@ -275,18 +275,6 @@ public class EconomyTests
 
     // A tap on a room, which the stand-in's physics cannot hit, enters it.
     static void Enter(string room) => MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom(room));
-
-    // In the living room, the store's first furniture (the sofa) bought and its placement done.
-    static void BuySofa(Play play)
-    {
-        Enter("R01");
-        play.Tap("HUDPanel.ShowStorePanel");
-        play.Tap("StorePanel.MainButtonPressed");
-        play.Wait(1);
-        play.Tap("FurniturePurchasePopup.OnConfirmPurchase");
-        play.Tap("HUDPanel.ConfirmFurniturePressed");
-        play.Wait(1);
-    }
 
     // A long press on a piece: its touch starts the hold, and the hold completes.
     static void Hold(Play play, FurnitureItem item)

@@ -84,6 +84,18 @@ public sealed class Play : IDisposable
         Wait(1);
     }
 
+    /// <summary>In the living room (a tap on a room, which the stand-in's physics cannot hit, enters it), the store's first furniture (the sofa) bought and its placement done.</summary>
+    public void BuySofa()
+    {
+        MasterCamera.Instance.EnterRoomCam(HouseController.Instance.GetRoom("R01"));
+        Tap("HUDPanel.ShowStorePanel");
+        Tap("StorePanel.MainButtonPressed");
+        Wait(1);
+        Tap("FurniturePurchasePopup.OnConfirmPurchase");
+        Tap("HUDPanel.ConfirmFurniturePressed");
+        Wait(1);
+    }
+
     /// <summary>The levels that these XP rewards bring, each level-up panel closed as it shows.</summary>
     public void LevelUp(params int[] xps)
     {
