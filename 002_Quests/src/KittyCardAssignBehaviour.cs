@@ -11,8 +11,8 @@ public class KittyCardAssignBehaviour : StateMachineBehaviour
     public override void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex)
     {
         InventoryCatCollectionPanel panel = animator.GetComponentInParent<InventoryCatCollectionPanel>();
-        KittyCard? card = panel.SelectedKittyCard;
-        if (!KittyCard.Owned(card.Value))
+        KittyCard card = panel.SelectedKittyCard.Value;
+        if (!KittyCard.Owned(card))
         {
             EndAssigning(panel);
             return;
@@ -27,7 +27,7 @@ public class KittyCardAssignBehaviour : StateMachineBehaviour
             {
                 panel.OnAssignCard();
             }
-            Singleton<KittyCardManager>.Instance.UseCard(card.Value);
+            Singleton<KittyCardManager>.Instance.UseCard(card);
 
             if (next && Singleton<KittyCardManager>.Instance.PlayerHasCards)
             {
