@@ -195,15 +195,16 @@ public class RewardsTests
         Assert.False(chests.HasPurchasedBonusChestSlot2);
     }
 
-    // A chest's cards (two to four copies of each): a card of no cat's trait lists no cat and Assign spends nothing; the card of
-    // Sir Herbert Sherbet's trait lists him, and Assign spends one copy for
-    // one XP as the card's animation ends; Assign all spends every card left, card after card, for an XP each, then shows its
-    // button again; the counts and the XP are kept after a restart.
+    // A chest's cards (two to four copies of each): a card of no cat's trait lists no cat; the card of Sir Herbert Sherbet's trait
+    // lists him, and Assign spends one copy for one XP as the card's animation ends. Chosen after it, a card that lists no cat
+    // spends nothing though the panel still holds him, as does Assign all on the panel with no card; Assign all spends every
+    // card of his trait left, card after card, for an XP each, passes the cards that do not fit him, then shows its button
+    // again; the counts and the XP are kept after a restart.
     [Fact]
-    public void ACardListsOnlyTheCatsWithItsTraitAssignSpendsItForOneXPAndAssignAllSpendsEveryCardLeftAndBothAreKept()
+    public void ACardListsOnlyTheCatsWithItsTraitAssignSpendsItForOneXPAndAssignAllSpendsEveryCardThatFitsAndBothAreKept()
     {
         string folder;
-        int owned;
+        int owned, copies;
         using (var play = Play.Home())
         {
             folder = play.Folder;
@@ -212,37 +213,49 @@ public class RewardsTests
             var cards = KittyCardManager.Instance.GetCardList(KittyCardManager.KittyCardSort.None, null);
             owned = cards.Sum(KittyCard.OwnedCount);
             KittyCard playful = cards.Single(c => c.name == "Playful");
-            int copies = KittyCard.OwnedCount(playful);
+            copies = KittyCard.OwnedCount(playful);
             var assign = PanelManager.Instance.GetPanel<InventoryCatCollectionPanel>();
             ChooseCard(play, "Tuna");
             Assert.Equal("Tuna", assign.SelectedKittyCard?.name);
             Assert.Null(assign.SelectedKitty);
-            play.Tap("InventoryCatCollectionPanel.OnAssign");
-            play.Wait(3);
-            Assert.Equal(owned, cards.Sum(KittyCard.OwnedCount));
 
             play.Tap("InventoryCatCollectionPanel.OnBackPressed");
             ChooseCard(play, "Playful");
             CustomKittyAttributes sherbet = assign.SelectedKitty;
             Assert.Equal("R0004", sherbet.catId);
-
             play.Tap("InventoryCatCollectionPanel.OnAssign");
             play.Wait(3);
             Assert.Equal(copies - 1, KittyCard.OwnedCount(playful));
             Assert.Equal(1, sherbet.levelXP);
             Assert.True(assign.AssignAllButton.gameObject.activeSelf);
 
+            play.Tap("InventoryCatCollectionPanel.OnBackPressed");
+            ChooseCard(play, "Tuna");
+            Assert.Same(sherbet, assign.SelectedKitty);
+            play.Tap("InventoryCatCollectionPanel.OnAssign");
+            play.Wait(3);
+            play.Tap("InventoryCatCollectionPanel.OnBackPressed");
+            play.Tap("HUDPanel.ShowInventoryCatCollectionAssignCardPanel");
+            play.Tap("InventoryCatCollectionPanel.OnAssignAll");
+            play.Wait(3);
+            Assert.Equal((owned - 1, 1), (cards.Sum(KittyCard.OwnedCount), sherbet.levelXP));
+            Assert.False(assign.AssigningAll);
+            Assert.True(assign.AssignAllButton.gameObject.activeSelf);
+            Assert.False(play.Logged("Exception"));
+
+            play.Tap("InventoryCatCollectionPanel.OnBackPressed");
+            ChooseCard(play, "Playful");
             play.Tap("InventoryCatCollectionPanel.OnAssignAll");
             play.Wait(2 * owned);
-            Assert.False(KittyCardManager.Instance.PlayerHasCards);
-            Assert.Equal(owned, sherbet.levelXP);
+            Assert.Equal(0, KittyCard.OwnedCount(playful));
+            Assert.Equal((owned - copies, copies), (cards.Sum(KittyCard.OwnedCount), sherbet.levelXP));
             Assert.Equal(1, sherbet.level);
             Assert.False(assign.AssigningAll);
             Assert.True(assign.AssignAllButton.gameObject.activeSelf);
         }
         using var again = Play.Resume(folder);
-        Assert.False(KittyCardManager.Instance.PlayerHasCards);
-        Assert.Equal(owned, PlayerKitties.Instance.GetKitty("R0004").levelXP);
+        Assert.Equal(owned - copies, KittyCardManager.Instance.GetCardList(KittyCardManager.KittyCardSort.None, null).Sum(KittyCard.OwnedCount));
+        Assert.Equal(copies, PlayerKitties.Instance.GetKitty("R0004").levelXP);
     }
 
     // The inventory opened from the HUD on its cards, and a tap on the card of that trait.
