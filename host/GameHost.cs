@@ -131,17 +131,32 @@ namespace Host
             Wake();
         }
 
-        // One tap a line: "Type.Method [args]", "wait N" or "quit".
+        // One tap a line: "Type.Method [args]", "type Type.field [text]" (what the player types into that input field),
+        // "wait N" or "quit".
         public void Tap(string line)
         {
             string[] words = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
             if (words.Length == 0) return;
             if (words[0] == "quit") { Quit = true; return; }
             if (words[0] == "wait") { Wait(float.Parse(words[1], CultureInfo.InvariantCulture)); return; }
-            int dot = words[0].LastIndexOf('.');
-            Type type = dot > 0 ? Game.GetType(words[0].Substring(0, dot)) : null;
+            bool typing = words[0] == "type" && words.Length > 1;
+            string path = typing ? words[1] : words[0];
+            int dot = path.LastIndexOf('.');
+            Type type = dot > 0 ? Game.GetType(path.Substring(0, dot)) : null;
             Object target = type == null ? null : Object.FindObjectsOfType(type).FirstOrDefault();
-            MethodInfo method = target == null ? null : type.GetMethods().FirstOrDefault(m => m.Name == words[0].Substring(dot + 1) && m.GetParameters().Length == words.Length - 1);
+            if (typing)
+            {
+                FieldInfo field = target == null ? null : type.GetField(path.Substring(dot + 1), BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+                if (field?.GetValue(target) is TMPro.TMP_InputField input)
+                {
+                    // The rest of the line, empty allowed, is the field's text.
+                    string[] parts = line.TrimStart().Split(new[] { ' ' }, 3);
+                    input.text = parts.Length > 2 ? parts[2] : "";
+                    Wait(FrameTime);
+                    return;
+                }
+            }
+            MethodInfo method = target == null || typing ? null : type.GetMethods().FirstOrDefault(m => m.Name == path.Substring(dot + 1) && m.GetParameters().Length == words.Length - 1);
             if (method == null)
             {
                 Debug.LogError("[Host] Nothing answers " + line);
@@ -163,6 +178,7 @@ namespace Host
         static object Convert(string word, Type type)
         {
             if (type.IsEnum) return Enum.Parse(type, word, true);
+            if (type == typeof(Type)) return Game.GetType(word);
             return System.Convert.ChangeType(word, type, CultureInfo.InvariantCulture);
         }
     }

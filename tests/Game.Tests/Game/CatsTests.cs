@@ -182,7 +182,7 @@ public class CatsTests
     public void TheWatchAdPanelBringsAVisitorForAServedAdOrThirtyGemsAndNothingWithoutThem()
     {
         using var play = LivingRoom();
-        PanelManager.Instance.ShowPanel(typeof(WatchAdPanel), false);
+        play.Tap("PanelManager.ShowPanel WatchAdPanel false");
         play.Tap("WatchAdPanel.OnHurry");
         play.Tap("WatchAdPanel.OnWatch");
         play.Wait(1);
@@ -199,7 +199,7 @@ public class CatsTests
         Assert.True(Play.Find<VisitingPanel>());
 
         play.Tap("VisitingPanel.Hide");
-        PanelManager.Instance.ShowPanel(typeof(WatchAdPanel), false);
+        play.Tap("PanelManager.ShowPanel WatchAdPanel false");
         Ads.AdService.TestProvideAd(Utils.AdPlacementIds.Default);
         play.Tap("WatchAdPanel.OnWatch");
         play.Wait(1);
@@ -256,7 +256,7 @@ public class CatsTests
         play.Profile(visitor);
         play.Tap("ProfilePanel.OnInfoSelected");
         var input = (TMPro.TMP_InputField)typeof(NamePanel).GetField("input", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<NamePanel>());
-        input.text = "Shit Head";
+        play.Tap("type NamePanel.input Shit Head");
         play.Tap("NamePanel.OnConfirm");
         Assert.True(Play.Find<NamePanel>().isActiveAndEnabled);
         Assert.NotEqual("Shit Head", input.text);
@@ -571,7 +571,7 @@ public class CatsTests
         play.Wait(0.5f);
         Play.Find<CollectionPanel>().GetComponentsInChildren<CollectionTabButton>().Single(b => b.Rarity == KittyController.Rarity.Rare).OnTabPressed();
         play.Tap("CollectionPanel.OnInfoSelected");
-        Play.Find<NamePanel>().GetComponentInChildren<TMPro.TMP_InputField>().text = "Biscuit";
+        play.Tap("type NamePanel.input Biscuit");
         play.Tap("NamePanel.OnConfirm");
         Assert.Null(Play.Find<NamePanel>());
         Assert.Contains(Play.Find<CollectionPanel>().GetComponentsInChildren<TMPro.TextMeshProUGUI>(), t => t.text == "Biscuit");

@@ -105,7 +105,7 @@ public class FriendsTests
     // The HUD's friends button returns at once, so the friends panel is opened as its button would.
     static void OpenFriends(Play play)
     {
-        PanelManager.Instance.ShowPanel(typeof(FriendsConnectPanel));
+        play.Tap("PanelManager.ShowPanel FriendsConnectPanel true");
         play.Wait(0.1f);
     }
 }

@@ -75,14 +75,14 @@ public class SocialTests
         using var play = Play.Home();
         play.Tap("HUDPanel.ShowSettingsPanel");
         play.Tap("SettingsPanel.OnSupportPressed");
-        Type(play, "emailInput", "not an email");
-        Type(play, "messageInput", "My cat is stuck.");
+        play.Tap("type SupportPanel.emailInput not an email");
+        play.Tap("type SupportPanel.messageInput My cat is stuck.");
         play.Tap("SupportPanel.ButtonEvent_OnSubmit");
         play.Wait(1);
         Assert.NotNull(Play.Find<SupportPanel>());
         Assert.Equal(Brarevel.Translations.Translation.Get("MKNet/Support/InvalidEmail"), Message());
 
-        Type(play, "emailInput", "ann@example.com");
+        play.Tap("type SupportPanel.emailInput ann@example.com");
         play.Tap("SupportPanel.ButtonEvent_OnSubmit");
         play.Wait(1);
         Assert.Null(Play.Find<SupportPanel>());
@@ -94,12 +94,12 @@ public class SocialTests
     {
         using var play = Play.Home();
         play.Wait(2);
-        PanelManager.Instance.ShowPanel(typeof(ContentCodePanel));
-        Type(play, "codeInput", "WELCOME");
+        play.Tap("PanelManager.ShowPanel ContentCodePanel true");
+        play.Tap("type ContentCodePanel.codeInput WELCOME");
         play.Tap("ContentCodePanel.ButtonEvent_RedeemCode");
         play.Wait(1);
         Assert.Equal(50, PlayerCurrency.Instance.Gems.Value);
-        Type(play, "codeInput", "COINS100");
+        play.Tap("type ContentCodePanel.codeInput COINS100");
         play.Tap("ContentCodePanel.ButtonEvent_RedeemCode");
         play.Wait(1);
         Assert.Null(Message());
@@ -107,7 +107,7 @@ public class SocialTests
         play.Tap("ContentCodePanel.ButtonEvent_RedeemCode");
         play.Wait(1);
         Assert.Equal("You have already redeemed this code.", Message());
-        Type(play, "codeInput", "USEDUP");
+        play.Tap("type ContentCodePanel.codeInput USEDUP");
         play.Tap("ContentCodePanel.ButtonEvent_RedeemCode");
         play.Wait(1);
         Assert.Equal("Code is invalid, please check code and try again.", Message());
@@ -249,12 +249,6 @@ public class SocialTests
 
     static string Text(object owner, string field) =>
         ((TMPro.TextMeshProUGUI)owner.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(owner)).text;
-
-    static void Type(Play play, string field, string text)
-    {
-        var panel = UnityEngine.Object.FindObjectsOfType<Panel>().Last(p => p.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic) != null);
-        ((TMPro.TMP_InputField)panel.GetType().GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(panel)).text = text;
-    }
 
     static string Message()
     {

@@ -143,7 +143,7 @@ public class StoreTests
         using var play = Home();
         string pack = PurchaseManager.Instance.coinsGemsSpecialPack1.friendlyID;
         play.Tap("SpecialCatPanel.Hide");
-        PanelManager.Instance.ShowPanel(typeof(SpecialDealPanel), false);
+        play.Tap("PanelManager.ShowPanel SpecialDealPanel false");
         play.Tap("SpecialDealPanel.OnBuy");
         play.Wait(1);
         Assert.False(MKIAPManager.HasPurchasedItem(pack));
