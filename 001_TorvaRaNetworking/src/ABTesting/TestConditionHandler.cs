@@ -2,6 +2,7 @@ using TorvaRa.Networking.AssetBundles;
 using TorvaRa.Networking.UserData;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using UnityEngine;
 
 namespace TorvaRa.Networking.ABTesting
@@ -109,7 +110,7 @@ namespace TorvaRa.Networking.ABTesting
 				float data = MKUserData.GetFloat(key);
 				float val = 0f;
 
-				if (Single.TryParse(value, out val))
+				if (Single.TryParse(value, NumberStyles.Float | NumberStyles.AllowThousands, CultureInfo.InvariantCulture, out val))
 				{
 					switch (op)
 					{
@@ -135,9 +136,7 @@ namespace TorvaRa.Networking.ABTesting
 				DateTime data = MKUserData.GetDateTime(key);
 				DateTime val = DateTime.MinValue;
 
-				// Parsing uses the current culture, so the same string may read differently across
-				// device locales.
-				if (DateTime.TryParse(value, out val))
+				if (DateTime.TryParse(value, CultureInfo.InvariantCulture, DateTimeStyles.None, out val))
 				{
 					switch (op)
 					{
