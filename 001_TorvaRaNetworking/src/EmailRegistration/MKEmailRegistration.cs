@@ -46,6 +46,7 @@ namespace TorvaRa.Networking.EmailRegistration
                     if (result.IsError)
                     {
                         Debug.LogError("[EmailRegistration] Error checking email status: " + result.error);
+                        callback?.Invoke(default(EmailStatus));
                     }
                     else
                     {
