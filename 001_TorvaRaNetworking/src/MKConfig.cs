@@ -92,8 +92,9 @@ namespace TorvaRa.Networking
 
             if (onConfigRequestComplete != null)
             {
-                onConfigRequestComplete(Config);
+                ConfigResponseDelegate callback = onConfigRequestComplete;
                 onConfigRequestComplete = null;
+                callback(Config);
             }
         }
     }
