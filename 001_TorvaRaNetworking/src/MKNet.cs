@@ -166,7 +166,15 @@ namespace TorvaRa.Networking
                         }
                         else
                         {
-                            var response = JsonConvert.DeserializeObject<MKResponseData>(ExtractJsonFromResponse(webRequest) ?? string.Empty, responseJsonSettings);
+                            MKResponseData response;
+                            try
+                            {
+                                response = JsonConvert.DeserializeObject<MKResponseData>(ExtractJsonFromResponse(webRequest) ?? string.Empty, responseJsonSettings);
+                            }
+                            catch
+                            {
+                                response = null;
+                            }
                             if (response != null)
                             {
                                 if (response.serverTimestamp > 0)
