@@ -309,7 +309,7 @@ namespace TorvaRa.Networking.UserIdentification
 				}
 
 				// ID belongs to a different user on the server
-				else if(conflictingUser != null && conflictingUser.userId != CurrentUser.userId)
+				else if(conflictingUser != null && (CurrentUser == null || conflictingUser.userId != CurrentUser.userId))
 				{
 					if(MKNetLogSettings.Instance.UserID == LoggingMode.Verbose)
 						Debug.Log("[MKUser] AuthenticationCallback: Conflicting user found for this ID platform pair, reassigning device ID to existing user.");
@@ -345,6 +345,15 @@ namespace TorvaRa.Networking.UserIdentification
 						onComplete(true);
 				}
 				
+				// No account on the server and no local user to attach the ID to
+				else if(CurrentUser == null)
+				{
+					if(MKNetLogSettings.Instance.UserID != LoggingMode.None)
+						Debug.LogError("[MKUser] No current user to associate id with.");
+					if(onComplete != null)
+						onComplete(false);
+				}
+
 				// All good, no conflicting user
 				else
 				{
