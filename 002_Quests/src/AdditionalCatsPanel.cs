@@ -146,7 +146,7 @@ public class AdditionalCatsPanel : Panel
         {
             gemCost += PlayerDataManager.Instance.AdditionalCats.SecondCatCost;
         }
-        if (thirdSlot.IsActive)
+        if (thirdSlot.IsActive && room.RoomKitties.AdditionalNumberOfCats < 3)
         {
             gemCost += PlayerDataManager.Instance.AdditionalCats.ThirdCatCost;
         }
