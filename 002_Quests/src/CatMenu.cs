@@ -47,7 +47,7 @@ public class CatMenu : MonoBehaviour
 		clothesButton.Interactable = false;
 		// Moving a cat stays disabled until every tutorial group is completed.
 		swapButton.Interactable = StoryMomentManager.Instance.AllTutorialGroupsCompleted();
-		mapButton.Interactable = HouseController.Instance.RoomsRenovated.Contains (HouseController.Instance.GetRoom (HouseController.Instance.MasterBedroomR02Identifier));
+		mapButton.Interactable = exploreEnabled && HouseController.Instance.RoomsRenovated.Contains (HouseController.Instance.GetRoom (HouseController.Instance.MasterBedroomR02Identifier));
 		StartCoroutine (HideMenuAfterXSeconds ());
 	}
 
