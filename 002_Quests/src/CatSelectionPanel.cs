@@ -84,7 +84,7 @@ public class CatSelectionPanel : Panel
 		{
 			closeButton.Interactable = false;
 			selectButton.Interactable = false;
-			selectButton.Interactable = true;
+			selectButton.Interactable = (requireMax && selectedCount == maxSelect) || (!requireMax && selectedCount > 0);
 
 			tutorialHand = PawManager.Instance.PlayTapHandOnUI(cells[0].transform as RectTransform, 0.3f, 1);
 			tutorialHand.LoopDelay = 1.5f;
