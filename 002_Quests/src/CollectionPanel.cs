@@ -519,9 +519,10 @@ public class CollectionPanel : Panel
 					StoryMomentManager.Instance.TriggerMomentOnCurrentGroup(StoryMomentManager.MomentTriggers.AddCollectionCatToHouse);
 					Hide ( );
 				} else {
+					var refundCoins = cka.rarity != KittyController.Rarity.Special;
 					var cannotPlaceMessagePanel = MessagePanel.ShowMessage( MessagePanel.MessageType.CatLimitReached);
 					cannotPlaceMessagePanel.SetMessageDelegate(()=>{
-						PlayerCurrency.Instance.AddCoins(placeCatCost, PlayerCurrency.CurrencyTypes.Soft, "PlaceCatCancelledRefund");
+						if ( refundCoins ) PlayerCurrency.Instance.AddCoins(placeCatCost, PlayerCurrency.CurrencyTypes.Soft, "PlaceCatCancelledRefund");
 					});
 				}
 			}
@@ -577,9 +578,10 @@ public class CollectionPanel : Panel
 
 						Hide ( );
 					} else {
+					var refundCoins = cka.rarity != KittyController.Rarity.Special;
 					var cannotPlaceMessagePanel = MessagePanel.ShowMessage(MessagePanel.MessageType.CatLimitReached);
 						cannotPlaceMessagePanel.SetMessageDelegate(()=>{
-							PlayerCurrency.Instance.AddCoins(placeCatCost / 2, PlayerCurrency.CurrencyTypes.Soft, "PlaceCatCancelledRefund");
+							if ( refundCoins ) PlayerCurrency.Instance.AddCoins(placeCatCost / 2, PlayerCurrency.CurrencyTypes.Soft, "PlaceCatCancelledRefund");
 						});
 					}
 				}
