@@ -10,14 +10,14 @@ public class DailyRewardsState : State
     {
         house.PresentDailyRewards();
 
-        // The panel is skipped while another action is processing, and the state never exits in
+        // The panel is skipped while another action is processing, and the state exits in
         // that case.
         if (house.ShowDailyRewardsPanel && !house.IsProcessingAction)
         {
             PanelManager.Instance.ShowPanel(typeof(DailyRewardsPanel), false);
         }
         
-        if(!house.ShowDailyRewardsPanel && house.StateMachine.IsState(typeof(DailyRewardsState)))
+        if((!house.ShowDailyRewardsPanel || house.IsProcessingAction) && house.StateMachine.IsState(typeof(DailyRewardsState)))
         {
             Exit();
         }
