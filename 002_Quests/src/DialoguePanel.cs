@@ -331,6 +331,7 @@ public class DialoguePanel : Panel
         currentCharacter = data.character;
         characterName.text = data.characterText;
         dialogueText.text = data.dialogue[currentTextShown].Text();
+        SetCharacterSprite(null);
         spriteLoadedFromResources = data.spriteLoadedFromResources;
 
         if (verbose)
