@@ -40,7 +40,7 @@ public class EventBadge : MonoBehaviour
             specialEvent = SpecialEventManager.Instance.GetCurrentEvent();
         }
         
-        if (canAnimate && specialEvent.EventCategory == SpecialEventManager.EventCategory.Halloween)
+        if (canAnimate && specialEvent != null && specialEvent.EventCategory == SpecialEventManager.EventCategory.Halloween)
         {
             ToggleGlow();
         }
