@@ -83,8 +83,9 @@ public class EventEndedPanel : Panel
             return;
         }
 
-        // Rewards is never cleared here, so a second show of the same instance appends the event's
-        // rewards again.
+        // Rewards is cleared first, so a second show of the same instance starts from the event's
+        // rewards alone.
+        Rewards.Clear();
         Rewards.AddRange(specialEvent.GetRewardsOfType(PlayerReward.Reward.Cat));
         Rewards.AddRange(specialEvent.GetRewardsOfType(PlayerReward.Reward.Furniture));
         Rewards.AddRange(specialEvent.GetRewardsOfType(PlayerReward.Reward.Hat));
