@@ -66,7 +66,7 @@ public class EventItemsContainer : MonoBehaviour
                 }
                 
                 owned = ItemManager.Instance.GetItemOwned(furniture);
-								cell.Configure (furniture.SpriteThumbnail, false);
+								cell.Configure (furniture.SpriteThumbnail, owned);
             }
             else if (spReward.Type == PlayerReward.Reward.Hat)
             {
