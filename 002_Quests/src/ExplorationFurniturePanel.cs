@@ -52,7 +52,8 @@ public class ExplorationFurniturePanel : Panel
     protected override void OnHide()
     {
         base.OnHide();
-        PanelManager.Instance.GetPanel<RoomSelectorPanel>().RestoreQuestCellsOnClose = true;
+        RoomSelectorPanel roomSelectorPanel = PanelManager.Instance.GetPanel<RoomSelectorPanel>();
+        if (roomSelectorPanel != null) roomSelectorPanel.RestoreQuestCellsOnClose = true;
         ItemPlacement.Instance.LockFurnitureAdd = false;
         if (onComplete != null)
         {
