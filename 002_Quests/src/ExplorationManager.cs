@@ -75,9 +75,11 @@ public class ExplorationManager : MonoBehaviour {
 	}
 
 	private void Awake () {
-		// A later duplicate does nothing. Instance stays with the first one and no prefs are built
+		// A later duplicate is disabled and destroyed. Instance stays with the first one and no prefs are built
 		// for the duplicate.
-		if (Instance != null) {
+		if (Instance != null && Instance != this) {
+			enabled = false;
+			Destroy (this);
 			return;
 		}
 
