@@ -179,7 +179,7 @@ public class FacebookManager : MonoBehaviour
     {
         FriendsConnectPanel panel = Singleton<PanelManager>.Instance.GetPanel<FriendsConnectPanel>();
 
-        if (result != null)
+        if (result != null && string.IsNullOrEmpty(result.Error))
         {
             // Assumes a JSON body with a "data" array of objects carrying "name" and "id".
             Dictionary<string, object> data = (Dictionary<string, object>)Json.Deserialize(result.RawResult);
