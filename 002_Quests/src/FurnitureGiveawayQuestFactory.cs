@@ -214,7 +214,7 @@ public class FurnitureGiveawayQuestFactory : KittyQuestFactory
 		}
 
 		/// <summary>
-		/// Try to fulfil this item request. Only removes item from stock and completes the quest when player has at least one of the requested furniture
+		/// Try to fulfil this item request. Only removes item from stock and completes the quest when player has enough of the requested furniture
 		/// </summary>
 		public void TryDonate()
 		{
@@ -222,7 +222,7 @@ public class FurnitureGiveawayQuestFactory : KittyQuestFactory
 			// An unknown or empty furniture ID makes the call a silent no-op.
 			if (givenItem == null) return;
 
-			if (ItemManager.Instance.GetItemOwnedCount(givenItem) <= 0)
+			if (ItemManager.Instance.GetItemOwnedCount(givenItem) < this.NumberRequired)
 			{
 				var messagePanel = MessagePanel.ShowMessage(MessagePanel.MessageType.TitleAndMessage, Translation.Get("Panels/Common/Term/OhNo!"), Translation.Get(GetDeficitMessageTerm(this.GetType().Name)));
 			}
