@@ -266,7 +266,7 @@ public class HUDPanel : Panel
         {
             miniCardsButton.gameObject.SetActive(true);
         }
-        else
+        else if (miniCardsButton != null)
         {
             miniCardsButton.gameObject.SetActive(false);
         }
