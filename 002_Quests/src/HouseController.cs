@@ -757,7 +757,7 @@ public class HouseController : MonoBehaviour
         var loadedKitty = KittyGenerator.Instance.LoadKitty(attributes);
 
         // add cat as a gameobject
-        AddCat(loadedKitty, room, attributes);
+        AddCat(loadedKitty, nodeToUse, attributes);
 
         if (loadedKitty != null) {
             MasterCamera.Instance.StartCoroutine(SetCamNode(loadedKitty));
