@@ -38,6 +38,7 @@ public class InventoryCatCollectionBonusCell : MonoBehaviour
         // Update then does nothing.
         if (type == BonusType.None || attributes == null)
         {
+            this.type = BonusType.None;
             ConfigureEmpty();
             return;
         }
@@ -60,7 +61,7 @@ public class InventoryCatCollectionBonusCell : MonoBehaviour
         }
 
         // this will then need to be updated by an update style
-        currentTimeRemaining = zeroTimeRemaining;
+        currentTimeRemaining = TimeSpan.MinValue;
         UpdateTimer();
     }
 
