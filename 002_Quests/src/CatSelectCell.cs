@@ -162,7 +162,7 @@ public class CatSelectCell : MonoBehaviour
         }
         else
         {
-            if (catImage.sprite != null && catImage.sprite.texture != null && !catImage.sprite.packed)
+            if (catImage.sprite != null && catImage.sprite != Singleton<SpriteLookup>.Instance.TransparentSprite && catImage.sprite.texture != null && !catImage.sprite.packed)
             {
                 Destroy(catImage.sprite.texture);
             }

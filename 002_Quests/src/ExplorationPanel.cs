@@ -116,7 +116,7 @@ public class ExplorationPanel : Panel
         {
             // Only an unpacked, runtime-made thumbnail texture is destroyed. Atlas-packed textures
             // are shared.
-            if (catImage != null && catImage.sprite != null && catImage.sprite.texture != null && catImage.sprite.packed == false)
+            if (catImage != null && catImage.sprite != null && catImage.sprite != Singleton<SpriteLookup>.Instance.TransparentSprite && catImage.sprite.texture != null && catImage.sprite.packed == false)
             {
                 Destroy(catImage.sprite.texture);
             }

@@ -56,6 +56,11 @@ public class InventoryCatCollectionCell : InventoryShopPanelCell
 
     public void Configure(CustomKittyAttributes kitty, int index, InventoryCatCollectionCell.OnCellIndexSelectedDelegate cellSelected = null)
     {
+        if (this.spriteLoaded)
+        {
+            this.SpriteCleanUp();
+            this.spriteLoaded = false;
+        }
         this.index = index;
         this.cellIndexSelectedDelegate = cellSelected;
         this.kitty = kitty;
@@ -150,7 +155,7 @@ public class InventoryCatCollectionCell : InventoryShopPanelCell
         {
             // Packed sprites share an atlas texture, so only an unpacked generated texture is
             // destroyed.
-            if (this.itemImage.sprite != null && this.itemImage.sprite.texture != null && !this.itemImage.sprite.packed)
+            if (this.itemImage.sprite != null && this.itemImage.sprite != Singleton<SpriteLookup>.Instance.TransparentSprite && this.itemImage.sprite.texture != null && !this.itemImage.sprite.packed)
             {
                 UnityEngine.Object.Destroy(this.itemImage.sprite.texture);
             }

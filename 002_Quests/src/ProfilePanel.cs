@@ -146,7 +146,7 @@ public class ProfilePanel : Panel
         {
             // Only a generated, unpacked thumbnail owns its texture; destroying a packed atlas
             // texture would blank other sprites.
-            if (catImage.sprite != null && catImage.sprite.texture != null && !catImage.sprite.packed)
+            if (catImage.sprite != null && catImage.sprite != SpriteLookup.Instance.TransparentSprite && catImage.sprite.texture != null && !catImage.sprite.packed)
             {
                 Destroy(catImage.sprite.texture);
             }
