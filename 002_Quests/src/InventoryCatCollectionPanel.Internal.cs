@@ -242,9 +242,9 @@ public partial class InventoryCatCollectionPanel : InventoryShopBasePanel
 
         foreach(KittyCard card in filteredCards)
         {
-            // Assumes a card is selected; if the selected card is no longer in the list nothing
+            // With no card selected, or if the selected card is no longer in the list, nothing
             // changes but the sound still plays.
-            if(kittyCard.Value.name == card.name)
+            if(kittyCard != null && kittyCard.Value.name == card.name)
             {
                 ToggleCard(index);
                 break;
@@ -572,10 +572,14 @@ public partial class InventoryCatCollectionPanel : InventoryShopBasePanel
                 else
                 {
                     MessagePanel messagePanel = MessagePanel.ShowMessage(MessagePanel.MessageType.CatLimitReached);
+                    bool paid = kitty.rarity != KittyController.Rarity.Special;
                     messagePanel.SetMessageDelegate(delegate
                     {
                         // The refund amount must match what was charged above.
-                        PlayerCurrency.Instance.AddCoins(Utils.Currency.AddCatToHouseCost(), PlayerCurrency.CurrencyTypes.Soft, "PlaceCatCancelledRefund");
+                        if (paid)
+                        {
+                            PlayerCurrency.Instance.AddCoins(Utils.Currency.AddCatToHouseCost(), PlayerCurrency.CurrencyTypes.Soft, "PlaceCatCancelledRefund");
+                        }
                     });
                 }
             }
@@ -645,10 +649,14 @@ public partial class InventoryCatCollectionPanel : InventoryShopBasePanel
                 else
                 {
                     MessagePanel messagePanel = MessagePanel.ShowMessage(MessagePanel.MessageType.CatLimitReached);
+                    bool paid = kitty.rarity != KittyController.Rarity.Special;
                     messagePanel.SetMessageDelegate(delegate ()
                     {
                         // Refunds the same halved amount charged above.
-                        PlayerCurrency.Instance.AddCoins(Utils.Currency.AddCatToHouseCost() / 2, PlayerCurrency.CurrencyTypes.Soft, "PlaceCatCancelledRefund");
+                        if (paid)
+                        {
+                            PlayerCurrency.Instance.AddCoins(Utils.Currency.AddCatToHouseCost() / 2, PlayerCurrency.CurrencyTypes.Soft, "PlaceCatCancelledRefund");
+                        }
                     });
                 }
             }
