@@ -94,8 +94,8 @@ public class InventoryPanelFurnitureContainer : InventoryShopPanelCategoryContai
 		GameObject subCategoryButtonPrefab = Singleton<PanelManager>.Instance.GetPanel<InventoryPanel>().SubCategoryButtonPrefab;
 		foreach (ItemManager.FurnitureSubCategories furnitureSubCategory in GetFurnitureSubCategories())
 		{
-			// Value 0 and WallItems get no button, yet they stay in the list, so tab indices do
-			// not match that list positionally once a button is skipped.
+			// Value 0 and WallItems get no button; SubCategorySelected skips them too, so tab
+			// indices match the buttons.
 			if (furnitureSubCategory != 0 && furnitureSubCategory != ItemManager.FurnitureSubCategories.WallItems)
 			{
 				GameObject gameObject = Object.Instantiate(subCategoryButtonPrefab, cellParent);
@@ -152,7 +152,7 @@ public class InventoryPanelFurnitureContainer : InventoryShopPanelCategoryContai
 	{
 		selectedItem = null;
 		Singleton<PanelManager>.Instance.GetPanel<InventoryPanel>().PanelPreviewCell.MainButton.Interactable = selectedItem != null;
-		selectedSubCategory = GetFurnitureSubCategories()[tabIndex];
+		selectedSubCategory = GetFurnitureSubCategories().Where(c => c != 0 && c != ItemManager.FurnitureSubCategories.WallItems).ToList()[tabIndex];
 	}
 
 	public override string GetMainButtonTitle()
@@ -176,8 +176,8 @@ public class InventoryPanelFurnitureContainer : InventoryShopPanelCategoryContai
 	}
 
 	/// <summary>
-	/// Returns a position in the full sub-category list, counting entries that get no button; 0
-	/// when every sub-category is empty.
+	/// Returns the button index of the first non-empty sub-category, skipping entries that get no
+	/// button; 0 when every sub-category is empty.
 	/// </summary>
 	private int GetFirstNonEmptySubCat()
 	{
@@ -188,7 +188,7 @@ public class InventoryPanelFurnitureContainer : InventoryShopPanelCategoryContai
 			{
 				return num;
 			}
-			num++;
+			if (furnitureSubCategory != 0 && furnitureSubCategory != ItemManager.FurnitureSubCategories.WallItems) num++;
 		}
 		return 0;
 	}
