@@ -28,11 +28,12 @@ public class InventoryPanelTreatsContainer : InventoryShopPanelCategoryContainer
 		    GameObject cell = Instantiate(this.cellPrefab, cellParent);
 		    InventoryShopPanelCell shopCell = cell.GetComponent<InventoryShopPanelCell>();
 
-	        // A treat the player has no record of gets no cell, though its GameObject is still
-	        // instantiated.
+	        // A treat the player has no record of gets no cell, and its instantiated GameObject
+	        // is destroyed.
 	        Treat t = PlayerTreats.Instance.GetTreat(TreatsManager.Instance.Treats[i].TreatId);
 		    if (t == null)
 		    {
+			    Destroy(cell);
 			    continue;
 		    }
 
