@@ -195,8 +195,10 @@ public class InventoryShopBasePanel : Panel
         if (subCategoryButtons != null && subCategoryButtons.Count > currentInventoryCategoryContainer.PreferredStartingSubCategory()) {
             SubCategoryButtonPressed(subCategoryButtons[currentInventoryCategoryContainer.PreferredStartingSubCategory()]);
         }
-        // Cells are always rebuilt here, so categories without tabs still get cells.
-        FillCells();
+        // Cells are rebuilt here when no tab was selected, so categories without tabs still get cells.
+        else {
+            FillCells();
+        }
 
         // Needs cells non-null, which FillCells guarantees.
         configurator.SetConfiguration(currentInventoryCategoryContainer.Configuration, cells.Count, currentInventoryCategoryContainer.ExpandCellsToFit, currentInventoryCategoryContainer.GridViewPadding, currentInventoryCategoryContainer.ForcedAspectRatio);
