@@ -21,9 +21,9 @@ public class InventoryShopPanelContainerPosition : MonoBehaviour
 
     public void AnchorToCenter()
     {
-        // The whole difference is used here, where the configurator uses half.
-        rectTransform.offsetMin = new Vector2(rectTransform.offsetMin.x, heightOffset);
-        rectTransform.offsetMax = new Vector2(rectTransform.offsetMax.x, heightOffset);
+        // Half the difference is used here, as in the configurator.
+        rectTransform.offsetMin = new Vector2(rectTransform.offsetMin.x, heightOffset * 0.5f);
+        rectTransform.offsetMax = new Vector2(rectTransform.offsetMax.x, heightOffset * 0.5f);
     }
 
     public void AnchorToBottom()
