@@ -612,9 +612,9 @@ public class ItemManager : MonoBehaviour
             }
 
             if (ignoreStoryItems) {
-                // This cast is null for items that are not ShopFurnitureItem, which would throw
-                // while ignoreStoryItems is set.
-                if ((item as ShopFurnitureItem).StoryQuestFindable) {
+                // Items that are not ShopFurnitureItem have no story flag, so they are not
+                // skipped here.
+                if (item is ShopFurnitureItem && ((ShopFurnitureItem)item).StoryQuestFindable) {
                     continue;
                 }
             }
