@@ -58,9 +58,9 @@ public class KittyCardsPanel : Panel
                     Singleton<PanelManager>.Instance.GetPanel<InventoryCatCollectionPanel>().SelectedKittyCard = selectCard;
                     Hide();
                 });
-                // Inspection does not set selectedIndex, so the panel shows the card last chosen
-                // through the select callback.
+                // Inspection sets selectedIndex, so the panel shows the inspected card.
                 cell.SetInspectionDelegate((int inspectIndex) => {
+                    selectedIndex = inspectIndex;
                     ShowCardPanel();
                 });
                 cells.Add(cell);
