@@ -1,8 +1,8 @@
 using UnityEngine;
 
 /// <summary>
-/// Repeats an action loop times before leaving; loopCount lives on this behaviour and is never
-/// reset here.
+/// Repeats an action loop times before leaving; loopCount lives on this behaviour and is reset
+/// when the state leaves.
 /// </summary>
 public class KittyFurnitureLoopBehaviour : StateMachineBehaviour
 {
@@ -19,6 +19,7 @@ public class KittyFurnitureLoopBehaviour : StateMachineBehaviour
         if (loopCount >= loop)
         {
             animator.SetBool(parameter, false); //Go to exit state
+            loopCount = 0;
         }
         else
         {
