@@ -166,9 +166,8 @@ public abstract class KittyQuest : TorvaRa.Quests.IQuest
 
     protected void AddKeywordReplacement(string key, string value)
     {
-        // Dictionary.Add throws if the key is already present, so each tag can be added only once
-        // per quest.
-        RequirementStringKeywordReplacements.Add(key, value);
+        // Setting a tag that is already present replaces its earlier value.
+        RequirementStringKeywordReplacements[key] = value;
     }
 
     protected string DoKeywordReplacement(string stringToModify)
@@ -838,7 +837,7 @@ public abstract class KittyQuest : TorvaRa.Quests.IQuest
         if (allowCharacters)
         {
             // GetAvailableQuestCharacters returns null when the location inventory is null.
-            foreach (CharacterItem item in GetAvailableQuestCharacters())
+            foreach (CharacterItem item in GetAvailableQuestCharacters() ?? new List<CharacterItem>())
             {
                 giverList.Add(new QuestGiverItem(QuestGiverItem.QuestGiverType.Character, item.ID));
             }
