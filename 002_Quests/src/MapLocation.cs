@@ -185,7 +185,7 @@ public class MapLocation : MonoBehaviour
 
         // The unlock level is the first level entry whose exploreLocation is this location, or
         // null if there is none.
-        PlayerLevel.LevelData? levelData = PlayerLevel.Instance.AllLevelData.FirstOrDefault(x => x.exploreLocation != null && x.exploreLocation.Id == locationItem.Id);
+        PlayerLevel.LevelData? levelData = PlayerLevel.Instance.AllLevelData.Where(x => x.exploreLocation != null && x.exploreLocation.Id == locationItem.Id).Select(x => (PlayerLevel.LevelData?)x).FirstOrDefault();
         if (levelData.HasValue)
         {
             return levelData.Value.level;
