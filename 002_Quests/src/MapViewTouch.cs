@@ -37,13 +37,23 @@ public class MapViewTouch : MonoBehaviour
         contentRect = GetComponent<RectTransform>();
         currentScale = contentRect.localScale.x;
 
-        // Only the tap gesture is registered here; ConfigurePan and ConfigureZoom are not called.
+        // The pan, zoom and tap gestures are registered here.
+        ConfigurePan();
+        ConfigureZoom();
         ConfigureTap();
         SetConstraints();
     }
 
     void Update()
     {
+        contentRect.localPosition = Vector3.Lerp(contentRect.localPosition, targetPosition, panLerpSpeed * Time.deltaTime);
+    }
+
+    private void OnDestroy()
+    {
+        TouchKit.removeGestureRecognizer(panRecognizer);
+        TouchKit.removeGestureRecognizer(pinchRecognizer);
+        TouchKit.removeGestureRecognizer(tapRecognizer);
     }
 
     private void ConfigurePan()
