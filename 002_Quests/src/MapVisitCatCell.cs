@@ -26,8 +26,6 @@ public class MapVisitCatCell : MonoBehaviour
             catImage.sprite = cat.GetCatThumbSprite();
         }
         catName.text = cat.Name;
-        // This replaces the sprite chosen just above, whatever its source.
-        catImage.sprite = cat.GetCatSprite();
     }
 
     private void CleanUp()
