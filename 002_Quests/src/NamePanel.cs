@@ -81,6 +81,7 @@ public class NamePanel : Panel
             // Packed sprites share an atlas texture, so only an unpacked one owns a texture that
             // can be destroyed.
             if (catImage != null && catImage.sprite != null
+                && catImage.sprite != SpriteLookup.Instance.TransparentSprite
                 && catImage.sprite.texture != null
                 && catImage.sprite.packed == false)
             {
