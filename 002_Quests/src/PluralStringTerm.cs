@@ -11,7 +11,8 @@ public class PluralStringTerm : PluralString
     /// </summary>
     public string GetTerm(int count, string termFormat = "", params object[] parameters)
     {
-        string term = count > 1 ? plural.text : one.text;
+        PluralTypes returnType = GetReturnType(count);
+        string term = returnType == PluralTypes.Plural || (returnType != PluralTypes.One && count > 1) ? plural.text : one.text;
 
         if (string.IsNullOrEmpty(termFormat))
         {
