@@ -170,6 +170,11 @@ public class QuestDetailsPopup : MonoBehaviour
         // by button, so Configure must run before the popup is first disabled.
         canDestroyTexture = new bool[findButtons.Length];
 
+        shopItem = null;
+        cat = null;
+        location = null;
+        hardware = null;
+
         // Disable all buttons, then re-enable one at a time if we have cats or furniture to display.
         foreach (var b in findButtons)
             b.button.gameObject.SetActive(false);
@@ -417,6 +422,8 @@ public class QuestDetailsPopup : MonoBehaviour
     {
         if (rewards == null)
             rewards = new List<QuestRewardCell>();
+
+        ClearRewards();
         
         // New cells are appended to rewardCollection; earlier cells stay unless ClearRewards runs
         // first.
