@@ -213,6 +213,7 @@ public class QuestPopupCell : MonoBehaviour
     private void AssignQuestGiver()
     {
         questGiver.gameObject.SetActive(true);
+        canDestroyTexture = false;
 
         questGiver.preserveAspect = true;
 
