@@ -63,6 +63,10 @@ public class RoomInfoPanel : Panel {
         {
             TreatButton.Interactable = false;
         }
+        else if (TreatButton != null)
+        {
+            TreatButton.Interactable = true;
+        }
     }
 
     /// <summary>
