@@ -253,8 +253,8 @@ public class RoomManager : MonoBehaviour
                 MasterCamera.Instance.SetPassiveCamPosition( unlockedRoomManager.RoomCameraNode.cameraPosition.position );
             }
         }
-        revealPopupPrefab.gameObject.SetActive( true );
-        RoomInfoPanel.gameObject.GetComponent<Canvas>().enabled = false;
+        revealPopupPrefab.gameObject.SetActive( show );
+        RoomInfoPanel.gameObject.GetComponent<Canvas>().enabled = !show;
     }
 
     public void UpdateBadgeVisibility() {
