@@ -138,6 +138,9 @@ public class RoomSelectionManager : MonoBehaviour
     }
 
     private void ConfigureTap() {
+        if (tapRecognizer != null) {
+            TouchKit.removeGestureRecognizer(tapRecognizer);
+        }
         tapRecognizer = new TKTapRecognizer();
         tapRecognizer.gestureRecognizedEvent += (r) => {
 
@@ -152,6 +155,12 @@ public class RoomSelectionManager : MonoBehaviour
             }
         };
         TouchKit.addGestureRecognizer(tapRecognizer);
+    }
+
+    private void OnDestroy() {
+        if (tapRecognizer != null) {
+            TouchKit.removeGestureRecognizer(tapRecognizer);
+        }
     }
 
     public void ForceSingleRoomNextShow(string roomId) {
