@@ -52,8 +52,11 @@ public class ScrollableList<T, U> : MonoBehaviour where T : UnityEngine.Object
         {
             Destroy(child.gameObject);
         }
-        // Throws if no fill has run yet, because cells is created only in FillItems.
-        cells.Clear();
+        // cells is created only in FillItems, so it may still be null here.
+        if (null != cells)
+        {
+            cells.Clear();
+        }
     }
 
     protected void FillItems(List<U> items, ConfigurationDelegate configurationDelegate = null)
@@ -68,13 +71,13 @@ public class ScrollableList<T, U> : MonoBehaviour where T : UnityEngine.Object
         foreach (U item in items)
         {
             cell = Instantiate(cellPrefab, contentParent);
+            cells.Add(cell);
             // The delegate receives only the item, not the new cell, so subclasses must find the
             // cell themselves, for example via Cells.
             if (null != cell && null != configurationDelegate)
             {
                 configurationDelegate(item);
             }
-            cells.Add(cell);
         }
     }
 
