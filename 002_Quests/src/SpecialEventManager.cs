@@ -712,7 +712,7 @@ public class SpecialEventManager : BetterSingleton<SpecialEventManager>
 			}
 		}
 
-		if (kittyItem == null || (noItemForCat && specialEventCustomKittyAttributes == null))
+		if (noItemForCat && specialEventCustomKittyAttributes == null)
 		{
 			Debug.Log("not cats to give");
 			return;
