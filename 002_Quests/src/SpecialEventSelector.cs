@@ -81,9 +81,9 @@ public class SpecialEventSelector
             return default(T);
         }
 
-        // The filter reads x.SpecialEventSelector before the null check in the loop, so a null
-        // entry in the list throws here rather than being skipped.
-        var singlesEnum = from x in selectors where x.SpecialEventSelector.IsSingleEvent select x;
+        // The filter skips null entries before it reads x.SpecialEventSelector, so a null
+        // entry in the list is passed over rather than throwing.
+        var singlesEnum = from x in selectors where x != null && x.SpecialEventSelector.IsSingleEvent select x;
 
         foreach (var selector in singlesEnum)
         {
@@ -98,7 +98,7 @@ public class SpecialEventSelector
             }
         }
 
-        var eventsEnum = from x in selectors where x.SpecialEventSelector.IsEventCategory select x;
+        var eventsEnum = from x in selectors where x != null && x.SpecialEventSelector.IsEventCategory select x;
 
         foreach (var selector in eventsEnum)
         {

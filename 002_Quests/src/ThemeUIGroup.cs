@@ -63,7 +63,8 @@ public class ThemeUIGroup : SpecialEventSelectableInterface
         // no event is active.
         foreach (var ui in themeUIGroups)
         {
-            ui.Show(false);
+            if (ui != null)
+                ui.Show(false);
         }
 
         if (specialEvent == null)
