@@ -75,8 +75,9 @@ public class SpecialEventTheme : ScriptableObject
     public class ThemeCurrency
     {
         /// <summary>
-        /// Not serialized, so the inspector never sets it and ID keeps its default value.
+        /// Serialized, so the inspector sets it and ID returns that value.
         /// </summary>
+        [SerializeField]
         private string identifier;
 
         [SerializeField]
