@@ -100,7 +100,7 @@ public class StorePanelHatsContainer : InventoryShopPanelCategoryContainer
         {
             cells[0].OnCellSelected();
         }
-        else
+        else if (selectedItem != null)
         {
             previewCell.ConfigureCellForHatItem(selectedItem);
         }
