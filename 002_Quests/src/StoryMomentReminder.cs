@@ -9,6 +9,8 @@ public class StoryMomentReminder : MonoBehaviour
     [SerializeField] private GameObject tick;
     [SerializeField] private Animator animator;
     private bool showing = false;
+    private Coroutine swapRoutine;
+    private string swapText;
     private string currentText = string.Empty; 
 
     public bool Showing
@@ -28,6 +30,7 @@ public class StoryMomentReminder : MonoBehaviour
     {
         // Cancels a pending text swap so it cannot overwrite the text set here.
         StopAllCoroutines();
+        StopSwap();
         ResetAllTriggers();
 
         // An empty text clears the reminder; Exit animates it out only if something was showing,
@@ -56,8 +59,9 @@ public class StoryMomentReminder : MonoBehaviour
         }
         else if (Showing && text != currentText)
         {
-            // The swap runs on the house controller, so StopAllCoroutines here does not cancel it.
-            HouseController.Instance.StartCoroutine(SwapText(text));
+            // The swap runs on the house controller, so it is tracked and cancelled through StopSwap.
+            swapText = text;
+            swapRoutine = HouseController.Instance.StartCoroutine(SwapText(text));
         }
         else
         {
@@ -70,6 +74,15 @@ public class StoryMomentReminder : MonoBehaviour
                 Show();
             }
         }
+    }
+
+    private void StopSwap()
+    {
+        if (swapRoutine != null && HouseController.Instance != null)
+        {
+            HouseController.Instance.StopCoroutine(swapRoutine);
+        }
+        swapRoutine = null;
     }
 
     private void ResetAllTriggers()
@@ -99,10 +112,18 @@ public class StoryMomentReminder : MonoBehaviour
         animator.ResetTrigger("Exit");
         animator.SetTrigger("Enter");
         Showing = true;
+        swapRoutine = null;
     }
 
     public void Hide()
     {
+        // A swap cut short here still leaves its text for the next Show.
+        if (swapRoutine != null)
+        {
+            SetTick(false);
+            reminderText.text = currentText = swapText;
+        }
+        StopSwap();
         ResetAllTriggers();
         animator.SetTrigger("Exit");
         Showing = false;
