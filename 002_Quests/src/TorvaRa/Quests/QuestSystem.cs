@@ -64,9 +64,13 @@ namespace TorvaRa.Quests
 
             if (id == -1)
             {
-                // A default id comes from the current time in file-time ticks, so two starts
-                // within the same tick get the same id and the second replaces the first.
+                // A default id comes from the current time in file-time ticks, moved past any id
+                // already in use so two starts within the same tick get distinct ids.
                 id = DateTime.Now.ToFileTimeUtc();
+                while (this.activeQuests.ContainsKey(id))
+                {
+                    id++;
+                }
             }
 
             // An existing quest with this id is ended as incomplete first, so its end hooks fire
