@@ -4,7 +4,7 @@ using UnityEngine;
 [Serializable]
 public struct PlayerDataYardRewards {
 
-    // Spawn attempts per collection, and the chance (0 to 100) that an attempt is skipped
+    // Spawn attempts per collection, and the chance (0 to 100) that an attempt places a reward
     public int TotalYardRewards;
     [Range(0, 100)]
     public int ShowRewardChance;

@@ -73,8 +73,8 @@ public class TreeRewardsManager : MonoBehaviour
         for (int i = 0; i < PlayerDataManager.Instance.YardRewards.TotalYardRewards; i++)
         {
             // The roll is 0..99 because the int upper bound is exclusive. With ShowRewardChance
-            // 30, rolls 0..29 skip, so about 70 of 100 attempts place a reward.
-            if (UnityEngine.Random.Range(0, 100) < PlayerDataManager.Instance.YardRewards.ShowRewardChance)
+            // 30, rolls 30..99 skip, so about 30 of 100 attempts place a reward.
+            if (UnityEngine.Random.Range(0, 100) >= PlayerDataManager.Instance.YardRewards.ShowRewardChance)
             {
                 continue;
             }
