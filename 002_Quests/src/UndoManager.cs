@@ -49,7 +49,7 @@ public class UndoManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Matches stickers by tag, not by reference, and returns straight after removing, so changing
+    /// Matches stickers by reference, not by tag, and returns straight after removing, so changing
     /// the list inside the loop is safe.
     /// </summary>
     public void DeleteSticker(StickerDraggableItem sticker)
@@ -63,7 +63,7 @@ public class UndoManager : MonoBehaviour
             if (undoableSticker == null)
                 continue;
 
-            if (undoableSticker.tag == sticker.tag)
+            if (undoableSticker == sticker)
             {
                 PanelManager.Instance.GetPanel<EditPhotoPanel>().RemoveUsedSticker(sticker);
                 Destroy(sticker.gameObject);
