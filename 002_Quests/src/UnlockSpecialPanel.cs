@@ -636,7 +636,7 @@ public class UnlockSpecialPanel : Panel
             {
                 SelectRoom(delegate (RoomManager room)
                 {
-                    if (PlayerCurrency.Instance.SpendCoins(GetPlaceCatCost(), PlayerCurrency.SpendTypes.PlaceCat, string.Empty))
+                    if (!room.HasAvailableRoom || PlayerCurrency.Instance.SpendCoins(GetPlaceCatCost(), PlayerCurrency.SpendTypes.PlaceCat, string.Empty))
                     {
                         if (room.HasAvailableRoom)
                         {
@@ -700,7 +700,7 @@ public class UnlockSpecialPanel : Panel
                 // it after they run.
                 SelectRoom(delegate (RoomManager room)
                 {
-                    if (PlayerCurrency.Instance.SpendCoins(GetPlaceCatCost(), PlayerCurrency.SpendTypes.PlaceCat, string.Empty))
+                    if (!room.HasAvailableRoom || PlayerCurrency.Instance.SpendCoins(GetPlaceCatCost(), PlayerCurrency.SpendTypes.PlaceCat, string.Empty))
                     {
                         if (room.HasAvailableRoom)
                         {
@@ -739,6 +739,11 @@ public class UnlockSpecialPanel : Panel
         }
         else if (shopFurnitureItem != null)
         {
+            if (isLuckySpin)
+            {
+                AddLuckySpinItemToHouse();
+                return;
+            }
             ExplorationFurniturePanel panel = PanelManager.Instance.GetPanel<ExplorationFurniturePanel>();
             panel.Show(shopFurnitureItem, delegate
             {
