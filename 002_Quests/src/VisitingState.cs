@@ -100,6 +100,7 @@ public class VisitingState : State
         }
 
         TryIntroducingHats();
+        LuckySpinManager.Instance.CheckForFreeSpin();
         // Lucky spin needs all of: the tutorial done, spins left, a day since the last check, the
         // delay reached, and not shown yet this visit.
         if (StoryMomentManager.Instance.HasCompletedLuckySpin && !house.IsProcessingAction)
@@ -125,6 +126,5 @@ public class VisitingState : State
             }
         }
         time += Time.deltaTime;
-        LuckySpinManager.Instance.CheckForFreeSpin();
     }
 }
