@@ -115,29 +115,29 @@ public class InventoryPanelCatCollectionContainer : InventoryShopPanelCategoryCo
 			return new List<InventoryShopPanelCell>();
 		}
 		cells = new List<InventoryShopPanelCell>();
-		List<CustomKittyAttributes> list = PlayerKitties.Instance.GetCollectionWithRarity(selectedRarity, true);
+		List<CustomKittyAttributes> kitties = PlayerKitties.Instance.GetCollectionWithRarity(selectedRarity, true);
 		// The "AllCats" tab in AssignCard mode uses the whole collection instead of a single
 		// rarity.
 		if (tabIndex == 0 && InventoryCatCollectionPanel.Type == InventoryCatCollectionPanel.CollectionType.AssignCard)
 		{
-			list = PlayerKitties.Instance.CatCollection;
+			kitties = PlayerKitties.Instance.CatCollection;
 		}
-		int num = 0;
+		int cellIndex = 0;
 		if (InventoryCatCollectionPanel.Type == InventoryCatCollectionPanel.CollectionType.AssignCard)
 		{
-			list = Singleton<KittyCardManager>.Instance.FilteredList(InventoryCatCollectionPanel.SelectedKittyCard.Value, list);
+			kitties = Singleton<KittyCardManager>.Instance.FilteredList(InventoryCatCollectionPanel.SelectedKittyCard.Value, kitties);
 		}
 		// In first-time mode only Jude is offered, and this replaces the card filtering above.
 		if (InventoryCatCollectionPanel.FtuMode && InventoryCatCollectionPanel.Type == InventoryCatCollectionPanel.CollectionType.AssignCard)
 		{
-			list = new List<CustomKittyAttributes> { PlayerKitties.Instance.Jude };
+			kitties = new List<CustomKittyAttributes> { PlayerKitties.Instance.Jude };
 		}
 		// One server timestamp is used for every cat, so all availability checks in this pass
 		// compare against the same moment.
 		System.DateTime now = Utils.Date.GetServerTime();
 		// Cats outside their availability window are hidden unless already owned.
-		list = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(list, (CustomKittyAttributes x) => CustomKittyAttributes.IsAvailableAt(x, now) || x.owned));
-		foreach (CustomKittyAttributes kitty in list)
+		kitties = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Where(kitties, (CustomKittyAttributes x) => CustomKittyAttributes.IsAvailableAt(x, now) || x.owned));
+		foreach (CustomKittyAttributes kitty in kitties)
 		{
 			// While an event is running, event cats the player does not have are left out of the
 			// list.
@@ -145,14 +145,14 @@ public class InventoryPanelCatCollectionContainer : InventoryShopPanelCategoryCo
 			{
 				continue;
 			}
-			GameObject gameObject = Object.Instantiate(cellPrefab, cellParent);
-			InventoryShopPanelCell inventoryShopPanelCell = gameObject.GetComponent<InventoryShopPanelCell>();
+			GameObject cellObject = Object.Instantiate(cellPrefab, cellParent);
+			InventoryShopPanelCell inventoryShopPanelCell = cellObject.GetComponent<InventoryShopPanelCell>();
 			// Null components are still added so that positions in cells match the index passed to
 			// Configure.
 			cells.Add(inventoryShopPanelCell);
 			if (inventoryShopPanelCell != null)
 			{
-				(inventoryShopPanelCell as InventoryCatCollectionCell).Configure(kitty, num, delegate(int index)
+				(inventoryShopPanelCell as InventoryCatCollectionCell).Configure(kitty, cellIndex, delegate(int index)
 				{
 					foreach (InventoryShopPanelCell cell in cells)
 					{
@@ -165,9 +165,9 @@ public class InventoryPanelCatCollectionContainer : InventoryShopPanelCategoryCo
 					{
 						// Non-common cats use a fixed resource sprite; common cats build their
 						// sprite from their own attributes.
-						bool flag = kitty.rarity != KittyController.Rarity.Common;
+						bool nonCommon = kitty.rarity != KittyController.Rarity.Common;
 						Sprite sprite;
-						if (flag)
+						if (nonCommon)
 						{
 							sprite = SpriteLookup.GetResourceSprite($"Kitties/{kitty.catId}");
 						}
@@ -178,11 +178,11 @@ public class InventoryPanelCatCollectionContainer : InventoryShopPanelCategoryCo
 						}
 						InventoryCatCollectionPanel.FillItems(kitty);
 						KittyItem kittyItem = KittyManager.Instance.GetKittyItem(kitty.catId);
-						bool flag2 = kittyItem != null && kittyItem.Purchasable;
+						bool purchasable = kittyItem != null && kittyItem.Purchasable;
 						// The preview's main action is enabled when the cat is already owned or
 						// can be bought.
-						bool flag3 = PlayerKitties.Instance.ContainsKittyId(kitty.catId) || flag2;
-						InventoryCatCollectionPanel.ConfigurePreviewCell(sprite, kitty.Name, GetMainButtonTitle(), string.Empty, string.Empty, flag, flag3);
+						bool found = PlayerKitties.Instance.ContainsKittyId(kitty.catId) || purchasable;
+						InventoryCatCollectionPanel.ConfigurePreviewCell(sprite, kitty.Name, GetMainButtonTitle(), string.Empty, string.Empty, nonCommon, found);
 						InventoryCatCollectionPanel.PanelPreviewCell.MainButton.Interactable = selectedKitty != null;
 						(InventoryCatCollectionPanel.PanelPreviewCell as InventoryCatCollectionPreviewCell).ConfigurePreviewCellForCatCollection(selectedKitty, InventoryCatCollectionPanel.Type == InventoryCatCollectionPanel.CollectionType.Collection);
 						cells[index].Select(true);
@@ -194,7 +194,7 @@ public class InventoryPanelCatCollectionContainer : InventoryShopPanelCategoryCo
 					NoRefreshCells = false;
 				});
 			}
-			num++;
+			cellIndex++;
 		}
 		InventoryCatCollectionPanel.EmptyMessage.gameObject.SetActive(cells.Count == 0);
 		// The first cell is auto-selected so the preview is never blank while cells exist.
@@ -238,12 +238,12 @@ public class InventoryPanelCatCollectionContainer : InventoryShopPanelCategoryCo
 		{
 			// A cat not found in any room and not placed costs half the add-to-house price, for
 			// example 1000 becomes 500 through integer division.
-			GameObject x = HouseController.Instance.FindCatInRooms(selectedKitty.catId);
-			if (x == null && selectedKitty.rarity != KittyController.Rarity.Special)
+			GameObject catInRoom = HouseController.Instance.FindCatInRooms(selectedKitty.catId);
+			if (catInRoom == null && selectedKitty.rarity != KittyController.Rarity.Special)
 			{
 				return selectedKitty.placed ? TranslateTerm(TranslationType.View) : PurchaseText(Utils.Currency.AddCatToHouseCost() / 2);
 			}
-			if (x == null && selectedKitty.rarity == KittyController.Rarity.Special && selectedKitty.placed)
+			if (catInRoom == null && selectedKitty.rarity == KittyController.Rarity.Special && selectedKitty.placed)
 			{
 				return TranslateTerm(TranslationType.View);
 			}
@@ -266,23 +266,22 @@ public class InventoryPanelCatCollectionContainer : InventoryShopPanelCategoryCo
 			{
 				// LimitedEdition cats that are daily rewards show the day number, for example "Day
 				// 3".
-				int num = InventoryCatCollectionPanel.GetDailyRewardCatIndex(selectedKitty.catId, 1);
-				if (num >= 0)
+				int day = InventoryCatCollectionPanel.GetDailyRewardCatIndex(selectedKitty.catId, 1);
+				if (day >= 0)
 				{
-					return $"{TranslateTerm(TranslationType.Daily)} {num}";
+					return $"{TranslateTerm(TranslationType.Daily)} {day}";
 				}
 			}
 			if (selectedKitty.rarity == KittyController.Rarity.Hero)
 			{
 				return TranslateTerm(TranslationType.View);
 			}
-			// Rarity value 0 is treated as the common rarity, so only non-common cats reach
-			// Explore or View here.
-			if (selectedKitty.rarity != 0 && selectedKitty.isSpecialEventCat)
+			// Only non-common cats reach Explore or View here.
+			if (selectedKitty.rarity != KittyController.Rarity.Common && selectedKitty.isSpecialEventCat)
 			{
 				return TranslateTerm(TranslationType.View);
 			}
-			if (selectedKitty.rarity != 0)
+			if (selectedKitty.rarity != KittyController.Rarity.Common)
 			{
 				return TranslateTerm(TranslationType.Explore);
 			}
@@ -298,41 +297,41 @@ public class InventoryPanelCatCollectionContainer : InventoryShopPanelCategoryCo
 
 	public override List<InventoryShopPanelSubCategoryButton> GetSubCategoryButtons(RectTransform buttonParent)
 	{
-		List<InventoryShopPanelSubCategoryButton> list = new List<InventoryShopPanelSubCategoryButton>();
+		List<InventoryShopPanelSubCategoryButton> buttons = new List<InventoryShopPanelSubCategoryButton>();
 		GameObject subCategoryButtonPrefab = InventoryCatCollectionPanel.SubCategoryButtonPrefab;
 		if (InventoryCatCollectionPanel.Type == InventoryCatCollectionPanel.CollectionType.AssignCard)
 		{
 			// Extra leading "AllCats" button in AssignCard mode; SubCategorySelected shifts tab
 			// indices by one to account for it.
-			GameObject gameObject = Object.Instantiate(subCategoryButtonPrefab, buttonParent);
-			InventoryShopPanelSubCategoryButton component = gameObject.GetComponent<InventoryShopPanelSubCategoryButton>();
-			list.Add(component);
-			if (component != null)
+			GameObject allCatsButtonObject = Object.Instantiate(subCategoryButtonPrefab, buttonParent);
+			InventoryShopPanelSubCategoryButton allCatsButton = allCatsButtonObject.GetComponent<InventoryShopPanelSubCategoryButton>();
+			buttons.Add(allCatsButton);
+			if (allCatsButton != null)
 			{
-				component.Configure("AllCats", "RarityBadges/Icon_");
+				allCatsButton.Configure("AllCats", "RarityBadges/Icon_");
 			}
 		}
 		// One button per Rarity value in enum order, so the enum order must match the indexing in
 		// SubCategorySelected.
-		foreach (KittyController.Rarity item in System.Enum.GetValues(typeof(KittyController.Rarity)))
+		foreach (KittyController.Rarity rarity in System.Enum.GetValues(typeof(KittyController.Rarity)))
 		{
-			GameObject gameObject2 = Object.Instantiate(subCategoryButtonPrefab, buttonParent);
-			InventoryShopPanelSubCategoryButton component2 = gameObject2.GetComponent<InventoryShopPanelSubCategoryButton>();
-			list.Add(component2);
-			if (component2 != null)
+			GameObject rarityButtonObject = Object.Instantiate(subCategoryButtonPrefab, buttonParent);
+			InventoryShopPanelSubCategoryButton rarityButton = rarityButtonObject.GetComponent<InventoryShopPanelSubCategoryButton>();
+			buttons.Add(rarityButton);
+			if (rarityButton != null)
 			{
-				component2.Configure(item.ToString(), "RarityBadges/Badge_");
+				rarityButton.Configure(rarity.ToString(), "RarityBadges/Badge_");
 			}
 		}
 		// During first-time mode tabs are locked because the list is forced to a single cat.
 		if (InventoryCatCollectionPanel.FtuMode && InventoryCatCollectionPanel.Type == InventoryCatCollectionPanel.CollectionType.AssignCard)
 		{
-			foreach (InventoryShopPanelSubCategoryButton item2 in list)
+			foreach (InventoryShopPanelSubCategoryButton button in buttons)
 			{
-				item2.Interactable = false;
+				button.Interactable = false;
 			}
 		}
-		return list;
+		return buttons;
 	}
 
 	private bool IsKittyInCollection => PlayerKitties.Instance.ContainsKitty(selectedKitty);

@@ -25,10 +25,10 @@ public class InventoryPanelFurnitureContainer : InventoryShopPanelCategoryContai
 
 	private List<ItemManager.FurnitureSubCategories> GetFurnitureSubCategories()
 	{
-		List<ItemManager.FurnitureSubCategories> list = ((ItemManager.FurnitureSubCategories[])System.Enum.GetValues(typeof(ItemManager.FurnitureSubCategories))).ToList();
+		List<ItemManager.FurnitureSubCategories> subCategories = ((ItemManager.FurnitureSubCategories[])System.Enum.GetValues(typeof(ItemManager.FurnitureSubCategories))).ToList();
 		// Findable is removed here, so tab indices from this list never point to it.
-		list.Remove(ItemManager.FurnitureSubCategories.Findable);
-		return list;
+		subCategories.Remove(ItemManager.FurnitureSubCategories.Findable);
+		return subCategories;
 	}
 
 	public override void CategorySelected()
@@ -57,14 +57,12 @@ public class InventoryPanelFurnitureContainer : InventoryShopPanelCategoryContai
 			previewCell = Singleton<PanelManager>.Instance.GetPanel<InventoryPanel>().PanelPreviewCell as InventoryPreviewCell;
 		}
 		cells = new List<InventoryShopPanelCell>();
-		List<ShopItem> list = new List<ShopItem>();
-		// Sub-category value 0 lists all findable items, leaving out special and coming-soon
-		// items.
-		list = ((selectedSubCategory != 0) ? ItemManager.Instance.AllItemsForSubCategory(selectedSubCategory) : ItemManager.Instance.AllFindableItems(ignoreSpecialEventItems: true));
-		foreach (ShopItem item in list)
+		// Findable lists all findable items, leaving out special and coming-soon items.
+		List<ShopItem> items = ((selectedSubCategory != ItemManager.FurnitureSubCategories.Findable) ? ItemManager.Instance.AllItemsForSubCategory(selectedSubCategory) : ItemManager.Instance.AllFindableItems(ignoreSpecialEventItems: true));
+		foreach (ShopItem item in items)
 		{
-			GameObject gameObject = Object.Instantiate(cellPrefab, cellParent);
-			InventoryShopPanelCell inventoryShopPanelCell = gameObject.GetComponent<InventoryShopPanelCell>();
+			GameObject cellObject = Object.Instantiate(cellPrefab, cellParent);
+			InventoryShopPanelCell inventoryShopPanelCell = cellObject.GetComponent<InventoryShopPanelCell>();
 			cells.Add(inventoryShopPanelCell);
 			if (inventoryShopPanelCell != null)
 			{
@@ -72,13 +70,12 @@ public class InventoryPanelFurnitureContainer : InventoryShopPanelCategoryContai
 				ShopItem cfo = item;
 				(inventoryShopPanelCell as InventoryFurnitureCell).Configure(item, delegate
 				{
-					string text = string.Empty;
 					int itemOwnedCount = ItemManager.Instance.GetItemOwnedCount(cfo);
 					int itemPlacedCount = ItemManager.Instance.GetItemPlacedCount(cfo);
 					// Shown count is owned minus placed, for example 5 owned and 2 placed gives
 					// "Available: 3".
-					int num = itemOwnedCount - itemPlacedCount;
-					text = $"{"Available"}: {num}";
+					int available = itemOwnedCount - itemPlacedCount;
+					string text = $"{"Available"}: {available}";
 					selectedItem = cfo;
 					Singleton<PanelManager>.Instance.GetPanel<InventoryPanel>().ConfigurePreviewCell(cfo.SpriteThumbnail, cfo.ItemName, Translation.Get("Panels/Common/Term/Place"), string.Empty, text);
 					Singleton<PanelManager>.Instance.GetPanel<InventoryPanel>().PanelPreviewCell.MainButton.Interactable = selectedItem != null;
@@ -90,24 +87,24 @@ public class InventoryPanelFurnitureContainer : InventoryShopPanelCategoryContai
 
 	public override List<InventoryShopPanelSubCategoryButton> GetSubCategoryButtons(RectTransform cellParent)
 	{
-		List<InventoryShopPanelSubCategoryButton> list = new List<InventoryShopPanelSubCategoryButton>();
+		List<InventoryShopPanelSubCategoryButton> buttons = new List<InventoryShopPanelSubCategoryButton>();
 		GameObject subCategoryButtonPrefab = Singleton<PanelManager>.Instance.GetPanel<InventoryPanel>().SubCategoryButtonPrefab;
 		foreach (ItemManager.FurnitureSubCategories furnitureSubCategory in GetFurnitureSubCategories())
 		{
-			// Value 0 and WallItems get no button; SubCategorySelected skips them too, so tab
+			// Findable and WallItems get no button; SubCategorySelected skips them too, so tab
 			// indices match the buttons.
-			if (furnitureSubCategory != 0 && furnitureSubCategory != ItemManager.FurnitureSubCategories.WallItems)
+			if (furnitureSubCategory != ItemManager.FurnitureSubCategories.Findable && furnitureSubCategory != ItemManager.FurnitureSubCategories.WallItems)
 			{
-				GameObject gameObject = Object.Instantiate(subCategoryButtonPrefab, cellParent);
-				InventoryShopPanelSubCategoryButton component = gameObject.GetComponent<InventoryShopPanelSubCategoryButton>();
-				list.Add(component);
-				if (component != null)
+				GameObject buttonObject = Object.Instantiate(subCategoryButtonPrefab, cellParent);
+				InventoryShopPanelSubCategoryButton button = buttonObject.GetComponent<InventoryShopPanelSubCategoryButton>();
+				buttons.Add(button);
+				if (button != null)
 				{
-					component.Configure(furnitureSubCategory.ToString(), "InventorySubCategoryIcons/Icon_");
+					button.Configure(furnitureSubCategory.ToString(), "InventorySubCategoryIcons/Icon_");
 				}
 			}
 		}
-		return list;
+		return buttons;
 	}
 
 	public override void MainButtonPressed()
@@ -152,7 +149,7 @@ public class InventoryPanelFurnitureContainer : InventoryShopPanelCategoryContai
 	{
 		selectedItem = null;
 		Singleton<PanelManager>.Instance.GetPanel<InventoryPanel>().PanelPreviewCell.MainButton.Interactable = selectedItem != null;
-		selectedSubCategory = GetFurnitureSubCategories().Where(c => c != 0 && c != ItemManager.FurnitureSubCategories.WallItems).ToList()[tabIndex];
+		selectedSubCategory = GetFurnitureSubCategories().Where(c => c != ItemManager.FurnitureSubCategories.Findable && c != ItemManager.FurnitureSubCategories.WallItems).ToList()[tabIndex];
 	}
 
 	public override string GetMainButtonTitle()
@@ -181,14 +178,14 @@ public class InventoryPanelFurnitureContainer : InventoryShopPanelCategoryContai
 	/// </summary>
 	private int GetFirstNonEmptySubCat()
 	{
-		int num = 0;
+		int buttonIndex = 0;
 		foreach (ItemManager.FurnitureSubCategories furnitureSubCategory in GetFurnitureSubCategories())
 		{
-			if (furnitureSubCategory != 0 && furnitureSubCategory != ItemManager.FurnitureSubCategories.WallItems && ItemManager.Instance.AllItemsForSubCategory(furnitureSubCategory).Count > 0)
+			if (furnitureSubCategory != ItemManager.FurnitureSubCategories.Findable && furnitureSubCategory != ItemManager.FurnitureSubCategories.WallItems && ItemManager.Instance.AllItemsForSubCategory(furnitureSubCategory).Count > 0)
 			{
-				return num;
+				return buttonIndex;
 			}
-			if (furnitureSubCategory != 0 && furnitureSubCategory != ItemManager.FurnitureSubCategories.WallItems) num++;
+			if (furnitureSubCategory != ItemManager.FurnitureSubCategories.Findable && furnitureSubCategory != ItemManager.FurnitureSubCategories.WallItems) buttonIndex++;
 		}
 		return 0;
 	}

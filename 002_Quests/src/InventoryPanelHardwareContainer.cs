@@ -18,8 +18,8 @@ public class InventoryPanelHardwareContainer : InventoryShopPanelCategoryContain
 			{
 				continue;
 			}
-			GameObject gameObject = Object.Instantiate(cellPrefab, cellParent);
-			InventoryShopPanelCell inventoryShopPanelCell = gameObject.GetComponent<InventoryShopPanelCell>();
+			GameObject cellObject = Object.Instantiate(cellPrefab, cellParent);
+			InventoryShopPanelCell inventoryShopPanelCell = cellObject.GetComponent<InventoryShopPanelCell>();
 			cells.Add(inventoryShopPanelCell);
 			if (inventoryShopPanelCell != null)
 			{
@@ -46,8 +46,7 @@ public class InventoryPanelHardwareContainer : InventoryShopPanelCategoryContain
 			return HardwareManager.Instance.AllHardware;
 		}
 		// Normal materials come before Special ones; materials in any other category are left out.
-		List<MaterialItem> list = Enumerable.ToList(Enumerable.Concat(HardwareManager.Instance.GetHardwareWithCategory(MaterialItem.MaterialCategories.Normal), HardwareManager.Instance.GetHardwareWithCategory(MaterialItem.MaterialCategories.Special)));
-		return list;
+		return Enumerable.ToList(Enumerable.Concat(HardwareManager.Instance.GetHardwareWithCategory(MaterialItem.MaterialCategories.Normal), HardwareManager.Instance.GetHardwareWithCategory(MaterialItem.MaterialCategories.Special)));
 	}
 
 	public override List<InventoryShopPanelSubCategoryButton> GetSubCategoryButtons(RectTransform buttonParent)

@@ -16,8 +16,8 @@ public class InventoryPanelHatsContainer : InventoryShopPanelCategoryContainer
 			{
 				continue;
 			}
-			GameObject gameObject = Object.Instantiate(cellPrefab, cellParent);
-			InventoryShopPanelCell inventoryShopPanelCell = gameObject.GetComponent<InventoryShopPanelCell>();
+			GameObject cellObject = Object.Instantiate(cellPrefab, cellParent);
+			InventoryShopPanelCell inventoryShopPanelCell = cellObject.GetComponent<InventoryShopPanelCell>();
 			cells.Add(inventoryShopPanelCell);
 			if (inventoryShopPanelCell != null)
 			{
