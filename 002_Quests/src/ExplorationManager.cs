@@ -61,15 +61,15 @@ public class ExplorationManager : MonoBehaviour {
 
 	public static bool HardwareRewardsEnabled {
 		get {
-			bool flag = MKPlayerPrefs.GetBool (hardwareRewardsEnabledKey, false);
+			bool rewardsEnabled = MKPlayerPrefs.GetBool (hardwareRewardsEnabledKey, false);
 			// Once every tutorial group is complete, the flag is saved permanently. The setter
 			// always writes true whatever value is given, so it can never be turned off.
-			if (!flag && StoryMomentManager.Instance.AllTutorialGroupsCompleted ()) {
+			if (!rewardsEnabled && StoryMomentManager.Instance.AllTutorialGroupsCompleted ()) {
 				HardwareRewardsEnabled = true;
 				return true;
 			}
 
-			return flag;
+			return rewardsEnabled;
 		}
 		set { MKPlayerPrefs.SetBool (hardwareRewardsEnabledKey, true); }
 	}

@@ -66,9 +66,9 @@ public class InventoryCatCollectionCell : InventoryShopPanelCell
         this.kitty = kitty;
         this.itemImage.preserveAspect = true;
         KittyItem kittyItem = KittyManager.Instance.GetKittyItem(kitty.catId);
-        bool flag = kittyItem != null && kittyItem.Purchasable;
+        bool purchasable = kittyItem != null && kittyItem.Purchasable;
         // Kitties neither owned nor purchasable show as a black silhouette.
-        if (!PlayerKitties.Instance.ContainsKittyId(kitty.catId) && !flag)
+        if (!PlayerKitties.Instance.ContainsKittyId(kitty.catId) && !purchasable)
         {
             this.itemImage.color = Color.black;
         }

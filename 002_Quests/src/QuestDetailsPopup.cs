@@ -185,9 +185,9 @@ public class QuestDetailsPopup : MonoBehaviour
         {
             // Only the first two conditional strings get a find button, whatever the length of
             // findButtons; any others are ignored.
-            var num = Mathf.Min(2, items.Length);
+            var buttonCount = Mathf.Min(2, items.Length);
 
-            for (int i = 0; i < num; i++)
+            for (int i = 0; i < buttonCount; i++)
             {
                 // Listeners are cleared before ConfigureFindButton adds one, so a reused popup
                 // never fires handlers from an earlier quest.

@@ -130,16 +130,16 @@ public class StoreFurnitureCell : InventoryShopPanelCell
             this.priceText.gameObject.SetActive(true);
         }
         this.mapIcon.gameObject.SetActive(false);
-        bool flag = item.XpMultiplier > 0f;
-        this.xpImage.gameObject.SetActive(flag);
-        this.xpMultiplier.gameObject.SetActive(flag);
+        bool hasXpBonus = item.XpMultiplier > 0f;
+        this.xpImage.gameObject.SetActive(hasXpBonus);
+        this.xpMultiplier.gameObject.SetActive(hasXpBonus);
         // Shown as a percent, e.g. 15 becomes "+15%".
-        this.xpMultiplier.text = (flag ? string.Format("+{0}%", item.XpMultiplier) : "0%");
+        this.xpMultiplier.text = (hasXpBonus ? string.Format("+{0}%", item.XpMultiplier) : "0%");
         ShopFurnitureItem shopFurnitureItem = item as ShopFurnitureItem;
         // Story-quest findable furniture skips the level lock and shows a price only while owned
         // copies exceed placed ones.
-        bool flag2 = shopFurnitureItem != null && shopFurnitureItem.StoryQuestFindable;
-        if (item.ItemLocked && !flag2)
+        bool storyFindable = shopFurnitureItem != null && shopFurnitureItem.StoryQuestFindable;
+        if (item.ItemLocked && !storyFindable)
         {
             this.lockedText.text = string.Format("{0} {1}", Translation.Get("Panels/Common/Term/Level", new object[0]), item.MinimumLevel);
             // Immediately overwritten by black, so locked items show as a black silhouette.
@@ -149,7 +149,7 @@ public class StoreFurnitureCell : InventoryShopPanelCell
         else
         {
             this.lockedText.gameObject.SetActive(false);
-            if (flag2)
+            if (storyFindable)
             {
                 this.priceText.gameObject.SetActive(ItemManager.Instance.GetItemPlacedCount(item) < ItemManager.Instance.GetItemOwnedCount(item));
             }
@@ -181,24 +181,24 @@ public class StoreFurnitureCell : InventoryShopPanelCell
     {
         this.isUnlocked = ItemManager.Instance.GetItemOwned(this.item);
         this.isPlaced = ItemManager.Instance.GetItemPlaced(this.item);
-        bool flag = this.item.Location != null;
+        bool hasLocation = this.item.Location != null;
         if (this.isUnlocked && this.isPlaced && !this.IsAvailable)
         {
             this.availableImage.gameObject.SetActive(true);
             this.availableImage.sprite = this.OutOfStockSprite();
-            if (this.item.GetCount() == this.item.Quantity || flag)
+            if (this.item.GetCount() == this.item.Quantity || hasLocation)
             {
                 this.availableImage.sprite = this.SoldOutSprite();
             }
         }
         else
         {
-            if (flag && this.isUnlocked && this.isPlaced)
+            if (hasLocation && this.isUnlocked && this.isPlaced)
             {
                 this.availableImage.sprite = this.SoldOutSprite();
             }
             // The badge stays up only for located items that already have a sprite.
-            if (!flag || this.AvailableImage.sprite == null)
+            if (!hasLocation || this.AvailableImage.sprite == null)
             {
                 this.availableImage.gameObject.SetActive(false);
             }
