@@ -271,7 +271,7 @@ public class HardwareRequestQuestFactory : KittyQuestFactory
 		#region Quest Events
 
         /// <summary>
-        /// Check for Corrupted save file due to Issue #2141 - ParkingLot Patch Up story quest has incorrect target #s
+        /// Check for a corrupted save file in which the ParkingLot Patch Up story quest has incorrect target #s
         /// </summary>
 		private void CheckForParkingLotPatchUpStoryQuestIssue ()
         {

@@ -523,7 +523,7 @@ public class ItemPlacement : MonoBehaviour
     /// </summary>
     public void PlaceFurnitureItem(ShopFurnitureItem furnitureData)
     {
-        // This shouldn't happen but can through a little synchronization issue. We are already placing an item?? sounds like BTS_5775 all over again
+        // This shouldn't happen but can through a little synchronization issue. We are already placing an item??
 
         if (HouseController.Instance.CurrentRoom == null)
             return;
