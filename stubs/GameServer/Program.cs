@@ -16,13 +16,13 @@ namespace GameServer
             server.WaitForShutdown();
         }
 
-        // The port of the server address in 001_TorvaRaNetworking/Resources/MKNet_Settings.json, found above the working or program folder.
+        // The port of the server address in TorvaRa.Networking/Resources/MKNet_Settings.json, found above the working or program folder.
         static int? SettingsPort()
         {
             foreach (var start in new[] { Directory.GetCurrentDirectory(), AppContext.BaseDirectory })
                 for (var d = new DirectoryInfo(start); d != null; d = d.Parent)
                 {
-                    var f = Path.Combine(d.FullName, "001_TorvaRaNetworking", "Resources", "MKNet_Settings.json");
+                    var f = Path.Combine(d.FullName, "TorvaRa.Networking", "Resources", "MKNet_Settings.json");
                     if (!File.Exists(f)) continue;
                     var server = JObject.Parse(File.ReadAllText(f))["server"];
                     foreach (var key in new[] { "staging", "production", "localhost" })
