@@ -449,6 +449,22 @@ public class CatsTests
         Assert.NotNull(InRoom("R01", second.catId));
         Assert.Contains(Saved(), k => k.catId == second.catId && k.owned && k.placed && k.roomNumber == "R01");
         Assert.Equal(coins - 10, PlayerCurrency.Instance.Coins.Value);
+
+        // The room's own button opens the panel again: the other two slots are bought together; with all three owned,
+        // the third tapped on and Add charge nothing more.
+        play.Tap("PlayerCurrency.AddGems 100 Premium Store Pile");
+        gems = PlayerCurrency.Instance.Gems.Value;
+        living.AllowAdditionalCats();
+        play.Tap("AdditionalCatsPanel.OnThirdAction");
+        play.Tap("AdditionalCatsPanel.OnAddCatSlot");
+        play.Wait(1);
+        Assert.Equal(gems - 50, PlayerCurrency.Instance.Gems.Value);
+        Assert.Equal(3, living.RoomKitties.AdditionalNumberOfCats.Value);
+        living.AllowAdditionalCats();
+        play.Tap("AdditionalCatsPanel.OnThirdAction");
+        play.Tap("AdditionalCatsPanel.OnAddCatSlot");
+        Assert.Equal(gems - 50, PlayerCurrency.Instance.Gems.Value);
+        Assert.Equal(3, living.RoomKitties.AdditionalNumberOfCats.Value);
     }
 
     // The cat's menu, its move button, and yes to the question.
@@ -518,6 +534,44 @@ public class CatsTests
         play.Wait(0.5f);
         play.Tap("InventoryCatCollectionPanel.MainButtonPressed");
         PlacedFor(0);
+    }
+
+    // At Christmas the event's introduction read, the next start offers the Christmas pack; paid, its special cats join the
+    // collection. One placed from the inventory (free) into the unrenovated bedroom is refused, and its message refunds nothing.
+    [Fact]
+    public void ASpecialCatPlacedFreeFromTheInventoryIntoARoomWithoutSpaceIsRefundedNothing()
+    {
+        Play.AtEvent("Christmas", () =>
+        {
+            string folder;
+            using (var first = Play.Home())
+            {
+                first.HideOpenPanels();
+                first.Wait(2);
+                first.Tap("DialoguePanel.CloseDialogue");
+                folder = first.Folder;
+            }
+            using var play = Play.Resume(folder);
+            Play.Paid(() =>
+            {
+                play.Tap("EventCatPanel.OnBuy");
+                play.Wait(1);
+            });
+            play.HideOpenPanels();
+            int coins = PlayerCurrency.Instance.Coins.Value;
+            play.Tap("HUDPanel.ShowInventoryCatCollectionPanel");
+            play.Wait(0.5f);
+            var tabs = Play.Find<InventoryCatCollectionPanel>().SubCategoryButtonParent;
+            tabs.GetChild((int)KittyController.Rarity.Special).GetComponent<InventoryShopPanelSubCategoryButton>().ButtonPressed();
+            play.Wait(0.5f);
+            play.Tap("InventoryCatCollectionPanel.MainButtonPressed");
+            play.PickRoom("R02");
+            Assert.Equal(coins, PlayerCurrency.Instance.Coins.Value);
+            Assert.True(Play.Find<MessagePanel>().isActiveAndEnabled);
+            play.Tap("MessagePanel.OnConfirm");
+            Assert.Equal(coins, PlayerCurrency.Instance.Coins.Value);
+            Assert.Contains(Saved(), k => k.rarity == KittyController.Rarity.Special && !k.placed);
+        });
     }
 
     [Fact]

@@ -61,10 +61,19 @@ public class ExplorationTests
     {
         using var play = Play.Home();
         TorvaRa.MKPlayerPrefs.SetBool("Completed_Moments_Halloween", true);
+        TorvaRa.MKPlayerPrefs.SetBool("Completed_Moments_Christmas", true);
         EventCheck(play);
         play.Tap("EventEndedPanel.OnClose");
         Assert.Null(Play.Find<EventEndedPanel>());
         Assert.True(Halloween.IsComplete());
+
+        // Christmas, ended too, comes next in the same panel, with its own rewards alone.
+        EventCheck(play);
+        SpecialEvent christmas = SpecialEventManager.Instance.GetSpecialEvent("Christmas");
+        var rewards = (System.Collections.Generic.List<IReward<PlayerReward>>)typeof(EventEndedPanel).GetField("rewards", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<EventEndedPanel>());
+        Assert.Equal(new[] { PlayerReward.Reward.Cat, PlayerReward.Reward.Furniture, PlayerReward.Reward.Hat }.SelectMany(t => christmas.GetRewardsOfType(t)).Select(r => ((SpecialEventReward)r).RewardItem), rewards.Select(r => ((SpecialEventReward)r).RewardItem));
+        play.Tap("EventEndedPanel.OnClose");
+        Assert.True(christmas.IsComplete());
 
         EventCheck(play);
         Assert.Null(Play.Find<EventEndedPanel>());
@@ -165,7 +174,8 @@ public class ExplorationTests
     }
 
     // The trip's roll forced to a hammer and a common cat (as ExplorationManager.ForceNextRewards does): the hammer
-    // is added, then the cat's reveal panel places it for coins, and without them sends the player to the coin shop.
+    // is added, then the cat's reveal panel places it for coins (a room without space charges nothing), and without
+    // them sends the player to the coin shop.
     [Fact]
     public void AHammerAndACommonCatFoundExploringTheCatIsPlacedFromItsRevealPanelOnlyForTheCoins()
     {
@@ -191,6 +201,10 @@ public class ExplorationTests
         int cost = Utils.Currency.AddCatToHouseCost();
         play.Tap($"PlayerCurrency.AddCoins {cost} Soft Store Pile");
         play.Tap("UnlockSpecialPanel.OnAddToHouse");
+        // The unrenovated room has no space: nothing is charged, and the message's OK opens the room pick again.
+        play.PickRoom("R02");
+        Assert.Equal(cost, PlayerCurrency.Instance.Coins.Value);
+        play.Tap("MessagePanel.OnConfirm");
         play.PickRoom("R01");
         Assert.Equal(0, PlayerCurrency.Instance.Coins.Value);
         CustomKittyAttributes found = PlayerKitties.Instance.CatCollection.Last();

@@ -91,6 +91,28 @@ public class RewardsTests
         }
     }
 
+    // Back a day later with the store still open: no daily reward over it, and the loop goes on to its visits; back again
+    // once the store is closed, the daily reward is shown.
+    [Fact]
+    public void ADayLaterWithAPanelOpenTheLoopGoesOnAndTheDailyRewardComesAtTheNextReturn()
+    {
+        using var play = Play.Home();
+        play.HideOpenPanels();
+        play.Tap("HUDPanel.ShowStorePanel");
+        DataController.Instance.DailyRewardLastCheckDate.Value = DateTime.Now.AddDays(-1.1);
+        UnityEngine.EngineLoop.Pause(true);
+        UnityEngine.EngineLoop.Pause(false);
+        play.Wait(5);
+        Assert.Null(Play.Find<DailyRewardsPanel>());
+        Assert.True(HouseController.Instance.StateMachine.IsState(typeof(VisitingState)));
+
+        play.Tap("StorePanel.Hide");
+        UnityEngine.EngineLoop.Pause(true);
+        UnityEngine.EngineLoop.Pause(false);
+        play.Wait(2);
+        Assert.NotNull(Play.Find<DailyRewardsPanel>());
+    }
+
     [Fact]
     public void OnTheSeventhDayTheDailyRewardIsACatAndTheDayMovesOn()
     {
@@ -141,6 +163,24 @@ public class RewardsTests
         play.Wait(1);
         Assert.Equal(1, HardwareManager.Instance.GetHardwareCount(HardwareManager.Instance.GetHardwareItem("Hammer")));
         Assert.Null(hardware.completionDelegate);
+    }
+
+    // The yard's show chance (30 of 100) is each attempt's chance to place a reward: ten starts on fixed rolls pulse about
+    // 15 of their 50 trees, not the 35 or so that a chance to skip would.
+    [Fact]
+    public void EachOfTheYardsAttemptsPlacesARewardWithItsShowChance()
+    {
+        string folder;
+        using (var play = Play.Home()) folder = play.Folder;
+        int attempts = 0, pulsing = 0;
+        for (int seed = 1; seed <= 10; seed++)
+        {
+            UnityEngine.Random.InitState(seed);
+            using var again = Play.Resume(folder);
+            attempts += PlayerDataManager.Instance.YardRewards.TotalYardRewards;
+            pulsing += UnityEngine.Object.FindObjectsOfType<TreeReward>().Count(t => t.IsAnimating);
+        }
+        Assert.InRange(pulsing, attempts / 10, attempts / 2);
     }
 
     [Fact]
@@ -197,9 +237,9 @@ public class RewardsTests
 
     // A chest's cards (two to four copies of each): a card of no cat's trait lists no cat; the card of Sir Herbert Sherbet's trait
     // lists him, and Assign spends one copy for one XP as the card's animation ends. Chosen after it, a card that lists no cat
-    // spends nothing though the panel still holds him, as does Assign all on the panel with no card; Assign all spends every
-    // card of his trait left, card after card, for an XP each, passes the cards that do not fit him, then shows its button
-    // again; the counts and the XP are kept after a restart.
+    // spends nothing though the panel still holds him, as does Assign all on the panel with no card, whose next card leaves it
+    // with none; Assign all spends every card of his trait left, card after card, for an XP each, passes the cards that do not
+    // fit him, then shows its button again; the counts and the XP are kept after a restart.
     [Fact]
     public void ACardListsOnlyTheCatsWithItsTraitAssignSpendsItForOneXPAndAssignAllSpendsEveryCardThatFitsAndBothAreKept()
     {
@@ -236,6 +276,8 @@ public class RewardsTests
             play.Wait(3);
             play.Tap("InventoryCatCollectionPanel.OnBackPressed");
             play.Tap("HUDPanel.ShowInventoryCatCollectionAssignCardPanel");
+            play.Tap("InventoryCatCollectionPanel.OnAssignCard");
+            Assert.Null(assign.SelectedKittyCard);
             play.Tap("InventoryCatCollectionPanel.OnAssignAll");
             play.Wait(3);
             Assert.Equal((owned - 1, 1), (cards.Sum(KittyCard.OwnedCount), sherbet.levelXP));
