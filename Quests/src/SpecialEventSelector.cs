@@ -87,11 +87,6 @@ public class SpecialEventSelector
 
         foreach (var selector in singlesEnum)
         {
-            if (selector == null)
-            {
-                continue;
-            }
-
             if (selector.SpecialEventSelector.OneTimeSpecialEvent == specialEvent)
             {               
                 return selector;
@@ -102,11 +97,6 @@ public class SpecialEventSelector
 
         foreach (var selector in eventsEnum)
         {
-            if (selector == null)
-            {
-                continue;
-            }
-
             if (selector.SpecialEventSelector.EventCategory == specialEvent.EventCategory)
             {                   
                 return selector;
