@@ -425,8 +425,7 @@ public class QuestDetailsPopup : MonoBehaviour
 
         ClearRewards();
         
-        // New cells are appended to rewardCollection; earlier cells stay unless ClearRewards runs
-        // first.
+        // New cells are appended to rewardCollection once ClearRewards has removed the earlier ones.
         foreach (var r in Quest.Tier.Reward.Rewards)
         {
             var cell = Instantiate(questReward, rewardCollection);
