@@ -42,6 +42,10 @@ namespace TorvaRa.Networking.Realtime
 
 		private TcpClient tcpClient;
 		private byte[] buffer;
+		/// <summary>
+		/// Keeps the bytes of a character that a read cut in two until the next read completes it.
+		/// </summary>
+		private Decoder decoder;
 		private IRateLimiter rateLimiter;
 		private Queue<string> messageQueue;
 
@@ -100,6 +104,7 @@ namespace TorvaRa.Networking.Realtime
 								streamWriter = new StreamWriter(tcpClient.GetStream());
 
 								buffer = new byte[BUFFER_SIZE];
+								decoder = Encoding.UTF8.GetDecoder();
 								// The read loop starts before the greeting is sent, so the
 								// server's reply is not missed.
 								networkStream.BeginRead(buffer, 0, BUFFER_SIZE, ReadAsyncCallback, null);
@@ -256,7 +261,9 @@ namespace TorvaRa.Networking.Realtime
 					// again only while still Connected.
 					if (numBytes > 0)
 					{
-						incomingMessages += Encoding.UTF8.GetString(buffer, 0, numBytes);
+						char[] chars = new char[decoder.GetCharCount(buffer, 0, numBytes)];
+						decoder.GetChars(buffer, 0, numBytes, chars, 0);
+						incomingMessages += new string(chars);
 					}
 					else
 						Close();

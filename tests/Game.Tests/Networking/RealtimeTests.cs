@@ -35,12 +35,20 @@ public class RealtimeTests
 
     // A read loop that goes on reading the closed socket overflows the stack, and the test run aborts: no way to fail it more gently.
     [Fact]
-    public void AClientClosesWhenTheServerClosesItsSocket()
+    public void AClientReadsALineWhoseCharacterTwoReadsCutAndClosesWhenTheServerClosesItsSocket()
     {
         Net.Start();
         Net.User();
         using var client = new MKNetTcpClient("127.0.0.1", 5181);
         Net.Until(() => { client.Update(); return client.Ready; });
+
+        // The server echoes a new id: 11 bytes, then two-byte characters, so the 1024-byte read ends inside one.
+        string line = "{\"userId\":\"" + new string('é', 600) + "\"}";
+        var received = new List<string>();
+        client.onRawMessageRecieved += received.Add;
+        client.SendRawMessage(line);
+        Net.Until(() => { client.Update(); return received.Count > 0; });
+        Assert.Equal(line, received[0]);
 
         client.SendRawMessage("{\"command\":\"DISCONNECT\"}");   // the server closes the socket on this line
         Net.Until(() => !client.Connected);
