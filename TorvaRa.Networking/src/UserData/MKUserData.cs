@@ -231,12 +231,15 @@ namespace TorvaRa.Networking.UserData
 			// Set after the writes so the local version matches the server data that was just
 			// applied.
 			ClientDataVersion = remoteVersion;
+			// With deferred saves the values above are only queued, so they are written to disk
+			// before the queue is cleared.
+			Save();
 			// Clears the changes the Set calls queued above, since they only copy the server's own
 			// data back to it.
 			pendingChanges.ClearAll();
 
-			// A second Save persists the new version and the cleared queue; DeleteAll already
-			// saved once partway through.
+			// Another Save persists the cleared queue; DeleteAll already saved once partway
+			// through.
 			Save();
 		}
 		

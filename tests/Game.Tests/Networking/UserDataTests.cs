@@ -123,8 +123,9 @@ public class UserDataTests
         Assert.Equal((2, -1), Stored(id));
         lock (Net.Server.Gate) Assert.Equal(3, Net.Server.Data[id].Integers["gems"]);
 
-        Net.Start();   // a new install that takes the server's data
+        Net.Start();   // a new install that takes the server's data, with deferred saves
         PlayerPrefs.SetString("MKNet_UserID", id);
+        Net.Setting("deferPrefSaves", true);
         MKUserData.SetInt("coins", 1);
         Net.User(Answer(ConflictResolutionType.Remote));
         Assert.Equal(3, MKUserData.GetInt("gems"));
