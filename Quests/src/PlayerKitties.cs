@@ -1084,8 +1084,8 @@ public class PlayerKitties : MonoBehaviour
                 ownedCats.Add( kitty);
             }
         }
-        // Except here uses default equality on the catalogue objects, not catId.
-        List<CustomKittyAttributes> findable = KittyManager.Instance.GetAttributesFromRarity( rarity).Except( ownedCats).ToList();
+        // Owned cats are copies of their catalogue entries, so they are matched by catId.
+        List<CustomKittyAttributes> findable = KittyManager.Instance.GetAttributesFromRarity( rarity).Except( ownedCats, new CustomKittyAttributesComparer()).ToList();
 
         return findable.Count;
     }

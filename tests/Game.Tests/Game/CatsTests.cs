@@ -624,6 +624,9 @@ public class CatsTests
         play.Tap("MyStuffPanel.OnAlbumSelected");
         play.Wait(0.5f);
         Play.Find<CollectionPanel>().GetComponentsInChildren<CollectionTabButton>().Single(b => b.Rarity == KittyController.Rarity.Rare).OnTabPressed();
+        // The rare cat owned is no longer findable.
+        var findable = (TMPro.TextMeshProUGUI)typeof(CollectionPanel).GetField("findableCount", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<CollectionPanel>());
+        Assert.Equal($"{KittyManager.Instance.GetAttributesFromRarity(KittyController.Rarity.Rare).Count() - 1}", findable.text);
         play.Tap("CollectionPanel.OnInfoSelected");
         play.Tap("type NamePanel.input Biscuit");
         play.Tap("NamePanel.OnConfirm");
