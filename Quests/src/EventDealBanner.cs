@@ -29,6 +29,7 @@ public class EventDealBanner : MonoBehaviour
     public bool ShowSpecialEventOffer(KittyItem kitty)
     {
         this.kitty = kitty;
+        currEvent = SpecialEventManager.Instance.GetCurrentEvent();
 
         // An offer for a cat the player already owns, or for no cat, hides the whole banner.
         if (kitty == null || PlayerKitties.Instance.ContainsKittyId(kitty.Attributes.catId))

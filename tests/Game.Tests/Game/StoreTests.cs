@@ -227,6 +227,8 @@ public class StoreTests
         {
             string folder = EventBegun();
             using var again = Play.Resume(folder);
+            var timeLeft = (TMPro.TextMeshProUGUI)typeof(EventDealBanner).GetField("timeLeft", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(Play.Find<EventDealBanner>());
+            Assert.Matches(@"^\d\d:\d\d:\d\d$", timeLeft.text);   // the event's countdown
             again.Tap("EventCatPanel.Hide");
             again.Tap("SpecialCatPanel.Hide");
             again.Tap("EventDealBanner.OnSelect");
