@@ -900,8 +900,9 @@ public class ExplorationManager : MonoBehaviour {
 		if (rewards.Count > 2) {
 			System.Random rnd = new System.Random();
 			// Find counters, owned items and unlocked hats were already updated inside the Get*
-			// calls. A reward dropped here has still been granted in saved state.
-			rewards = rewards.OrderBy(x => rnd.Next()).Take(2).ToList();
+			// calls, so cats, furniture and hats go first and are never cut; the rest fill up to two.
+			int granted = rewards.Count (x => x is CatReward || x is FurnitureReward || x is HatReward);
+			rewards = rewards.OrderBy(x => x is CatReward || x is FurnitureReward || x is HatReward ? 0 : 1).ThenBy(x => rnd.Next()).Take(Mathf.Max(2, granted)).ToList();
 		}
 
 		SpecialEvent specialEvent = SpecialEventManager.Instance.GetCurrentEvent ();
