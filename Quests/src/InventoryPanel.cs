@@ -83,9 +83,8 @@ public class InventoryPanel : InventoryShopBasePanel
 
             PlayerTreats.Instance.SaveTreats();
         }
-        // The storm uses the treat looked up above, so it depends on that lookup returning a
-        // treat.
-        Singleton<ParticleStorms>.Instance.SpawnTreatsStorm(watchAdButton.GetScreenSpace(), 32, TreatsManager.Instance.GetTreatWithName(treat.name), null);
+        // The storm shows the treat chosen above.
+        Singleton<ParticleStorms>.Instance.SpawnTreatsStorm(watchAdButton.GetScreenSpace(), 32, TreatsManager.Instance.GetTreatWithName(treatId), null);
 
         Refresh();
     }
