@@ -23,17 +23,17 @@ public class ObjectPopupPanel : Panel
     }
 
     /// <summary>
-    /// The callback runs after Hide, so it may open another panel on top.
+    /// The callback runs after Hide and HideObject, so it may open another panel, or another
+    /// object, on top.
     /// </summary>
     public void CloseDialogue()
     {
         Hide();
+        StoryMomentManager.Instance.ObjectMomentCamera.HideObject();
         if (objectPopupComplete != null)
         {
             objectPopupComplete();
         }
-
-        StoryMomentManager.Instance.ObjectMomentCamera.HideObject();
     }
 
     protected override void OnHide()
