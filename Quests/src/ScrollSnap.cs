@@ -40,7 +40,7 @@ public class ScrollSnap : MonoBehaviour
         }
 
         // This if statement here allow us to know if the scroll area are actually scrolling, 800 is a chosen speed threshold
-        if (Mathf.Abs(scrollRect.velocity.x) > 800 && !done)
+        if (Mathf.Abs(scrollRect.velocity.x) > 800)
         {
             TouchUp();
         }
