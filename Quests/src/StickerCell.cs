@@ -69,12 +69,12 @@ public class StickerCell : MonoBehaviour
 
     private void OnDestroy()
     {
-        // If the last clone is still used on the photo, the sprite is not released, because the
-        // clone shows that same sprite.
+        // If any copy of this sticker is still used on the photo, the sprite is not released,
+        // because the copy shows that same sprite.
         if (Singleton<PanelManager>.Instance != null)
         {
             EditPhotoPanel panel = Singleton<PanelManager>.Instance.GetPanel<EditPhotoPanel>();
-            if (panel != null && panel.UsedStickers.Contains(draggableItem))
+            if (panel != null && panel.UsedStickers.Exists(used => used.Sticker == sticker))
             {
                 return;
             }
