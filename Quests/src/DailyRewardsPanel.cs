@@ -361,7 +361,7 @@ public class DailyRewardsPanel : Panel
                 GiveTreatReward(reward.identifier, reward.amount);
                 // On day seven GetCurrentCellScreenSpace would throw, so treat, coin and gem
                 // rewards only work in cells 0 to 5.
-                ParticleStorms.Instance.SpawnTreatsStorm(GetCurrentCellScreenSpace(), 32, TreatsManager.Instance.GetTreatWithName(PlayerTreats.Instance.GetTreat(reward.identifier).name));
+                ParticleStorms.Instance.SpawnTreatsStorm(GetCurrentCellScreenSpace(), 32, TreatsManager.Instance.GetTreatWithName(reward.identifier));
                 break;
             case PlayerReward.Reward.Coins:
                 PlayerCurrency.Instance.AddCoins(reward.amount, PlayerCurrency.CurrencyTypes.Soft, "DailyReward", string.Empty);
