@@ -503,6 +503,9 @@ public class PlayerKitties : MonoBehaviour
             );
 
         }
+        // Without the dialogue there is no close to wait for, so the furniture is added at once.
+        else if ( addFurnitureDelegate != null)
+            addFurnitureDelegate();
 
     }
 
