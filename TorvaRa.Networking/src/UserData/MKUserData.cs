@@ -564,13 +564,13 @@ namespace TorvaRa.Networking.UserData
 			PlayerPrefs.Save();
 		}
 
-		// NOTE: this deletes all pending changes not saved on the server and clears out the locally held data fully
+		// NOTE: this deletes all pending value changes not saved on the server and clears out the locally held data fully
 		// ...to call Save after this, it will trigger the server update
 		public static void DeleteAll(bool includeUntracked = false)
 		{
-			// Every tracked key is queued for server deletion; queued value changes are dropped
-			// because the keys will no longer exist.
-			pendingChanges.deleteKeys = new List<string>(trackedKeys.Keys);
+			// Every tracked key joins the deletes already queued for the server; queued value
+			// changes are dropped because the keys will no longer exist.
+			pendingChanges.deleteKeys.AddRange(trackedKeys.Keys);
 			pendingChanges.changes.integers.Clear();
 			pendingChanges.changes.floats.Clear();
 			pendingChanges.changes.strings.Clear();

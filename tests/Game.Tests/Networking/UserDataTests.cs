@@ -102,6 +102,14 @@ public class UserDataTests
 
         Assert.Equal(new[] { true, true }, saves);
         Assert.Equal((2, 6), Stored(user.userId));
+
+        // A key deleted, then all data reset: the server deletes both.
+        MKUserData.SetInt("gems", 2);
+        Assert.True(SaveCoins(7));
+        MKUserData.DeleteKey("gems");
+        MKUserData.DeleteAll();
+        Assert.True(SaveCoins(1));
+        lock (Net.Server.Gate) Assert.False(Net.Server.Data[user.userId].Integers.ContainsKey("gems"));
     }
 
     [Fact]
