@@ -901,8 +901,9 @@ public class ExplorationManager : MonoBehaviour {
 			System.Random rnd = new System.Random();
 			// Find counters, owned items and unlocked hats were already updated inside the Get*
 			// calls, so cats, furniture and hats go first and are never cut; the rest fill up to two.
-			int granted = rewards.Count (x => x is CatReward || x is FurnitureReward || x is HatReward);
-			rewards = rewards.OrderBy(x => x is CatReward || x is FurnitureReward || x is HatReward ? 0 : 1).ThenBy(x => rnd.Next()).Take(Mathf.Max(2, granted)).ToList();
+			Func<IReward<PlayerReward>, bool> isGranted = x => x is CatReward || x is FurnitureReward || x is HatReward;
+			int granted = rewards.Count (isGranted);
+			rewards = rewards.OrderBy(x => isGranted(x) ? 0 : 1).ThenBy(x => rnd.Next()).Take(Mathf.Max(2, granted)).ToList();
 		}
 
 		SpecialEvent specialEvent = SpecialEventManager.Instance.GetCurrentEvent ();
