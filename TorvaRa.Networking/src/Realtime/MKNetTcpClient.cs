@@ -261,9 +261,9 @@ namespace TorvaRa.Networking.Realtime
 					// again only while still Connected.
 					if (numBytes > 0)
 					{
-						char[] chars = new char[decoder.GetCharCount(buffer, 0, numBytes)];
-						decoder.GetChars(buffer, 0, numBytes, chars, 0);
-						incomingMessages += new string(chars);
+						char[] chars = new char[Encoding.UTF8.GetMaxCharCount(numBytes)];
+						int charCount = decoder.GetChars(buffer, 0, numBytes, chars, 0);
+						incomingMessages += new string(chars, 0, charCount);
 					}
 					else
 						Close();
